@@ -1,0 +1,39 @@
+using SydaRel.Infopoint.Mobile.Services;
+using SydaRel.Infopoint.Mobile.Views;
+using Prism;
+using Prism.Ioc;
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace SydaRel.Infopoint.Mobile
+{
+    public partial class App
+    {
+        public static double kioskMargin;
+
+        /// <summary>
+        /// Keeps the Forms dependency resolver off by default, passing false to the full
+        /// constructor.
+        /// </summary>
+        public App(IPlatformInitializer initializer) : this(initializer, false)
+        {
+        }
+        public App(IPlatformInitializer initializer, bool setFormsDependencyResolver)
+            : base(initializer, (_) =>
+            {
+                // Touch and character services are handed to the shared managers inside the Prism
+                // initialization callback, so both exist before any page is built.
+                FormsControls.Touch.Manager.Touch.SetService(new TouchService());
+                FormsControls.Character.Manager.Touch.SetService(new CharacterService());
+            }, setFormsDependencyResolver)
+        {
+        }
+
+        [Obsolete]
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace System
+{
+    /// <summary>
+    /// Declares System.Index with only a parameterless constructor.
+    /// </summary>
+    public class Index
+    {
+        public Index()
+        {
+        }
+    }
+
+}

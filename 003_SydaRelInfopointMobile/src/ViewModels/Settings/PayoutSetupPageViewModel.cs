@@ -1,0 +1,222 @@
+using Acr.UserDialogs;
+using Microsoft.AppCenter.Crashes;
+
+using Newtonsoft.Json;
+using Xamarin.Essentials;
+using Prism.Commands;
+using Prism.Navigation;
+
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+
+using SydaRel.Infopoint.Base;
+using SydaRel.Infopoint.Base.Service;
+using SydaRel.Infopoint.Base.Struct;
+using SydaRel.Infopoint.Mobile.Core;
+using SydaRel.Infopoint.Mobile.Resx;
+using SydaRel.Infopoint.Mobile.ViewModels.Base;
+
+namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
+{
+    public class PayoutSetupPageViewModel : ViewModelBase
+    {
+        #region Commands
+        public DelegateCommand CommandSave { get; set; }
+        #endregion
+
+        #region Backing Fields
+        private bool _detailsFilled;
+        private IServiceClient _serviceClient { get; set; }
+        private bool _navToHome;
+        private bool _isSameasAbove;
+        private ObservableCollection<PayoutSettingsViewModel> _payoutSettings = new ObservableCollection<PayoutSettingsViewModel>();
+        #endregion
+
+        #region Properties
+        public bool DetailsFilled
+        {
+            get => _detailsFilled;
+            set => SetProperty(ref _detailsFilled, value);
+        }
+        #endregion
+
+        #region Constructor
+        public PayoutSetupPageViewModel(INavigationService navigationService
+            , IServiceClient serviceClient
+            , IStorageClient storageClient
+            )
+            : base(navigationService
+                  , serviceClient
+                  , storageClient
+                  )
+        {
+            CommandSave = new DelegateCommand(Save).ObservesCanExecute(() => CanNavigate);
+            _serviceClient = serviceClient;
+        }
+
+        
+
+        #endregion
+
+        #region Methods
+        public override void Initialize(INavigationParameters parameters)
+        {
+            base.Initialize(parameters);
+
+            ShowSkip = parameters.GetValue<bool>("NavToHome");
+            if (App.Branch.Payout != null && App.Branch.Payout.Any() && !PayoutSettings.Any())
+            {
+                foreach (var p in App.Branch.Payout)
+                {
+                    PayoutSettings.Add(new PayoutSettingsViewModel(_serviceClient)
+                    {
+                        PayoutType = p.PayoutType.ToString(),
+                        PayoutAccountName = p.PayoutAccountName,
+                        PayoutAccountNumber = !string.IsNullOrWhiteSpace(p.PayoutAccountNumber) ? $"******{(p.PayoutAccountNumber.Length >= 4 ? p.PayoutAccountNumber.Substring(p.PayoutAccountNumber.Length - 4, 4) : string.Empty)}" : string.Empty,
+                        PayoutAccountFICode = p.PayoutAccountFICode,
+                        PayoutAccountBankName = p.PayoutAccountBankName,
+                        PayoutAccountBankBranchName = p.PayoutAccountBankBranchName,
+                        PayoutAccountBankBranchAddress = p.PayoutAccountBankBranchAddress,
+                        EmailId = LocalSettings.User.EmailId,
+                        IsSameasAbove = p.IsSameasAbove
+                    });
+                }
+                IsSameasAbove = App.Branch.Payout.FirstOrDefault().IsSameasAbove;
+            }
+            else
+            {
+                PayoutSettings.Add(new PayoutSettingsViewModel(_serviceClient)
+                {
+                    EmailId = LocalSettings.User.EmailId
+                });
+            }
+        }
+
+        private async void Save()
+        {
+            try
+            {
+                CanNavigate = false;
+                var result = await UserDialogs.Instance.ConfirmAsync(AppMessages.ConfirmSaveChanges, AppResources.StringConfirm, AppResources.StringYes, AppResources.StringNo);
+                if (!result) return;
+                var payouts = new List<PayoutSettings>();
+                if (PayoutSettings.GroupBy(c => c.PayoutType)
+                .Where(d => d.Count() > 1)
+                .Select(c => c.Key).ToList().Count > 0)
+                {
+                    await UserDialogs.Instance.AlertAsync(AppMessages.ErrorSelectPayoutType);
+                    return;
+                }
+                foreach (var paymentSetting in PayoutSettings.ToList())
+                {
+                    if (!paymentSetting.Validate())
+                    {
+                        await UserDialogs.Instance.AlertAsync(AppMessages.AllFieldsAreMandatory);
+                        return;
+                    }
+                    else
+                    {
+                        payouts.Add(new PayoutSettings
+                        {
+                            PayoutType = paymentSetting.PayoutType.ToString(),
+                            PayoutAccountName = paymentSetting.PayoutAccountName,
+                            PayoutAccountNumber = paymentSetting.PayoutAccountNumber,
+                            PayoutAccountBankBranchAddress = paymentSetting.PayoutAccountBankBranchAddress,
+                            PayoutAccountBankBranchName = paymentSetting.PayoutAccountBankBranchName,
+                            PayoutAccountBankName = paymentSetting.PayoutAccountBankName,
+                            PayoutAccountBankRTGS = paymentSetting.PayoutAccountBankRTGS,
+                            EmailId = string.Empty,
+                            PayoutAccountFICode = paymentSetting.PayoutAccountFICode,
+                            IsSameasAbove = this.IsSameasAbove
+                        });
+                    }
+                }
+
+                var response = await ServiceClient.PostAsync<PayoutSetupRequest, PayoutSetupResponse>(
+                    MethodOperations.TransactionPost,
+                    "Post",
+                    "{0}/Payout/SetupPayout",
+                    new PayoutSetupRequest
+                    {
+                        Payouts = payouts,
+                        BusinessId = App.BusinessEntityConfiguration.Id,
+                        BranchId = App.Branch.BranchId
+                    },
+                    LocalSettings.DeviceInfo.Token);
+                UserDialogs.Instance.HideLoading();
+                if (response != null)
+                {
+                    App.BusinessEntityConfiguration = response.Business;
+                    App.Branch = App.BusinessEntityConfiguration.GetBranch(App.Branch.BranchId);
+                    await UserDialogs.Instance.AlertAsync(AppMessages.SaveChangesSuccess, AppResources.StringInfo, AppResources.StringOK);
+                }
+
+            }
+            catch (System.Exception ex)
+            {
+                UserDialogs.Instance.HideLoading();
+                if (Connectivity.NetworkAccess == NetworkAccess.Internet)
+                {
+                    Crashes.TrackError(ex);
+                    await UserDialogs.Instance.AlertAsync(ex.Message);
+                }
+                else
+                {
+                    await UserDialogs.Instance.AlertAsync(AppMessages.ErrorNoInternetAccess, AppResources.StringOffline, AppResources.StringOK);
+                }
+            }
+            finally
+            {
+                CanNavigate = true;
+            }
+
+        }
+
+        public ObservableCollection<PayoutSettingsViewModel> PayoutSettings
+        {
+            get { return _payoutSettings; }
+            set { SetProperty(ref _payoutSettings, value); }
+        }
+
+        public bool ShowSkip
+        {
+            get => _navToHome;
+            set => SetProperty(ref _navToHome, value);
+        }
+
+        public bool IsSameasAbove
+        {
+            get => _isSameasAbove;
+            set => SetProperty(ref _isSameasAbove, value, () =>
+            {
+                UseOnceAccountforBoth();
+            });
+        }
+
+        private void UseOnceAccountforBoth()
+        {
+            if (IsSameasAbove)
+            {
+                if (PayoutSettings.Count < 2)
+                {
+                    var payout = new PayoutSettingsViewModel(_serviceClient)
+                    {
+                        EmailId = LocalSettings.User.EmailId
+                    };
+                    PayoutSettings.Add(payout);
+                }
+            }
+            else
+            {
+                if (PayoutSettings.Count > 1)
+                {
+                    var payout = PayoutSettings[1];
+                    PayoutSettings.Remove(payout);
+                }
+            }
+        }
+        #endregion
+    }
+}

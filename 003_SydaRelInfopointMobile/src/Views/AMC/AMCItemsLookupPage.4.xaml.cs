@@ -1,0 +1,12 @@
+using SydaRel.Infopoint.Mobile.ViewModels.AMC;
+using SydaRel.Infopoint.Mobile.ViewModels.Base;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace SydaRel.Infopoint.Mobile.Views.AMC
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class AMCItemsLookupPage : ContentPage
+    {
+    }
+}

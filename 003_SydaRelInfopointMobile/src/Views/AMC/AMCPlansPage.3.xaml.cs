@@ -1,0 +1,10 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace SydaRel.Infopoint.Mobile.Views.AMC
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class AMCPlansPage : ContentPage
+	{
+	}
+}

@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+
+namespace SydaRel.Infopoint.Mobile.Views
+{
+    public partial class MessagingTemplate : ContentView
+    {
+        /// <summary>
+        /// Loads the XAML layout so child views exist before use.
+        /// </summary>
+        public MessagingTemplate()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using SydaRel.Infopoint.Mobile.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace SydaRel.Infopoint.Mobile.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class OverviewPage : ContentPage
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace SydaRel.Infopoint.Mobile.Views
+{
+    public partial class PaymentPage : Rg.Plugins.Popup.Pages.PopupPage
+    {
+    }
+}

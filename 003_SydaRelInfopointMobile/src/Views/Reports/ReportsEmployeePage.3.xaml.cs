@@ -1,0 +1,12 @@
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using SydaRel.Infopoint.Mobile.ViewModels.Reports;
+
+namespace SydaRel.Infopoint.Mobile.Views.Reports
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ReportsEmployeePage : ContentPage
+    {
+    }
+}
