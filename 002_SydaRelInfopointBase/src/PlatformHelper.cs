@@ -1,5 +1,4 @@
 using System;
-using SydaRel.Infopoint.Base.Enums;
 using SydaRel.Infopoint.Base.Struct;
 
 namespace SydaRel.Infopoint.Base

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using SydaRel.Infopoint.Base.Enums;
 
 namespace SydaRel.Infopoint.Base.Struct
 {

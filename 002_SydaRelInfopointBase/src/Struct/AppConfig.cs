@@ -1,7 +1,6 @@
 using MongoDB.Bson;
 using MongoDB.Bson.Serialization.Attributes;
 using Newtonsoft.Json;
-using SydaRel.Infopoint.Base.Enums;
 using System;
 using System.Collections.Generic;
 

@@ -6,7 +6,6 @@ using Newtonsoft.Json.Converters;
 using SQLiteNetExtensions.Attributes;
 using System;
 using System.Collections.Generic;
-using TPropertyConverter = Microsoft.WindowsAzure.Storage.Table.PropertyConverter;
 using TEntityProperty = Microsoft.WindowsAzure.Storage.Table.EntityProperty;
 using TStorageAttribute = Microsoft.WindowsAzure.Storage.Table.IgnorePropertyAttribute;
 

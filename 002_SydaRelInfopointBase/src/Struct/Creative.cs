@@ -3,7 +3,6 @@ using Microsoft.WindowsAzure.Storage.Table;
 using MongoDB.Bson.Serialization.Attributes;
 using SQLiteNetExtensions.Attributes;
 using System.Collections.Generic;
-using TPropertyConverter = Microsoft.WindowsAzure.Storage.Table.PropertyConverter;
 using TEntityProperty = Microsoft.WindowsAzure.Storage.Table.EntityProperty;
 using TStorageAttribute = Microsoft.WindowsAzure.Storage.Table.IgnorePropertyAttribute;
 

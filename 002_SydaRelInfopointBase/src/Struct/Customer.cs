@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using System;
 using System.Collections.Generic;
-using TPropertyConverter = Microsoft.WindowsAzure.Storage.Table.PropertyConverter;
 using TEntityProperty = Microsoft.WindowsAzure.Storage.Table.EntityProperty;
 using TStorageAttribute = Microsoft.WindowsAzure.Storage.Table.IgnorePropertyAttribute;
 using MongoDB.Bson;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using SydaRel.Infopoint.Base.Enums;
 
 namespace SydaRel.Infopoint.Base.Struct
 {

@@ -8,7 +8,6 @@ using SQLiteNetExtensions.Attributes;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SydaRel.Infopoint.Base.Helpers;
 using SydaRel.Infopoint.Base.Struct;
 
 namespace SydaRel.Infopoint.Base.Struct

@@ -5,7 +5,6 @@ using MongoDB.Bson.Serialization.Attributes;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using SQLiteNetExtensions.Attributes;
-using SydaRel.Infopoint.Base.Helpers;
 
 namespace SydaRel.Infopoint.Base.Struct
 {

@@ -7,7 +7,6 @@ using Newtonsoft.Json.Converters;
 using SQLiteNetExtensions.Attributes;
 using System;
 using System.Collections.Generic;
-using SydaRel.Infopoint.Base.Helpers;
 using SydaRel.Infopoint.Base.Struct;
 
 namespace SydaRel.Infopoint.Base.Struct

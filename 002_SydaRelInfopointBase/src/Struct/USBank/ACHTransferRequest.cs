@@ -41,3 +41,14 @@ namespace SydaRel.Infopoint.Base.Struct.USBank
         public string[] RemittanceRecords { get; set; }
     }
 }
+
+namespace SydaRel.Infopoint.Base.Struct.USBank
+{
+    public class RequestorDetails
+    {
+    }
+
+    public class RecipientDetails
+    {
+    }
+}
