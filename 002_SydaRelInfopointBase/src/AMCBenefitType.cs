@@ -11,6 +11,13 @@ namespace SydaRel.Infopoint.Base
     {
         DiscountPercentage,
         Free,
-        FlatDiscount
+        FlatDiscount,
+        CashBack,
+        Price,
+        Cashback,
+        Discount,
+        ItemComp,
+        Cash0Out,
+        CashDiscount
     }
 }

@@ -11,6 +11,10 @@ namespace SydaRel.Infopoint.Base
     {
         Years,
         Months,
-        Days
+        Days,
+        Yearly,
+        Day,
+        Month,
+        Year
     }
 }

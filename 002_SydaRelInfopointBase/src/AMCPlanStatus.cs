@@ -10,6 +10,7 @@ namespace SydaRel.Infopoint.Base
     public enum AMCPlanStatus
     {
         Pending,
-        Approved
+        Approved,
+        NotApproved
     }
 }

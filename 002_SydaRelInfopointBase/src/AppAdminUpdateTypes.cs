@@ -9,6 +9,11 @@ namespace SydaRel.Infopoint.Base
         ExtendTrial,
         UpdateSubscription,
         UpdateModules,
-        UpdateBranchSetupLimit
+        UpdateBranchSetupLimit,
+        ModuleUpdate,
+        SubscriptionExtended,
+        TrialExtended,
+        FeeUpdate,
+        BranchSetupLimit
     }
 }

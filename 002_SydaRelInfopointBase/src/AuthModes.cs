@@ -10,6 +10,7 @@ namespace SydaRel.Infopoint.Base
     public enum AuthModes
     {
         AzureAD,
-        OTP
+        OTP,
+        AccessToken
     }
 }

@@ -13,6 +13,21 @@ namespace SydaRel.Infopoint.Base
         Grocery,
         Salon,
         Automobile,
-        Other
+        Other,
+        Services,
+        Retail,
+        Venue,
+        HairSalon,
+        Store,
+        Others,
+        BeautySpa,
+        Garage,
+        AutomobileCenter,
+        Automotive,
+        Restaurant,
+        AutoMobile,
+        Parking,
+        Barber,
+        All
     }
 }

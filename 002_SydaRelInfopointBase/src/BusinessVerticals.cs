@@ -9,6 +9,7 @@ namespace SydaRel.Infopoint.Base
     [JsonConverter(typeof(StringEnumConverter))]
     public enum BusinessVerticals
     {
-        Retail
+        Retail,
+        None
     }
 }

@@ -11,6 +11,8 @@ namespace SydaRel.Infopoint.Base
     {
         Coupon,
         BannerImage,
-        HtmlContent
+        HtmlContent,
+        Banner,
+        Html
     }
 }

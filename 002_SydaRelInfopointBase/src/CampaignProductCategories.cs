@@ -12,6 +12,12 @@ namespace SydaRel.Infopoint.Base
         Class,
         Department,
         Fineline,
-        Item
+        Item,
+        Product,
+        Category,
+        ProductClass,
+        ProductFineline,
+        ProductDepartment,
+        ProductCode
     }
 }

@@ -11,5 +11,6 @@ namespace SydaRel.Infopoint.Base
     {
         Tier,
         Location,
+        Locality,
     }
 }

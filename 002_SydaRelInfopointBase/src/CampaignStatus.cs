@@ -16,6 +16,12 @@ namespace SydaRel.Infopoint.Base
         Active,
         Paused,
         Ended,
-        Deleted
+        Deleted,
+        Scheduled,
+        Live,
+        Unknown,
+        Hidden,
+        Inactive,
+        Expired
     }
 }

@@ -13,6 +13,21 @@ namespace SydaRel.Infopoint.Base
         BuyXGetY,
         Event,
         SpendXGetY,
-        VisitXGetY
+        VisitXGetY,
+        Spend,
+        Ad,
+        Buy,
+        Visit,
+        Advert,
+        Birthday,
+        Custom,
+        Frequency,
+        Product,
+        Value,
+        Voucher,
+        Operational,
+        Combo,
+        Locationless,
+        Promotion
     }
 }

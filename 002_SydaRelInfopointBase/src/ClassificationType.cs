@@ -12,6 +12,12 @@ namespace SydaRel.Infopoint.Base
         Class,
         Department,
         Item,
-        All
+        All,
+        Category,
+        ByItem,
+        AllItems,
+        ByClass,
+        ByDepartment,
+        Items
     }
 }

@@ -12,6 +12,7 @@ namespace SydaRel.Infopoint.Base
         Active,
         InQueue,
         Ended,
-        Expired
+        Expired,
+        Queued
     }
 }

@@ -11,6 +11,8 @@ namespace SydaRel.Infopoint.Base
     public enum ExpenseStatus
     {
         Active,
-        Void
+        Void,
+        Open,
+        Pending
     }
 }

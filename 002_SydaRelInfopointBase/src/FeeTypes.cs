@@ -11,6 +11,10 @@ namespace SydaRel.Infopoint.Base
     {
         Fixed,
         Free,
-        Percent
+        Percent,
+        Amount,
+        Percentage,
+        Mixed,
+        Flat
     }
 }

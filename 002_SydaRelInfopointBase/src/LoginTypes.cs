@@ -12,6 +12,10 @@ namespace SydaRel.Infopoint.Base
         AutoLogin,
         Email,
         Mobile,
-        Pos
+        Pos,
+        EmailId,
+        MobileNumber,
+        POSId,
+        POS
     }
 }

@@ -14,6 +14,9 @@ namespace SydaRel.Infopoint.Base
         Kilogram,
         Millilitre,
         Litre,
-        Meter   
+        Meter,
+        NoUnit,
+        Unit,
+        Piece
     }
 }

@@ -12,6 +12,7 @@ namespace SydaRel.Infopoint.Base
         Audio,
         Document,
         Image,
-        Video
+        Video,
+        File
     }
 }

@@ -14,6 +14,21 @@ namespace SydaRel.Infopoint.Base
         Free,
         Multiplier,
         PercentDiscount,
-        Points
+        Points,
+        Discount,
+        Item,
+        Percentage,
+        BonusPoints,
+        Individual,
+        PointsDiscount,
+        ValueDiscount,
+        PercentageDiscount,
+        PointsEquivalentMultiplier,
+        Point,
+        Money,
+        Amount,
+        AmountDiscount,
+        CashDiscount,
+        NONE
     }
 }

@@ -11,6 +11,11 @@ namespace SydaRel.Infopoint.Base
     {
         Campaign,
         AMC,
-        OfferSource
+        OfferSource,
+        Rewards,
+        Amc,
+        Custom,
+        Normal,
+        AMCBenefits
     }
 }

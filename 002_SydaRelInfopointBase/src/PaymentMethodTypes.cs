@@ -17,6 +17,13 @@ namespace SydaRel.Infopoint.Base
         Online,
         Points,
         Wallet,
-        Upi
+        Upi,
+        Provisional,
+        ClearDues,
+        UPI,
+        PayLater,
+        Invoice,
+        CreditCard,
+        Reservation
     }
 }

@@ -14,6 +14,7 @@ namespace SydaRel.Infopoint.Base
         Captured,
         Refunded,
         Settled,
-        Failed
+        Failed,
+        Failure
     }
 }

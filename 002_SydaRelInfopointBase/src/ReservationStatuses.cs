@@ -16,6 +16,10 @@ namespace SydaRel.Infopoint.Base
         Closed,
         Created,
         Paused,
-        Pending
+        Pending,
+        Open,
+        Confirmed,
+        Checked,
+        SELECTED
     }
 }

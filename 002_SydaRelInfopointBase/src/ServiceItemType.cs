@@ -13,6 +13,12 @@ namespace SydaRel.Infopoint.Base
         Service,
         Consumable,
         Labour,
-        Plan
+        Plan,
+        Item,
+        Spares,
+        Services,
+        Consumables,
+        Product,
+        Material
     }
 }

@@ -7,6 +7,10 @@ namespace SydaRel.Infopoint.Base
     public enum ServiceLocationTypes
     {
         ServiceStartLocation,
-        ServiceEndLocation
+        ServiceEndLocation,
+        Start,
+        End,
+        StartLocation,
+        EndLocation
     }
 }

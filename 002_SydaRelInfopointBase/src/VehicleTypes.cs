@@ -11,6 +11,17 @@ namespace SydaRel.Infopoint.Base
     {
         None,
         TwoWheeler,
-        FourWheeler
+        FourWheeler,
+        Automobile,
+        Motorcycle,
+        Both,
+        Bike,
+        Car,
+        Unknown,
+        BikeScooter,
+        TwoWheel,
+        Commercial,
+        MotorCycle,
+        Cycles
     }
 }

@@ -16,6 +16,16 @@ namespace SydaRel.Infopoint.Base
         Open,
         WorkInProgress,
         Delivered,
-        Assigned
+        Assigned,
+        Rejected,
+        Closed,
+        Cancelled,
+        Waiting,
+        Started,
+        Created,
+        Submitted,
+        Paid,
+        JobCardInProgress,
+        JobCardCompleted
     }
 }

@@ -9,6 +9,12 @@ namespace SydaRel.Infopoint.Base
     public enum VisitType
     {
         Checkout,
-        Jobcard
+        Jobcard,
+        VehicleVisit,
+        Service,
+        ExistingVisit,
+        Automobile,
+        CustomerVehicle,
+        CheckOut
     }
 }

@@ -941,9 +941,21 @@ namespace SydaRel.Infopoint.Mobile.Resx {
             }
         }
         
+        internal static string PartialPaymentReceived {
+            get {
+                return ResourceManager.GetString("PartialPaymentReceived", resourceCulture);
+            }
+        }
+        
         internal static string PayLaterInfo {
             get {
                 return ResourceManager.GetString("PayLaterInfo", resourceCulture);
+            }
+        }
+        
+        internal static string PaymentReceived {
+            get {
+                return ResourceManager.GetString("PaymentReceived", resourceCulture);
             }
         }
         
@@ -1074,6 +1086,13 @@ namespace SydaRel.Infopoint.Mobile.Resx {
         }
         
         internal static string SMSSent {
+            get {
+                return ResourceManager.GetString("SMSSent", resourceCulture);
+            }
+        }
+        
+        // Reads "SMSSent": the resource build rejects names that differ only in case, so "SmsSent" has no entry of its own.
+        internal static string SmsSent {
             get {
                 return ResourceManager.GetString("SMSSent", resourceCulture);
             }

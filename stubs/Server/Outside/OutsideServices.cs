@@ -1,0 +1,82 @@
+// Stand-in for the app's backend server: the outside services it would call (SMS, e-mail,
+// WhatsApp, push notifications). Nothing leaves the machine: each message prints one line and is
+// kept in memory so tests can read it.
+
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace SydaRel.Infopoint.Server.Outside
+{
+    /// <summary>
+    /// One message the server "sent".
+    /// </summary>
+    public sealed class SentMessage
+    {
+        public SentMessage(string channel, string recipient, string text)
+        {
+            Channel = channel;
+            Recipient = recipient;
+            Text = text;
+            SentAt = DateTime.UtcNow;
+        }
+
+        /// <summary>
+        /// "sms", "email", "whatsapp" or "push".
+        /// </summary>
+        public string Channel { get; }
+
+        public string Recipient { get; }
+
+        public string Text { get; }
+
+        public DateTime SentAt { get; }
+
+        /// <summary>
+        /// The line printed on the console, e.g. "[sms] to +919876543210: …".
+        /// </summary>
+        public override string ToString()
+        {
+            return $"[{Channel}] to {Recipient}: {Text}";
+        }
+    }
+
+    /// <summary>
+    /// Prints and records every outgoing message.
+    /// </summary>
+    public sealed class OutsideServices
+    {
+        private readonly object _gate = new object();
+        private readonly List<SentMessage> _messages = new List<SentMessage>();
+
+        public IReadOnlyList<SentMessage> Messages
+        {
+            get
+            {
+                lock (_gate)
+                {
+                    return _messages.ToList();
+                }
+            }
+        }
+
+        public void SendSms(string mobileNumber, string text) => Send("sms", mobileNumber, text);
+
+        public void SendEmail(string emailId, string text) => Send("email", emailId, text);
+
+        public void SendWhatsApp(string mobileNumber, string text) => Send("whatsapp", mobileNumber, text);
+
+        public void SendPush(string notificationTag, string text) => Send("push", notificationTag, text);
+
+        private void Send(string channel, string recipient, string text)
+        {
+            var message = new SentMessage(channel, recipient, text);
+            lock (_gate)
+            {
+                _messages.Add(message);
+            }
+
+            Console.WriteLine(message.ToString());
+        }
+    }
+}

@@ -1,0 +1,148 @@
+// Stand-in for the app's backend server: what every route shares (the data, the tokens, the
+// outside services) and the rules on who may read which business.
+
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using SydaRel.Infopoint.Base;
+using SydaRel.Infopoint.Base.Struct;
+using SydaRel.Infopoint.Server.Data;
+using SydaRel.Infopoint.Server.Outside;
+using SydaRel.Infopoint.Server.Protocol;
+
+namespace SydaRel.Infopoint.Server
+{
+    /// <summary>
+    /// Shared state of one running server.
+    /// </summary>
+    public sealed class ServerContext
+    {
+        /// <summary>
+        /// The secret the app ships in its appsettings.json ("Secret").
+        /// </summary>
+        public const string DefaultSecret = "sydarel-infopoint-local-secret";
+
+        /// <summary>
+        /// The route StorageClient is pointed at; "{0}" is the app's own server address.
+        /// </summary>
+        public const string StorageRoute = "{0}/Storage/";
+
+        private readonly object _logGate = new object();
+
+        public ServerContext(DataStore store, string secret)
+        {
+            Store = store;
+            Secret = secret;
+            Tokens = new TokenService(secret, store.SessionKey);
+            Outside = new OutsideServices();
+            Figures = new BranchFigures(store);
+        }
+
+        public DataStore Store { get; }
+
+        public string Secret { get; }
+
+        public TokenService Tokens { get; }
+
+        public OutsideServices Outside { get; }
+
+        public BranchFigures Figures { get; }
+
+        /// <summary>
+        /// Every 002 type StorageClient can keep (the subclasses of StorageBase), by name.
+        /// </summary>
+        public static IReadOnlyList<string> StorageTypes { get; } = typeof(StorageBase).Assembly.GetTypes()
+            .Where(t => t.IsClass && !t.IsAbstract && typeof(StorageBase).IsAssignableFrom(t))
+            .Select(t => t.Name)
+            .Distinct()
+            .OrderBy(n => n, StringComparer.Ordinal)
+            .ToList();
+
+        /// <summary>
+        /// Writes one log line.
+        /// </summary>
+        public void Log(string line)
+        {
+            lock (_logGate)
+            {
+                Console.WriteLine($"[call] {DateTime.Now:HH:mm:ss} {line}");
+            }
+        }
+
+        /// <summary>
+        /// The configuration handed to the app at login: one storage address per type, pointing
+        /// at this server's storage route, and the app options from the data file.
+        /// </summary>
+        public AppConfig AppConfiguration()
+        {
+            return new AppConfig
+            {
+                ServiceConfig = new ServiceUrlConfig
+                {
+                    AppServiceUrls = StorageTypes.Select(t => new AppServiceUrl { Type = t, URL = StorageRoute + t }).ToList()
+                },
+                Options = Store.AppOptions,
+                AppModulesInformation = new AppModulesInformation()
+            };
+        }
+
+        /// <summary>
+        /// The caller's user document, or null before login.
+        /// </summary>
+        public JObject SessionUser(ServiceCall call)
+        {
+            return call.SessionUserId == null ? null : Store.FindUser(call.SessionUserId);
+        }
+
+        /// <summary>
+        /// The business document with this id, or null.
+        /// </summary>
+        public JObject Business(string businessId)
+        {
+            return string.IsNullOrWhiteSpace(businessId) ? null : Store.FindAny(nameof(BusinessEntity), d => DataStore.SameId(d.Value<string>("Id"), businessId));
+        }
+
+        /// <summary>
+        /// A platform admin may use every business, an enterprise admin the businesses of the
+        /// enterprise, any other user only the business the user belongs to. Before login (the
+        /// sidecar's token) only the business the token was built for.
+        /// </summary>
+        public bool MayUseBusiness(ServiceCall call, string businessId)
+        {
+            if (string.IsNullOrWhiteSpace(businessId))
+            {
+                return false;
+            }
+
+            if (call.SessionUserId == null)
+            {
+                return call.PreLoginSubject != null && call.PreLoginSubject.StartsWith(businessId, StringComparison.Ordinal);
+            }
+
+            if (Store.IsAdmin(call.SessionUserId))
+            {
+                return true;
+            }
+
+            var user = Json.ToTyped<UserProfile>(SessionUser(call));
+            if (user == null)
+            {
+                return false;
+            }
+
+            if (DataStore.SameId(user.BusinessId, businessId))
+            {
+                return true;
+            }
+
+            if (user.IsEnterpriseAdmin && !string.IsNullOrEmpty(user.EnterpriseId))
+            {
+                var business = Json.ToTyped<BusinessEntity>(Business(businessId));
+                return business != null && business.EnterpriseId == user.EnterpriseId;
+            }
+
+            return false;
+        }
+    }
+}
