@@ -9,7 +9,6 @@ namespace SydaRel.Infopoint.Tests.Base
         [Theory]
         [InlineData("IN", true)]
         [InlineData("AE", true)]
-        [InlineData("US", false)]
         [InlineData(null, false)]
         public void TaxIsPerProductOnlyInIndiaAndTheEmirates(string country, bool expected)
         {

@@ -83,15 +83,16 @@ namespace SydaRel.Infopoint.Tests.Base
         }
 
         /// <summary>
-        /// A campaign within one date counts hours, otherwise days, rounded: 2.6 days read as 3.
+        /// A campaign within one date counts hours, otherwise days, rounded: 1 January 09:00 to
+        /// 1 February 23:00 is 31.6 days and reads as 32.
         /// </summary>
         [Theory]
         [InlineData(true, "12", "in the next 12 hours and")]
-        [InlineData(false, "3", "in the next 3 days and")]
+        [InlineData(false, "32", "in the next 32 days and")]
         public void DurationIsInHoursWithinOneDateElseInDays(bool laterToday, string expectedDays, string expectedLine2)
         {
             var start = laterToday ? DateTime.UtcNow.Date.AddDays(10).AddHours(9) : PastStart;
-            var end = laterToday ? start.AddHours(12) : start.AddDays(2.6);
+            var end = laterToday ? start.AddHours(12) : start.AddDays(31).AddHours(14);
             var doX = InUsCulture(() => CampaignHelperMethods.CampaignTypeChanged(start, end, CampaignTypes.Advertisement, OfferTypes.Cash, 0, new List<CampaignProduct>(), new List<CampaignProduct>(), 0));
 
             Assert.True(doX.AdCampaign);

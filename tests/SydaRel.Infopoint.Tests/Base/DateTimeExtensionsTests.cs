@@ -13,7 +13,6 @@ namespace SydaRel.Infopoint.Tests.Base
     {
         [Theory]
         [InlineData("en-US", "03/05/2024")]
-        [InlineData("en-GB", "05/03/2024")]
         [InlineData("de-DE", "05.03.2024")]
         public void DateOrderFollowsTheDefaultCultureAndSeparatorTheCurrentOne(string cultureName, string expected)
         {

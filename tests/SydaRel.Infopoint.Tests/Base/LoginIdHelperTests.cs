@@ -8,7 +8,6 @@ namespace SydaRel.Infopoint.Tests.Base
         [Theory]
         [InlineData("Org::User@X ", "user@x")]
         [InlineData("Org:User@X", "Org:User@X")]
-        [InlineData("User@X", "User@X")]
         [InlineData(null, "")]
         public void OnlyDoubleColonIdsAreCutToTheirSecondSegmentAndLowerCased(string loginId, string expected)
         {

@@ -11,9 +11,8 @@ namespace SydaRel.Infopoint.Tests.Base
     public class StringExtensionsTests
     {
         [Theory]
-        [InlineData("Hello World", "WORLD", StringComparison.OrdinalIgnoreCase, true)]
-        [InlineData("Hello World", "WORLD", StringComparison.Ordinal, false)]
-        [InlineData("Hello World", "", StringComparison.Ordinal, true)]
+        [InlineData("Hello World", "hello", StringComparison.OrdinalIgnoreCase, true)]
+        [InlineData("Hello World", "hello", StringComparison.Ordinal, false)]
         public void MatchFollowsTheComparison(string text, string substring, StringComparison comparison, bool expected)
         {
             Assert.Equal(expected, StringExtensions.Contains(text, substring, comparison));

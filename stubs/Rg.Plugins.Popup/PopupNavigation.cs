@@ -1,0 +1,111 @@
+// Stand-in for Rg.Plugins.Popup's popup navigation (IPopupNavigation, PopupNavigation.Instance).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Rg.Plugins.Popup.Pages;
+using Xamarin.Forms;
+
+namespace Rg.Plugins.Popup.Contracts
+{
+    public interface IPopupNavigation
+    {
+        /// <summary>The popups shown, bottom first.</summary>
+        IReadOnlyList<PopupPage> PopupStack { get; }
+
+        Task PushAsync(PopupPage page, bool animate = true);
+
+        Task PopAsync(bool animate = true);
+
+        /// <summary>The same as <see cref="PopAsync"/> (the app calls it by this name too).</summary>
+        Task PopPopupAsync(bool animate = true);
+
+        Task PopAllAsync(bool animate = true);
+
+        Task RemovePageAsync(PopupPage page, bool animate = true);
+    }
+
+    /// <summary>The animation a popup page names; a setting only.</summary>
+    public interface IPopupAnimation
+    {
+    }
+}
+
+namespace Rg.Plugins.Popup.Services
+{
+    using Rg.Plugins.Popup.Contracts;
+
+    public static class PopupNavigation
+    {
+        private static IPopupNavigation instance;
+
+        public static IPopupNavigation Instance => instance ?? (instance = new ModalPopupNavigation());
+
+        public static void SetInstance(IPopupNavigation popupNavigation)
+        {
+            instance = popupNavigation;
+        }
+    }
+
+    /// <summary>
+    /// Popups live on the application's modal stack: a push puts the popup on top, a pop removes the top
+    /// popup. Popping a popup that is not on top is refused.
+    /// </summary>
+    internal sealed class ModalPopupNavigation : IPopupNavigation
+    {
+        public IReadOnlyList<PopupPage> PopupStack => ModalStack().OfType<PopupPage>().ToList();
+
+        public Task PushAsync(PopupPage page, bool animate = true)
+        {
+            return Navigation().PushModalAsync(page, false);
+        }
+
+        public async Task PopAsync(bool animate = true)
+        {
+            var modalStack = ModalStack();
+            if (modalStack.Count == 0 || !(modalStack[modalStack.Count - 1] is PopupPage))
+            {
+                throw new InvalidOperationException("No popup is shown on top.");
+            }
+            await Navigation().PopModalAsync(false);
+        }
+
+        public Task PopPopupAsync(bool animate = true)
+        {
+            return PopAsync(animate);
+        }
+
+        public async Task PopAllAsync(bool animate = true)
+        {
+            while (true)
+            {
+                var modalStack = ModalStack();
+                if (modalStack.Count == 0 || !(modalStack[modalStack.Count - 1] is PopupPage))
+                {
+                    return;
+                }
+                await Navigation().PopModalAsync(false);
+            }
+        }
+
+        public Task RemovePageAsync(PopupPage page, bool animate = true)
+        {
+            var modalStack = ModalStack();
+            if (modalStack.Count == 0 || modalStack[modalStack.Count - 1] != page)
+            {
+                throw new InvalidOperationException("Only the popup on top can be removed.");
+            }
+            return Navigation().PopModalAsync(false);
+        }
+
+        private static INavigation Navigation()
+        {
+            return Application.Current?.MainPage?.Navigation ?? throw new InvalidOperationException("There is no page to show a popup over.");
+        }
+
+        private static IReadOnlyList<Page> ModalStack()
+        {
+            return Application.Current?.MainPage?.Navigation.ModalStack ?? (IReadOnlyList<Page>)Array.Empty<Page>();
+        }
+    }
+}

@@ -1,0 +1,99 @@
+// Stand-in for ZXing.Net.Mobile.Forms' ZXingBarcodeImageView: draws a real code of BarcodeValue with
+// the served ZXing.Net (format and options as given) and shows it as the image's PNG source. There
+// is no renderer, so the drawing is only computed: BarcodePng holds the image, BarcodeMatrix the
+// modules.
+using System;
+using System.IO;
+using StandIn.Imaging;
+using Xamarin.Forms;
+using ZXing;
+using ZXing.Common;
+
+namespace ZXing.Net.Mobile.Forms
+{
+    /// <summary>
+    /// An image of a barcode.
+    /// </summary>
+    public class ZXingBarcodeImageView : Image
+    {
+        public static readonly BindableProperty BarcodeFormatProperty =
+            BindableProperty.Create(nameof(BarcodeFormat), typeof(BarcodeFormat), typeof(ZXingBarcodeImageView), BarcodeFormat.QR_CODE, propertyChanged: OnBarcodeChanged);
+
+        public static readonly BindableProperty BarcodeOptionsProperty =
+            BindableProperty.Create(nameof(BarcodeOptions), typeof(EncodingOptions), typeof(ZXingBarcodeImageView), null, propertyChanged: OnBarcodeChanged);
+
+        public static readonly BindableProperty BarcodeValueProperty =
+            BindableProperty.Create(nameof(BarcodeValue), typeof(string), typeof(ZXingBarcodeImageView), null, propertyChanged: OnBarcodeChanged);
+
+        public BarcodeFormat BarcodeFormat
+        {
+            get => (BarcodeFormat)GetValue(BarcodeFormatProperty);
+            set => SetValue(BarcodeFormatProperty, value);
+        }
+
+        /// <summary>
+        /// Size, margin and the format's own settings (for a QR code, a <c>QrCodeEncodingOptions</c>).
+        /// </summary>
+        public EncodingOptions BarcodeOptions
+        {
+            get => (EncodingOptions)GetValue(BarcodeOptionsProperty);
+            set => SetValue(BarcodeOptionsProperty, value);
+        }
+
+        /// <summary>
+        /// The text the code carries. Blank draws nothing.
+        /// </summary>
+        public string BarcodeValue
+        {
+            get => (string)GetValue(BarcodeValueProperty);
+            set => SetValue(BarcodeValueProperty, value);
+        }
+
+        /// <summary>
+        /// The modules of the current code (true is dark), or null when there is none.
+        /// </summary>
+        public BitMatrix BarcodeMatrix { get; private set; }
+
+        /// <summary>
+        /// The current code as a PNG image, or null when there is none.
+        /// </summary>
+        public byte[] BarcodePng { get; private set; }
+
+        private static void OnBarcodeChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            ((ZXingBarcodeImageView)bindable).Redraw();
+        }
+
+        private void Redraw()
+        {
+            if (string.IsNullOrEmpty(BarcodeValue))
+            {
+                BarcodeMatrix = null;
+                BarcodePng = null;
+                Source = null;
+                return;
+            }
+
+            var options = BarcodeOptions ?? new EncodingOptions { Width = 300, Height = 300 };
+            var matrix = new MultiFormatWriter().encode(BarcodeValue, BarcodeFormat, options.Width, options.Height, options.Hints);
+
+            var rgb = new byte[matrix.Width * matrix.Height * 3];
+            for (int y = 0; y < matrix.Height; y++)
+            {
+                for (int x = 0; x < matrix.Width; x++)
+                {
+                    byte shade = matrix[x, y] ? (byte)0 : (byte)255;
+                    int offset = (y * matrix.Width + x) * 3;
+                    rgb[offset] = shade;
+                    rgb[offset + 1] = shade;
+                    rgb[offset + 2] = shade;
+                }
+            }
+
+            var png = PngImageWriter.WriteRgb(matrix.Width, matrix.Height, rgb);
+            BarcodeMatrix = matrix;
+            BarcodePng = png;
+            Source = ImageSource.FromStream(() => new MemoryStream(png));
+        }
+    }
+}
