@@ -3,10 +3,7 @@ using DevExpress.XamarinForms.Scheduler;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
-using SydaRel.Infopoint.Base.Container;
-using SydaRel.Infopoint.Base.Model.Enum;
 using SydaRel.Infopoint.Base.Struct;
-using SydaRel.Infopoint.Mobile.Constants;
 using SydaRel.Infopoint.Mobile.Core;
 using SydaRel.Infopoint.Mobile.Helpers;
 using SydaRel.Infopoint.Mobile.Resx;
@@ -36,12 +33,6 @@ namespace SydaRel.Infopoint.Mobile
          * App(IPlatformInitializer initializer = null) cannot be handled by the Activator.
          */
         public App() : this(null) { }
-
-        /// <summary>
-        /// Platform projects pass their initializer here; the parameterless constructor above
-        /// passes null.
-        /// </summary>
-        public App(IPlatformInitializer initializer = null) : base(initializer) { }
 
         /// <summary>
         /// Shared state for the whole app. Paused and Authenticating together decide when the

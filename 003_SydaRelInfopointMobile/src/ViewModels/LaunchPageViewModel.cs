@@ -2,16 +2,11 @@ using Prism.Events;
 using Prism.Navigation;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using SydaRel.Infopoint.Mobile.Abstractions;
 using Prism.AppModel;
 using SydaRel.Infopoint.Mobile.Core;
 using SydaRel.Infopoint.Mobile.Views;
 using Acr.UserDialogs;
 using Xamarin.Essentials;
-using SydaRel.Infopoint.Mobile.DataClasses;
-using static SydaRel.Infopoint.Mobile.Core.AppInstance;
-using static SydaRel.Infopoint.Mobile.Core.StaticValues.AppSettings;
-using static SydaRel.Infopoint.Mobile.Core.Enums;
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
 
 namespace SydaRel.Infopoint.Mobile.ViewModels

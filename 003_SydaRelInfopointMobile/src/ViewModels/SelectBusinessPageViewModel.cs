@@ -1,6 +1,5 @@
 using Acr.UserDialogs;
 using SydaRel.Infopoint.Base;
-using SydaRel.Infopoint.Base.Enum;
 using SydaRel.Infopoint.Base.Service;
 using SydaRel.Infopoint.Base.Struct;
 using SydaRel.Infopoint.Mobile.Core;

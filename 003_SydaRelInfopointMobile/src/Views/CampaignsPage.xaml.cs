@@ -2,7 +2,6 @@ using Acr.UserDialogs;
 using SydaRel.Infopoint.Mobile.Core;
 using SydaRel.Infopoint.Mobile.ViewModels;
 using SydaRel.Infopoint.Mobile.Views.Base;
-using ProgressRing.Forms.Plugin;
 using Xamarin.CommunityToolkit.Behaviors;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

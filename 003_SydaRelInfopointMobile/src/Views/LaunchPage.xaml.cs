@@ -1,6 +1,7 @@
 using Acr.UserDialogs;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.Identity.Client;
+using SydaRel.Infopoint.Base;
 using SydaRel.Infopoint.Base.Struct;
 using SydaRel.Infopoint.Mobile.ViewModels;
 

@@ -1,5 +1,3 @@
-using SydaRel.Infopoint.Logic.Models;
-using SydaRel.Infopoint.Logic.RevenueDisplayOptions;
 using SydaRel.Infopoint.Mobile.Helpers;
 using SydaRel.Infopoint.Mobile.ViewModels;
 using Prism.Navigation;
