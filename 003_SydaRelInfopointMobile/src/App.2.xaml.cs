@@ -1,7 +1,10 @@
+using SydaRel.Infopoint.Mobile.Core;
 using SydaRel.Infopoint.Mobile.Services;
+using SydaRel.Infopoint.Mobile.ViewModels;
 using SydaRel.Infopoint.Mobile.Views;
 using Prism;
 using Prism.Ioc;
+using Prism.Plugin.Popups;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -33,7 +36,11 @@ namespace SydaRel.Infopoint.Mobile
         [Obsolete]
         protected override void RegisterTypes(IContainerRegistry containerRegistry)
         {
+            containerRegistry.RegisterSingleton<IServiceClient, ServiceClient>();
+            containerRegistry.RegisterSingleton<IStorageClient, StorageClient>();
+            containerRegistry.RegisterPopupNavigationService();
 
+            containerRegistry.RegisterForNavigation<LaunchPage, LaunchPageViewModel>();
         }
     }
 }
