@@ -41,6 +41,8 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterPopupNavigationService();
 
             containerRegistry.RegisterForNavigation<LaunchPage, LaunchPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.BusinessSetupPage, ViewModels.Settings.BusinessSetupPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Admin.BusinessConfigPage, ViewModels.Admin.BusinessConfigPageViewModel>();
         }
     }
 }

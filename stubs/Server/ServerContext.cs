@@ -10,6 +10,7 @@ using SydaRel.Infopoint.Base.Struct;
 using SydaRel.Infopoint.Server.Data;
 using SydaRel.Infopoint.Server.Outside;
 using SydaRel.Infopoint.Server.Protocol;
+using SydaRel.Infopoint.Server.Routes;
 
 namespace SydaRel.Infopoint.Server
 {
@@ -50,6 +51,11 @@ namespace SydaRel.Infopoint.Server
         public BranchFigures Figures { get; }
 
         /// <summary>
+        /// The server's own address, for the addresses it hands out (the maps stand-in).
+        /// </summary>
+        public string Url { get; set; }
+
+        /// <summary>
         /// Every 002 type StorageClient can keep (the subclasses of StorageBase), by name.
         /// </summary>
         public static IReadOnlyList<string> StorageTypes { get; } = typeof(StorageBase).Assembly.GetTypes()
@@ -80,10 +86,12 @@ namespace SydaRel.Infopoint.Server
             {
                 ServiceConfig = new ServiceUrlConfig
                 {
-                    AppServiceUrls = StorageTypes.Select(t => new AppServiceUrl { Type = t, URL = StorageRoute + t }).ToList()
+                    AppServiceUrls = StorageTypes.Select(t => new AppServiceUrl { Type = t, URL = StorageRoute + t }).ToList(),
+                    GoogleMapsApiGeocodeURL = MapsRoutes.GeocodeAddress(Url),
+                    GoogleMapsApiReverseGeocodeURL = MapsRoutes.GeocodeAddress(Url)
                 },
                 Options = Store.AppOptions,
-                AppModulesInformation = new AppModulesInformation()
+                AppModulesInformation = new AppModulesInformation { Modules = BusinessLicenceRoutes.Modules() }
             };
         }
 

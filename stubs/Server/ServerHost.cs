@@ -76,6 +76,7 @@ namespace SydaRel.Infopoint.Server
             }
 
             var context = new ServerContext(store, string.IsNullOrEmpty(secret) ? ServerContext.DefaultSecret : secret);
+            context.Url = url.Split(';')[0].Trim().TrimEnd('/');
 
             var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { ApplicationName = typeof(ServerHost).Assembly.GetName().Name });
             builder.Logging.ClearProviders();
@@ -86,6 +87,9 @@ namespace SydaRel.Infopoint.Server
             new BusinessRoutes(context).Map(application);
             new AmcRoutes(context).Map(application);
             new StorageRoutes(context).Map(application);
+            new RegistrationRoutes(context).Map(application);
+            new BusinessLicenceRoutes(context).Map(application);
+            new MapsRoutes(context).Map(application);
             application.MapFallback(async httpContext =>
             {
                 context.Log($"{httpContext.Request.Method} {httpContext.Request.Path} -> 404 (no such route in the stand-in)");

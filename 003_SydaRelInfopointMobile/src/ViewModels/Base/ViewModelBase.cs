@@ -168,7 +168,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Base
         {
             UpdateNavBar();
         }
-        public async Task<bool> IsMobileNumberValid(string mobilenumber, bool showAlert)
+        public async Task<bool> IsMobileNumberValid(string mobilenumber, bool showAlert = false)
         {
             if (LocalSettings.CountryCode == "+91" ||
                 LocalSettings.CountryCode == "+971")

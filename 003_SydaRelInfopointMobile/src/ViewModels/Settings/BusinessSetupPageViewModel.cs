@@ -16,7 +16,6 @@ using SydaRel.Infopoint.Base.Struct;
 using SydaRel.Infopoint.Mobile.Core;
 using SydaRel.Infopoint.Mobile.Extensions;
 using SydaRel.Infopoint.Mobile.Helpers;
-using SydaRel.Infopoint.Mobile.Model;
 using SydaRel.Infopoint.Mobile.Resx;
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
 using Plugin.Media;

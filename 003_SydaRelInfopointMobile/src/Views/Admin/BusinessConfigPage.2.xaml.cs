@@ -13,11 +13,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views.Admin {
-  [XamlCompilation(XamlCompilationOptions.Compile)]
   public partial class BusinessConfigPage : ContentPage {
-    public BusinessConfigPage() {
-      InitializeComponent();
-    }
 
     /// <summary>
     /// Builds the settings controls in code, each bound by property name to

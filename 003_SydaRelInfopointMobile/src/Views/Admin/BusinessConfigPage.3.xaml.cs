@@ -7,10 +7,6 @@ namespace SydaRel.Infopoint.Mobile.Views.Admin
 {
     public partial class BusinessConfigPage : ContentPage
     {
-        public BusinessConfigPage()
-        {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Builds the card shown for each module: a tick box and its name side by side inside a
