@@ -42,6 +42,7 @@ namespace SydaRel.Infopoint.Mobile
 
             containerRegistry.RegisterForNavigation<LaunchPage, LaunchPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Settings.BusinessSetupPage, ViewModels.Settings.BusinessSetupPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.BranchSetupPage, ViewModels.Settings.BranchSetupPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Admin.BusinessConfigPage, ViewModels.Admin.BusinessConfigPageViewModel>();
         }
     }

@@ -6,13 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views.Settings
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class BranchSetupPage : ContentPage
 	{
-		public BranchSetupPage()
-		{
-			InitializeComponent();
-		}
 
 		/// <summary>
 		/// Builds the round radio-button look: an 18x18 indicator cell in column 0 with the
