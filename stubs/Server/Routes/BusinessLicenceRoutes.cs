@@ -80,12 +80,6 @@ namespace SydaRel.Infopoint.Server.Routes
 
                 case AppAdminUpdateTypes.SubscriptionExtended:
                 case AppAdminUpdateTypes.UpdateSubscription:
-                    // A day's grace: the app sends the start as the local start of the day.
-                    if (Json.ToUtc(request.SubscriptionStartDate) < business.CreatedDT.AddDays(-1))
-                    {
-                        return ServiceReply.Refuse("The subscription cannot start before the business signed up.");
-                    }
-
                     if (Json.ToUtc(request.SubscriptionEndDate) <= Json.ToUtc(request.SubscriptionStartDate))
                     {
                         return ServiceReply.Refuse("The subscription must end after it starts.");

@@ -1,0 +1,147 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using SydaRel.Infopoint.Base;
+using SydaRel.Infopoint.Base.Struct;
+using SydaRel.Infopoint.Mobile.Helpers;
+using SydaRel.Infopoint.Mobile.Views.Admin;
+using SydaRel.Infopoint.Phone;
+using Xamarin.Forms;
+using Xunit;
+
+namespace SydaRel.Infopoint.Tests.Jobs
+{
+    /// <summary>
+    /// A new user registers a business from the login page, is held on the subscription-ended page
+    /// until the platform admin grants the business a subscription and modules on Business Config,
+    /// and then reaches the dashboard.
+    /// </summary>
+    [Collection("Phone")]
+    public class RegistrationTests
+    {
+        private const string AdminMobile = "+15550001111";
+        private const string OwnerMobile = "9876543210";
+        private const string CompanyName = "Sharma Auto Works";
+        private const string EnterCode = "Enter OTP";
+
+        [Fact]
+        public async Task ANewBusinessWaitsForThePlatformAdminsGrantBeforeItsOwnerReachesTheDashboard()
+        {
+            await using var harness = await JobHarness.StartServerAsync(AdminMobile);
+            var phone = harness.Launch();
+
+            // Nobody has this number yet: the app offers to sign up.
+            AskForCode(phone, OwnerMobile);
+            Assert.Contains($"No account is registered for {OwnerMobile}", phone.WaitForDialog().Message);
+            phone.Answer("OK");
+            Assert.Equal("No account was found. Sign up now?", phone.WaitForDialog().Message);
+            phone.Answer("Yes");
+
+            phone.WaitForText("Business Setup");
+            phone.Pick("Country", "India");
+            phone.Type("Company Name", CompanyName);
+            phone.Type("Address", "12 MG Road, Bengaluru, Karnataka 560001, India");
+            Assert.Null(phone.ReadScreen().Find("Next", "button"));
+            phone.Toggle(phone.ReadScreen().Elements.Single(element => element.Kind == "check"));
+
+            // The owner's mobile number left empty: the registration is refused and nothing is kept.
+            phone.Tap("Next");
+            Assert.Contains("Enter the owner's mobile number", phone.WaitForDialog().Message);
+            phone.Answer("OK");
+            Assert.Empty(harness.Server.Store.All(nameof(BusinessEntity)));
+
+            phone.Type("Mobile Number", OwnerMobile);
+            phone.Tap("Next");
+            phone.WaitForText($"Hello {CompanyName}!");
+
+            var business = harness.Server.Store.All(nameof(BusinessEntity)).Single().ToObject<BusinessEntity>();
+            var owner = harness.Server.Store.InBusiness(nameof(UserProfile), business.Id).Single().ToObject<UserProfile>();
+            Assert.Equal(CompanyName, business.CompanyName);
+            Assert.Equal("+91", business.BranchLocations.Single().CountryCode);
+            Assert.NotEqual(0, business.BranchLocations.Single().Latitude);
+            Assert.Equal(OwnerMobile, owner.MobileNumber);
+            Assert.Equal(UserRoles.Owner, owner.Role);
+            Assert.False(SubscriptionHelper.IsSubscriptionValid(business));
+            Assert.Empty(business.EnabledModules);
+
+            // Logging in again meets the subscription check.
+            LogOut(phone, phone.ReadScreen().Find("Logout", "button"));
+            LogIn(harness, OwnerMobile, OwnerMobile);
+            phone.WaitForText("Free Trial Ended");
+            LogOut(phone, phone.ReadScreen().Find("Logout", "button"));
+
+            // The platform admin picks the business and grants a year's subscription and a module.
+            LogIn(harness, "+1 555 000 1111", "5550001111");
+            var picker = phone.WaitForText("Select Business");
+            phone.Tap(picker.Find(CompanyName, "tap"));
+            phone.WaitForText("Hello Platform!");
+            phone.Tab("Settings");
+            phone.Tap(phone.WaitForText("Business Config").Find("Business Config"));
+            var config = phone.WaitForPage<BusinessConfigPage>();
+            var subscriptionEnd = DateTime.Today.AddYears(1);
+            phone.SetDate(config.Elements.Where(element => element.Kind == "date").Last(), subscriptionEnd);
+            phone.Tap("Change");
+            Assert.Equal("The subscription has been updated.", phone.WaitForDialog().Message);
+            phone.Answer("Ok");
+            config = phone.ReadScreen();
+            phone.Tap(config.Find("Jobcards", "tap"));
+            phone.Tap(config.Elements.Where(element => element.Kind == "button" && element.Text == "Update").ElementAt(1));
+            Assert.Equal("The app modules have been updated.", phone.WaitForDialog().Message);
+            phone.Answer("Ok");
+
+            business = harness.Server.Store.All(nameof(BusinessEntity)).Single().ToObject<BusinessEntity>();
+            Assert.Equal(subscriptionEnd, business.SubscriptionEndDate.ToLocalTime().Date);
+            Assert.Equal(new[] { "Jobcard" }, business.EnabledModules.Select(module => module.Key));
+            Assert.True(SubscriptionHelper.IsModuleAvailable(business, "Jobcard"));
+
+            phone.Back();
+            LogOut(phone, phone.WaitForText("Logout").Find("Logout"));
+
+            // Now the owner's login opens the dashboard and starts a session on the server.
+            LogIn(harness, OwnerMobile, OwnerMobile);
+            phone.WaitForText($"Hello {CompanyName}!");
+            var session = harness.Server.Store.InBusiness(nameof(LoginActivity), business.Id).Single().ToObject<LoginActivity>();
+            Assert.Equal(owner.Id, session.UserId);
+            Assert.True(session.AcessedByOtp);
+        }
+
+        /// <summary>
+        /// Chooses the mobile number on the login page, types it and continues.
+        /// </summary>
+        private static void AskForCode(StandInPhone phone, string mobile)
+        {
+            phone.Tap(phone.WaitForText("Choose Signin method").Find("Mobile Number", "button"));
+            phone.Type("Mobile Number", mobile);
+            phone.Tap("Continue");
+        }
+
+        /// <summary>
+        /// Logs in with the mobile number as typed and the one-time password the server sent to it.
+        /// </summary>
+        private static void LogIn(JobHarness harness, string typed, string mobile)
+        {
+            var phone = harness.Phone;
+            AskForCode(phone, typed);
+            var screen = phone.WaitForText(EnterCode);
+            var code = harness.LastCodeSentTo(mobile);
+            Assert.False(string.IsNullOrEmpty(code), "No code was sent.");
+            var boxes = screen.Elements
+                .SkipWhile(element => !(element.Kind == "label" && element.Text == EnterCode))
+                .Where(element => element.Target is Entry entry && entry.MaxLength == 1)
+                .ToArray();
+            for (var i = 0; i < code.Length; i++)
+            {
+                phone.Type(boxes[i], code[i].ToString());
+            }
+        }
+
+        private static void LogOut(StandInPhone phone, ScreenElement logout)
+        {
+            phone.Tap(logout);
+            Assert.Equal("Log out?", phone.WaitForDialog().Message);
+            phone.Answer("Ok");
+            phone.WaitForText("Choose Signin method");
+        }
+    }
+}
