@@ -37,6 +37,7 @@ namespace SydaRel.Infopoint.Server
             Tokens = new TokenService(secret, store.SessionKey);
             Outside = new OutsideServices();
             Figures = new BranchFigures(store);
+            Mailbox = new Mailbox(store);
         }
 
         public DataStore Store { get; }
@@ -48,6 +49,8 @@ namespace SydaRel.Infopoint.Server
         public OutsideServices Outside { get; }
 
         public BranchFigures Figures { get; }
+
+        public Mailbox Mailbox { get; }
 
         /// <summary>
         /// Every 002 type StorageClient can keep (the subclasses of StorageBase), by name.

@@ -86,6 +86,8 @@ namespace SydaRel.Infopoint.Server
             new BusinessRoutes(context).Map(application);
             new AmcRoutes(context).Map(application);
             new StorageRoutes(context).Map(application);
+            new CustomerRoutes(context).Map(application);
+            new MessagingRoutes(context).Map(application);
             application.MapFallback(async httpContext =>
             {
                 context.Log($"{httpContext.Request.Method} {httpContext.Request.Path} -> 404 (no such route in the stand-in)");

@@ -97,6 +97,11 @@ namespace SydaRel.Infopoint.Server.Protocol
 
         public AppConfig AppConfiguration { get; set; }
 
+        /// <summary>
+        /// The caller's messages the session has not had yet (see Mailbox), or null.
+        /// </summary>
+        public List<MessageData> Messages { get; set; }
+
         public static ServiceReply Ok(object data)
         {
             return new ServiceReply { Data = data as JToken ?? Json.FromTyped(data) };
@@ -121,7 +126,7 @@ namespace SydaRel.Infopoint.Server.Protocol
                 Error = Error,
                 ErrorMessage = ErrorMessage,
                 AppConfiguration = AppConfiguration,
-                Messages = null
+                Messages = Messages == null ? null : new Dictionary<string, List<MessageData>> { ["Messages"] = Messages }
             };
 
             return Json.Write(response);

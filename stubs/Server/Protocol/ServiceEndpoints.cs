@@ -91,6 +91,8 @@ namespace SydaRel.Infopoint.Server.Protocol
                     Console.Error.WriteLine(exception);
                 }
 
+                reply.Messages = sessionUserId == null ? null : context.Mailbox.Take(token, sessionUserId);
+
                 var caller = sessionUserId ?? "(pre-login)";
                 var outcome = reply.Error ? "refused: " + reply.ErrorMessage : "ok";
                 var query = string.IsNullOrEmpty(call.QueryId) ? string.Empty : $" query={call.QueryId}";

@@ -1,0 +1,132 @@
+// Stand-in for the app's backend server: the Messaging route the Messages tab calls
+// (/Messaging/MessagingData: delete or mute a conversation, mark it seen, delete one message,
+// and the catch-up call after a reconnect).
+
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.AspNetCore.Routing;
+using Newtonsoft.Json.Linq;
+using SydaRel.Infopoint.Base.Struct;
+using SydaRel.Infopoint.Server.Data;
+using SydaRel.Infopoint.Server.Protocol;
+
+namespace SydaRel.Infopoint.Server.Routes
+{
+    /// <summary>
+    /// Changes to the caller's part of stored messages (MessageData). The request's UserId must
+    /// be the caller.
+    /// </summary>
+    public sealed class MessagingRoutes
+    {
+        private readonly ServerContext _context;
+
+        public MessagingRoutes(ServerContext context)
+        {
+            _context = context;
+        }
+
+        public void Map(IEndpointRouteBuilder routes)
+        {
+            routes.MapService(_context, "/Messaging/MessagingData", RouteAccess.Session, MessagingData);
+        }
+
+        /// <summary>
+        /// By Operation: DELETE removes the conversation GroupId for the caller; PATCH (Mute)
+        /// mutes or unmutes it for the caller; Update (SeenAt) marks its messages seen by the
+        /// caller; Delete removes the one message MessageId, for everybody when the caller sent
+        /// it; Task asks for what the caller missed, which the reply's Messages carries. The
+        /// answer is true.
+        /// </summary>
+        private ServiceReply MessagingData(ServiceCall call)
+        {
+            var request = call.DataAs<MessagingRequest>() ?? new MessagingRequest();
+            if (!string.IsNullOrEmpty(request.UserId) && request.UserId != call.SessionUserId)
+            {
+                return ServiceReply.Refuse("You can only change your own messages.");
+            }
+
+            var userId = call.SessionUserId;
+            switch (call.Operation)
+            {
+                case "DELETE":
+                    ChangeConversation(userId, request.GroupId, member => member.Deleted = true);
+                    break;
+                case "PATCH":
+                    ChangeConversation(userId, request.GroupId, member => member.Muted = request.Muted);
+                    break;
+                case "Update":
+                    var seenAt = request.SeenAt == default ? DateTime.UtcNow : Json.ToUtc(request.SeenAt);
+                    ChangeConversation(userId, request.GroupId, member =>
+                    {
+                        if (member.SeenAt == default)
+                        {
+                            member.SeenAt = seenAt;
+                        }
+                    });
+                    break;
+                case "Delete":
+                    if (!DeleteMessage(userId, request.MessageId))
+                    {
+                        return ServiceReply.Refuse("The message was not found.");
+                    }
+
+                    break;
+                case "Task":
+                    break;
+                default:
+                    return ServiceReply.Refuse($"Messaging does not do '{call.Operation}'.");
+            }
+
+            return ServiceReply.Ok(true);
+        }
+
+        /// <summary>
+        /// Applies the change to the caller's entry in every message of the conversation.
+        /// </summary>
+        private void ChangeConversation(string userId, string groupId, Action<MessageUser> change)
+        {
+            foreach (var document in _context.Store.All(nameof(MessageData)))
+            {
+                var message = Json.ToTyped<MessageData>(document);
+                if (message.GroupId != groupId && Mailbox.GroupOf(message) != groupId)
+                {
+                    continue;
+                }
+
+                var member = (message.MessageUsers ?? new List<MessageUser>()).FirstOrDefault(u => u.UserId == userId);
+                if (member != null)
+                {
+                    change(member);
+                    _context.Store.Upsert(nameof(MessageData), (JObject)Json.FromTyped(message));
+                }
+            }
+        }
+
+        /// <summary>
+        /// The sender deletes a message for everybody; another member only for themself.
+        /// </summary>
+        private bool DeleteMessage(string userId, string messageId)
+        {
+            var document = _context.Store.FindAny(nameof(MessageData), d => DataStore.SameId(d.Value<string>("Id"), messageId));
+            var message = document == null ? null : Json.ToTyped<MessageData>(document);
+            var member = message?.MessageUsers?.FirstOrDefault(u => u.UserId == userId);
+            if (member == null)
+            {
+                return false;
+            }
+
+            if (message.UserId == userId)
+            {
+                message.Deleted = true;
+            }
+            else
+            {
+                member.Deleted = true;
+            }
+
+            _context.Store.Upsert(nameof(MessageData), (JObject)Json.FromTyped(message));
+            return true;
+        }
+    }
+}
