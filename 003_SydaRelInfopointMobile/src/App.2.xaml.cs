@@ -41,6 +41,21 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterPopupNavigationService();
 
             containerRegistry.RegisterForNavigation<LaunchPage, LaunchPageViewModel>();
+
+            // The main page, its tabs and their first screens; the tablet pages share the phone
+            // pages' view models.
+            containerRegistry.RegisterForNavigation<MainPage, MainPageViewModel>();
+            containerRegistry.RegisterForNavigation<MainPageTablet, MainPageViewModel>();
+            containerRegistry.RegisterForNavigation<MainNavPage>();
+            containerRegistry.RegisterForNavigation<MainTabletPage>();
+            containerRegistry.RegisterForNavigation<CustomersPage, CustomersPageViewModel>();
+            containerRegistry.RegisterForNavigation<CustomersPageTablet, CustomersPageViewModel>();
+            containerRegistry.RegisterForNavigation<CampaignsPage, CampaignsPageViewModel>();
+            containerRegistry.RegisterForNavigation<CampaignsPageTablet, CampaignsPageViewModel>();
+            containerRegistry.RegisterForNavigation<MessagesPage, MessagesPageViewModel>();
+            containerRegistry.RegisterForNavigation<MessagesPageTablet, MessagesPageViewModel>();
+            containerRegistry.RegisterForNavigation<SettingsPage, SettingsPageViewModel>();
+            containerRegistry.RegisterForNavigation<SettingsPageTablet, SettingsPageViewModel>();
         }
     }
 }

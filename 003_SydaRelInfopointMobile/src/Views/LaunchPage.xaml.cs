@@ -101,7 +101,7 @@ namespace SydaRel.Infopoint.Mobile.Views
                         // thrown renewal leaves nothing to restore on the next launch; it is
                         // written back only once the server response passes every check below.
                         await vm.StorageClient.DeleteLocalGenericAsync("Login");
-                        Base.Service.LoginRequest request = new Base.Service.LoginRequest
+                        Infopoint.Base.Service.LoginRequest request = new Infopoint.Base.Service.LoginRequest
                         {
                             BusinessId = localClaims.User.BusinessId,
                             CountryCode = localClaims.User.CountryCode,
@@ -124,7 +124,7 @@ namespace SydaRel.Infopoint.Mobile.Views
                         // The renewed response replaces localClaims. A null response or one with
                         // no user means the session could not be renewed, and the user is sent to
                         // the login page.
-                        localClaims = await vm.ServiceClient.PostAsync<Base.Service.LoginRequest, SydaRel.Infopoint.Base.Struct.LoginResponse>(Base.MethodOperations.Create, string.Empty, "{0}/Account/Login", request, Core.LocalSettings.DeviceInfo.Token);
+                        localClaims = await vm.ServiceClient.PostAsync<Infopoint.Base.Service.LoginRequest, SydaRel.Infopoint.Base.Struct.LoginResponse>(Infopoint.Base.MethodOperations.Create, string.Empty, "{0}/Account/Login", request, Core.LocalSettings.DeviceInfo.Token);
 
                         if (localClaims == null || localClaims.User == null)
                         {
@@ -171,10 +171,10 @@ namespace SydaRel.Infopoint.Mobile.Views
                             // BusinessEntityConfig is used without a null check here, so this path
                             // expects the server to return it for branch users.
                             App.Branch = App.BusinessEntityConfiguration.GetBranch(localClaims.User.BranchId);
-                            Core.LocalSettings.Products = localClaims.Products?.ToList() ?? new System.Collections.Generic.List<Base.Struct.Product>();
-                            Core.LocalSettings.Campaigns = localClaims.Campaigns?.ToList() ?? new System.Collections.Generic.List<Base.Struct.Campaign>();
-                            Core.LocalSettings.Reservations = localClaims.Reservations?.ToList() ?? new System.Collections.Generic.List<Base.Struct.Reservation>();
-                            Core.LocalSettings.AMCPlans = localClaims.AMCPlans?.ToList() ?? new System.Collections.Generic.List<Base.Struct.AMCPlan>();
+                            Core.LocalSettings.Products = localClaims.Products?.ToList() ?? new System.Collections.Generic.List<Infopoint.Base.Struct.Product>();
+                            Core.LocalSettings.Campaigns = localClaims.Campaigns?.ToList() ?? new System.Collections.Generic.List<Infopoint.Base.Struct.Campaign>();
+                            Core.LocalSettings.Reservations = localClaims.Reservations?.ToList() ?? new System.Collections.Generic.List<Infopoint.Base.Struct.Reservation>();
+                            Core.LocalSettings.AMCPlans = localClaims.AMCPlans?.ToList() ?? new System.Collections.Generic.List<Infopoint.Base.Struct.AMCPlan>();
                             Core.LocalSettings.Stats = localClaims.Stats ?? new BranchStats();
                             Core.LocalSettings.CheckIns.Clear();
                             if (localClaims.CheckIns?.Any() ?? false)

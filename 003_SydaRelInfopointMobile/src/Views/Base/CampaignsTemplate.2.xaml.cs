@@ -4,14 +4,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views.Base
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CampaignsTemplate : ContentView
     {
-
-        public CampaignsTemplate()
-        {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Reads theme keys from Application.Current.Resources; a missing key throws when the view

@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 using SydaRel.Infopoint.Mobile.ViewModels;
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
 using SydaRel.Infopoint.Mobile.Controls;
-using static SydaRel.Infopoint.Mobile.Controls.ListViewBehavior;
 
 namespace SydaRel.Infopoint.Mobile.Views.Base
 {

@@ -1,23 +1,15 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
-using SydaRel.Infopoint.Mobile.Helper;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using Acr.UserDialogs;
-using SydaRel.Infopoint.ClientServices.Enums;
 
 namespace SydaRel.Infopoint.Mobile.Views.Base
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     [XamlFilePath("Views\\Base\\CampaignsTemplate.xaml")]
     public partial class CampaignsTemplate : ContentView
     {
-        public CampaignsTemplate()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds one card whose bindings take their source from the inherited BindingContext, so
         /// each card shows whichever campaign view model its container assigns. Every visual for

@@ -5,11 +5,9 @@ using SydaRel.Infopoint.Mobile.TemplateSelectors;
 using SydaRel.Infopoint.Mobile.ViewModels;
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
 using SydaRel.Infopoint.Mobile.Views.Base;
-using SydaRel.Infopoint.Models.Base;
 
 namespace SydaRel.Infopoint.Mobile.Views.Base
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CustomersTemplate : ContentView
     {
         /// <summary>

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views.Base
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SettingsTemplate : ContentView
     {
         /// <summary>
