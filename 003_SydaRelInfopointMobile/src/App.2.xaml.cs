@@ -41,6 +41,11 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterPopupNavigationService();
 
             containerRegistry.RegisterForNavigation<LaunchPage, LaunchPageViewModel>();
+            containerRegistry.RegisterForNavigation<LoginNavPage>();
+            containerRegistry.RegisterForNavigation<LoginPage, LoginPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Subscription.SubscriptionEndedPage, ViewModels.Subscription.SubscriptionEndedPageViewModel>();
+            containerRegistry.RegisterForNavigation<ServiceUrlPage, ServiceUrlPageViewModel>();
+            containerRegistry.RegisterDialog<Views.CustomDialogs.ConfirmCustomDialog, CustomDialogs.ConfirmCustomDialogViewModel>("ConfirmCustomDialog");
         }
     }
 }

@@ -29,7 +29,6 @@ using Xamarin.Auth.Presenters;
 using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 using FormsDevice = Xamarin.Forms.Device;
 
 namespace SydaRel.Infopoint.Mobile.ViewModels

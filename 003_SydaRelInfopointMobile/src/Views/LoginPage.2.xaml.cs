@@ -102,7 +102,7 @@ namespace SydaRel.Infopoint.Mobile.Views
             var pinBlock = new StackLayout { Orientation = StackOrientation.Horizontal };
             pinBlock.SetBinding(VisualElement.IsVisibleProperty, nameof(LoginPageViewModel.ShowPin));
 
-            // The PIN is two one-digit boxes, so it always has exactly two digits.
+            // The first two of the four one-digit PIN boxes; LoginPage.Layout.cs adds Pin3 and Pin4.
             Pin1 = CreateDigitEntry(nameof(LoginPageViewModel.Pin1));
             Pin2 = CreateDigitEntry(nameof(LoginPageViewModel.Pin2));
 

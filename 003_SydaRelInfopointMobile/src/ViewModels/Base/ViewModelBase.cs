@@ -198,7 +198,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Base
 		/// Failures are swallowed so a logging error never blocks login; LoginSessionId keeps its
 		/// old value when the call fails or returns null.
 		/// </summary>
-		public async Task SaveLoginActivity(bool otp, bool pin, bool autoLogin)
+		public async Task SaveLoginActivity(bool otp, bool pin = false, bool autoLogin = false)
         {
             try
             {
