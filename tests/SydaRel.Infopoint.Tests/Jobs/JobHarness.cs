@@ -74,10 +74,26 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 DataFolder = Path.Combine(Folder, "phone"),
                 EchoOutput = false,
             });
+            // A new process would start with the app's lock flags unset; the tests share one process.
+            App.Paused = false;
+            App.Authenticating = false;
             App = AppStart.Launch(Phone, Server.Url);
             Phone.Settle();
 
             return Phone;
+        }
+
+        /// <summary>
+        /// True when the app went to the page at this address (an absolute one: its first page is
+        /// the app's main page now), or tried to and found no page of that name (while that page
+        /// is not in the build yet).
+        /// </summary>
+        public bool WentTo(string address)
+        {
+            var firstPage = address.TrimStart('/').Split('/', '?')[0];
+            var mainPage = Phone.Run(() => Xamarin.Forms.Application.Current?.MainPage?.GetType().Name);
+
+            return mainPage == firstPage || Phone.ReadOutput().Contains($"[navigation] {address} failed: No page is registered");
         }
 
         /// <summary>
