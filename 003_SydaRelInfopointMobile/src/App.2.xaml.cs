@@ -41,6 +41,11 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterPopupNavigationService();
 
             containerRegistry.RegisterForNavigation<LaunchPage, LaunchPageViewModel>();
+            containerRegistry.RegisterForNavigation<OverviewPage, OverviewPageViewModel>();
+            containerRegistry.RegisterForNavigation<OverviewPageTablet, OverviewPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Overview.RevenueDetailsPage, ViewModels.Overview.RevenueDetailsPageViewModel>();
+            containerRegistry.RegisterForNavigation<SelectBusinessPage, SelectBusinessPageViewModel>();
+            containerRegistry.RegisterForNavigation<SelectBranchPage, SelectBranchPageViewModel>();
         }
     }
 }

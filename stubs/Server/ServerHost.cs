@@ -80,12 +80,14 @@ namespace SydaRel.Infopoint.Server
             var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { ApplicationName = typeof(ServerHost).Assembly.GetName().Name });
             builder.Logging.ClearProviders();
             builder.WebHost.UseUrls(url);
+            Hubs.HubEndpoints.AddHubs(builder.Services, context);
 
             var application = builder.Build();
             new AccountRoutes(context).Map(application);
             new BusinessRoutes(context).Map(application);
             new AmcRoutes(context).Map(application);
             new StorageRoutes(context).Map(application);
+            Hubs.HubEndpoints.MapHubs(application, context);
             application.MapFallback(async httpContext =>
             {
                 context.Log($"{httpContext.Request.Method} {httpContext.Request.Path} -> 404 (no such route in the stand-in)");

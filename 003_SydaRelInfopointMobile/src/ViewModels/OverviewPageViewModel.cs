@@ -16,6 +16,8 @@ using Prism.Commands;
 using Prism.Navigation;
 using Prism.Services;
 using StarIoWrapper;
+using ZalvoVel.iOS;
+using PeripheralChannel = ZalvoVel.iOS.SCBPeripheralChannel;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
@@ -204,7 +206,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
         private async void BuyAMCPlan()
         {
             CanNavigate = false;
-            await NavigationService.NavigateAsync(nameof(Views.AMCPlanCheckoutPage));
+            await NavigationService.NavigateAsync(nameof(Views.AMC.AMCPlanCheckoutPage));
             CanNavigate = true;
         }
 
@@ -225,7 +227,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
         private async Task NavigateToProfitRevenueStats(bool isProfit)
         {
             CanNavigate = false;
-            await NavigationService.NavigateAsync(nameof(Views.RevenueDetailsPage), new NavigationParameters
+            await NavigationService.NavigateAsync(nameof(Views.Overview.RevenueDetailsPage), new NavigationParameters
             {
                 { "StartDT", _start.ToUniversalTime() },
                 { "EndDT", _end.ToUniversalTime() },
@@ -746,14 +748,14 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
         private async void DisplayBirthDateDetails()
         {
             CanNavigate = false;
-            await NavigationService.NavigateAsync($"{nameof(Views.BirthDateDetailsPage)}");
+            await NavigationService.NavigateAsync($"{nameof(Views.Customers.BirthDateDetailsPage)}");
             CanNavigate = true;
         }
 
         private async void DisplayExpenseManagement()
         {
             CanNavigate = false;
-            await NavigationService.NavigateAsync($"{nameof(Views.ExpenseManagementPage)}");
+            await NavigationService.NavigateAsync($"{nameof(Views.Settings.ExpenseManagementPage)}");
             CanNavigate = true;
         }
 
@@ -767,7 +769,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
         private async void DisplayServiceDetails()
         {
             CanNavigate = false;
-            await NavigationService.NavigateAsync($"{nameof(Views.ServiceReminderPage)}");
+            await NavigationService.NavigateAsync($"{nameof(Views.Customers.ServiceReminderPage)}");
             CanNavigate = true;
         }
 

@@ -161,7 +161,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             {
                 foreach (var branch in App.BusinessEntityConfiguration.BranchLocations.OrderBy(c => c.BranchName))
                 {
-                    Branches.Add(new SelectBranchViewModel(App.BusinessEntityConfiguration.Id, branch));
+                    Branches.Add(new SelectBranchViewModel(App.BusinessEntityConfiguration.Id, branch, false));
                 }
             }
             else
@@ -171,7 +171,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 foreach (var branch in App.BusinessEntityConfiguration.BranchLocations.Where(c => c.BranchName.ToUpper().Contains(SearchText?.ToUpper()))
                     .OrderBy(c => c.BranchName))
                 {
-                    Branches.Add(new SelectBranchViewModel(App.BusinessEntityConfiguration.Id, branch));
+                    Branches.Add(new SelectBranchViewModel(App.BusinessEntityConfiguration.Id, branch, false));
                 }
             }
         }

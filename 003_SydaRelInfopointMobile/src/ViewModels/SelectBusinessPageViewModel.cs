@@ -14,7 +14,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Xamarin.Essentials;
-using Xamarin.Forms.Internals;
 
 namespace SydaRel.Infopoint.Mobile.ViewModels
 {

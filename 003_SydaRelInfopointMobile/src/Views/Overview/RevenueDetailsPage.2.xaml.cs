@@ -10,18 +10,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views.Overview
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class RevenueDetailsPage : PopupPage
     {
-        /// <summary>
-        /// Page builds its whole view tree in code; bindings resolve against the BindingContext set
-        /// from outside, so none work until one is assigned.
-        /// </summary>
-        public RevenueDetailsPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Row 2 is the only star row, so the list takes the space the header, filter and footer
         /// leave.

@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views.Overview
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class RevenueDetailsPage : PopupPage
     {
         private void __InitComponentRuntime()

@@ -1,0 +1,13 @@
+using Xamarin.Forms;
+
+namespace SydaRel.Infopoint.Mobile.Views
+{
+    public partial class OverviewPageTablet : ContentPage
+    {
+        /// <summary>
+        /// The row template of the tier list (CreateBranchStatTierTemplate, OverviewPageTablet.7);
+        /// the XAML takes it through x:Static.
+        /// </summary>
+        public static DataTemplate TierRowTemplate => CreateBranchStatTierTemplate();
+    }
+}

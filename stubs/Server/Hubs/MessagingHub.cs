@@ -1,0 +1,80 @@
+// Stand-in for the app's backend server: the messaging hub. The app sends a message with
+// SendMessage(MessageData) and gets the stored message back; the other people in the message
+// receive it as "MessageData".
+
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.SignalR;
+using Newtonsoft.Json.Linq;
+using SydaRel.Infopoint.Base.Struct;
+using SydaRel.Infopoint.Server.Protocol;
+
+namespace SydaRel.Infopoint.Server.Hubs
+{
+    /// <summary>
+    /// Messages between the users of a business (and its customers).
+    /// </summary>
+    public sealed class MessagingHub : Hub
+    {
+        private readonly ServerContext _context;
+
+        public MessagingHub(ServerContext context)
+        {
+            _context = context;
+        }
+
+        public override Task OnConnectedAsync()
+        {
+            _context.Log($"/hubs/messaging connected user={Context.UserIdentifier}");
+            return base.OnConnectedAsync();
+        }
+
+        /// <summary>
+        /// Stores the message as sent by the caller (in the caller's business, unless the caller
+        /// is a platform admin writing for another one), marks it sent, passes it on to every
+        /// other user in MessageUsers and answers it.
+        /// </summary>
+        public async Task<MessageData> SendMessage(MessageData message)
+        {
+            if (message == null)
+            {
+                throw new HubException("The message is empty.");
+            }
+
+            var sender = Json.ToTyped<UserProfile>(_context.Store.FindUser(Context.UserIdentifier));
+            var isAdmin = _context.Store.IsAdmin(sender.Id);
+            if (string.IsNullOrEmpty(message.BusinessId) || !isAdmin && !sender.IsEnterpriseAdmin)
+            {
+                message.BusinessId = sender.BusinessId;
+            }
+
+            var now = DateTime.UtcNow;
+            message.Id = string.IsNullOrWhiteSpace(message.Id) ? "msg-" + Guid.NewGuid().ToString("N") : message.Id;
+            message.UserId = sender.Id;
+            message.Collection = nameof(MessageData);
+            message.CreatedDT = message.CreatedDT == default ? now : message.CreatedDT;
+            message.LastModifiedDT = now;
+            message.LastModifiedUser = sender.Id;
+            message.Sent = true;
+            message.SentDT = now;
+            message.Error = false;
+            message.ErrorMessage = null;
+
+            _context.Store.Upsert(nameof(MessageData), (JObject)Json.FromTyped(message));
+            _context.Log($"/hubs/messaging SendMessage user={sender.Id} business={message.BusinessId} group={message.GroupId} -> stored {message.Id}");
+
+            var recipients = (message.MessageUsers ?? new System.Collections.Generic.List<MessageUser>())
+                .Select(u => u.UserId)
+                .Where(id => !string.IsNullOrEmpty(id) && id != sender.Id)
+                .Distinct()
+                .ToList();
+            if (recipients.Count > 0)
+            {
+                await Clients.Users(recipients).SendAsync("MessageData", message);
+            }
+
+            return message;
+        }
+    }
+}
