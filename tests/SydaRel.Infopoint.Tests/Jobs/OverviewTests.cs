@@ -53,9 +53,9 @@ namespace SydaRel.Infopoint.Tests.Jobs
             // The revenue of that range by product, computed from the visits the server returns.
             phone.Tap(screen.Find("Revenue", "label"));
             screen = phone.WaitForText("Colouring");
-            Assert.Equal("$120.00", TextAfter(screen, "Colouring"));
-            Assert.Equal("$40.00", TextAfter(screen, "Haircut"));
-            Assert.Equal("$25.00", TextAfter(screen, "Shampoo"));
+            Assert.Equal("$120.00", AmountAfter(screen, "Colouring"));
+            Assert.Equal("$40.00", AmountAfter(screen, "Haircut"));
+            Assert.Equal("$25.00", AmountAfter(screen, "Shampoo"));
             phone.Tap(screen.Find("Close", "button"));
             phone.WaitUntil(s => !s.Shows("Colouring") && s.Shows("Bloom Main Street"));
         }
@@ -209,6 +209,16 @@ namespace SydaRel.Infopoint.Tests.Jobs
         private static string TextAfter(Screen screen, string text)
         {
             return ElementAfter(screen, text, "label")?.Text;
+        }
+
+        /// <summary>
+        /// The first amount shown after the label with this text (a row's revenue after its
+        /// description and quantity).
+        /// </summary>
+        private static string AmountAfter(Screen screen, string text)
+        {
+            var label = ElementAfter(screen, text, "label");
+            return label == null ? null : screen.Elements.Skip(label.Number - 1).FirstOrDefault(e => e.Kind == "label" && e.Text.StartsWith("$"))?.Text;
         }
 
         /// <summary>
