@@ -61,6 +61,11 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<MessagesPageTablet, MessagesPageViewModel>();
             containerRegistry.RegisterForNavigation<SettingsPage, SettingsPageViewModel>();
             containerRegistry.RegisterForNavigation<SettingsPageTablet, SettingsPageViewModel>();
+            containerRegistry.RegisterForNavigation<OverviewPage, OverviewPageViewModel>();
+            containerRegistry.RegisterForNavigation<OverviewPageTablet, OverviewPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Overview.RevenueDetailsPage, ViewModels.Overview.RevenueDetailsPageViewModel>();
+            containerRegistry.RegisterForNavigation<SelectBusinessPage, SelectBusinessPageViewModel>();
+            containerRegistry.RegisterForNavigation<SelectBranchPage, SelectBranchPageViewModel>();
         }
     }
 }

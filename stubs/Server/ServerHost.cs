@@ -80,6 +80,7 @@ namespace SydaRel.Infopoint.Server
             var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { ApplicationName = typeof(ServerHost).Assembly.GetName().Name });
             builder.Logging.ClearProviders();
             builder.WebHost.UseUrls(url);
+            Hubs.HubEndpoints.AddHubs(builder.Services, context);
 
             var application = builder.Build();
             new AccountRoutes(context).Map(application);
@@ -88,6 +89,7 @@ namespace SydaRel.Infopoint.Server
             new StorageRoutes(context).Map(application);
             new CustomerRoutes(context).Map(application);
             new MessagingRoutes(context).Map(application);
+            Hubs.HubEndpoints.MapHubs(application, context);
             application.MapFallback(async httpContext =>
             {
                 context.Log($"{httpContext.Request.Method} {httpContext.Request.Path} -> 404 (no such route in the stand-in)");
