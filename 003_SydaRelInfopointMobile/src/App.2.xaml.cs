@@ -41,6 +41,33 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterPopupNavigationService();
 
             containerRegistry.RegisterForNavigation<LaunchPage, LaunchPageViewModel>();
+            containerRegistry.RegisterForNavigation<LoginNavPage>();
+            containerRegistry.RegisterForNavigation<LoginPage, LoginPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Subscription.SubscriptionEndedPage, ViewModels.Subscription.SubscriptionEndedPageViewModel>();
+            containerRegistry.RegisterForNavigation<ServiceUrlPage, ServiceUrlPageViewModel>();
+            containerRegistry.RegisterDialog<Views.CustomDialogs.ConfirmCustomDialog, CustomDialogs.ConfirmCustomDialogViewModel>("ConfirmCustomDialog");
+
+            // The main page, its tabs and their first screens; the tablet pages share the phone
+            // pages' view models.
+            containerRegistry.RegisterForNavigation<MainPage, MainPageViewModel>();
+            containerRegistry.RegisterForNavigation<MainPageTablet, MainPageViewModel>();
+            containerRegistry.RegisterForNavigation<MainNavPage>();
+            containerRegistry.RegisterForNavigation<MainTabletPage>();
+            containerRegistry.RegisterForNavigation<CustomersPage, CustomersPageViewModel>();
+            containerRegistry.RegisterForNavigation<CustomersPageTablet, CustomersPageViewModel>();
+            containerRegistry.RegisterForNavigation<CampaignsPage, CampaignsPageViewModel>();
+            containerRegistry.RegisterForNavigation<CampaignsPageTablet, CampaignsPageViewModel>();
+            containerRegistry.RegisterForNavigation<MessagesPage, MessagesPageViewModel>();
+            containerRegistry.RegisterForNavigation<MessagesPageTablet, MessagesPageViewModel>();
+            containerRegistry.RegisterForNavigation<SettingsPage, SettingsPageViewModel>();
+            containerRegistry.RegisterForNavigation<SettingsPageTablet, SettingsPageViewModel>();
+            containerRegistry.RegisterForNavigation<OverviewPage, OverviewPageViewModel>();
+            containerRegistry.RegisterForNavigation<OverviewPageTablet, OverviewPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Overview.RevenueDetailsPage, ViewModels.Overview.RevenueDetailsPageViewModel>();
+            containerRegistry.RegisterForNavigation<SelectBusinessPage, SelectBusinessPageViewModel>();
+            containerRegistry.RegisterForNavigation<SelectBranchPage, SelectBranchPageViewModel>();
+
+            // Registering a business, and the platform admin's licence page.
             containerRegistry.RegisterForNavigation<Views.Settings.BusinessSetupPage, ViewModels.Settings.BusinessSetupPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Settings.BranchSetupPage, ViewModels.Settings.BranchSetupPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Admin.BusinessConfigPage, ViewModels.Admin.BusinessConfigPageViewModel>();

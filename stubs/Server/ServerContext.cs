@@ -38,6 +38,7 @@ namespace SydaRel.Infopoint.Server
             Tokens = new TokenService(secret, store.SessionKey);
             Outside = new OutsideServices();
             Figures = new BranchFigures(store);
+            Mailbox = new Mailbox(store);
         }
 
         public DataStore Store { get; }
@@ -49,6 +50,8 @@ namespace SydaRel.Infopoint.Server
         public OutsideServices Outside { get; }
 
         public BranchFigures Figures { get; }
+
+        public Mailbox Mailbox { get; }
 
         /// <summary>
         /// The server's own address, for the addresses it hands out (the maps stand-in).

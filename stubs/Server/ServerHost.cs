@@ -81,12 +81,16 @@ namespace SydaRel.Infopoint.Server
             var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { ApplicationName = typeof(ServerHost).Assembly.GetName().Name });
             builder.Logging.ClearProviders();
             builder.WebHost.UseUrls(url);
+            Hubs.HubEndpoints.AddHubs(builder.Services, context);
 
             var application = builder.Build();
             new AccountRoutes(context).Map(application);
             new BusinessRoutes(context).Map(application);
             new AmcRoutes(context).Map(application);
             new StorageRoutes(context).Map(application);
+            new CustomerRoutes(context).Map(application);
+            new MessagingRoutes(context).Map(application);
+            Hubs.HubEndpoints.MapHubs(application, context);
             new RegistrationRoutes(context).Map(application);
             new BusinessLicenceRoutes(context).Map(application);
             new MapsRoutes(context).Map(application);
