@@ -109,8 +109,9 @@ namespace SydaRel.Infopoint.Tests.Jobs
             WaitForLoginActivity(harness, 1);
             var codesSent = harness.Server.Outbox.Count;
 
-            // Local authentication is on unless the user turned it off: the restart asks for the
-            // fingerprint enrolled on the phone.
+            // The Settings tab keeps local authentication off until the user turns it on; with it
+            // on, the restart asks for the fingerprint enrolled on the phone.
+            phone.Run(() => Preferences.Set(LocalSettings.LocalAuthenticationEnabled, true));
             phone = harness.Launch(fingerprint: true);
 
             var activity = WaitForLoginActivity(harness, 2);

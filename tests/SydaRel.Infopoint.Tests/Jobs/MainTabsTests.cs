@@ -24,8 +24,8 @@ namespace SydaRel.Infopoint.Tests.Jobs
         {
             await using var harness = await JobHarness.StartServerAsync();
             SeedSalon(harness, subscriptionDaysLeft: 5);
-            var phone = harness.Launch();
-            MainPageSignIn.SignIn(harness, OwnerMobile);
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, "+91", OwnerMobile);
 
             // Five days before the subscription ends the main page reminds the owner.
             var reminder = phone.WaitForDialog();
@@ -57,8 +57,8 @@ namespace SydaRel.Infopoint.Tests.Jobs
         {
             await using var harness = await JobHarness.StartServerAsync();
             SeedSalon(harness, subscriptionDaysLeft: 60);
-            var phone = harness.Launch(tablet: true);
-            MainPageSignIn.SignIn(harness, OwnerMobile);
+            var phone = harness.Launch(tablet: true, fingerprint: true);
+            SavedLogin.LogIn(harness, "+91", OwnerMobile);
 
             var main = WaitForMainPage<MainPageTablet>(harness);
             Assert.Contains("Campaigns", main.Header);
@@ -75,8 +75,8 @@ namespace SydaRel.Infopoint.Tests.Jobs
         {
             await using var harness = await JobHarness.StartServerAsync();
             SeedSalon(harness, subscriptionDaysLeft: 60);
-            var phone = harness.Launch();
-            MainPageSignIn.SignIn(harness, OwnerMobile);
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, "+91", OwnerMobile);
             WaitForMainPage<MainPage>(harness);
 
             phone.Tab("Settings");
