@@ -1,3 +1,5 @@
+using SydaRel.Infopoint.Logic.Models;
+using SydaRel.Infopoint.Logic.RevenueDisplayOptions;
 using SydaRel.Infopoint.Mobile.Helpers;
 using SydaRel.Infopoint.Mobile.ViewModels;
 using Prism.Navigation;
