@@ -471,7 +471,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                 // when 2 branches exist. This satisfies the active-label check below.
                 if (_branch == null)
                 {
-                    if (App.Branch.IsBusinessCountryIndia() || App.Branch.IsBusinessCountryUAE())
+                    if (App.Branch?.IsBusinessCountryIndia() == true || App.Branch?.IsBusinessCountryUAE() == true)
                     {
                         if (invoiceLabels.Any() == false)
                         {
@@ -488,7 +488,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
 
                 // India and UAE branches must keep at least one active invoice label. Existing
                 // branches that have only inactive labels stop here.
-                if ((App.Branch.IsBusinessCountryIndia() || App.Branch.IsBusinessCountryUAE()) && !invoiceLabels.Any(i => i.Active))
+                if ((App.Branch?.IsBusinessCountryIndia() == true || App.Branch?.IsBusinessCountryUAE() == true) && !invoiceLabels.Any(i => i.Active))
                 {
                     await UserDialogs.Instance.AlertAsync(AppMessages.InfoAtleastOneActiveInvoiceLabelRequired, AppResources.StringInfo, AppResources.StringOK);
                     CanNavigate = true;
@@ -497,7 +497,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
 
                 if (_branch == null)
                 {
-                    if (App.Branch.IsBusinessCountryIndia() || App.Branch.IsBusinessCountryUAE())
+                    if (App.Branch?.IsBusinessCountryIndia() == true || App.Branch?.IsBusinessCountryUAE() == true)
                     {
                         if (invoiceLabels.Any() == false)
                         {
@@ -512,7 +512,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                     }
                 }
 
-                if ((App.Branch.IsBusinessCountryIndia() || App.Branch.IsBusinessCountryUAE()) && !invoiceLabels.Any(i => i.Active))
+                if ((App.Branch?.IsBusinessCountryIndia() == true || App.Branch?.IsBusinessCountryUAE() == true) && !invoiceLabels.Any(i => i.Active))
                 {
                     await UserDialogs.Instance.AlertAsync(AppMessages.InfoAtleastOneActiveInvoiceLabelRequired, AppResources.StringInfo, AppResources.StringOK);
                     CanNavigate = true;
@@ -640,7 +640,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                 // the fallback label becomes INV1.
                 if (_branch == null)
                 {
-                    if (App.Branch.IsBusinessCountryIndia() || App.Branch.IsBusinessCountryUAE())
+                    if (App.Branch?.IsBusinessCountryIndia() == true || App.Branch?.IsBusinessCountryUAE() == true)
                     {
                         if (invoiceLabels.Any() == false)
                         {
