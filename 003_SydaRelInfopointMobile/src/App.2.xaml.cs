@@ -71,6 +71,8 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.Settings.BusinessSetupPage, ViewModels.Settings.BusinessSetupPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Settings.BranchSetupPage, ViewModels.Settings.BranchSetupPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Admin.BusinessConfigPage, ViewModels.Admin.BusinessConfigPageViewModel>();
+            // The last step of a USA sign-up (and the staff user page).
+            containerRegistry.RegisterForNavigation<Views.Settings.UserSetupPage, ViewModels.Settings.UserSetupPageViewModel>();
         }
     }
 }

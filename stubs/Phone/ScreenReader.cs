@@ -447,6 +447,12 @@ namespace SydaRel.Infopoint.Phone
             }
             if (content is View view)
             {
+                // As a platform's renderer does: a header or footer view is the list's logical
+                // child, so it takes the list's binding context.
+                if (view.Parent == null)
+                {
+                    itemsView.AddLogicalChild(view);
+                }
                 Walk(view, list);
             }
             else if (template != null)

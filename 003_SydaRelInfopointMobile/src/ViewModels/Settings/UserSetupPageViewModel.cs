@@ -626,6 +626,10 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                         else if (DeviceInfo.Idiom == DeviceIdiom.Desktop)
                             await NavigationService.NavigateAsync("MainNavPage/OverviewPageTablet");
                     }
+                    else
+                        // A refused registration drops the profile, so the next attempt builds it
+                        // again with the login ID from the corrected fields.
+                        _user = null;
                 }
             }
             catch (Exception e)

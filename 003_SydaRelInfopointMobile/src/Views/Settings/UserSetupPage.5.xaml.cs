@@ -4,7 +4,6 @@ using SydaRel.Infopoint.Mobile.ViewModels.Settings;
 
 namespace SydaRel.Infopoint.Mobile.Views.Settings
 {
-    [XamlFilePath("Views\\Settings\\UserSetupPage.xaml")]
     public partial class UserSetupPage : Xamarin.Forms.ContentPage {
         private sealed partial class el
         {

@@ -1,4 +1,3 @@
-using SydaRel.Infopoint.Mobile.Delegates;
 using SydaRel.Infopoint.Mobile.ViewModels;
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
 using System.Runtime.CompilerServices;

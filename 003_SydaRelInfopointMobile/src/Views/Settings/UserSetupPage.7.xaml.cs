@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views.Settings
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class UserSetupPage : ContentPage
 	{
 		/// <summary>

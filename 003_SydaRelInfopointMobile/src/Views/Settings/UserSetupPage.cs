@@ -1,6 +1,5 @@
 namespace SydaRel.Infopoint.Mobile.Views.Settings
 {
-    [global::Xamarin.Forms.Xaml.XamlFilePath("Views\\Settings\\UserSetupPage.xaml")]
     public partial class UserSetupPage : global::Xamarin.Forms.ContentPage
     {
     private sealed partial class ShiftSlotSelectors

@@ -8,6 +8,7 @@ namespace SydaRel.Infopoint.Mobile.Views.Settings
         {
             // Loads the XAML layout; must run before any named element is used.
             InitializeComponent();
+            UserSetupList.Header = CreateUserDetailsView();
             // Takes effect only when this page is hosted inside a NavigationPage.
             NavigationPage.SetHasNavigationBar(this, true);
         }
