@@ -6,6 +6,7 @@ using SydaRel.Infopoint.Base;
 using SydaRel.Infopoint.Base.Struct;
 using SydaRel.Infopoint.Mobile.Helpers;
 using SydaRel.Infopoint.Mobile.Views.Admin;
+using SydaRel.Infopoint.Mobile.Views.Settings;
 using SydaRel.Infopoint.Phone;
 using Xamarin.Forms;
 using Xunit;
@@ -104,6 +105,88 @@ namespace SydaRel.Infopoint.Tests.Jobs
             var session = harness.Server.Store.InBusiness(nameof(LoginActivity), business.Id).Single().ToObject<LoginActivity>();
             Assert.Equal(owner.Id, session.UserId);
             Assert.True(session.AcessedByOtp);
+        }
+
+        /// <summary>
+        /// In the USA the sign-up takes three pages: the business, its first branch, and the owner's
+        /// user, whose e-mail is the owner's login; the business is registered from the last one.
+        /// </summary>
+        [Fact]
+        public async Task AUsaBusinessIsRegisteredWithItsFirstBranchAndItsOwnersUser()
+        {
+            const string ownerMobile = "2125550147";
+            const string ownerEmail = "dana@cornergrocery.example";
+            await using var harness = await JobHarness.StartServerAsync(AdminMobile);
+            var phone = harness.Launch();
+
+            AskForCode(phone, ownerMobile);
+            phone.WaitForDialog();
+            phone.Answer("OK");
+            phone.WaitForDialog();
+            phone.Answer("Yes");
+
+            phone.WaitForText("Business Setup");
+            phone.Pick("Country", "USA");
+            phone.Tap("Grocery");
+            phone.Type("Company Tax ID", "123456789");
+            phone.Settle();
+            phone.Type("Company Name", "Brooklyn Corner Grocery");
+            phone.Type("Mobile Number", ownerMobile);
+            phone.Type("Account Name", "Dana Whitfield");
+            phone.Type("Account Email Id", ownerEmail);
+            phone.Type("Account Mobile Number", "2125550190");
+            phone.Tap("Next");
+
+            phone.WaitForPage<BranchSetupPage>();
+            phone.Type("Branch name", "Flatbush Avenue");
+            phone.Type("Branch address", "210 Flatbush Ave, Brooklyn, NY, 11217, US");
+            phone.Type("Tax percent", "8.875");
+            phone.Type("Contact name", "Dana Whitfield");
+            phone.Type("Contact phone", ownerMobile);
+            phone.Type("Contact e-mail", ownerEmail);
+            phone.Tap("Next");
+
+            // The owner signs in by e-mail, which is left empty: the registration is refused and
+            // nothing is kept.
+            phone.WaitForPage<UserSetupPage>();
+            phone.Type("First name", "dana");
+            phone.Type("Last name", "whitfield");
+            phone.Type("Job title", "Owner");
+            phone.Type("Mobile number", ownerMobile);
+            Save(phone);
+            Assert.Contains("Enter the owner's e-mail address", phone.WaitForDialog().Message);
+            phone.Answer("OK");
+            Assert.Empty(harness.Server.Store.All(nameof(BusinessEntity)));
+
+            phone.Type("Email", ownerEmail);
+            Save(phone);
+            phone.WaitForText("Hello Dana!");
+
+            var business = harness.Server.Store.All(nameof(BusinessEntity)).Single().ToObject<BusinessEntity>();
+            var branch = business.BranchLocations.Single();
+            var owner = harness.Server.Store.InBusiness(nameof(UserProfile), business.Id).Single().ToObject<UserProfile>();
+            Assert.Equal(BusinessCategories.Grocery, business.Category);
+            Assert.Equal("USD", business.Currency);
+            Assert.Equal("123456789", business.RegistrationId);
+            Assert.Equal(("Flatbush Avenue", "+1", "11217", 8.875M), (branch.BranchName, branch.CountryCode, branch.ZipCode, branch.TaxPercent));
+            Assert.Equal((ownerEmail, ownerEmail, LoginTypes.Email), (owner.Id, owner.EmailId, owner.LogInWith));
+            Assert.Equal(("Dana", "Whitfield", ownerMobile), (owner.FirstName, owner.LastName, owner.MobileNumber));
+            Assert.Equal((UserRoles.BusinessAdmin, branch.BranchId), (owner.Role, owner.BranchId));
+        }
+
+        /// <summary>
+        /// Saves the user page as a new owner does: no profile photo, the login method noted,
+        /// the changes confirmed.
+        /// </summary>
+        private static void Save(StandInPhone phone)
+        {
+            phone.Tap("SAVE");
+            Assert.Equal("Take profile picture", phone.WaitForDialog().Message);
+            phone.Answer("Cancel");
+            Assert.Equal("The login method cannot be changed.", phone.WaitForDialog().Message);
+            phone.Answer("Ok");
+            Assert.Equal("Save the changes?", phone.WaitForDialog().Message);
+            phone.Answer("Yes");
         }
 
         /// <summary>
