@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using SydaRel.Infopoint.Mobile;
+using SydaRel.Infopoint.Mobile.Helpers;
 using SydaRel.Infopoint.Mobile.Start;
 using SydaRel.Infopoint.Phone;
 using SydaRel.Infopoint.Server;
@@ -119,7 +120,17 @@ namespace SydaRel.Infopoint.Tests.Jobs
 
         public async ValueTask DisposeAsync()
         {
-            Phone?.Dispose();
+            if (Phone != null)
+            {
+                // As when the app closes: its hub connections end before the server stops.
+                await Phone.Loop.Invoke<Task>(async () =>
+                {
+                    await Utils.DisconnectFromActionHub();
+                    await Utils.DisconnectFromMessaging();
+                });
+                Phone.Dispose();
+            }
+
             await Server.DisposeAsync();
             try
             {

@@ -87,7 +87,8 @@ namespace SydaRel.Infopoint.Tests.Jobs
             Assert.True(terminalSaved.Wait(TimeSpan.FromSeconds(10)) && terminalSaved.Result);
 
             RequestCode(phone, Mobile);
-            phone.Tap(phone.WaitUntil(screen => screen.Elements.Any(element => element.Kind == "image")).Elements.First(element => element.Kind == "image"));
+            // The logo takes taps once the code request has finished (the buttons are enabled again).
+            phone.Tap(phone.WaitUntil(screen => screen.Find(Continue).IsEnabled && screen.Elements.Any(element => element.Kind == "image")).Elements.First(element => element.Kind == "image"));
             phone.Type(phone.WaitUntil(screen => screen.Find(EnterPosId) != null).Find(EnterPosId), "till-7");
             phone.Tap(phone.WaitUntil(screen => screen.Find(Continue).IsEnabled).Find(Continue));
             TypeCode(phone, PosPin, "4321");
