@@ -17,7 +17,10 @@ namespace SydaRel.Infopoint.Phone
     /// </summary>
     internal sealed class PhonePlatformServices : IPlatformServices
     {
-        private static readonly HttpClient httpClient = new HttpClient();
+        /// <summary>
+        /// Fetches from this machine only: no redirects (they could lead elsewhere) and no proxy.
+        /// </summary>
+        private static readonly HttpClient httpClient = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, UseProxy = false });
         private readonly UiLoop loop;
         private readonly string dataFolder;
         private readonly Action<string> print;
@@ -101,9 +104,26 @@ namespace SydaRel.Infopoint.Phone
             return Color.Default;
         }
 
+        /// <summary>
+        /// An image's bytes from a file or from this machine (127.0.0.0/8, localhost, [::1]). The stand-in phone
+        /// reaches nothing beyond this machine, so any other address gives null: an image that can't load.
+        /// </summary>
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken)
         {
-            return httpClient.GetStreamAsync(uri);
+            cancellationToken.ThrowIfCancellationRequested();
+            if (uri == null || !uri.IsAbsoluteUri)
+            {
+                return Task.FromResult<Stream>(null);
+            }
+            if (uri.IsFile)
+            {
+                return Task.FromResult<Stream>(File.Exists(uri.LocalPath) ? File.OpenRead(uri.LocalPath) : null);
+            }
+            if ((uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps) && uri.IsLoopback)
+            {
+                return httpClient.GetStreamAsync(uri, cancellationToken);
+            }
+            return Task.FromResult<Stream>(null);
         }
 
         public IIsolatedStorageFile GetUserStoreForApplication()
@@ -192,7 +212,7 @@ namespace SydaRel.Infopoint.Phone
 
         public override Size ScaledScreenSize => isTablet ? new Size(800, 1280) : new Size(360, 640);
 
-        public override double ScalingFactor => isTablet ? 2 : 3;
+        public override double ScalingFactor => Xamarin.Essentials.PhoneSettings.ScreenDensity;
     }
 
     /// <summary>

@@ -1,70 +1,43 @@
 // Stand-in for Xamarin.Auth: OAuth2Request, a request to the provider made with a signed-in account's access token.
+// The provider is outside this machine and the stand-in phone reaches nothing there, so no request is sent.
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Threading.Tasks;
 
 namespace Xamarin.Auth
 {
     public class OAuth2Request
     {
-        private static readonly HttpClient Client = new HttpClient();
-
-        private readonly string _method;
-        private readonly Uri _url;
-        private readonly IDictionary<string, string> _parameters;
-        private readonly Account _account;
-
         public OAuth2Request(string method, Uri url, IDictionary<string, string> parameters, Account account)
         {
-            _method = method;
-            _url = url;
-            _parameters = parameters;
-            _account = account;
         }
 
         /// <summary>
-        /// Sends the request with the parameters in the query and the account's access token as a Bearer token.
+        /// The provider can't be reached from the stand-in phone: there is no response (null), which the caller
+        /// reports as the server being unavailable.
         /// </summary>
-        public async Task<Response> GetResponseAsync()
+        public Task<Response> GetResponseAsync()
         {
-            var url = _url;
-            if (_parameters != null && _parameters.Count > 0)
-            {
-                var query = string.Join("&", _parameters.Select(parameter => $"{Uri.EscapeDataString(parameter.Key)}={Uri.EscapeDataString(parameter.Value ?? string.Empty)}"));
-                url = new UriBuilder(_url) { Query = string.IsNullOrEmpty(_url.Query) ? query : _url.Query.TrimStart('?') + "&" + query }.Uri;
-            }
-            var request = new HttpRequestMessage(new HttpMethod(_method), url);
-            if (_account != null && _account.Properties.TryGetValue("access_token", out var accessToken))
-            {
-                request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", accessToken);
-            }
-            var response = await Client.SendAsync(request);
-            return new Response(await response.Content.ReadAsStringAsync(), response);
+            return Task.FromResult<Response>(null);
         }
     }
 
+    /// <summary>
+    /// The provider's answer; the stand-in phone never gets one (see <see cref="OAuth2Request.GetResponseAsync"/>).
+    /// </summary>
     public class Response : IDisposable
     {
-        private readonly string _text;
-        private readonly HttpResponseMessage _message;
-
-        internal Response(string text, HttpResponseMessage message)
+        private Response()
         {
-            _text = text;
-            _message = message;
         }
 
         public string GetResponseText()
         {
-            return _text;
+            return string.Empty;
         }
 
         public void Dispose()
         {
-            _message.Dispose();
         }
     }
 }
