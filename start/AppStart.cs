@@ -1,6 +1,7 @@
 using System;
 using SydaRel.Infopoint.Mobile.Core;
 using SydaRel.Infopoint.Phone;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 
 namespace SydaRel.Infopoint.Mobile.Start
@@ -16,6 +17,8 @@ namespace SydaRel.Infopoint.Mobile.Start
         /// </summary>
         public static App Launch(StandInPhone phone, string serviceUrl = null)
         {
+            // The app reports its own version (AppInfo), as a platform reads it from the app's package.
+            PhoneSettings.AppAssembly = typeof(App).Assembly;
             App app = null;
             phone.Run(() =>
             {

@@ -2,6 +2,7 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
+using SydaRel.Infopoint.Phone;
 using Xamarin.Forms;
 
 namespace Acr.UserDialogs
@@ -218,26 +219,11 @@ namespace Acr.UserDialogs
         }
 
         /// <summary>
-        /// The page the user sees: the top of the modal stack, else the main page; inside it the current page of
-        /// a navigation page, the current tab, the detail of a master-detail page.
+        /// The page the user sees, by the phone's rule (<see cref="ShownPages"/>).
         /// </summary>
         private static Page ShownPage()
         {
-            var mainPage = Application.Current?.MainPage ?? throw new InvalidOperationException("No page is shown to display the dialog on.");
-            var modalStack = mainPage.Navigation.ModalStack;
-            var page = modalStack.Count > 0 ? modalStack[modalStack.Count - 1] : mainPage;
-            while (true)
-            {
-                var shown = page is NavigationPage navigationPage ? navigationPage.CurrentPage
-                    : page is FlyoutPage flyoutPage ? flyoutPage.Detail
-                    : page is MultiPage<Page> multiPage ? multiPage.CurrentPage
-                    : null;
-                if (shown == null)
-                {
-                    return page;
-                }
-                page = shown;
-            }
+            return ShownPages.ShownPage() ?? throw new InvalidOperationException("No page is shown to display the dialog on.");
         }
 
         private sealed class PrintedToast : IDisposable

@@ -1,4 +1,5 @@
-// Stand-in for App Center (Microsoft.AppCenter, .Crashes, .Analytics): the start is recorded, errors and events are printed.
+// Stand-in for App Center (Microsoft.AppCenter, .Crashes, .Analytics): the start does nothing, errors and events are printed
+// on standard output, which the phone shows.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,37 +8,9 @@ namespace Microsoft.AppCenter
 {
     public static class AppCenter
     {
-        private static readonly List<Type> startedServices = new List<Type>();
-
-        /// <summary>Whether <see cref="Start"/> was called.</summary>
-        public static bool Configured { get; private set; }
-
-        /// <summary>The services named at start.</summary>
-        public static IReadOnlyList<Type> StartedServices
-        {
-            get
-            {
-                lock (startedServices)
-                {
-                    return startedServices.ToList();
-                }
-            }
-        }
-
-        /// <summary>Records that the services were started; nothing is sent anywhere.</summary>
+        /// <summary>Starts nothing: there is no App Center here, and nothing is sent anywhere.</summary>
         public static void Start(string appSecret, params Type[] services)
         {
-            lock (startedServices)
-            {
-                Configured = true;
-                foreach (var service in services ?? Array.Empty<Type>())
-                {
-                    if (!startedServices.Contains(service))
-                    {
-                        startedServices.Add(service);
-                    }
-                }
-            }
         }
     }
 }
@@ -46,11 +19,11 @@ namespace Microsoft.AppCenter.Crashes
 {
     public static class Crashes
     {
-        /// <summary>Prints the error (<c>[error] …</c>) to standard error.</summary>
+        /// <summary>Prints the error (<c>[error] …</c>) to standard output, so the phone's output shows it.</summary>
         public static void TrackError(Exception exception, IDictionary<string, string> properties = null)
         {
             var details = properties == null || properties.Count == 0 ? string.Empty : " (" + string.Join(", ", properties.Select(property => property.Key + "=" + property.Value)) + ")";
-            Console.Error.WriteLine($"[error] {exception?.GetType().Name}: {exception?.Message}{details}");
+            Console.Out.WriteLine($"[error] {exception?.GetType().Name}: {exception?.Message}{details}");
         }
     }
 }

@@ -12,7 +12,6 @@ namespace SydaRel.Infopoint.Phone
     /// </summary>
     public sealed class PhoneOptions
     {
-        private static readonly string defaultDataFolder = PhoneSettings.DataFolder;
         private static readonly double defaultLatitude = PhoneSettings.Latitude;
         private static readonly double defaultLongitude = PhoneSettings.Longitude;
 
@@ -21,7 +20,8 @@ namespace SydaRel.Infopoint.Phone
         /// </summary>
         public const string Usage =
             "--tablet                 a tablet instead of a phone\n" +
-            "--data DIR               the phone's data folder (preferences, secure storage, app data, camera)\n" +
+            "--data DIR               the phone's data folder (preferences, secure storage, app data, camera);\n" +
+            "                         without it, a fresh folder under the temp folder\n" +
             "--position LAT,LON       where the phone stands\n" +
             "--fingerprint            a fingerprint is enrolled and the next scans match\n" +
             "--fingerprint-mismatch   a fingerprint is enrolled but the scans do not match\n" +
@@ -31,8 +31,9 @@ namespace SydaRel.Infopoint.Phone
 
         /// <summary>
         /// The phone's data folder; created when the phone starts, with a <c>camera</c> folder inside.
+        /// Unless one is given, each run gets a fresh folder under the temp folder.
         /// </summary>
-        public string DataFolder { get; set; } = defaultDataFolder;
+        public string DataFolder { get; set; } = Path.Combine(Path.GetTempPath(), "sydarel-phone-" + Guid.NewGuid().ToString("N"));
 
         public double Latitude { get; set; } = defaultLatitude;
 

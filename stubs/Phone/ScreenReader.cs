@@ -17,62 +17,14 @@ namespace SydaRel.Infopoint.Phone
         private const int SummaryLength = 80;
 
         /// <summary>
-        /// The views drawn for collection view items, kept per view and item so that what was typed into them stays.
+        /// The views drawn for collection view items, kept per view and item (the item object itself, so that two equal
+        /// items get a row each) so that what was typed into them stays.
         /// </summary>
         private readonly ConditionalWeakTable<ItemsView, Dictionary<object, (DataTemplate Template, View View)>> itemViews =
             new ConditionalWeakTable<ItemsView, Dictionary<object, (DataTemplate, View)>>();
 
         private List<ScreenElement> elements;
         private HashSet<object> visited;
-
-        /// <summary>
-        /// The page on top: the last modal page (popups are modal pages too), else the main page.
-        /// </summary>
-        public static Page TopPage()
-        {
-            var application = Application.Current;
-            if (application == null)
-            {
-                return null;
-            }
-            var modalStack = application.MainPage?.Navigation.ModalStack;
-            if (modalStack != null && modalStack.Count > 0)
-            {
-                return modalStack[modalStack.Count - 1];
-            }
-            return application.MainPage;
-        }
-
-        /// <summary>
-        /// The pages a container page shows, from the outside in (navigation page, its current page, a tab, …).
-        /// </summary>
-        public static List<Page> ShownChain(Page page)
-        {
-            var chain = new List<Page>();
-            while (page != null)
-            {
-                chain.Add(page);
-                switch (page)
-                {
-                    case NavigationPage navigationPage:
-                        page = navigationPage.CurrentPage;
-                        break;
-                    case FlyoutPage flyoutPage:
-                        page = flyoutPage.IsPresented ? flyoutPage.Flyout : flyoutPage.Detail;
-                        break;
-                    case MultiPage<Page> multiPage:
-                        page = multiPage.CurrentPage;
-                        break;
-                    case CarouselPage carouselPage:
-                        page = carouselPage.CurrentPage;
-                        break;
-                    default:
-                        page = null;
-                        break;
-                }
-            }
-            return chain;
-        }
 
         /// <summary>
         /// Every page the app holds (main page, navigation stacks, tabs, modal pages), for the platform bookkeeping.
@@ -113,12 +65,12 @@ namespace SydaRel.Infopoint.Phone
         {
             elements = new List<ScreenElement>();
             visited = new HashSet<object>(ReferenceEqualityComparer.Instance);
-            var top = TopPage();
+            var top = ShownPages.TopPage();
             if (top == null)
             {
                 return new Screen(null, "== (no app on the screen) ==", elements, dialog);
             }
-            var chain = ShownChain(top);
+            var chain = ShownPages.ShownChain(top);
             var shown = chain[chain.Count - 1];
             var header = new List<string> { "== " + PageName(shown) + " ==" };
             foreach (var navigationPage in chain.OfType<NavigationPage>())
@@ -386,8 +338,8 @@ namespace SydaRel.Infopoint.Phone
             {
                 WalkHeaderOrFooter(structured.Header, structured.HeaderTemplate, itemsView, list);
             }
-            var cache = itemViews.GetOrCreateValue(itemsView);
-            var seen = new HashSet<object>();
+            var cache = itemViews.GetValue(itemsView, _ => new Dictionary<object, (DataTemplate, View)>(ReferenceEqualityComparer.Instance));
+            var seen = new HashSet<object>(ReferenceEqualityComparer.Instance);
             var index = 0;
             foreach (var item in itemsView.ItemsSource ?? Array.Empty<object>())
             {

@@ -253,8 +253,8 @@ namespace SydaRel.Infopoint.Phone
         {
             return Act(() =>
             {
-                var top = ScreenReader.TopPage();
-                var tabbedPage = ScreenReader.ShownChain(top).OfType<MultiPage<Page>>().LastOrDefault()
+                var top = ShownPages.TopPage();
+                var tabbedPage = ShownPages.ShownChain(top).OfType<MultiPage<Page>>().LastOrDefault()
                     ?? throw new ArgumentException("The screen has no tabs.");
                 var tabs = tabbedPage.Children.ToList();
                 var tab = tabs.FirstOrDefault(candidate => Same(candidate.Title, name))
@@ -280,7 +280,7 @@ namespace SydaRel.Infopoint.Phone
         {
             return Act(() =>
             {
-                var top = ScreenReader.TopPage();
+                var top = ShownPages.TopPage();
                 if (top == null)
                 {
                     return "nothing on the screen";
@@ -323,11 +323,15 @@ namespace SydaRel.Infopoint.Phone
         {
             return Act(() =>
             {
-                var top = ScreenReader.TopPage();
-                var scanner = ScreenReader.ShownChain(top).Cast<object>().FirstOrDefault(ScreenReader.HasScanMethod)
+                var top = ShownPages.TopPage();
+                var scanner = ShownPages.ShownChain(top).Cast<object>().FirstOrDefault(ScreenReader.HasScanMethod)
                     ?? ReadScreenOnLoop().Elements.Select(element => element.Target).FirstOrDefault(target => target != null && ScreenReader.HasScanMethod(target))
                     ?? throw new InvalidOperationException("No camera scanner is on the screen.");
-                scanner.GetType().GetMethod("Scan", new[] { typeof(string) }).Invoke(scanner, new object[] { text });
+                var read = scanner.GetType().GetMethod("Scan", new[] { typeof(string) }).Invoke(scanner, new object[] { text });
+                if (read is bool wasRead && !wasRead)
+                {
+                    throw new InvalidOperationException("The scanner is not scanning.");
+                }
                 return "scanned " + text;
             });
         }

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
-using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -37,7 +36,6 @@ namespace SydaRel.Infopoint.Phone
             Loop = new UiLoop();
             Loop.UnhandledException += ReportCrash;
             Loop.Drained += KeepPagesShown;
-            PhoneSettings.MainThreadContext = Loop;
             var platformServices = new PhonePlatformServices(Loop, options.DataFolder, Print);
             platformServices.QuitRequested += () => QuitRequested = true;
             Loop.Invoke(() =>
@@ -96,7 +94,8 @@ namespace SydaRel.Infopoint.Phone
         public bool QuitRequested { get; private set; }
 
         /// <summary>
-        /// The alert, action sheet or prompt waiting for an answer, if any.
+        /// The alert, action sheet or prompt waiting for an answer, if any: the oldest of those whose page is still
+        /// shown (a dialog whose page has left the screen is dropped).
         /// </summary>
         public PendingDialog Dialog
         {
@@ -267,10 +266,6 @@ namespace SydaRel.Infopoint.Phone
                 // Already stopped.
             }
             Loop.Dispose();
-            if (PhoneSettings.MainThreadContext == Loop)
-            {
-                PhoneSettings.MainThreadContext = null;
-            }
         }
 
         /// <summary>
@@ -308,6 +303,7 @@ namespace SydaRel.Infopoint.Phone
         /// Does on the UI loop what a platform does for the pages it holds (main page, modal pages and popups, which
         /// sit on the modal stack): marks them as drawn (so their alerts
         /// are sent), gives the page on top the screen's size, and tells pages when they appear and disappear.
+        /// The dialogs of pages that left the screen go with them.
         /// </summary>
         private void KeepPagesShown()
         {
@@ -325,12 +321,12 @@ namespace SydaRel.Infopoint.Phone
                     page.IsPlatformEnabled = true;
                 }
             }
-            var top = ScreenReader.TopPage();
+            var top = ShownPages.TopPage();
             // A popup lies over the page below it, which stays shown (it neither disappears nor appears again).
             var shown = new List<Page>();
             foreach (var root in roots.Skip(roots.FindLastIndex(root => !IsPopup(root))))
             {
-                shown.AddRange(ScreenReader.ShownChain(root));
+                shown.AddRange(ShownPages.ShownChain(root));
             }
             if (top != shownTop)
             {
@@ -341,6 +337,13 @@ namespace SydaRel.Infopoint.Phone
             var gone = shownPages.Where(page => !shown.Contains(page)).Reverse().ToList();
             var come = shown.Where(page => !shownPages.Contains(page)).ToList();
             shownPages = shown;
+            if (gone.Count > 0)
+            {
+                lock (dialogGate)
+                {
+                    dialogs.RemoveAll(dialog => gone.Contains(dialog.Page));
+                }
+            }
             foreach (var page in gone)
             {
                 ((IPageController)page).SendDisappearing();

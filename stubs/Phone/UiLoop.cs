@@ -14,6 +14,7 @@ namespace SydaRel.Infopoint.Phone
         private readonly object gate = new object();
         private readonly Queue<(SendOrPostCallback Callback, object State)> queue = new Queue<(SendOrPostCallback, object)>();
         private readonly HashSet<Timer> timers = new HashSet<Timer>();
+        private readonly CancellationTokenSource stopping = new CancellationTokenSource();
         private readonly Thread thread;
         private bool drainPending;
         private bool idle;
@@ -48,18 +49,12 @@ namespace SydaRel.Infopoint.Phone
             return this;
         }
 
+        /// <summary>
+        /// Queues the work; once the loop has stopped it is dropped, as a phone's closed app runs nothing more.
+        /// </summary>
         public override void Post(SendOrPostCallback callback, object state)
         {
-            lock (gate)
-            {
-                if (stopped)
-                {
-                    return;
-                }
-                queue.Enqueue((callback, state));
-                idle = false;
-                Monitor.PulseAll(gate);
-            }
+            TryPost(callback, state);
         }
 
         public override void Send(SendOrPostCallback callback, object state)
@@ -73,7 +68,8 @@ namespace SydaRel.Infopoint.Phone
         }
 
         /// <summary>
-        /// Runs the action on the loop and waits for it; its exception is thrown here.
+        /// Runs the action on the loop and waits for it; its exception is thrown here. Throws
+        /// <see cref="ObjectDisposedException"/> when the loop has stopped (or stops) before the action ran.
         /// </summary>
         public void Invoke(Action action)
         {
@@ -90,23 +86,27 @@ namespace SydaRel.Infopoint.Phone
             {
                 return function();
             }
-            if (stopped)
-            {
-                throw new ObjectDisposedException(nameof(UiLoop));
-            }
             var completion = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
-            Post(_ =>
+            var posted = TryPost(_ =>
             {
                 try
                 {
-                    completion.SetResult(function());
+                    completion.TrySetResult(function());
                 }
                 catch (Exception exception)
                 {
-                    completion.SetException(exception);
+                    completion.TrySetException(exception);
                 }
             }, null);
-            return completion.Task.GetAwaiter().GetResult();
+            if (!posted)
+            {
+                throw new ObjectDisposedException(nameof(UiLoop), "The phone's UI loop has stopped.");
+            }
+            // Work still queued when the loop stops never runs: the wait ends with an error instead of hanging.
+            using (stopping.Token.Register(() => completion.TrySetException(new ObjectDisposedException(nameof(UiLoop), "The phone's UI loop stopped before the work ran."))))
+            {
+                return completion.Task.GetAwaiter().GetResult();
+            }
         }
 
         /// <summary>
@@ -201,6 +201,22 @@ namespace SydaRel.Infopoint.Phone
             if (!IsLoopThread)
             {
                 thread.Join(TimeSpan.FromSeconds(5));
+            }
+            stopping.Cancel();
+        }
+
+        private bool TryPost(SendOrPostCallback callback, object state)
+        {
+            lock (gate)
+            {
+                if (stopped)
+                {
+                    return false;
+                }
+                queue.Enqueue((callback, state));
+                idle = false;
+                Monitor.PulseAll(gate);
+                return true;
             }
         }
 

@@ -1,7 +1,6 @@
 // Stand-in for Xamarin.Plugin.FilePicker: CrossFilePicker. Picking a file gives the newest file in the phone's
 // files folder (PhoneSettings.FilesFolder), or null when there is none, as when the user cancels.
 using System.IO;
-using System.Linq;
 using System.Threading.Tasks;
 using Plugin.FilePicker.Abstractions;
 using Xamarin.Essentials;
@@ -41,12 +40,7 @@ namespace Plugin.FilePicker
         /// </summary>
         public async Task<FileData> PickFile(string[] allowedTypes = null)
         {
-            var folder = new DirectoryInfo(PhoneSettings.FilesFolder);
-            if (!folder.Exists)
-            {
-                return null;
-            }
-            var newest = folder.GetFiles().OrderByDescending(file => file.LastWriteTimeUtc).ThenByDescending(file => file.Name).FirstOrDefault();
+            var newest = PhoneSettings.NewestFile(PhoneSettings.FilesFolder);
             if (newest == null)
             {
                 return null;

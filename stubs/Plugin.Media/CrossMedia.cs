@@ -1,8 +1,6 @@
 // Stand-in for Xam.Plugin.Media: CrossMedia and its camera and gallery. Taking or picking returns the newest file
 // in the phone's camera folder (PhoneSettings.CameraFolder), or null when there is none, as when the user cancels.
 using System.Collections.Generic;
-using System.IO;
-using System.Linq;
 using System.Threading.Tasks;
 using Plugin.Media.Abstractions;
 using Xamarin.Essentials;
@@ -78,12 +76,7 @@ namespace Plugin.Media
 
         private static MediaFile NewestFile()
         {
-            var folder = new DirectoryInfo(PhoneSettings.CameraFolder);
-            if (!folder.Exists)
-            {
-                return null;
-            }
-            var newest = folder.GetFiles().OrderByDescending(file => file.LastWriteTimeUtc).ThenByDescending(file => file.Name).FirstOrDefault();
+            var newest = PhoneSettings.NewestFile(PhoneSettings.CameraFolder);
             return newest == null ? null : new MediaFile(newest.FullName);
         }
     }

@@ -1,9 +1,11 @@
 // Stand-in for StarIoWrapper's ports (PortInfo, Port, IPrinterStatus): the Star devices within reach
 // of the phone are the ones a test or the phone stand-in puts in Port.DevicesInReach (none by
-// default, as with no printer paired). A device in reach is always online.
+// default, as with no printer paired; emptied again when another phone starts, PhoneSettings.DataFolderChanged).
+// A device in reach is always online.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Xamarin.Essentials;
 
 namespace StarIoWrapper
 {
@@ -41,13 +43,24 @@ namespace StarIoWrapper
     /// </summary>
     public class Port
     {
+        static Port()
+        {
+            PhoneSettings.DataFolderChanged += () =>
+            {
+                lock (DevicesInReach)
+                {
+                    DevicesInReach.Clear();
+                }
+            };
+        }
+
         private Port(PortInfo device)
         {
             Device = device;
         }
 
         /// <summary>
-        /// The devices the phone can reach. Empty by default; a test or the phone stand-in adds one
+        /// The devices the phone can reach. Empty by default and for each new phone; a test adds one
         /// (for instance <c>new PortInfo("BT:Star Micronics", "mPOP")</c>) to pair a cash drawer.
         /// </summary>
         public static List<PortInfo> DevicesInReach { get; } = new List<PortInfo>();

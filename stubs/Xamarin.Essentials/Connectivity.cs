@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Essentials: Connectivity, whether the phone reaches the internet (PhoneSettings.InternetAvailable).
+// Stand-in for Xamarin.Essentials: Connectivity. The stand-in phone is always online, so its connection never changes.
 using System;
 
 namespace Xamarin.Essentials
@@ -9,29 +9,28 @@ namespace Xamarin.Essentials
         Internet
     }
 
+    /// <summary>
+    /// What <see cref="Connectivity.ConnectivityChanged"/> would carry; the app's handler reads nothing from it.
+    /// </summary>
     public class ConnectivityChangedEventArgs : EventArgs
     {
-        public ConnectivityChangedEventArgs(NetworkAccess networkAccess)
-        {
-            NetworkAccess = networkAccess;
-        }
-
-        public NetworkAccess NetworkAccess { get; }
     }
 
     public static class Connectivity
     {
-        public static NetworkAccess NetworkAccess => PhoneSettings.InternetAvailable ? NetworkAccess.Internet : NetworkAccess.None;
+        public static NetworkAccess NetworkAccess => NetworkAccess.Internet;
 
         /// <summary>
-        /// Raised on the phone's main thread when <see cref="PhoneSettings.InternetAvailable"/> changes.
+        /// Never raised: the connection never changes.
         /// </summary>
-        public static event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged;
-
-        internal static void OnConnectivityChanged()
+        public static event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged
         {
-            var eventArgs = new ConnectivityChangedEventArgs(NetworkAccess);
-            PhoneSettings.RunOnMainThread(() => ConnectivityChanged?.Invoke(null, eventArgs));
+            add
+            {
+            }
+            remove
+            {
+            }
         }
     }
 }

@@ -22,6 +22,6 @@ namespace Xamarin.Essentials
 
     public static class DeviceDisplay
     {
-        public static DisplayInfo MainDisplayInfo => PhoneSettings.IsTablet ? new DisplayInfo(1600, 2) : new DisplayInfo(1080, 2.75);
+        public static DisplayInfo MainDisplayInfo => new DisplayInfo(PhoneSettings.IsTablet ? 1600 : 1080, PhoneSettings.ScreenDensity);
     }
 }

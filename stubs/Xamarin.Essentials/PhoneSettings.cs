@@ -2,21 +2,40 @@
 // The phone stand-in (stubs/Phone) sets them; until then they keep these defaults.
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
-using System.Threading;
 
 namespace Xamarin.Essentials
 {
     public static class PhoneSettings
     {
-        private static bool _internetAvailable = true;
+        private static string _dataFolder = Path.Combine(Path.GetTempPath(), "sydarel-phone-" + Guid.NewGuid().ToString("N"));
 
         private static Assembly _appAssembly;
 
         /// <summary>
-        /// The phone's data folder: preferences, secure storage, app data and the camera folder live here.
+        /// Raised when <see cref="DataFolder"/> changes, that is when another phone starts: the stand-ins of devices
+        /// and payment services go back to their defaults then, so only a call made for this phone changes them.
         /// </summary>
-        public static string DataFolder { get; set; } = Path.Combine(Path.GetTempPath(), "sydarel-phone");
+        public static event Action DataFolderChanged;
+
+        /// <summary>
+        /// The phone's data folder: preferences, secure storage, app data and the camera folder live here.
+        /// A fresh folder under the temp folder until the phone sets its own.
+        /// </summary>
+        public static string DataFolder
+        {
+            get => _dataFolder;
+            set
+            {
+                if (_dataFolder == value)
+                {
+                    return;
+                }
+                _dataFolder = value;
+                DataFolderChanged?.Invoke();
+            }
+        }
 
         /// <summary>
         /// The photos and videos the camera "takes" and the gallery offers: the newest file here is the one taken or picked.
@@ -34,6 +53,12 @@ namespace Xamarin.Essentials
         public static bool IsTablet { get; set; }
 
         /// <summary>
+        /// Pixels per device-independent unit of the screen: 3 on the phone (1080 pixels across 360 units), 2 on the
+        /// tablet (1600 across 800).
+        /// </summary>
+        public static double ScreenDensity => IsTablet ? 2 : 3;
+
+        /// <summary>
         /// Where the phone stands.
         /// </summary>
         public static double Latitude { get; set; } = 12.9716;
@@ -48,28 +73,6 @@ namespace Xamarin.Essentials
         public static bool FingerprintMatches { get; set; }
 
         /// <summary>
-        /// The phone's UI loop; work for the main thread is posted here. Null runs it at once.
-        /// </summary>
-        public static SynchronizationContext MainThreadContext { get; set; }
-
-        /// <summary>
-        /// Whether the phone reaches the internet; a change raises Connectivity.ConnectivityChanged.
-        /// </summary>
-        public static bool InternetAvailable
-        {
-            get => _internetAvailable;
-            set
-            {
-                if (_internetAvailable == value)
-                {
-                    return;
-                }
-                _internetAvailable = value;
-                Connectivity.OnConnectivityChanged();
-            }
-        }
-
-        /// <summary>
         /// The app's assembly, whose version AppInfo reports. Null means the program's entry assembly.
         /// </summary>
         public static Assembly AppAssembly
@@ -79,19 +82,17 @@ namespace Xamarin.Essentials
         }
 
         /// <summary>
-        /// Posts the action to <see cref="MainThreadContext"/>, or runs it at once when there is none.
+        /// The newest file in the folder (the latest written; of those, the last by name), or null when the folder
+        /// is missing or empty: the file the camera, the gallery or the file picker hands over.
         /// </summary>
-        internal static void RunOnMainThread(Action action)
+        public static FileInfo NewestFile(string folder)
         {
-            var context = MainThreadContext;
-            if (context == null)
+            var directory = new DirectoryInfo(folder);
+            if (!directory.Exists)
             {
-                action();
+                return null;
             }
-            else
-            {
-                context.Post(_ => action(), null);
-            }
+            return directory.GetFiles().OrderByDescending(file => file.LastWriteTimeUtc).ThenByDescending(file => file.Name).FirstOrDefault();
         }
     }
 }

@@ -1,12 +1,14 @@
 // Stand-in for the card terminal binding's reader service (IStripeTerminalService and its platform
 // implementation): a plain stand-in. Discovery finds only the readers in ConfiguredReaders (none by
-// default); a charge is declined unless ApproveCharges is set by a test's own call. Callbacks are
+// default); a charge is declined unless ApproveCharges is set by a test's own call. Both go back to
+// their defaults when another phone starts (PhoneSettings.DataFolderChanged). Callbacks are
 // posted to the caller's synchronization context (the phone's UI loop) when there is one, as a
 // reader answers after the call has returned.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using Xamarin.Essentials;
 
 namespace Xamarin.Stripe.Terminal.Forms
 {
@@ -65,15 +67,27 @@ namespace Xamarin.Stripe.Terminal.Forms
         private Action<string> _onConnectionMessage;
         private Action<string> _onReaderMessage;
 
+        static StripeTerminalService()
+        {
+            PhoneSettings.DataFolderChanged += () =>
+            {
+                ApproveCharges = false;
+                lock (ConfiguredReaders)
+                {
+                    ConfiguredReaders.Clear();
+                }
+            };
+        }
+
         /// <summary>
-        /// The readers within reach. Empty by default; the phone stand-in or a test adds one to
+        /// The readers within reach. Empty by default and for each new phone; a test adds one to
         /// make it discoverable.
         /// </summary>
         public static List<StripeTerminalReader> ConfiguredReaders { get; } = new List<StripeTerminalReader>();
 
         /// <summary>
-        /// Whether a card presented to a connected reader is approved. False (declined) by default;
-        /// only a test's own call sets it.
+        /// Whether a card presented to a connected reader is approved. False (declined) by default
+        /// and for each new phone; only a test's own call sets it.
         /// </summary>
         public static bool ApproveCharges { get; set; }
 
