@@ -1,7 +1,6 @@
 // Stand-in for Rg.Plugins.Popup's popup navigation (IPopupNavigation, PopupNavigation.Instance).
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Threading.Tasks;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
@@ -10,17 +9,12 @@ namespace Rg.Plugins.Popup.Contracts
 {
     public interface IPopupNavigation
     {
-        /// <summary>The popups shown, bottom first.</summary>
-        IReadOnlyList<PopupPage> PopupStack { get; }
-
         Task PushAsync(PopupPage page, bool animate = true);
 
         Task PopAsync(bool animate = true);
 
         /// <summary>The same as <see cref="PopAsync"/> (the app calls it by this name too).</summary>
         Task PopPopupAsync(bool animate = true);
-
-        Task PopAllAsync(bool animate = true);
 
         Task RemovePageAsync(PopupPage page, bool animate = true);
     }
@@ -37,14 +31,7 @@ namespace Rg.Plugins.Popup.Services
 
     public static class PopupNavigation
     {
-        private static IPopupNavigation instance;
-
-        public static IPopupNavigation Instance => instance ?? (instance = new ModalPopupNavigation());
-
-        public static void SetInstance(IPopupNavigation popupNavigation)
-        {
-            instance = popupNavigation;
-        }
+        public static IPopupNavigation Instance { get; } = new ModalPopupNavigation();
     }
 
     /// <summary>
@@ -53,8 +40,6 @@ namespace Rg.Plugins.Popup.Services
     /// </summary>
     internal sealed class ModalPopupNavigation : IPopupNavigation
     {
-        public IReadOnlyList<PopupPage> PopupStack => ModalStack().OfType<PopupPage>().ToList();
-
         public Task PushAsync(PopupPage page, bool animate = true)
         {
             return Navigation().PushModalAsync(page, false);
@@ -73,19 +58,6 @@ namespace Rg.Plugins.Popup.Services
         public Task PopPopupAsync(bool animate = true)
         {
             return PopAsync(animate);
-        }
-
-        public async Task PopAllAsync(bool animate = true)
-        {
-            while (true)
-            {
-                var modalStack = ModalStack();
-                if (modalStack.Count == 0 || !(modalStack[modalStack.Count - 1] is PopupPage))
-                {
-                    return;
-                }
-                await Navigation().PopModalAsync(false);
-            }
         }
 
         public Task RemovePageAsync(PopupPage page, bool animate = true)

@@ -49,28 +49,13 @@ namespace Xamarin.Auth
 
         public OAuth2Authenticator(string clientId, string clientSecret, string scope, Uri authorizeUrl, Uri redirectUrl, Uri accessTokenUrl, Func<IDictionary<string, string>, Task<string>> getUsernameAsync = null, bool isUsingNativeUI = false)
         {
-            ClientId = clientId;
-            ClientSecret = clientSecret;
-            Scope = scope;
             AuthorizeUrl = authorizeUrl;
-            RedirectUrl = redirectUrl;
-            AccessTokenUrl = accessTokenUrl;
-            IsUsingNativeUI = isUsingNativeUI;
         }
 
-        public string ClientId { get; }
-
-        public string ClientSecret { get; }
-
-        public string Scope { get; }
-
-        public Uri AuthorizeUrl { get; }
-
-        public Uri RedirectUrl { get; }
-
-        public Uri AccessTokenUrl { get; }
-
-        public bool IsUsingNativeUI { get; }
+        /// <summary>
+        /// The provider's sign-in page, which the presenter names in its line.
+        /// </summary>
+        internal Uri AuthorizeUrl { get; }
 
         public event EventHandler<AuthenticatorCompletedEventArgs> Completed;
 

@@ -1,8 +1,7 @@
-// Stand-in for Xamarin.CommunityToolkit's behaviours: EventToCommandBehavior and TextValidationBehavior.
+// Stand-in for Xamarin.CommunityToolkit's behaviours: TextValidationBehavior (EventToCommandBehavior is the file shared
+// with the Prism.Forms stand-in, stubs/Prism.Forms/Behaviors/EventToCommandBehavior.cs).
 using System;
-using System.Reflection;
 using System.Text.RegularExpressions;
-using System.Windows.Input;
 using Xamarin.Forms;
 
 [assembly: XmlnsDefinition("http://xamarin.com/schemas/2020/toolkit", "Xamarin.CommunityToolkit.Behaviors")]
@@ -37,75 +36,6 @@ namespace Xamarin.CommunityToolkit.Behaviors
         private void OnViewBindingContextChanged(object sender, EventArgs e)
         {
             BindingContext = View.BindingContext;
-        }
-    }
-
-    /// <summary>
-    /// When the element's event <see cref="EventName"/> fires, runs <see cref="Command"/> with
-    /// <see cref="CommandParameter"/> (else the event's arguments) if it can execute.
-    /// </summary>
-    public class EventToCommandBehavior : BaseBehavior<VisualElement>
-    {
-        public static readonly BindableProperty EventNameProperty =
-            BindableProperty.Create(nameof(EventName), typeof(string), typeof(EventToCommandBehavior));
-
-        public static readonly BindableProperty CommandProperty =
-            BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(EventToCommandBehavior));
-
-        public static readonly BindableProperty CommandParameterProperty =
-            BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(EventToCommandBehavior));
-
-        private EventInfo eventInfo;
-        private Delegate handler;
-
-        public string EventName
-        {
-            get => (string)GetValue(EventNameProperty);
-            set => SetValue(EventNameProperty, value);
-        }
-
-        public ICommand Command
-        {
-            get => (ICommand)GetValue(CommandProperty);
-            set => SetValue(CommandProperty, value);
-        }
-
-        public object CommandParameter
-        {
-            get => GetValue(CommandParameterProperty);
-            set => SetValue(CommandParameterProperty, value);
-        }
-
-        protected override void OnAttachedTo(VisualElement bindable)
-        {
-            base.OnAttachedTo(bindable);
-            eventInfo = bindable.GetType().GetRuntimeEvent(EventName)
-                ?? throw new ArgumentException($"{bindable.GetType().Name} has no event named '{EventName}'.");
-            var onEvent = typeof(EventToCommandBehavior).GetTypeInfo().GetDeclaredMethod(nameof(OnEventRaised));
-            handler = onEvent.CreateDelegate(eventInfo.EventHandlerType, this);
-            eventInfo.AddEventHandler(bindable, handler);
-        }
-
-        protected override void OnDetachingFrom(VisualElement bindable)
-        {
-            eventInfo?.RemoveEventHandler(bindable, handler);
-            eventInfo = null;
-            handler = null;
-            base.OnDetachingFrom(bindable);
-        }
-
-        private void OnEventRaised(object sender, EventArgs eventArgs)
-        {
-            var command = Command;
-            if (command == null)
-            {
-                return;
-            }
-            var parameter = CommandParameter ?? eventArgs;
-            if (command.CanExecute(parameter))
-            {
-                command.Execute(parameter);
-            }
         }
     }
 

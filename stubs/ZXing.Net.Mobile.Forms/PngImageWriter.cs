@@ -1,5 +1,5 @@
-// Part of the stand-ins for ZXing.Net.Mobile.Forms and SignaturePad.Forms (compiled into both): a
-// small PNG writer for the images those views hand out (8-bit RGB, no filtering, zlib-compressed).
+// Part of the stand-in for ZXing.Net.Mobile.Forms: a small PNG writer for the barcode images its
+// image view shows (8-bit RGB, no filtering, zlib-compressed).
 using System;
 using System.IO;
 using System.IO.Compression;

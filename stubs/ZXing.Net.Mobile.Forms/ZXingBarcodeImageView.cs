@@ -1,7 +1,5 @@
 // Stand-in for ZXing.Net.Mobile.Forms' ZXingBarcodeImageView: draws a real code of BarcodeValue with
-// the served ZXing.Net (format and options as given) and shows it as the image's PNG source. There
-// is no renderer, so the drawing is only computed: BarcodePng holds the image, BarcodeMatrix the
-// modules.
+// the served ZXing.Net (format and options as given) and shows it as the image's PNG source.
 using System;
 using System.IO;
 using StandIn.Imaging;
@@ -49,16 +47,6 @@ namespace ZXing.Net.Mobile.Forms
             set => SetValue(BarcodeValueProperty, value);
         }
 
-        /// <summary>
-        /// The modules of the current code (true is dark), or null when there is none.
-        /// </summary>
-        public BitMatrix BarcodeMatrix { get; private set; }
-
-        /// <summary>
-        /// The current code as a PNG image, or null when there is none.
-        /// </summary>
-        public byte[] BarcodePng { get; private set; }
-
         private static void OnBarcodeChanged(BindableObject bindable, object oldValue, object newValue)
         {
             ((ZXingBarcodeImageView)bindable).Redraw();
@@ -68,8 +56,6 @@ namespace ZXing.Net.Mobile.Forms
         {
             if (string.IsNullOrEmpty(BarcodeValue))
             {
-                BarcodeMatrix = null;
-                BarcodePng = null;
                 Source = null;
                 return;
             }
@@ -91,8 +77,6 @@ namespace ZXing.Net.Mobile.Forms
             }
 
             var png = PngImageWriter.WriteRgb(matrix.Width, matrix.Height, rgb);
-            BarcodeMatrix = matrix;
-            BarcodePng = png;
             Source = ImageSource.FromStream(() => new MemoryStream(png));
         }
     }

@@ -1,46 +1,23 @@
-// Stand-in for Prism.Forms' EventToCommandBehavior: runs a bound command when an event of the element fires.
+// Stand-in for EventToCommandBehavior of Prism.Forms and of Xamarin.CommunityToolkit (the same behaviour in both): runs a
+// bound command when an event of the element fires. This one file is compiled into both stand-ins, each time in the
+// package's own namespace (the toolkit's project defines COMMUNITY_TOOLKIT).
 using System;
 using System.Reflection;
 using System.Windows.Input;
 using Xamarin.Forms;
 
+#if COMMUNITY_TOOLKIT
+namespace Xamarin.CommunityToolkit.Behaviors
+#else
 namespace Prism.Behaviors
+#endif
 {
     /// <summary>
-    /// A behaviour whose binding context follows the element it is attached to, so its bindings resolve against
-    /// the element's view model.
-    /// </summary>
-    public class BehaviorBase<T> : Behavior<T>
-        where T : BindableObject
-    {
-        public T AssociatedObject { get; private set; }
-
-        protected override void OnAttachedTo(T bindable)
-        {
-            base.OnAttachedTo(bindable);
-            AssociatedObject = bindable;
-            BindingContext = bindable.BindingContext;
-            bindable.BindingContextChanged += OnAssociatedBindingContextChanged;
-        }
-
-        protected override void OnDetachingFrom(T bindable)
-        {
-            bindable.BindingContextChanged -= OnAssociatedBindingContextChanged;
-            AssociatedObject = null;
-            base.OnDetachingFrom(bindable);
-        }
-
-        private void OnAssociatedBindingContextChanged(object sender, EventArgs e)
-        {
-            BindingContext = AssociatedObject.BindingContext;
-        }
-    }
-
-    /// <summary>
     /// When the element's event <see cref="EventName"/> fires, runs <see cref="Command"/> with
-    /// <see cref="CommandParameter"/> (else the event's arguments) if it can execute.
+    /// <see cref="CommandParameter"/> (else the event's arguments) if it can execute. Its binding context follows
+    /// the element's, so its bindings resolve against the element's view model.
     /// </summary>
-    public class EventToCommandBehavior : BehaviorBase<BindableObject>
+    public class EventToCommandBehavior : Behavior<VisualElement>
     {
         public static readonly BindableProperty EventNameProperty =
             BindableProperty.Create(nameof(EventName), typeof(string), typeof(EventToCommandBehavior));
@@ -51,6 +28,7 @@ namespace Prism.Behaviors
         public static readonly BindableProperty CommandParameterProperty =
             BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(EventToCommandBehavior));
 
+        private VisualElement associatedObject;
         private EventInfo eventInfo;
         private Delegate handler;
 
@@ -72,9 +50,12 @@ namespace Prism.Behaviors
             set => SetValue(CommandParameterProperty, value);
         }
 
-        protected override void OnAttachedTo(BindableObject bindable)
+        protected override void OnAttachedTo(VisualElement bindable)
         {
             base.OnAttachedTo(bindable);
+            associatedObject = bindable;
+            BindingContext = bindable.BindingContext;
+            bindable.BindingContextChanged += OnAssociatedBindingContextChanged;
             eventInfo = bindable.GetType().GetRuntimeEvent(EventName)
                 ?? throw new ArgumentException($"{bindable.GetType().Name} has no event named '{EventName}'.");
             var onEvent = typeof(EventToCommandBehavior).GetTypeInfo().GetDeclaredMethod(nameof(OnEventRaised));
@@ -82,12 +63,19 @@ namespace Prism.Behaviors
             eventInfo.AddEventHandler(bindable, handler);
         }
 
-        protected override void OnDetachingFrom(BindableObject bindable)
+        protected override void OnDetachingFrom(VisualElement bindable)
         {
             eventInfo?.RemoveEventHandler(bindable, handler);
             eventInfo = null;
             handler = null;
+            bindable.BindingContextChanged -= OnAssociatedBindingContextChanged;
+            associatedObject = null;
             base.OnDetachingFrom(bindable);
+        }
+
+        private void OnAssociatedBindingContextChanged(object sender, EventArgs e)
+        {
+            BindingContext = associatedObject.BindingContext;
         }
 
         private void OnEventRaised(object sender, EventArgs eventArgs)
