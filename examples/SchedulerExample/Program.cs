@@ -1,3 +1,5 @@
+// Example of 001's appointment detail page on the stand-in phone: one appointment ("Car wash", today 09:00-10:00)
+// in a scheduler storage; edit its recurrence, save, and the storage's write-back and the next occurrences are printed.
 using System;
 using System.Collections.Generic;
 using DevExpress.XamarinForms.Scheduler;
