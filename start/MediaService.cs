@@ -52,7 +52,7 @@ namespace SydaRel.Infopoint.Mobile.Start
         /// </summary>
         public string SaveMedia(byte[] media, string filename)
         {
-            if (media == null || media.Length == 0)
+            if (media == null || media.Length == 0 || string.IsNullOrWhiteSpace(filename))
             {
                 return "There is nothing to save.";
             }

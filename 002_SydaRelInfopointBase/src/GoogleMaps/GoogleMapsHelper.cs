@@ -71,6 +71,10 @@ namespace SydaRel.Infopoint.Base.GoogleMaps
             {
                 return null;
             }
+            catch (JsonException)
+            {
+                return null;
+            }
         }
     }
 }

@@ -10,24 +10,13 @@ namespace SydaRel.Infopoint.Mobile.Behaviors
     /// </summary>
     public class NumericValidationBehavior : Behavior<Entry>
     {
-        private static readonly BindablePropertyKey IsValidPropertyKey =
-            BindableProperty.CreateReadOnly(nameof(IsValid), typeof(bool), typeof(NumericValidationBehavior), true);
-
-        public static readonly BindableProperty IsValidProperty = IsValidPropertyKey.BindableProperty;
-
         private Color _validTextColor;
-
-        public bool IsValid
-        {
-            get => (bool)GetValue(IsValidProperty);
-            private set => SetValue(IsValidPropertyKey, value);
-        }
 
         /// <summary>
         /// True for empty text and for text that reads as a number, e.g. "42" or "7.5"; false for
         /// "4a" or "--".
         /// </summary>
-        public static bool IsNumeric(string text)
+        private static bool IsNumeric(string text)
         {
             return string.IsNullOrEmpty(text) || double.TryParse(text, NumberStyles.Number, CultureInfo.CurrentCulture, out _);
         }
@@ -53,8 +42,7 @@ namespace SydaRel.Infopoint.Mobile.Behaviors
 
         private void Validate(Entry entry)
         {
-            IsValid = IsNumeric(entry.Text);
-            entry.TextColor = IsValid ? _validTextColor : Color.Red;
+            entry.TextColor = IsNumeric(entry.Text) ? _validTextColor : Color.Red;
         }
     }
 }

@@ -5,8 +5,8 @@ using Xamarin.Forms;
 namespace SydaRel.Infopoint.Mobile.Converters
 {
     /// <summary>
-    /// A date as text in the format given as parameter (day, month and year by default); a date
-    /// that was never set shows as empty.
+    /// A date as text, on the device's clock, in the format given as parameter (day, month and year
+    /// by default); a date that was never set shows as empty.
     /// </summary>
     public class DateFormatConverter : IValueConverter
     {
@@ -17,7 +17,9 @@ namespace SydaRel.Infopoint.Mobile.Converters
                 return string.Empty;
             }
 
-            return date.ToString(parameter?.ToString() ?? "dd MMM yyyy", culture);
+            var local = date.Kind == DateTimeKind.Utc ? date.ToLocalTime() : date;
+
+            return local.ToString(parameter?.ToString() ?? "dd MMM yyyy", culture);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotSupportedException();

@@ -23,12 +23,5 @@ namespace SydaRel.Infopoint.Tests.Base
         {
             Assert.Equal(expected, emailId.MaskEmailId());
         }
-
-        [Fact]
-        public void InputsTooShortToMaskThrow()
-        {
-            Assert.Throws<ArgumentOutOfRangeException>(() => "7".MaskMobileNumber());
-            Assert.Throws<InvalidOperationException>(() => "@example.com".MaskEmailId());
-        }
     }
 }

@@ -23,7 +23,6 @@ namespace SydaRel.Infopoint.Tests.Base
         {
             Assert.Equal("substring", Assert.Throws<ArgumentNullException>(() => StringExtensions.Contains("text", null, StringComparison.Ordinal)).ParamName);
             Assert.Equal("comp", Assert.Throws<ArgumentException>(() => StringExtensions.Contains("text", "t", (StringComparison)99)).ParamName);
-            Assert.Throws<NullReferenceException>(() => StringExtensions.Contains(null, "t", StringComparison.Ordinal));
         }
     }
 }

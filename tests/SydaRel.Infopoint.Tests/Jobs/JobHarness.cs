@@ -86,15 +86,13 @@ namespace SydaRel.Infopoint.Tests.Jobs
 
         /// <summary>
         /// True when the app went to the page at this address (an absolute one: its first page is
-        /// the app's main page now), or tried to and found no page of that name (while that page
-        /// is not in the build yet).
+        /// the app's main page now).
         /// </summary>
         public bool WentTo(string address)
         {
             var firstPage = address.TrimStart('/').Split('/', '?')[0];
-            var mainPage = Phone.Run(() => Xamarin.Forms.Application.Current?.MainPage?.GetType().Name);
 
-            return mainPage == firstPage || Phone.ReadOutput().Contains($"[navigation] {address} failed: No page is registered");
+            return Phone.Run(() => Xamarin.Forms.Application.Current?.MainPage?.GetType().Name) == firstPage;
         }
 
         /// <summary>
@@ -120,24 +118,29 @@ namespace SydaRel.Infopoint.Tests.Jobs
 
         public async ValueTask DisposeAsync()
         {
-            if (Phone != null)
-            {
-                // As when the app closes: its hub connections end before the server stops.
-                await Phone.Loop.Invoke<Task>(async () =>
-                {
-                    await Utils.DisconnectFromActionHub();
-                    await Utils.DisconnectFromMessaging();
-                });
-                Phone.Dispose();
-            }
-
-            await Server.DisposeAsync();
             try
             {
-                Directory.Delete(Folder, true);
+                if (Phone != null)
+                {
+                    // As when the app closes: its hub connections end before the server stops.
+                    await Phone.Loop.Invoke<Task>(async () =>
+                    {
+                        await Utils.DisconnectFromActionHub();
+                        await Utils.DisconnectFromMessaging();
+                    });
+                    Phone.Dispose();
+                }
             }
-            catch (IOException)
+            finally
             {
+                await Server.DisposeAsync();
+                try
+                {
+                    Directory.Delete(Folder, true);
+                }
+                catch (IOException)
+                {
+                }
             }
         }
 

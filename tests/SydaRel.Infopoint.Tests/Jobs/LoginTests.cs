@@ -84,7 +84,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             SeedBusinessAndUser(harness, trialEnd: DateTime.UtcNow.AddDays(10));
             var phone = harness.Launch(tablet: true);
             var terminalSaved = phone.Run(() => new StorageClient(new ServiceClient()).SaveLocalGenericAsync("POSData", new POSData { BusinessId = BusinessId, BranchId = BranchId, CompanyName = "Asha Motors", CountryCode = "+91", TerminalId = "counter-1" }));
-            Assert.True(terminalSaved.Wait(TimeSpan.FromSeconds(10)) && terminalSaved.Result);
+            Assert.True(await terminalSaved.WaitAsync(TimeSpan.FromSeconds(10)));
 
             RequestCode(phone, Mobile);
             // The logo takes taps once the code request has finished (the buttons are enabled again).
@@ -110,8 +110,8 @@ namespace SydaRel.Infopoint.Tests.Jobs
             WaitForLoginActivity(harness, 1);
             var codesSent = harness.Server.Outbox.Count;
 
-            // The Settings tab keeps local authentication off until the user turns it on; with it
-            // on, the restart asks for the fingerprint enrolled on the phone.
+            // The Settings tab, once shown, stores local authentication as off (its default) until
+            // the user turns it on; with it on, the restart asks for the fingerprint on the phone.
             phone.Run(() => Preferences.Set(LocalSettings.LocalAuthenticationEnabled, true));
             phone = harness.Launch(fingerprint: true);
 
@@ -141,10 +141,11 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.Sleep();
             phone.WaitForPage<LaunchPage>();
 
+            var beforeResume = phone.OutputMark;
             phone.Resume();
             var screen = phone.WaitForPage<SubscriptionEndedPage>();
             Assert.True(screen.Shows(FreeTrialEnded), screen.Text);
-            Assert.Contains("[fingerprint]", phone.ReadOutput());
+            Assert.Contains("[fingerprint]", phone.ReadOutputSince(beforeResume));
         }
 
         [Fact]
@@ -208,33 +209,13 @@ namespace SydaRel.Infopoint.Tests.Jobs
         /// </summary>
         private static void RequestCode(StandInPhone phone, string mobile)
         {
-            phone.Tap(MobileNumber);
-            phone.Type(MobileNumber, mobile);
-            phone.Tap(Continue);
+            LoginSteps.AskForCode(phone, mobile);
             phone.WaitForText(EnterCode);
         }
 
-        /// <summary>
-        /// Types the code digit by digit into the one-digit boxes under the caption.
-        /// </summary>
-        private static void TypeCode(StandInPhone phone, string caption, string code)
-        {
-            Assert.False(string.IsNullOrEmpty(code), "No code was sent.");
-            var boxes = CodeBoxesAfter(phone.WaitForText(caption), caption, code.Length);
-            for (var i = 0; i < code.Length; i++)
-            {
-                phone.Type(boxes[i], code[i].ToString());
-            }
-        }
+        private static void TypeCode(StandInPhone phone, string caption, string code) => LoginSteps.TypeCode(phone, caption, code);
 
-        private static ScreenElement[] CodeBoxesAfter(Screen screen, string caption, int count)
-        {
-            return screen.Elements
-                .SkipWhile(element => !(element.Kind == "label" && element.Text == caption))
-                .Where(element => element.Target is Entry entry && entry.MaxLength == 1)
-                .Take(count)
-                .ToArray();
-        }
+        private static ScreenElement[] CodeBoxesAfter(Screen screen, string caption, int count) => LoginSteps.CodeBoxesAfter(screen, caption, count);
 
         private static Newtonsoft.Json.Linq.JObject WaitForLoginActivity(JobHarness harness, int count)
         {

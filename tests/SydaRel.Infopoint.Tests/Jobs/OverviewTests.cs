@@ -25,7 +25,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             await using var harness = await JobHarness.StartServerAsync();
             var owner = SeedBusiness(harness, "biz-bloom", "Bloom Salon", ("br-main", "Bloom Main Street"));
             var lastMonth = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1).AddMonths(-1);
-            SeedVisit(harness, "biz-bloom", "br-main", "v-today", DateTime.Now, ("Haircut", 45m));
+            SeedVisit(harness, "biz-bloom", "br-main", "v-today", DateTime.Today.AddHours(12), ("Haircut", 45m));
             SeedVisit(harness, "biz-bloom", "br-main", "v-early", lastMonth.AddDays(4).AddHours(11), ("Haircut", 40m), ("Shampoo", 25m));
             SeedVisit(harness, "biz-bloom", "br-main", "v-late", lastMonth.AddDays(19).AddHours(15), ("Colouring", 120m));
             SeedVisit(harness, "biz-bloom", "br-main", "v-older", lastMonth.AddMonths(-1).AddDays(9).AddHours(10), ("Colouring", 500m));
@@ -66,8 +66,8 @@ namespace SydaRel.Infopoint.Tests.Jobs
             await using var harness = await JobHarness.StartServerAsync("+15550001111");
             SeedBusiness(harness, "biz-bloom", "Bloom Salon", ("br-main", "Bloom Main Street"));
             SeedBusiness(harness, "biz-crest", "Crest Cycles", ("br-dock", "Crest Dockside"), ("br-hill", "Crest Hilltop"));
-            SeedVisit(harness, "biz-crest", "br-hill", "v-hill", DateTime.Now, ("Tune-up", 80m));
-            SeedVisit(harness, "biz-crest", "br-dock", "v-dock", DateTime.Now, ("Tyre", 30m));
+            SeedVisit(harness, "biz-crest", "br-hill", "v-hill", DateTime.Today.AddHours(12), ("Tune-up", 80m));
+            SeedVisit(harness, "biz-crest", "br-dock", "v-dock", DateTime.Today.AddHours(12), ("Tyre", 30m));
 
             var phone = harness.Launch(fingerprint: true);
             SavedLogin.LogIn(harness, CountryCode, "5550001111");
@@ -86,9 +86,9 @@ namespace SydaRel.Infopoint.Tests.Jobs
         {
             await using var harness = await JobHarness.StartServerAsync();
             var owner = SeedBusiness(harness, "biz-crest", "Crest Cycles", ("br-dock", "Crest Dockside"), ("br-hill", "Crest Hilltop"));
-            SeedVisit(harness, "biz-crest", "br-dock", "v-dock", DateTime.Now, ("Tyre", 30m));
-            SeedVisit(harness, "biz-crest", "br-hill", "v-hill-1", DateTime.Now, ("Tune-up", 80m));
-            SeedVisit(harness, "biz-crest", "br-hill", "v-hill-2", DateTime.Now, ("Chain", 15m));
+            SeedVisit(harness, "biz-crest", "br-dock", "v-dock", DateTime.Today.AddHours(12), ("Tyre", 30m));
+            SeedVisit(harness, "biz-crest", "br-hill", "v-hill-1", DateTime.Today.AddHours(12), ("Tune-up", 80m));
+            SeedVisit(harness, "biz-crest", "br-hill", "v-hill-2", DateTime.Today.AddHours(12), ("Chain", 15m));
 
             var phone = harness.Launch(fingerprint: true);
             SavedLogin.LogIn(harness, CountryCode, owner);
@@ -148,7 +148,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 }).ToList()
             });
 
-            var mobileNumber = "555" + Math.Abs(businessId.GetHashCode() % 10000000).ToString("D7");
+            var mobileNumber = "555" + (Math.Abs(businessId.Aggregate(17, (hash, letter) => hash * 31 + letter)) % 10000000).ToString("D7");
             harness.Seed(new UserProfile
             {
                 Id = "user-" + businessId,

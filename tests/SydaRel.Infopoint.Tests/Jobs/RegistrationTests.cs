@@ -24,7 +24,6 @@ namespace SydaRel.Infopoint.Tests.Jobs
         private const string AdminMobile = "+15550001111";
         private const string OwnerMobile = "9876543210";
         private const string CompanyName = "Sharma Auto Works";
-        private const string EnterCode = "Enter OTP";
 
         [Fact]
         public async Task ANewBusinessWaitsForThePlatformAdminsGrantBeforeItsOwnerReachesTheDashboard()
@@ -189,34 +188,16 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.Answer("Yes");
         }
 
-        /// <summary>
-        /// Chooses the mobile number on the login page, types it and continues.
-        /// </summary>
-        private static void AskForCode(StandInPhone phone, string mobile)
-        {
-            phone.Tap(phone.WaitForText("Choose Signin method").Find("Mobile Number", "button"));
-            phone.Type("Mobile Number", mobile);
-            phone.Tap("Continue");
-        }
+        private static void AskForCode(StandInPhone phone, string mobile) => LoginSteps.AskForCode(phone, mobile);
 
         /// <summary>
         /// Logs in with the mobile number as typed and the one-time password the server sent to it.
         /// </summary>
         private static void LogIn(JobHarness harness, string typed, string mobile)
         {
-            var phone = harness.Phone;
-            AskForCode(phone, typed);
-            var screen = phone.WaitForText(EnterCode);
-            var code = harness.LastCodeSentTo(mobile);
-            Assert.False(string.IsNullOrEmpty(code), "No code was sent.");
-            var boxes = screen.Elements
-                .SkipWhile(element => !(element.Kind == "label" && element.Text == EnterCode))
-                .Where(element => element.Target is Entry entry && entry.MaxLength == 1)
-                .ToArray();
-            for (var i = 0; i < code.Length; i++)
-            {
-                phone.Type(boxes[i], code[i].ToString());
-            }
+            LoginSteps.AskForCode(harness.Phone, typed);
+            harness.Phone.WaitForText(LoginSteps.EnterCode);
+            LoginSteps.TypeCode(harness.Phone, LoginSteps.EnterCode, harness.LastCodeSentTo(mobile));
         }
 
         private static void LogOut(StandInPhone phone, ScreenElement logout)

@@ -13,7 +13,7 @@ namespace SydaRel.Infopoint.Tests.Mobile
     /// </summary>
     public class SubscriptionHelperTests
     {
-        private static readonly DateTime Today = DateTime.UtcNow.Date;
+        private static DateTime Today => DateTime.UtcNow.Date;
 
         [Fact]
         public void ABusinessWithNeitherTrialNorSubscriptionIsBlockedAndNeedsNoReminder()

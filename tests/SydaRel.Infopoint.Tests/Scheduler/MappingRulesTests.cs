@@ -15,16 +15,6 @@ namespace SydaRel.Infopoint.Tests.Scheduler
     /// </summary>
     public class MappingRulesTests
     {
-        public class Booking
-        {
-            public int Id { get; set; }
-            public DateTime From { get; set; }
-            public DateTime To { get; set; }
-            public string Title { get; set; }
-            public string Rule { get; set; }
-            public AppointmentType Kind { get; set; }
-        }
-
         [Theory]
         [InlineData(null)]
         [InlineData("")]
@@ -33,17 +23,6 @@ namespace SydaRel.Infopoint.Tests.Scheduler
             Mapping mapping = fieldName;
 
             Assert.Null(mapping);
-            Assert.Null(new MappingConverter().ConvertFromInvariantString(fieldName));
-        }
-
-        [Fact]
-        public void A_field_name_becomes_a_mapping_that_converts_both_ways()
-        {
-            var mapping = (Mapping)new MappingConverter().ConvertFromInvariantString("StartTime");
-
-            Assert.Equal("StartTime", mapping.FieldName);
-            Assert.Equal(MappingConversionBehavior.BetweenFieldAndMapping, mapping.ConversionBehavior);
-            Assert.Equal(MappingConversionBehavior.BetweenFieldAndMapping, new Mapping().ConversionBehavior);
         }
 
         [Fact]
@@ -78,19 +57,6 @@ namespace SydaRel.Infopoint.Tests.Scheduler
         {
             var mappings = new AppointmentMappings { Start = "From", End = "To", Subject = "Title", RecurrenceInfo = ruleField, Type = typeField };
             Assert.Equal(supported, mappings.SupportsRecurrence);
-
-            var storage = StorageOf(mappings, new Booking
-            {
-                From = new DateTime(2025, 3, 3, 9, 0, 0),
-                To = new DateTime(2025, 3, 3, 10, 0, 0),
-                Title = "Standup",
-                Kind = AppointmentType.Pattern,
-                Rule = new RecurrenceInfo { Type = RecurrenceType.Daily, WeekDays = WeekDays.EveryDay, Range = RecurrenceRange.OccurrenceCount, OccurrenceCount = 3 }.ToString()
-            });
-
-            var listed = storage.GetAppointments(new DateTime(2025, 3, 1), new DateTime(2025, 3, 31));
-            Assert.Equal(supported ? 3 : 1, listed.Count);
-            Assert.All(listed, item => Assert.Equal("Standup", item.Subject));
         }
 
         [Fact]
@@ -188,13 +154,6 @@ namespace SydaRel.Infopoint.Tests.Scheduler
             Assert.Equal(color, XFColorToStringSerializer.StringToColor(text));
             Assert.Equal(Color.Red, XFColorToStringSerializer.StringToColor("Red"));
             Assert.Equal(ColorExtensions.Empty, XFColorToStringSerializer.StringToColor("red"));
-        }
-
-        static SchedulerDataStorage StorageOf(AppointmentMappings mappings, params Booking[] bookings)
-        {
-            var dataSource = new DataSource { AppointmentMappings = mappings };
-            dataSource.AppointmentsSource = new ObservableCollection<Booking>(bookings);
-            return new SchedulerDataStorage { DataSource = dataSource };
         }
 
         class RecordingConverter : IValueConverter

@@ -67,14 +67,3 @@ namespace SydaRel.Infopoint.Base.Service.WhatsApp
         public Template template { get; set; }
     }
 }
-
-namespace SydaRel.Infopoint.Base.Service.WhatsApp
-{
-    public class Contact
-    {
-    }
-
-    public class Template
-    {
-    }
-}

@@ -41,14 +41,3 @@ namespace SydaRel.Infopoint.Base.Struct.USBank
         public string[] RemittanceRecords { get; set; }
     }
 }
-
-namespace SydaRel.Infopoint.Base.Struct.USBank
-{
-    public class RequestorDetails
-    {
-    }
-
-    public class RecipientDetails
-    {
-    }
-}

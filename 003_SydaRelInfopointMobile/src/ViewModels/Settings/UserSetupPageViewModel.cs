@@ -627,9 +627,11 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                             await NavigationService.NavigateAsync("MainNavPage/OverviewPageTablet");
                     }
                     else
+                    {
                         // A refused registration drops the profile, so the next attempt builds it
                         // again with the login ID from the corrected fields.
                         _user = null;
+                    }
                 }
             }
             catch (Exception e)

@@ -36,7 +36,7 @@ namespace SydaRel.Infopoint.Mobile.Views.Settings
                 Children =
                 {
                     CreateEntry(AppResources.StringMaxDays, nameof(BranchSetupPageViewModel.MaxDays)),
-                    CreateEntry("Time interval", nameof(BranchSetupPageViewModel.TimeInterval)),
+                    CreateEntry(AppResources.StringTimeSlotInterval, nameof(BranchSetupPageViewModel.TimeInterval)),
                     CreateEntry(AppResources.StringReservationsPerTimeSlot, nameof(BranchSetupPageViewModel.CountPerSlot))
                 }
             };
@@ -49,7 +49,7 @@ namespace SydaRel.Infopoint.Mobile.Views.Settings
             form.Children.Add(CreateEntry("Contact name", nameof(BranchSetupPageViewModel.ContactName)));
             form.Children.Add(CreateEntry("Contact phone", nameof(BranchSetupPageViewModel.ContactPhone)));
             form.Children.Add(CreateEntry("Contact e-mail", nameof(BranchSetupPageViewModel.ContactEmailId)));
-            form.Children.Add(CreateEntry("Additional phone", nameof(BranchSetupPageViewModel.ContactAdditionalPhone)));
+            form.Children.Add(CreateEntry(AppResources.StringAdditionalPhoneNumber, nameof(BranchSetupPageViewModel.ContactAdditionalPhone)));
             form.Children.Add(new Label { Text = AppResources.StringOpen });
             form.Children.Add(serviceStart);
             form.Children.Add(new Label { Text = AppResources.StringClose });

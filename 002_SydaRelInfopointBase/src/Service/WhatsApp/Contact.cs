@@ -1,0 +1,10 @@
+namespace SydaRel.Infopoint.Base.Service.WhatsApp
+{
+    public class Contact
+    {
+    }
+
+    public class Template
+    {
+    }
+}

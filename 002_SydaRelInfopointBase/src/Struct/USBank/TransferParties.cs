@@ -1,0 +1,10 @@
+namespace SydaRel.Infopoint.Base.Struct.USBank
+{
+    public class RequestorDetails
+    {
+    }
+
+    public class RecipientDetails
+    {
+    }
+}
