@@ -128,15 +128,28 @@ namespace SydaRel.Infopoint.Server
 
             if (call.SessionUserId == null)
             {
-                return call.PreLoginSubject != null && call.PreLoginSubject.StartsWith(businessId, StringComparison.Ordinal);
+                return IsSidecarPairing(call, businessId);
             }
 
-            if (Store.IsAdmin(call.SessionUserId))
+            return MayUserUseBusiness(call.SessionUserId, businessId);
+        }
+
+        /// <summary>
+        /// The same rule for a logged-in user known by id (the hubs' caller).
+        /// </summary>
+        public bool MayUserUseBusiness(string userId, string businessId)
+        {
+            if (string.IsNullOrWhiteSpace(businessId))
+            {
+                return false;
+            }
+
+            if (Store.IsAdmin(userId))
             {
                 return true;
             }
 
-            var user = Json.ToTyped<UserProfile>(SessionUser(call));
+            var user = Json.ToTyped<UserProfile>(Store.FindUser(userId));
             if (user == null)
             {
                 return false;
@@ -154,6 +167,91 @@ namespace SydaRel.Infopoint.Server
             }
 
             return false;
+        }
+
+        /// <summary>
+        /// The LoginResponse for a known user: a new session token, the admin mark from the data
+        /// file, the configuration, and for a branch user the business, its branch and the
+        /// branch's starting data for today. Login and registration answer with it.
+        /// </summary>
+        public ServiceReply LoginReply(ServiceCall call, JObject user, JToken loggedInWith, string oneTimePassword)
+        {
+            if (user == null)
+            {
+                return ServiceReply.Refuse("This account no longer exists.");
+            }
+
+            var profile = Json.ToTyped<UserProfile>(user);
+            var isAdmin = Store.IsAdmin(profile.Id);
+            var options = Store.AppOptions;
+            var forceUpdate = !string.IsNullOrWhiteSpace(options.AppUpdateVersions) && !string.IsNullOrEmpty(call.AppVersion)
+                && options.AppUpdateVersions.Split(',').Select(v => v.Trim()).Contains(call.AppVersion);
+
+            var response = (JObject)Json.FromTyped(new LoginResponse
+            {
+                Admin = isAdmin,
+                ForceAppUpdate = forceUpdate,
+                OTP = oneTimePassword,
+                Token = Tokens.IssueSessionToken(profile.Id),
+                SupportContactNumber = profile.CountryCode == "+1" ? options.SupportContactNumberUS : options.SupportContactNumberIN,
+                AppConfiguration = AppConfiguration()
+            });
+            response["User"] = user;
+            if (loggedInWith != null)
+            {
+                response["LoggedInWith"] = loggedInWith;
+            }
+
+            if (isAdmin)
+            {
+                response["BusinessEntities"] = new JArray(Store.All(nameof(BusinessEntity)));
+                return ServiceReply.Ok(response);
+            }
+
+            if (profile.IsEnterpriseAdmin)
+            {
+                response["BusinessEntities"] = new JArray(Store.All(nameof(BusinessEntity))
+                    .Where(b => !string.IsNullOrEmpty(profile.EnterpriseId) && b.Value<string>("EnterpriseId") == profile.EnterpriseId));
+                return ServiceReply.Ok(response);
+            }
+
+            var businessDocument = Business(profile.BusinessId);
+            var business = Json.ToTyped<BusinessEntity>(businessDocument);
+            if (business == null)
+            {
+                return ServiceReply.Refuse("The business of this account is not set up on the server.");
+            }
+
+            if (business.BranchLocations == null || business.BranchLocations.Count == 0)
+            {
+                return ServiceReply.Refuse("The business of this account has no branch.");
+            }
+
+            var branch = business.GetBranch(profile.BranchId);
+            response["BusinessEntityConfig"] = businessDocument;
+            response["BusinessEntities"] = new JArray(businessDocument.DeepClone());
+            response["ProductsDT"] = Json.FromTyped(branch.ProductsDT);
+            var (start, end) = BranchFigures.Today();
+            Figures.FillStartingData(response, business, branch.BranchId, start, end);
+
+            return ServiceReply.Ok(response);
+        }
+
+        /// <summary>
+        /// The sidecar's pre-login token names its pairing as SidecarPageViewModel builds it: the
+        /// business id, the branch id and the sidecar id (which the call's envelope carries too).
+        /// The business must be stored and the branch one of its branches.
+        /// </summary>
+        private bool IsSidecarPairing(ServiceCall call, string businessId)
+        {
+            var business = Json.ToTyped<BusinessEntity>(Business(businessId));
+            if (call.PreLoginSubject == null || business?.BranchLocations == null)
+            {
+                return false;
+            }
+
+            return business.BranchLocations.Any(b => !string.IsNullOrEmpty(b.BranchId)
+                && string.Equals(call.PreLoginSubject, business.Id + b.BranchId + call.SidecarId, StringComparison.Ordinal));
         }
     }
 }

@@ -45,13 +45,7 @@ namespace SydaRel.Infopoint.Server
         public DataStore Store => Context.Store;
 
         /// <summary>
-        /// Every SMS, e-mail, WhatsApp message and push notification "sent", as printed
-        /// ("[sms] to +919876543210: 123456 is your …").
-        /// </summary>
-        public IReadOnlyList<string> SentMessages => Context.Outside.Messages.Select(m => m.ToString()).ToList();
-
-        /// <summary>
-        /// The same messages with their channel, recipient and text apart.
+        /// Every SMS and e-mail "sent", with its channel, recipient and text.
         /// </summary>
         public IReadOnlyList<SentMessage> Outbox => Context.Outside.Messages;
 
@@ -101,7 +95,17 @@ namespace SydaRel.Infopoint.Server
                 await httpContext.Response.WriteAsync("No such route.");
             });
 
-            await application.StartAsync();
+            try
+            {
+                await application.StartAsync();
+            }
+            catch
+            {
+                // E.g. the port is in use: the application is not handed out, so it goes here.
+                await application.DisposeAsync();
+                throw;
+            }
+
             Console.WriteLine($"[server] listening on {url}, data in {store.FilePath}");
 
             return new ServerHost(application, context, url);

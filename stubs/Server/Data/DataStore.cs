@@ -138,6 +138,19 @@ namespace SydaRel.Infopoint.Server.Data
         }
 
         /// <summary>
+        /// Runs a read-modify-write under the store's lock and answers what it answers: no other
+        /// call changes the store between what <paramref name="change"/> reads through this store
+        /// and what it writes back.
+        /// </summary>
+        public T Atomically<T>(Func<T> change)
+        {
+            lock (_gate)
+            {
+                return change();
+            }
+        }
+
+        /// <summary>
         /// Removes the document with this id in the business; false when there was none.
         /// </summary>
         public bool Remove(string type, string businessId, string id)
@@ -193,6 +206,27 @@ namespace SydaRel.Infopoint.Server.Data
             return string.IsNullOrWhiteSpace(userId) ? null : FindAny(nameof(UserProfile), d => SameId(d.Value<string>("Id"), userId));
         }
 
+        /// <summary>
+        /// A copy of the user who signs in with this mobile number (with or without the country
+        /// code in front), in any business, else null.
+        /// </summary>
+        public JObject FindUserByMobile(string mobileNumber, string countryCode)
+        {
+            var digits = Digits(mobileNumber);
+            var withCountry = Digits(countryCode) + digits;
+
+            return FindAny(nameof(UserProfile), u => MobileMatches(u, digits) || MobileMatches(u, withCountry));
+        }
+
+        /// <summary>
+        /// A copy of the user who signs in with this e-mail address (case ignored), in any
+        /// business, else null.
+        /// </summary>
+        public JObject FindUserByEmail(string emailId)
+        {
+            return string.IsNullOrWhiteSpace(emailId) ? null : FindAny(nameof(UserProfile), u => string.Equals(u.Value<string>("EmailId")?.Trim(), emailId.Trim(), StringComparison.OrdinalIgnoreCase));
+        }
+
         public bool IsAdmin(string userId)
         {
             lock (_gate)
@@ -209,8 +243,7 @@ namespace SydaRel.Infopoint.Server.Data
         {
             lock (_gate)
             {
-                var digits = Digits(mobileNumber);
-                var user = All(nameof(UserProfile)).FirstOrDefault(d => MobileMatches(d, digits));
+                var user = FindUserByMobile(mobileNumber, null);
                 if (user == null)
                 {
                     var profile = new UserProfile

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
+using SydaRel.Infopoint.Server.Protocol;
 
 namespace SydaRel.Infopoint.Server.Hubs
 {
@@ -38,10 +39,9 @@ namespace SydaRel.Infopoint.Server.Hubs
                 }
 
                 string token = httpContext.Request.Query["access_token"];
-                var header = httpContext.Request.Headers.Authorization.ToString();
-                if (string.IsNullOrEmpty(token) && header.StartsWith("Bearer ", System.StringComparison.OrdinalIgnoreCase))
+                if (string.IsNullOrEmpty(token))
                 {
-                    token = header.Substring("Bearer ".Length).Trim();
+                    token = ServiceEndpoints.BearerToken(httpContext.Request);
                 }
 
                 var userId = context.Tokens.ValidateSessionToken(token);

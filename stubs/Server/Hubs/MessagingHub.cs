@@ -31,9 +31,9 @@ namespace SydaRel.Infopoint.Server.Hubs
         }
 
         /// <summary>
-        /// Stores the message as sent by the caller (in the caller's business, unless the caller
-        /// is a platform admin writing for another one), marks it sent, passes it on to every
-        /// other user in MessageUsers and answers it.
+        /// Stores the message as sent by the caller under a new id of the server's (in the
+        /// caller's business when it names none; a business the caller may not use is refused),
+        /// marks it sent, passes it on to every other user in MessageUsers and answers it.
         /// </summary>
         public async Task<MessageData> SendMessage(MessageData message)
         {
@@ -43,14 +43,23 @@ namespace SydaRel.Infopoint.Server.Hubs
             }
 
             var sender = Json.ToTyped<UserProfile>(_context.Store.FindUser(Context.UserIdentifier));
-            var isAdmin = _context.Store.IsAdmin(sender.Id);
-            if (string.IsNullOrEmpty(message.BusinessId) || !isAdmin && !sender.IsEnterpriseAdmin)
+            if (sender == null)
+            {
+                throw new HubException("This account no longer exists.");
+            }
+
+            if (string.IsNullOrEmpty(message.BusinessId))
             {
                 message.BusinessId = sender.BusinessId;
             }
 
+            if (!_context.MayUserUseBusiness(sender.Id, message.BusinessId))
+            {
+                throw new HubException("You do not have access to this business.");
+            }
+
             var now = DateTime.UtcNow;
-            message.Id = string.IsNullOrWhiteSpace(message.Id) ? "msg-" + Guid.NewGuid().ToString("N") : message.Id;
+            message.Id = "msg-" + Guid.NewGuid().ToString("N");
             message.UserId = sender.Id;
             message.Collection = nameof(MessageData);
             message.CreatedDT = message.CreatedDT == default ? now : message.CreatedDT;

@@ -18,19 +18,16 @@ namespace SydaRel.Infopoint.Server.Outside
             Channel = channel;
             Recipient = recipient;
             Text = text;
-            SentAt = DateTime.UtcNow;
         }
 
         /// <summary>
-        /// "sms", "email", "whatsapp" or "push".
+        /// "sms" or "email".
         /// </summary>
         public string Channel { get; }
 
         public string Recipient { get; }
 
         public string Text { get; }
-
-        public DateTime SentAt { get; }
 
         /// <summary>
         /// The line printed on the console, e.g. "[sms] to +919876543210: …".
@@ -63,10 +60,6 @@ namespace SydaRel.Infopoint.Server.Outside
         public void SendSms(string mobileNumber, string text) => Send("sms", mobileNumber, text);
 
         public void SendEmail(string emailId, string text) => Send("email", emailId, text);
-
-        public void SendWhatsApp(string mobileNumber, string text) => Send("whatsapp", mobileNumber, text);
-
-        public void SendPush(string notificationTag, string text) => Send("push", notificationTag, text);
 
         private void Send(string channel, string recipient, string text)
         {

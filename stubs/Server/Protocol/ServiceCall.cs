@@ -1,7 +1,6 @@
 // Stand-in for the app's backend server: one incoming call in the app's envelope
 // (ServiceRequest<T> from 002's Base.cs) and the reply (ServiceResponse<T>).
 
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -44,13 +43,14 @@ namespace SydaRel.Infopoint.Server.Protocol
 
         public string Operation => Text("Operation");
 
-        public string OperationType => Text("OperationType");
-
         public string BusinessId => Text("BusinessId");
 
         public string BranchId => Text("BranchId");
 
-        public string UserId => Text("UserId");
+        /// <summary>
+        /// The sidecar id the device is set up with (empty on other devices).
+        /// </summary>
+        public string SidecarId => Text("SidecarId");
 
         public string AppVersion => Text("AppVersion");
 
@@ -66,14 +66,6 @@ namespace SydaRel.Infopoint.Server.Protocol
         public T DataAs<T>()
         {
             return Json.ToTyped<T>(Data);
-        }
-
-        /// <summary>
-        /// True when the Operation name is one of the given ones (case-sensitive, as sent).
-        /// </summary>
-        public bool OperationIs(params string[] names)
-        {
-            return names.Contains(Operation, StringComparer.Ordinal);
         }
 
         private string Text(string name)

@@ -103,7 +103,10 @@ namespace SydaRel.Infopoint.Server.Protocol
             });
         }
 
-        private static string BearerToken(HttpRequest request)
+        /// <summary>
+        /// The token of the request's "Authorization: Bearer …" header, else an empty string.
+        /// </summary>
+        public static string BearerToken(HttpRequest request)
         {
             var header = request.Headers.Authorization.ToString();
             const string prefix = "Bearer ";

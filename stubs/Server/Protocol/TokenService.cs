@@ -67,21 +67,6 @@ namespace SydaRel.Infopoint.Server.Protocol
             return Build(payload, _sessionKey);
         }
 
-        /// <summary>
-        /// Builds a token the way the app's Utils.BuildToken does, for callers that need to speak
-        /// as the app before login (a scripted exchange).
-        /// </summary>
-        public static string BuildAppToken(string subject, int minutes, string appSecret)
-        {
-            var payload = new JObject
-            {
-                ["sub"] = subject,
-                ["exp"] = DateTimeOffset.UtcNow.AddMinutes(minutes).ToUnixTimeSeconds()
-            };
-
-            return Build(payload, Encoding.UTF8.GetBytes(appSecret));
-        }
-
         private static string Build(JObject payload, byte[] key)
         {
             var header = Base64UrlEncode(Encoding.UTF8.GetBytes("{\"alg\":\"HS256\",\"typ\":\"JWT\"}"));

@@ -70,7 +70,7 @@ namespace SydaRel.Infopoint.Server.Routes
                     return ServiceReply.Refuse("Your session has expired. Please log in again.");
                 }
 
-                return Answer(call, _context.Store.FindUser(tokenUserId), loggedInWith, null);
+                return _context.LoginReply(call, _context.Store.FindUser(tokenUserId), loggedInWith, null);
             }
 
             if (request.POSLogin)
@@ -88,20 +88,18 @@ namespace SydaRel.Infopoint.Server.Routes
                     return ServiceReply.Refuse("No PIN is set for this POS id. Ask your administrator to set one.");
                 }
 
-                return Answer(call, posUser, loggedInWith, pin);
+                return _context.LoginReply(call, posUser, loggedInWith, pin);
             }
 
             var loginId = (request.LoginId ?? string.Empty).Trim();
             JObject user;
             if (loginId.Contains('@'))
             {
-                user = _context.Store.FindAny(nameof(UserProfile), u => string.Equals(u.Value<string>("EmailId")?.Trim(), loginId, StringComparison.OrdinalIgnoreCase));
+                user = _context.Store.FindUserByEmail(loginId);
             }
             else
             {
-                var digits = DataStore.Digits(loginId);
-                var withCountry = DataStore.Digits(request.CountryCode) + digits;
-                user = _context.Store.FindAny(nameof(UserProfile), u => DataStore.MobileMatches(u, digits) || DataStore.MobileMatches(u, withCountry));
+                user = _context.Store.FindUserByMobile(loginId, request.CountryCode);
             }
 
             if (user == null)
@@ -127,7 +125,7 @@ namespace SydaRel.Infopoint.Server.Routes
                 }
             }
 
-            return Answer(call, user, loggedInWith, oneTimePassword);
+            return _context.LoginReply(call, user, loggedInWith, oneTimePassword);
         }
 
         /// <summary>
@@ -144,74 +142,6 @@ namespace SydaRel.Infopoint.Server.Routes
 
             var business = Json.ToTyped<BusinessEntity>(_context.Business(profile.BusinessId));
             return business == null || business.AuthMode == AuthModes.OTP;
-        }
-
-        /// <summary>
-        /// The LoginResponse for a known user: a new session token, the admin mark from the data
-        /// file, the configuration, and for a branch user the business, its branch and the
-        /// branch's starting data for today.
-        /// </summary>
-        private ServiceReply Answer(ServiceCall call, JObject user, JToken loggedInWith, string oneTimePassword)
-        {
-            if (user == null)
-            {
-                return ServiceReply.Refuse("This account no longer exists.");
-            }
-
-            var profile = Json.ToTyped<UserProfile>(user);
-            var isAdmin = _context.Store.IsAdmin(profile.Id);
-            var options = _context.Store.AppOptions;
-            var forceUpdate = !string.IsNullOrWhiteSpace(options.AppUpdateVersions) && !string.IsNullOrEmpty(call.AppVersion)
-                && options.AppUpdateVersions.Split(',').Select(v => v.Trim()).Contains(call.AppVersion);
-
-            var response = (JObject)Json.FromTyped(new LoginResponse
-            {
-                Admin = isAdmin,
-                ForceAppUpdate = forceUpdate,
-                OTP = oneTimePassword,
-                Token = _context.Tokens.IssueSessionToken(profile.Id),
-                SupportContactNumber = profile.CountryCode == "+1" ? options.SupportContactNumberUS : options.SupportContactNumberIN,
-                AppConfiguration = _context.AppConfiguration()
-            });
-            response["User"] = user;
-            if (loggedInWith != null)
-            {
-                response["LoggedInWith"] = loggedInWith;
-            }
-
-            if (isAdmin)
-            {
-                response["BusinessEntities"] = new JArray(_context.Store.All(nameof(BusinessEntity)));
-                return ServiceReply.Ok(response);
-            }
-
-            if (profile.IsEnterpriseAdmin)
-            {
-                response["BusinessEntities"] = new JArray(_context.Store.All(nameof(BusinessEntity))
-                    .Where(b => !string.IsNullOrEmpty(profile.EnterpriseId) && b.Value<string>("EnterpriseId") == profile.EnterpriseId));
-                return ServiceReply.Ok(response);
-            }
-
-            var businessDocument = _context.Business(profile.BusinessId);
-            var business = Json.ToTyped<BusinessEntity>(businessDocument);
-            if (business == null)
-            {
-                return ServiceReply.Refuse("The business of this account is not set up on the server.");
-            }
-
-            if (business.BranchLocations == null || business.BranchLocations.Count == 0)
-            {
-                return ServiceReply.Refuse("The business of this account has no branch.");
-            }
-
-            var branch = business.GetBranch(profile.BranchId);
-            response["BusinessEntityConfig"] = businessDocument;
-            response["BusinessEntities"] = new JArray(businessDocument.DeepClone());
-            response["ProductsDT"] = Json.FromTyped(branch.ProductsDT);
-            var (start, end) = BranchFigures.Today();
-            _context.Figures.FillStartingData(response, business, branch.BranchId, start, end);
-
-            return ServiceReply.Ok(response);
         }
 
         /// <summary>
@@ -260,17 +190,20 @@ namespace SydaRel.Infopoint.Server.Routes
         private ServiceReply UpdateLoginActivity(ServiceCall call)
         {
             var request = call.DataAs<LoginActivityRequest>() ?? new LoginActivityRequest();
-            var document = _context.Store.FindAny(nameof(LoginActivity), d => DataStore.SameId(d.Value<string>("Id"), request.LoginSessionId) && DataStore.SameId(d.Value<string>("UserId"), call.SessionUserId));
-            if (document == null)
+            return _context.Store.Atomically(() =>
             {
-                return ServiceReply.Refuse("This login session is not known.");
-            }
+                var document = _context.Store.FindAny(nameof(LoginActivity), d => DataStore.SameId(d.Value<string>("Id"), request.LoginSessionId) && DataStore.SameId(d.Value<string>("UserId"), call.SessionUserId));
+                if (document == null)
+                {
+                    return ServiceReply.Refuse("This login session is not known.");
+                }
 
-            document["LoggedOutOn"] = Json.FromTyped(request.LogoutTime == default ? DateTime.UtcNow : request.LogoutTime);
-            document["LastModifiedDT"] = Json.FromTyped(DateTime.UtcNow);
-            _context.Store.Upsert(nameof(LoginActivity), document);
+                document["LoggedOutOn"] = Json.FromTyped(request.LogoutTime == default ? DateTime.UtcNow : request.LogoutTime);
+                document["LastModifiedDT"] = Json.FromTyped(DateTime.UtcNow);
+                _context.Store.Upsert(nameof(LoginActivity), document);
 
-            return ServiceReply.Ok(new LoginActivityResponse { LoginSessionId = request.LoginSessionId });
+                return ServiceReply.Ok(new LoginActivityResponse { LoginSessionId = request.LoginSessionId });
+            });
         }
 
         /// <summary>

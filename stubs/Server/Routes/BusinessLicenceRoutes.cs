@@ -27,6 +27,16 @@ namespace SydaRel.Infopoint.Server.Routes
         }
 
         /// <summary>
+        /// The business's fields this route sets: its licence.
+        /// </summary>
+        public static IReadOnlyList<string> LicenceFields { get; } = new[]
+        {
+            nameof(BusinessEntity.TrialEndDate), nameof(BusinessEntity.SubscriptionDate), nameof(BusinessEntity.SubscriptionEndDate),
+            nameof(BusinessEntity.EnabledModules), nameof(BusinessEntity.FeeMethods), nameof(BusinessEntity.Live),
+            nameof(BusinessEntity.Locked), nameof(BusinessEntity.Loyalty), nameof(BusinessEntity.MaximumAllowedBranches)
+        };
+
+        /// <summary>
         /// The modules a business can be given: the keys the app checks
         /// (SubscriptionHelper.IsModuleAvailable and the visits list).
         /// </summary>
@@ -58,6 +68,15 @@ namespace SydaRel.Infopoint.Server.Routes
             }
 
             var request = call.DataAs<UpdateBusinessConfigRequest>();
+            // In one step: no other change comes between reading the business and writing it back.
+            return _context.Store.Atomically(() => ChangeLicence(call, request));
+        }
+
+        /// <summary>
+        /// The update itself, with the store locked.
+        /// </summary>
+        private ServiceReply ChangeLicence(ServiceCall call, UpdateBusinessConfigRequest request)
+        {
             var document = _context.Business(request?.BusinessId);
             if (document == null)
             {

@@ -46,6 +46,16 @@ namespace SydaRel.Infopoint.Server.Routes
                 return ServiceReply.Refuse("You can only change your own messages.");
             }
 
+            // Each change reads the messages and writes them back in one step, so two changes at
+            // once (mute and seen) cannot undo each other.
+            return _context.Store.Atomically(() => Change(call, request));
+        }
+
+        /// <summary>
+        /// The change itself, with the store locked.
+        /// </summary>
+        private ServiceReply Change(ServiceCall call, MessagingRequest request)
+        {
             var userId = call.SessionUserId;
             switch (call.Operation)
             {

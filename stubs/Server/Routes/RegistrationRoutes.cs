@@ -12,7 +12,6 @@ using Newtonsoft.Json.Linq;
 using SydaRel.Infopoint.Base;
 using SydaRel.Infopoint.Base.Service;
 using SydaRel.Infopoint.Base.Struct;
-using SydaRel.Infopoint.Server.Data;
 using SydaRel.Infopoint.Server.Protocol;
 
 namespace SydaRel.Infopoint.Server.Routes
@@ -119,17 +118,7 @@ namespace SydaRel.Infopoint.Server.Routes
             var branches = business.BranchLocations;
             var ownerBranch = branches.FirstOrDefault(b => b.BranchId == user.BranchId) ?? branches[0];
             var countryCode = string.IsNullOrEmpty(user.CountryCode) ? ownerBranch.CountryCode : user.CountryCode;
-            if (LoginIdTaken(user, loginId, byEmail, countryCode))
-            {
-                return ServiceReply.Refuse($"An account is already registered for {loginId}.");
-            }
-
             var registrationId = (business.RegistrationId ?? string.Empty).Trim().ToUpperInvariant();
-            if (registrationId.Length > 0 && RegisteredBusinessWith(registrationId) != null)
-            {
-                return ServiceReply.Refuse($"A business is already registered with {registrationId}.");
-            }
-
             var now = DateTime.UtcNow;
             var businessId = "business-" + Guid.NewGuid().ToString("N");
             business.Id = businessId;
@@ -152,15 +141,15 @@ namespace SydaRel.Infopoint.Server.Routes
             business.Live = false;
             business.Locked = false;
             business.IsDeleteRequested = false;
-            business.MaximumAllowedBranches = Math.Max(business.MaximumAllowedBranches, branches.Count);
+            business.Loyalty = false;
+            business.MaximumAllowedBranches = branches.Count;
+            business.FeeMethods = new[] { PaymentMethodTypes.Cash, PaymentMethodTypes.Card, PaymentMethodTypes.Online }
+                .Select(method => new FeeMethod { PaymentMethod = method, Type = FeeTypes.Free, Country = ownerBranch.Country })
+                .ToList();
+            // An enterprise takes in its businesses and names its admins on the server, not at sign-up.
+            business.EnterpriseId = null;
             business.ReferredCode = request.ReferenceCode;
             business.ReferralCode = NewReferralCode();
-            if (business.FeeMethods == null || business.FeeMethods.Count == 0)
-            {
-                business.FeeMethods = new[] { PaymentMethodTypes.Cash, PaymentMethodTypes.Card, PaymentMethodTypes.Online }
-                    .Select(method => new FeeMethod { PaymentMethod = method, Type = FeeTypes.Free, Country = ownerBranch.Country })
-                    .ToList();
-            }
 
             foreach (var branch in branches)
             {
@@ -180,33 +169,43 @@ namespace SydaRel.Infopoint.Server.Routes
             user.CreatedDT = now;
             user.LastModifiedDT = now;
             user.LastModifiedUser = user.Id;
-            // Whoever signs up owns the business; a platform role is never given this way.
+            // Whoever signs up owns the business; a platform or enterprise role is never given this way.
             if (user.Role == UserRoles.GlobalAdmin)
             {
                 user.Role = UserRoles.Owner;
             }
 
+            user.IsEnterpriseAdmin = false;
+            user.EnterpriseId = null;
+
             var businessDocument = (JObject)Json.FromTyped(business);
             var userDocument = (JObject)Json.FromTyped(user);
-            _context.Store.Upsert(nameof(BusinessEntity), businessDocument);
-            _context.Store.Upsert(nameof(UserProfile), userDocument);
+            // The checks and the inserts in one step, so two sign-ups at once cannot both take
+            // the same login id or registration id.
+            var refusal = _context.Store.Atomically(() =>
+            {
+                if (LoginIdTaken(user, loginId, byEmail, countryCode))
+                {
+                    return $"An account is already registered for {loginId}.";
+                }
+
+                if (registrationId.Length > 0 && RegisteredBusinessWith(registrationId) != null)
+                {
+                    return $"A business is already registered with {registrationId}.";
+                }
+
+                _context.Store.Upsert(nameof(BusinessEntity), businessDocument);
+                _context.Store.Upsert(nameof(UserProfile), userDocument);
+                return null;
+            });
+            if (refusal != null)
+            {
+                return ServiceReply.Refuse(refusal);
+            }
+
             _context.Log($"registered business {businessId} ({business.CompanyName}) with owner {user.Id} ({loginId})");
 
-            var options = _context.Store.AppOptions;
-            var response = (JObject)Json.FromTyped(new LoginResponse
-            {
-                Token = _context.Tokens.IssueSessionToken(user.Id),
-                SupportContactNumber = countryCode == "+1" ? options.SupportContactNumberUS : options.SupportContactNumberIN,
-                AppConfiguration = _context.AppConfiguration(),
-                MakeAndModels = _context.Store.MakeAndModelsFor(countryCode)
-            });
-            response["User"] = userDocument;
-            response["BusinessEntityConfig"] = businessDocument;
-            response["BusinessEntities"] = new JArray(businessDocument.DeepClone());
-            var (start, end) = BranchFigures.Today();
-            _context.Figures.FillStartingData(response, business, ownerBranch.BranchId, start, end);
-
-            return ServiceReply.Ok(response);
+            return _context.LoginReply(call, userDocument, null, null);
         }
 
         /// <summary>
@@ -220,15 +219,7 @@ namespace SydaRel.Infopoint.Server.Routes
                 return true;
             }
 
-            if (byEmail)
-            {
-                return _context.Store.FindAny(nameof(UserProfile), u => string.Equals(u.Value<string>("EmailId")?.Trim(), loginId, StringComparison.OrdinalIgnoreCase)) != null;
-            }
-
-            var digits = DataStore.Digits(loginId);
-            var withCountry = DataStore.Digits(countryCode) + digits;
-
-            return _context.Store.FindAny(nameof(UserProfile), u => DataStore.MobileMatches(u, digits) || DataStore.MobileMatches(u, withCountry)) != null;
+            return (byEmail ? _context.Store.FindUserByEmail(loginId) : _context.Store.FindUserByMobile(loginId, countryCode)) != null;
         }
 
         private JObject RegisteredBusinessWith(string registrationId)

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Routing;
 using Newtonsoft.Json.Linq;
+using SydaRel.Infopoint.Base.Struct;
 using SydaRel.Infopoint.Server.Data;
 using SydaRel.Infopoint.Server.Protocol;
 
@@ -20,6 +21,17 @@ namespace SydaRel.Infopoint.Server.Routes
     public sealed class StorageRoutes
     {
         private static readonly Regex TypeName = new Regex("^[A-Za-z][A-Za-z0-9_]*$");
+
+        /// <summary>
+        /// Fields a storage save cannot change, by type: they keep their stored values. A
+        /// business's licence changes only through the platform admin's route, and a user's
+        /// enterprise admin rights are set on the server.
+        /// </summary>
+        private static readonly Dictionary<string, IReadOnlyList<string>> KeptFields = new Dictionary<string, IReadOnlyList<string>>(StringComparer.Ordinal)
+        {
+            [nameof(BusinessEntity)] = BusinessLicenceRoutes.LicenceFields,
+            [nameof(UserProfile)] = new[] { nameof(UserProfile.IsEnterpriseAdmin), nameof(UserProfile.EnterpriseId) }
+        };
 
         private readonly ServerContext _context;
         private readonly StorageQueries _queries;
@@ -111,7 +123,9 @@ namespace SydaRel.Infopoint.Server.Routes
 
         /// <summary>
         /// Inserts or replaces the document; the server stamps the business (when empty), the
-        /// creation and change times and the user who changed it.
+        /// creation and change times and the user who changed it. An id another business's
+        /// document of the type has is refused; the kept fields keep their stored values, and a
+        /// business is never created here (registration creates it).
         /// </summary>
         private ServiceReply Save(ServiceCall call, string type, JObject data)
         {
@@ -129,8 +143,37 @@ namespace SydaRel.Infopoint.Server.Routes
 
             document["BusinessId"] = businessId;
             document["Collection"] = type;
+
+            return _context.Store.Atomically(() => SaveUnderLock(call, type, businessId, document));
+        }
+
+        /// <summary>
+        /// The save itself, with the store locked: what is stored decides what may change.
+        /// </summary>
+        private ServiceReply SaveUnderLock(ServiceCall call, string type, string businessId, JObject document)
+        {
+            var id = document.Value<string>("Id");
+            if (_context.Store.FindAny(type, d => DataStore.SameId(d.Value<string>("Id"), id) && !DataStore.SameId(d.Value<string>("BusinessId"), businessId)) != null)
+            {
+                return ServiceReply.Refuse($"The id {id} is taken by another business's {type}.");
+            }
+
+            var existing = _context.Store.Find(type, businessId, id);
+            if (existing == null && type == nameof(BusinessEntity))
+            {
+                return ServiceReply.Refuse("A business is created only by registering it.");
+            }
+
+            foreach (var field in KeptFields.TryGetValue(type, out var kept) ? kept : Array.Empty<string>())
+            {
+                document.Remove(field);
+                if (existing?[field] != null)
+                {
+                    document[field] = existing[field].DeepClone();
+                }
+            }
+
             var now = Json.FromTyped(DateTime.UtcNow);
-            var existing = _context.Store.Find(type, businessId, document.Value<string>("Id"));
             var created = existing?["CreatedDT"];
             if (created == null || Json.ReadDate(created) == null || Json.ReadDate(created) == DateTime.MinValue)
             {
@@ -147,10 +190,16 @@ namespace SydaRel.Infopoint.Server.Routes
         }
 
         /// <summary>
-        /// Removes the document with Data.Id; false when there was none.
+        /// Removes the document with Data.Id; false when there was none. A business is not
+        /// removed here.
         /// </summary>
         private ServiceReply Delete(ServiceCall call, string type, JObject data)
         {
+            if (type == nameof(BusinessEntity))
+            {
+                return ServiceReply.Refuse("A business cannot be deleted through storage.");
+            }
+
             var businessId = BusinessOf(call, data);
             if (!_context.MayUseBusiness(call, businessId))
             {
@@ -161,10 +210,15 @@ namespace SydaRel.Infopoint.Server.Routes
         }
 
         /// <summary>
-        /// Removes every document of the type in Data.BusinessId.
+        /// Removes every document of the type in Data.BusinessId (never the business itself).
         /// </summary>
         private ServiceReply HardDeleteAll(ServiceCall call, string type, JObject data)
         {
+            if (type == nameof(BusinessEntity))
+            {
+                return ServiceReply.Refuse("A business cannot be deleted through storage.");
+            }
+
             var businessId = BusinessOf(call, data);
             if (!_context.MayUseBusiness(call, businessId))
             {
