@@ -59,18 +59,28 @@ namespace SydaRel.Infopoint.Server.Hubs
             }
 
             var now = DateTime.UtcNow;
-            message.Id = "msg-" + Guid.NewGuid().ToString("N");
-            message.UserId = sender.Id;
-            message.Collection = nameof(MessageData);
-            message.CreatedDT = message.CreatedDT == default ? now : message.CreatedDT;
-            message.LastModifiedDT = now;
-            message.LastModifiedUser = sender.Id;
-            message.Sent = true;
-            message.SentDT = now;
-            message.Error = false;
-            message.ErrorMessage = null;
+            _context.Store.Atomically(() =>
+            {
+                // The app keeps the id it gave the message; an id already in use gets a new one, so
+                // no stored message is overwritten.
+                if (string.IsNullOrEmpty(message.Id) || _context.Store.FindAny(nameof(MessageData), stored => stored.Value<string>("Id") == message.Id) != null)
+                {
+                    message.Id = "msg-" + Guid.NewGuid().ToString("N");
+                }
 
-            _context.Store.Upsert(nameof(MessageData), (JObject)Json.FromTyped(message));
+                message.UserId = sender.Id;
+                message.Collection = nameof(MessageData);
+                message.CreatedDT = message.CreatedDT == default ? now : message.CreatedDT;
+                message.LastModifiedDT = now;
+                message.LastModifiedUser = sender.Id;
+                message.Sent = true;
+                message.SentDT = now;
+                message.Error = false;
+                message.ErrorMessage = null;
+
+                _context.Store.Upsert(nameof(MessageData), (JObject)Json.FromTyped(message));
+                return true;
+            });
             _context.Log($"/hubs/messaging SendMessage user={sender.Id} business={message.BusinessId} group={message.GroupId} -> stored {message.Id}");
 
             var recipients = (message.MessageUsers ?? new System.Collections.Generic.List<MessageUser>())
