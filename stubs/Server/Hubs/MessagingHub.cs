@@ -31,9 +31,9 @@ namespace SydaRel.Infopoint.Server.Hubs
         }
 
         /// <summary>
-        /// Stores the message as sent by the caller (in the caller's business, unless the caller
-        /// is a platform admin writing for another one), marks it sent, passes it on to every
-        /// other user in MessageUsers and answers it.
+        /// Stores the message as sent by the caller under a new id of the server's (in the
+        /// caller's business when it names none; a business the caller may not use is refused),
+        /// marks it sent, passes it on to every other user in MessageUsers and answers it.
         /// </summary>
         public async Task<MessageData> SendMessage(MessageData message)
         {
@@ -43,25 +43,44 @@ namespace SydaRel.Infopoint.Server.Hubs
             }
 
             var sender = Json.ToTyped<UserProfile>(_context.Store.FindUser(Context.UserIdentifier));
-            var isAdmin = _context.Store.IsAdmin(sender.Id);
-            if (string.IsNullOrEmpty(message.BusinessId) || !isAdmin && !sender.IsEnterpriseAdmin)
+            if (sender == null)
+            {
+                throw new HubException("This account no longer exists.");
+            }
+
+            if (string.IsNullOrEmpty(message.BusinessId))
             {
                 message.BusinessId = sender.BusinessId;
             }
 
-            var now = DateTime.UtcNow;
-            message.Id = string.IsNullOrWhiteSpace(message.Id) ? "msg-" + Guid.NewGuid().ToString("N") : message.Id;
-            message.UserId = sender.Id;
-            message.Collection = nameof(MessageData);
-            message.CreatedDT = message.CreatedDT == default ? now : message.CreatedDT;
-            message.LastModifiedDT = now;
-            message.LastModifiedUser = sender.Id;
-            message.Sent = true;
-            message.SentDT = now;
-            message.Error = false;
-            message.ErrorMessage = null;
+            if (!_context.MayUserUseBusiness(sender.Id, message.BusinessId))
+            {
+                throw new HubException("You do not have access to this business.");
+            }
 
-            _context.Store.Upsert(nameof(MessageData), (JObject)Json.FromTyped(message));
+            var now = DateTime.UtcNow;
+            _context.Store.Atomically(() =>
+            {
+                // The app keeps the id it gave the message; an id already in use gets a new one, so
+                // no stored message is overwritten.
+                if (string.IsNullOrEmpty(message.Id) || _context.Store.FindAny(nameof(MessageData), stored => stored.Value<string>("Id") == message.Id) != null)
+                {
+                    message.Id = "msg-" + Guid.NewGuid().ToString("N");
+                }
+
+                message.UserId = sender.Id;
+                message.Collection = nameof(MessageData);
+                message.CreatedDT = message.CreatedDT == default ? now : message.CreatedDT;
+                message.LastModifiedDT = now;
+                message.LastModifiedUser = sender.Id;
+                message.Sent = true;
+                message.SentDT = now;
+                message.Error = false;
+                message.ErrorMessage = null;
+
+                _context.Store.Upsert(nameof(MessageData), (JObject)Json.FromTyped(message));
+                return true;
+            });
             _context.Log($"/hubs/messaging SendMessage user={sender.Id} business={message.BusinessId} group={message.GroupId} -> stored {message.Id}");
 
             var recipients = (message.MessageUsers ?? new System.Collections.Generic.List<MessageUser>())
