@@ -1,5 +1,5 @@
-// Stand-in for App Center (Microsoft.AppCenter, .Crashes, .Analytics): the start does nothing, errors and events are printed
-// on standard output, which the phone shows.
+// Stand-in for App Center (Microsoft.AppCenter, .Crashes, .Analytics): the start, errors and events are printed
+// on standard output, which the phone shows; nothing is sent anywhere.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,9 +8,10 @@ namespace Microsoft.AppCenter
 {
     public static class AppCenter
     {
-        /// <summary>Starts nothing: there is no App Center here, and nothing is sent anywhere.</summary>
+        /// <summary>Records the start (<c>[appcenter] …</c>) with the services asked for.</summary>
         public static void Start(string appSecret, params Type[] services)
         {
+            Console.Out.WriteLine($"[appcenter] started: {string.Join(", ", services.Select(service => service.Name))}");
         }
     }
 }
