@@ -14,7 +14,6 @@ namespace SydaRel.Infopoint.Base
         FlatDiscount,
         CashBack,
         Price,
-        Cashback,
         Discount,
         ItemComp,
         Cash0Out,

@@ -11,10 +11,6 @@ namespace SydaRel.Infopoint.Base
     {
         Years,
         Months,
-        Days,
-        Yearly,
-        Day,
-        Month,
-        Year
+        Days
     }
 }

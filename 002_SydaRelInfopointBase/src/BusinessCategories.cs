@@ -19,13 +19,9 @@ namespace SydaRel.Infopoint.Base
         Venue,
         HairSalon,
         Store,
-        Others,
         BeautySpa,
         Garage,
-        AutomobileCenter,
-        Automotive,
         Restaurant,
-        AutoMobile,
         Parking,
         Barber,
         All

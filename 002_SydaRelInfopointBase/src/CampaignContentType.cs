@@ -11,8 +11,6 @@ namespace SydaRel.Infopoint.Base
     {
         Coupon,
         BannerImage,
-        HtmlContent,
-        Banner,
-        Html
+        HtmlContent
     }
 }

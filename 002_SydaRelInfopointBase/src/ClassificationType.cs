@@ -15,9 +15,7 @@ namespace SydaRel.Infopoint.Base
         All,
         Category,
         ByItem,
-        AllItems,
         ByClass,
-        ByDepartment,
-        Items
+        ByDepartment
     }
 }

@@ -13,7 +13,6 @@ namespace SydaRel.Infopoint.Base
         Free,
         Percent,
         Amount,
-        Percentage,
         Mixed,
         Flat
     }

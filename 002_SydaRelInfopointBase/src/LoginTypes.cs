@@ -12,10 +12,6 @@ namespace SydaRel.Infopoint.Base
         AutoLogin,
         Email,
         Mobile,
-        Pos,
-        EmailId,
-        MobileNumber,
-        POSId,
-        POS
+        Pos
     }
 }

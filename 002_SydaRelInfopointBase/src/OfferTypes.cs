@@ -17,18 +17,11 @@ namespace SydaRel.Infopoint.Base
         Points,
         Discount,
         Item,
-        Percentage,
         BonusPoints,
         Individual,
         PointsDiscount,
-        ValueDiscount,
-        PercentageDiscount,
         PointsEquivalentMultiplier,
-        Point,
         Money,
-        Amount,
-        AmountDiscount,
-        CashDiscount,
         NONE
     }
 }

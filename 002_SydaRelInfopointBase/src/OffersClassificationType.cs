@@ -13,7 +13,6 @@ namespace SydaRel.Infopoint.Base
         AMC,
         OfferSource,
         Rewards,
-        Amc,
         Custom,
         Normal,
         AMCBenefits

@@ -20,7 +20,6 @@ namespace SydaRel.Infopoint.Base
         Upi,
         Provisional,
         ClearDues,
-        UPI,
         PayLater,
         Invoice,
         CreditCard,

@@ -14,7 +14,6 @@ namespace SydaRel.Infopoint.Base
         Captured,
         Refunded,
         Settled,
-        Failed,
-        Failure
+        Failed
     }
 }

@@ -19,7 +19,6 @@ namespace SydaRel.Infopoint.Base
         Pending,
         Open,
         Confirmed,
-        Checked,
         SELECTED
     }
 }

@@ -15,9 +15,6 @@ namespace SydaRel.Infopoint.Base
         Labour,
         Plan,
         Item,
-        Spares,
-        Services,
-        Consumables,
         Product,
         Material
     }

@@ -22,7 +22,6 @@ namespace SydaRel.Infopoint.Base
         Reception,
         SuperDealer,
         Dealer,
-        Administrator,
         User,
         Employee,
         Business,

@@ -19,9 +19,7 @@ namespace SydaRel.Infopoint.Base
         Car,
         Unknown,
         BikeScooter,
-        TwoWheel,
         Commercial,
-        MotorCycle,
         Cycles
     }
 }

@@ -14,7 +14,6 @@ namespace SydaRel.Infopoint.Base
         Service,
         ExistingVisit,
         Automobile,
-        CustomerVehicle,
-        CheckOut
+        CustomerVehicle
     }
 }

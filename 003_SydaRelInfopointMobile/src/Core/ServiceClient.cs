@@ -214,7 +214,7 @@ namespace SydaRel.Infopoint.Mobile.Core
                         if (LocalSettings.Messages.TryAdd(message.Id, message))
                             if (!exists) exists = true;
 
-                    if (exists) MessagingCenter.Send(LocalSettings.DummyObject, "MessageData", serviceResponse.Messages.Last());
+                    if (exists) MessagingCenter.Send(LocalSettings.DummyObject, "MessageData", serviceResponse.Messages.First().Value.Last());
                 }
 
                 if (serviceResponse.Error)

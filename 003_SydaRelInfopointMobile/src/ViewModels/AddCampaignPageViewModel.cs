@@ -308,7 +308,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 PointsSelected = false;
                 ProductXAny = false;
                 MultiplierSelected = false;
-                SelectedCampaignType = CampaignTypes.Spend;
+                SelectedCampaignType = CampaignTypes.SpendXGetY;
                 SelectedOfferType = OfferTypes.Discount;
                 OfferImage = string.Empty;
                 OfferImageSource = "upload.png";
@@ -358,11 +358,11 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 _yQtyVal = _campaign.YQuantity;
                 _productsX = _campaign.ProductsX.ToList();
                 _productsY = _campaign.ProductsY.ToList();
-                AdCampaign = _campaign.Type == CampaignTypes.Ad;
-                AdSelected = _campaign.Type == CampaignTypes.Ad;
-                BuySelected = _campaign.Type == CampaignTypes.Buy;
-                SpendSelected = _campaign.Type == CampaignTypes.Spend;
-                VisitSelected = _campaign.Type == CampaignTypes.Visit;
+                AdCampaign = _campaign.Type == CampaignTypes.Advertisement;
+                AdSelected = _campaign.Type == CampaignTypes.Advertisement;
+                BuySelected = _campaign.Type == CampaignTypes.BuyXGetY;
+                SpendSelected = _campaign.Type == CampaignTypes.SpendXGetY;
+                VisitSelected = _campaign.Type == CampaignTypes.VisitXGetY;
                 CashSelected = _campaign.OfferType == OfferTypes.Cash;
                 DiscountSelected = _campaign.OfferType == OfferTypes.Discount;
                 FreeSelected = _campaign.OfferType == OfferTypes.Free;
@@ -373,7 +373,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 SelectedOfferType = _campaign.OfferType;
                 ContentType = _campaign.ContentType;
                 CouponContent = _campaign.ContentType == CampaignContentType.Coupon;
-                BannerContent = _campaign.ContentType == CampaignContentType.Banner;
+                BannerContent = _campaign.ContentType == CampaignContentType.BannerImage;
                 OfferImage = _campaign.OfferImage;
                 if (!string.IsNullOrWhiteSpace(_campaign.OfferImage))
                 {
@@ -419,9 +419,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 SelectedBGColor = _campaign.CreativeBGColor;
                 SelectBGColor(SelectedBGColor);
                 ContentType = _campaign.ContentType;
-                BannerContent = _campaign.ContentType == CampaignContentType.Banner;
+                BannerContent = _campaign.ContentType == CampaignContentType.BannerImage;
                 CouponContent = _campaign.ContentType == CampaignContentType.Coupon;
-                HtmlContent = _campaign.ContentType == CampaignContentType.Html;
+                HtmlContent = _campaign.ContentType == CampaignContentType.HtmlContent;
                 CreativeLine1 = _campaign.CreativeLine1;
                 CreativeLine2 = _campaign.CreativeLine2;
                 CreativeLine3 = _campaign.CreativeLine3;
@@ -1275,7 +1275,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     XValue = _xval,
                     YQuantity = _yQtyVal,
                     OfferImage = OfferImage,
-                    ContentType = BannerContent ? CampaignContentType.Banner : !string.IsNullOrWhiteSpace(Creative) ? CampaignContentType.Html : CampaignContentType.Coupon,
+                    ContentType = BannerContent ? CampaignContentType.BannerImage : !string.IsNullOrWhiteSpace(Creative) ? CampaignContentType.HtmlContent : CampaignContentType.Coupon,
                     CreativeLine1 = CreativeLine1,
                     CreativeLine2 = CreativeLine2,
                     CreativeLine3 = CreativeLine3,
@@ -1341,7 +1341,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
         {
             // The spend threshold can go down to 0, while the other trigger types stop at 1.
             // CheckDetailsFilled still requires a value above zero for anything but Buy.
-            _xval = Math.Max(_xval - 1, SelectedCampaignType == CampaignTypes.Spend ? 0 : 1);
+            _xval = Math.Max(_xval - 1, SelectedCampaignType == CampaignTypes.SpendXGetY ? 0 : 1);
             OnChangeCampaignType();
             CheckDetailsFilled();
         }
@@ -1378,10 +1378,10 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
         private void EditXValue()
         {
-            ShortCut1 = SelectedCampaignType == CampaignTypes.Spend ? "100" : string.Empty;
-            ShortCut2 = SelectedCampaignType == CampaignTypes.Spend ? "200" : string.Empty;
-            ShortCut3 = SelectedCampaignType == CampaignTypes.Spend ? "500" : string.Empty;
-            ShortCut4 = SelectedCampaignType == CampaignTypes.Spend ? "1000" : string.Empty;
+            ShortCut1 = SelectedCampaignType == CampaignTypes.SpendXGetY ? "100" : string.Empty;
+            ShortCut2 = SelectedCampaignType == CampaignTypes.SpendXGetY ? "200" : string.Empty;
+            ShortCut3 = SelectedCampaignType == CampaignTypes.SpendXGetY ? "500" : string.Empty;
+            ShortCut4 = SelectedCampaignType == CampaignTypes.SpendXGetY ? "1000" : string.Empty;
             KeypadValue = "0";
             _xValueEntry = true;
             _yQtyEntry = false;
@@ -1514,7 +1514,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             IsMultiProductX = cm.IsMultiProductX;
             CreativeLine1Link = cm.CreativeLine1Link;
             XValue = cm.XValue;
-            if (SelectedCampaignType == CampaignTypes.Visit)
+            if (SelectedCampaignType == CampaignTypes.VisitXGetY)
             {
                 // For a Visit campaign the helper can adjust the visit count, so _xval is read
                 // back from its text. If parsing fails, TryParse sets _xval to 0, which then fails
@@ -1572,13 +1572,13 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 && (App.Admin || StartDate.ToLocalTime() > DateTime.Today.ToLocalTime())
                 && EndDate > StartDate
                 && (ChannelEmail || ChannelPush || ChannelSMS)
-                && !(SelectedCampaignType == CampaignTypes.Ad && string.IsNullOrWhiteSpace(Creative))
-                && (SelectedCampaignType == CampaignTypes.Ad
-                    || SelectedCampaignType == CampaignTypes.Buy && _productsX.Any()
-                    || SelectedCampaignType != CampaignTypes.Buy && _xval > decimal.Zero)
-                && (SelectedCampaignType == CampaignTypes.Ad
+                && !(SelectedCampaignType == CampaignTypes.Advertisement && string.IsNullOrWhiteSpace(Creative))
+                && (SelectedCampaignType == CampaignTypes.Advertisement
+                    || SelectedCampaignType == CampaignTypes.BuyXGetY && _productsX.Any()
+                    || SelectedCampaignType != CampaignTypes.BuyXGetY && _xval > decimal.Zero)
+                && (SelectedCampaignType == CampaignTypes.Advertisement
                     || SelectedOfferType == OfferTypes.Free && _productsY.Any()
-                    || SelectedCampaignType == CampaignTypes.Buy && SelectedOfferType == OfferTypes.Discount && _productsY.Any() && _yval > decimal.Zero && double.TryParse(_yQuantity, out var qty) && qty > 0
+                    || SelectedCampaignType == CampaignTypes.BuyXGetY && SelectedOfferType == OfferTypes.Discount && _productsY.Any() && _yval > decimal.Zero && double.TryParse(_yQuantity, out var qty) && qty > 0
                     || SelectedOfferType != OfferTypes.Free && _yval > decimal.Zero);
         }
 

@@ -143,7 +143,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
         private void OnClickUseEmailId()
         {
             ShowOTP = false;
-            _loggedInWith = LoginTypes.EmailId;
+            _loggedInWith = LoginTypes.Email;
             UseEmailId = true;
             UseMobileNumber = false;
             POSLoginEnabled = false;
@@ -153,7 +153,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
         {
             ShowOTP = false;
             UseEmailId = false;
-            _loggedInWith = LoginTypes.MobileNumber;
+            _loggedInWith = LoginTypes.Mobile;
             UseMobileNumber = true;
             POSLoginEnabled = false;
         }
@@ -166,11 +166,11 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 _loggedInWith = (LoginTypes)Enum.Parse(typeof(LoginTypes), previousLogin);
                 switch (_loggedInWith)
                 {
-                    case LoginTypes.EmailId:
+                    case LoginTypes.Email:
                         OnClickUseEmailId();
                         EmailId = GetValueFromPreference("EmailId");
                         break;
-                    case LoginTypes.MobileNumber:
+                    case LoginTypes.Mobile:
                         OnClickUseMobileNumber();
                         if (DeviceInfo.Idiom == DeviceIdiom.Desktop)
                         {
@@ -179,7 +179,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                         }
                         MobileNumber = GetValueFromPreference("MobileNumber");
                         break;
-                    case LoginTypes.POSId:
+                    case LoginTypes.Pos:
                         SetPOSLogin();
                         POSId = GetValueFromPreference("POSId");
                         break;
@@ -211,7 +211,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
             switch (_loggedInWith)
             {
-                case LoginTypes.EmailId:
+                case LoginTypes.Email:
                     if (string.IsNullOrWhiteSpace(EmailId) || !Regex.IsMatch(EmailId, _emailRegex, RegexOptions.IgnoreCase, TimeSpan.FromMilliseconds(250)))
                     {
                         await UserDialogs.Instance.AlertAsync(AppMessages.ErrorPleaseEnterEmail);
@@ -219,7 +219,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                         return;
                     }
                     break;
-                case LoginTypes.MobileNumber:
+                case LoginTypes.Mobile:
                     if (string.IsNullOrWhiteSpace(MobileNumber) || !Regex.IsMatch(MobileNumber, _phoneNumberRegex, RegexOptions.IgnoreCase, TimeSpan.FromMilliseconds(250)))
                     {
                         await UserDialogs.Instance.AlertAsync(AppMessages.ErrorMobileNumber);
@@ -227,7 +227,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                         return;
                     }
                     break;
-                case LoginTypes.POSId:
+                case LoginTypes.Pos:
                     if (POSLoginEnabled && string.IsNullOrWhiteSpace(POSId))
                     {
                         await UserDialogs.Instance.AlertAsync(AppMessages.ErrorPleaseEnterPosId);
@@ -252,7 +252,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             _posData = await StorageClient.GetLocalGenericAsync<POSData>("POSData");
             if (_posData != null)
             {
-                _loggedInWith = LoginTypes.POSId;
+                _loggedInWith = LoginTypes.Pos;
                 if (!Preferences.Get("SidecarEnabled", false))
                 {
                     POSLoginEnabled = !POSLoginEnabled;
@@ -299,24 +299,24 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 AddValueToPreference("LoggedInWith", _loggedInWith.ToString());
                 switch (_loggedInWith)
                 {
-                    case LoginTypes.MobileNumber:
+                    case LoginTypes.Mobile:
                         if (DeviceInfo.Idiom == DeviceIdiom.Desktop)
                         {
                             AddValueToPreference("Country", SelectedCountry);
                         }
                         AddValueToPreference("MobileNumber", MobileNumber?.Trim());
                         break;
-                    case LoginTypes.EmailId:
+                    case LoginTypes.Email:
                         AddValueToPreference("EmailId", EmailId?.Trim().ToLower());
                         break;
-                    case LoginTypes.POSId:
+                    case LoginTypes.Pos:
                         AddValueToPreference("POSId", POSId);
                         break;
                 }
 
-                var loginId = _loggedInWith == LoginTypes.EmailId
+                var loginId = _loggedInWith == LoginTypes.Email
                     ? EmailId?.Trim().ToLower() : MobileNumber?.Trim();
-                var response = await ServiceClient.PostAsync<LoginRequest, LoginResponse>(MethodOperations.POST, string.Empty, "{0}/Account/Login", new LoginRequest
+                var response = await ServiceClient.PostAsync<LoginRequest, LoginResponse>(MethodOperations.Post, string.Empty, "{0}/Account/Login", new LoginRequest
                 {
                     BranchId = _posData?.BranchId,
                     BusinessId = _posData?.BusinessId,
@@ -845,13 +845,13 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             Error = string.Empty;
             switch (_loggedInWith)
             {
-                case LoginTypes.EmailId:
+                case LoginTypes.Email:
                     IsEnabled = UseEmailId && !string.IsNullOrWhiteSpace(EmailId);
                     break;
-                case LoginTypes.MobileNumber:
+                case LoginTypes.Mobile:
                     IsEnabled = UseMobileNumber && !string.IsNullOrWhiteSpace(MobileNumber);
                     break;
-                case LoginTypes.POSId:
+                case LoginTypes.Pos:
                     IsEnabled = POSLoginEnabled && !string.IsNullOrWhiteSpace(POSId);
                     break;
             }

@@ -151,7 +151,7 @@ public class MessagesPageViewModel : ViewModelBase
 			if (await UserDialogs.Instance.ConfirmAsync(AppMessages.ConfirmDeleteMessages, AppResources.StringConfirm, AppResources.StringYes, AppResources.StringNo))
 			{
 				UserDialogs.Instance.ShowLoading();
-				if (await ServiceClient.PostAsync<MessagingRequest, bool>(MethodOperations.DELETE, string.Empty, "{0}/Messaging/MessagingData",
+				if (await ServiceClient.PostAsync<MessagingRequest, bool>(MethodOperations.Delete, string.Empty, "{0}/Messaging/MessagingData",
 					new MessagingRequest
 					{
 						GroupId = messageViewModel.Group,

@@ -62,7 +62,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
                 if (Upi)
                 {
-                    paymentMethodType = PaymentMethodTypes.UPI;
+                    paymentMethodType = PaymentMethodTypes.Upi;
                 }
                 if (NetBanking)
                 {

@@ -382,7 +382,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
 						switch (benefit.BenefitType)
 						{
-							case AMCBenefitType.Cashback:
+							case AMCBenefitType.CashBack:
 								offer.Type = $"{AppResources.StringCashback} {benefit.BenefitValue:C2}";
 								break;
 							case AMCBenefitType.Price:

@@ -47,14 +47,14 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                                     discountValueOffer = birthday.OfferValue.ToString("N0");
                                     break;
                                     
-                                case OfferTypes.ValueDiscount:
+                                case OfferTypes.Cash:
                                     valueTotal = birthday.OfferValue;
                                     value = birthday.OfferValue;
                                     discountStringOffer = $"{birthday.OfferValue:C2} {AppResources.StringCash}";
                                     discountValueOffer = birthday.OfferValue.ToString("C2");
                                     break;
                                     
-                                case OfferTypes.PercentageDiscount:
+                                case OfferTypes.PercentDiscount:
                                     valueTotal = Total * birthday.OfferValue / 100;
                                     value = birthday.OfferValue;
                                     discountStringOffer = $"{AppResources.StringDiscount} {birthday.OfferValue:0.##}%";
@@ -315,14 +315,14 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                             }
                             break;
                                     
-                        case OfferTypes.ValueDiscount:
+                        case OfferTypes.Cash:
                             valueTotal = campaign.OfferValue;
                             value = campaign.OfferValue;
                             discountStringOffer = $"{campaign.OfferValue:C2} {AppResources.StringCash}";
                             discountValueOffer = campaign.OfferValue.ToString("C2");
                             break;
                                     
-                        case OfferTypes.PercentageDiscount:
+                        case OfferTypes.PercentDiscount:
                             // For product campaigns with ProductsY, the percentage applies only to
                             // lines whose code or id matches a ProductsY value. With matched lines
                             // totalling 40 and OfferValue 25, the discount is 10.00.

@@ -552,7 +552,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
 							switch (offer.OfferType)
 							{
-								case OfferTypes.Point:
+								case OfferTypes.Points:
 									// For example, net 200 with an earn ratio of 10 and OfferValue
 									// 1 gives 20.00.
 									offer.OfferTotal = total / pointsConfig.PointsEarnRatio * offer.OfferValue;

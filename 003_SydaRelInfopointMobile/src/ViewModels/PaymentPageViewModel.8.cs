@@ -57,7 +57,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
                 // Percentage comps follow the order balance, so they must be recomputed after the
                 // item's discount total changes: 10% of a 180.00 balance becomes 18.00.
-                foreach (var orderDiscount in _orderComps.Where(c => c.DiscountType == OfferTypes.Percentage))
+                foreach (var orderDiscount in _orderComps.Where(c => c.DiscountType == OfferTypes.PercentDiscount))
                 {
                     orderDiscount.DiscountTotal = Math.Round(_serviceItemList.Sum(c => (c.TotalPrice - c.DiscountTotal)) * orderDiscount.DiscountValue / 100, 2);
                 }
@@ -82,7 +82,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
         {
             return Offers.Where(c => c.Selected && c.CanRedeem
                                      && !_serviceItemList.SelectMany(a => a.Discounts).Any(d =>
-                                         c.OffersClassificationType == OffersClassificationType.Amc
+                                         c.OffersClassificationType == OffersClassificationType.AMC
                                          ? d.CampaignId == c.CampaignId
                                              && d.BenefitId == c.BenefitId
                                          :
@@ -102,7 +102,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             foreach (var discount in discounts)
             {
                 var deal =
-                    discount.OffersClassificationType == OffersClassificationType.Amc
+                    discount.OffersClassificationType == OffersClassificationType.AMC
                         ? Offers.FirstOrDefault(o => o.Selected
                                                      && o.CampaignId == discount.CampaignId
                                                      && o.BenefitId == discount.BenefitId)
@@ -114,11 +114,11 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     {
                         case OffersClassificationType.Custom:
                             {
-                                if (discount.DiscountType == OfferTypes.Amount)
+                                if (discount.DiscountType == OfferTypes.Cash)
                                 {
                                     discount.DiscountTotal = Math.Round(deal.OfferValue, 2);
                                 }
-                                else if (discount.DiscountType == OfferTypes.Percentage)
+                                else if (discount.DiscountType == OfferTypes.PercentDiscount)
                                 {
                                     // Percentage here is taken from the full TotalPrice, not the
                                     // balance after other discounts, and is left unrounded, unlike
@@ -128,7 +128,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
                                 break;
                             }
-                        case OffersClassificationType.Amc:
+                        case OffersClassificationType.AMC:
                             {
 
                                 if (discount.BenefitType == AMCBenefitType.Discount)
@@ -164,7 +164,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
             foreach (var offer in offers)
             {
-                if (offer.OffersClassificationType == OffersClassificationType.Amc)
+                if (offer.OffersClassificationType == OffersClassificationType.AMC)
                 {
                     var applicableItems = _applicableServiceItems
                         .FirstOrDefault(c => c.BenefitId == offer.BenefitId)
@@ -260,7 +260,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     // existing discounts) gives 5, and each item then gets 5% of its own balance.
                     // The sum is taken once, before any item gets this discount, so the 5% shares
                     // add back up to the 10.00.
-                    var discount = offer.OfferType == OfferTypes.Amount
+                    var discount = offer.OfferType == OfferTypes.Cash
                         ? (offer.OfferValue / _serviceItemList.Sum(c => (c.TotalPrice - c.DiscountTotal))) * 100
                         : offer.OfferValue;
 
@@ -277,7 +277,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                         !s.Discounts.Any(d =>
                             d.OffersClassificationType == OffersClassificationType.Custom
                             && d.DiscountType == OfferTypes.Free
-                            || d.OffersClassificationType == OffersClassificationType.Amc
+                            || d.OffersClassificationType == OffersClassificationType.AMC
                             && d.BenefitType == AMCBenefitType.Cash0Out)))
                     {
                         // A Locationless campaign limits the discount to items that pass

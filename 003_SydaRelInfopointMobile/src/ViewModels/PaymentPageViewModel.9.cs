@@ -98,13 +98,13 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     // spread across items, e.g. 10.00 off a 200.00 order gives 5, so each item
                     // loses 5% of its remaining price. A zero remaining order would divide by zero
                     // here.
-                    decimal offerValue = offer.OfferType == OfferTypes.AmountDiscount ?
+                    decimal offerValue = offer.OfferType == OfferTypes.Cash ?
                         (offer.OfferValue / _serviceItemList.Sum(c => (c.TotalPrice - c.DiscountTotal))) * 100 :
                         offer.OfferValue;
 
                     // Items already carrying a cash discount, whether a normal offer or a benefit,
                     // are skipped, so an order-level offer never lands on top of one.
-                    foreach (ServiceItem serviceItem in _serviceItemList.Where(s => !s.Discounts.Any(d => d.OffersClassificationType == OffersClassificationType.Normal && d.DiscountType == OfferTypes.CashDiscount || d.OffersClassificationType == OffersClassificationType.AMCBenefits && d.BenefitType == AMCBenefitType.CashDiscount)))
+                    foreach (ServiceItem serviceItem in _serviceItemList.Where(s => !s.Discounts.Any(d => d.OffersClassificationType == OffersClassificationType.Normal && d.DiscountType == OfferTypes.Cash || d.OffersClassificationType == OffersClassificationType.AMCBenefits && d.BenefitType == AMCBenefitType.CashDiscount)))
                     {
                         Discount discount = new Discount
                         {
@@ -127,7 +127,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
             decimal offerValuesSum;
 
-            foreach (OfferViewModel offer in Offers.Where(o => o.OfferType != OfferTypes.CashDiscount && o.AMCBenefitType != AMCBenefitType.CashDiscount))
+            foreach (OfferViewModel offer in Offers.Where(o => o.OfferType != OfferTypes.Cash && o.AMCBenefitType != AMCBenefitType.CashDiscount))
             {
                 switch (offer.OffersClassificationType)
                 {
@@ -160,7 +160,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 // Amount complimentaries are converted to a percent of what is left after offers,
                 // so they must run after the offer spreading above; the same zero-total division
                 // risk applies.
-                decimal discountValue = discount.DiscountType == OfferTypes.AmountDiscount ? discount.DiscountValue / _serviceItemList.Sum(c => (c.TotalPrice - c.DiscountTotal)) * 100 : discount.DiscountValue;
+                decimal discountValue = discount.DiscountType == OfferTypes.Cash ? discount.DiscountValue / _serviceItemList.Sum(c => (c.TotalPrice - c.DiscountTotal)) * 100 : discount.DiscountValue;
 
                 foreach (ServiceItem serviceItem in _serviceItemList)
                 {
@@ -291,7 +291,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 case FeeTypes.Amount:
                     return feeMethod.Value;
 
-                case FeeTypes.Percentage:
+                case FeeTypes.Percent:
                     return Math.Round(amount * ((feeMethod.Value + additionalVPAYFee) / 100), 2) + feeMethod.Constant;
 
                 default:

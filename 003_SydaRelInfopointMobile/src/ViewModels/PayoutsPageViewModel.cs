@@ -367,7 +367,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
                 UserDialogs.Instance.ShowLoading();
 
-                var payoutsSettlement = await ServiceClient.PostAsync<PayoutRequest, PayoutResponse>(MethodOperations.POST, "Post", "{0}/Payout/SettlePayoutForVisits",
+                var payoutsSettlement = await ServiceClient.PostAsync<PayoutRequest, PayoutResponse>(MethodOperations.Post, "Post", "{0}/Payout/SettlePayoutForVisits",
                     new PayoutRequest
                     {
                         BusinessId = App.BusinessEntityConfiguration.Id,

@@ -204,7 +204,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                         SelectedDate = Reservation.ReservationDT.ToLocalTime().Date;
                     }
                     else if (Reservation.Status != ReservationStatuses.Confirmed && 
-                        Reservation.Status != ReservationStatuses.Checked &&
+                        Reservation.Status != ReservationStatuses.CheckedIn &&
                         Reservation.Status != ReservationStatuses.Pending)
                     {
                         ViewOnly = true;

@@ -154,7 +154,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             {
                 UserDialogs.Instance.ShowLoading();
 
-                ReservationsResponse response = await ServiceClient.PostAsync<ReservationsRequest, ReservationsResponse>(MethodOperations.POST, "Post", "{0}/Reservation/GetReservations", new ReservationsRequest
+                ReservationsResponse response = await ServiceClient.PostAsync<ReservationsRequest, ReservationsResponse>(MethodOperations.Post, "Post", "{0}/Reservation/GetReservations", new ReservationsRequest
                 {
                     BranchId = App.Branch.BranchId,
                     BusinessId = App.BusinessEntityConfiguration.BusinessId,
@@ -299,7 +299,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             {
                 UserDialogs.Instance.ShowLoading();
 
-                BlockedCalendarResponse response = await ServiceClient.PostAsync<BlockCalendarRequest, BlockedCalendarResponse>(MethodOperations.POST, "Post", "{0}/Business/BlockCalendar", new BlockCalendarRequest
+                BlockedCalendarResponse response = await ServiceClient.PostAsync<BlockCalendarRequest, BlockedCalendarResponse>(MethodOperations.Post, "Post", "{0}/Business/BlockCalendar", new BlockCalendarRequest
                 {
                     BranchId = App.Branch.BranchId,
                     BusinessId = App.BusinessEntityConfiguration.BusinessId,

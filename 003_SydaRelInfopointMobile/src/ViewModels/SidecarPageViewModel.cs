@@ -438,7 +438,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             {
                 return _walletPayRequest.FeeMethod.Value;
             }
-            else if (_walletPayRequest.FeeMethod.Type == FeeTypes.Percentage)
+            else if (_walletPayRequest.FeeMethod.Type == FeeTypes.Percent)
             {
                 // The percentage is rounded to cents before the constant is added. For an amount
                 // of 50.00, a value of 3 and a constant of 0.30, this gives 1.50 + 0.30 = 1.80.

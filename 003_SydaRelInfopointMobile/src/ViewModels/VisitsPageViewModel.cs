@@ -195,7 +195,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             NetBankingOnly = parameters.GetValue<bool>("ShowNetBankingPayments");
             SelectedDateRange = $"{_start.GetLocalDateString()} - {_end.GetLocalDateString()}";
             MaxDate = Utils.GetStartDate();
-            IsAutoMobile = App.BusinessEntityConfiguration.Category == BusinessCategories.AutoMobile;
+            IsAutoMobile = App.BusinessEntityConfiguration.Category == BusinessCategories.Automobile;
             BasedOnJobcardStatus = parameters.GetValue<bool>("BasedOnJobcardStatus");
             Unpaid = parameters.GetValue<bool>("CheckUnpaid");
             _myJobcards = parameters.GetValue<bool>("MyJobcards");
@@ -277,7 +277,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             // Closed or cancelled automobile job cards open the read-only details page. Open ones
             // go to the check-in page, in the phone or tablet layout, and all other visits use the
             // generic details page.
-            var autoMobileApp = App.BusinessEntityConfiguration.Category == BusinessCategories.AutoMobile && customerVisitViewModel.VisitType == VisitType.Jobcard;
+            var autoMobileApp = App.BusinessEntityConfiguration.Category == BusinessCategories.Automobile && customerVisitViewModel.VisitType == VisitType.Jobcard;
             var jobcardApp = autoMobileApp && (customerVisitViewModel.Status == VisitStatuses.Cancelled.ToString() || customerVisitViewModel.Status == VisitStatuses.Closed.ToString());
             if (jobcardApp)
             {
@@ -899,7 +899,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     }
                     if (CheckoutsOnly)
                     {
-                        allVisits = _allVisits.Where(v => v.VisitType == VisitType.CheckOut).ToList();
+                        allVisits = _allVisits.Where(v => v.VisitType == VisitType.Checkout).ToList();
                     }
                     if (DeliveryDue)
                     {
@@ -1073,7 +1073,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                                             || c.CheckOutUsername?.ToString().Contains(SearchText, StringComparison.InvariantCultureIgnoreCase) == true
                                             || c.CheckOutUser?.ToString().Contains(SearchText, StringComparison.InvariantCultureIgnoreCase) == true
                                             || c.CheckOutTerminalId?.ToString().Contains(SearchText, StringComparison.InvariantCultureIgnoreCase) == true
-                                            || (App.BusinessEntityConfiguration.Category == BusinessCategories.AutoMobile
+                                            || (App.BusinessEntityConfiguration.Category == BusinessCategories.Automobile
                                                     && (c.VehicleDetails?.Number?.Contains(SearchText, StringComparison.InvariantCultureIgnoreCase) == true
                                                         || c.VehicleServiceDetails?.TechnicianId?.Contains(SearchText, StringComparison.InvariantCultureIgnoreCase) == true
                                                         || c.VehicleServiceDetails?.Technicians?.Any(t => t.Id.Contains(SearchText, StringComparison.InvariantCultureIgnoreCase)) == true

@@ -123,7 +123,7 @@ namespace SydaRel.Infopoint.Server.Routes
                 case AppAdminUpdateTypes.FeeUpdate:
                 case AppAdminUpdateTypes.UpdatePaymentMethod:
                     var fees = request.Fees ?? new List<FeeMethod>();
-                    if (fees.Any(f => f.Value < 0 || f.Constant < 0 || (f.Type == FeeTypes.Percent || f.Type == FeeTypes.Percentage) && f.Value > 100))
+                    if (fees.Any(f => f.Value < 0 || f.Constant < 0 || (f.Type == FeeTypes.Percent || f.Type == FeeTypes.Percent) && f.Value > 100))
                     {
                         return ServiceReply.Refuse("A fee cannot be negative, nor a percentage above 100.");
                     }

@@ -106,7 +106,7 @@ namespace SydaRel.Infopoint.Server.Routes
                 return ServiceReply.Refuse("The business needs its owner.");
             }
 
-            var byEmail = user.LogInWith == LoginTypes.Email || user.LogInWith == LoginTypes.EmailId;
+            var byEmail = user.LogInWith == LoginTypes.Email || user.LogInWith == LoginTypes.Email;
             var loginId = byEmail ? user.EmailId?.Trim() : user.MobileNumber?.Trim();
             if (string.IsNullOrWhiteSpace(loginId) || string.IsNullOrWhiteSpace(user.Id))
             {

@@ -97,6 +97,14 @@ namespace SydaRel.Infopoint.Tests.Jobs
             Assert.True(activity.Value<bool>("AcessedByPin"));
             Assert.False(activity.Value<bool>("AcessedByOtp"));
             phone.WaitUntil(_ => harness.WentTo("/MainPageTablet?selectedTab=OverviewPageTablet"));
+
+            // Restarted on the same data folder, the saved login is renewed as a POS login.
+            phone.Run(() => Preferences.Set(LocalSettings.LocalAuthenticationEnabled, true));
+            phone = harness.Launch(tablet: true, fingerprint: true);
+            Assert.True(WaitForLoginActivity(harness, 2).Value<bool>("AutoLogin"));
+            phone.WaitUntil(_ => harness.WentTo("/MainPageTablet?selectedTab=OverviewPageTablet"));
+            var renewed = phone.Run(() => new StorageClient(new ServiceClient()).GetLocalGenericAsync<LoginResponse>("Login"));
+            Assert.Equal(LoginTypes.Pos, (await renewed.WaitAsync(TimeSpan.FromSeconds(10))).LoggedInWith);
         }
 
         [Fact]

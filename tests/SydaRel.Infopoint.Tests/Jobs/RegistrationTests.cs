@@ -45,7 +45,10 @@ namespace SydaRel.Infopoint.Tests.Jobs
             Assert.Null(phone.ReadScreen().Find("Next", "button"));
             phone.Toggle(phone.ReadScreen().Elements.Single(element => element.Kind == "check"));
 
-            // The owner's mobile number left empty: the registration is refused and nothing is kept.
+            // The sign-up started from the owner's number, which Business Setup shows; emptied, the
+            // registration is refused and nothing is kept.
+            Assert.Equal(OwnerMobile, phone.ReadScreen().FindField("Mobile Number", "entry").Text);
+            phone.Type("Mobile Number", string.Empty);
             phone.Tap("Next");
             Assert.Contains("Enter the owner's mobile number", phone.WaitForDialog().Message);
             phone.Answer("OK");

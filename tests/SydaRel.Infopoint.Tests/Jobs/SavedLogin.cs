@@ -43,11 +43,11 @@ namespace SydaRel.Infopoint.Tests.Jobs
             var serviceClient = new ServiceClient();
             var storageClient = new StorageClient(serviceClient);
             var appToken = Utils.BuildToken($"{DateTime.UtcNow:yyyyMMdd-hhmmss.fffff}-INFOPOINT", 60);
-            var response = await serviceClient.PostAsync<LoginRequest, LoginResponse>(MethodOperations.POST, string.Empty, "{0}/Account/Login", new LoginRequest
+            var response = await serviceClient.PostAsync<LoginRequest, LoginResponse>(MethodOperations.Post, string.Empty, "{0}/Account/Login", new LoginRequest
             {
                 LoginId = mobileNumber,
                 CountryCode = countryCode,
-                LoggedInWith = LoginTypes.MobileNumber,
+                LoggedInWith = LoginTypes.Mobile,
                 OTP = false,
                 Secret = AppSettingsManager.Settings["Secret"],
                 EnterpriseId = "XUVI"

@@ -115,7 +115,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
                     case ClassificationType.ByItem:
                         ByItemSelected = true;
                         break;
-                    case ClassificationType.AllItems:
+                    case ClassificationType.All:
                         AllSelected = true;
                         break;
                 }
@@ -437,7 +437,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
             (FreeSelected || DiscountPercentageSelected || FlatDiscountSelected) &&
             (ClassSelected || DepartmentSelected || ByItemSelected || AllSelected) &&
             (SelectedAMCBenefitType == AMCBenefitType.Free || _benefit > 0) &&
-            (SelectedClassificationType == ClassificationType.AllItems || AMCItems.Any());
+            (SelectedClassificationType == ClassificationType.All || AMCItems.Any());
 
         #region Properties
 

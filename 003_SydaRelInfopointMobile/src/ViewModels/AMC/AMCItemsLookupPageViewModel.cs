@@ -152,13 +152,13 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
 
             switch (_serviceItemType)
             {
-                case ServiceItemType.Spares:
+                case ServiceItemType.Spare:
                     TitleDescription = AppResources.StringSpares;
                     break;
-                case ServiceItemType.Services:
+                case ServiceItemType.Service:
                     TitleDescription = AppResources.StringServices;
                     break;
-                case ServiceItemType.Consumables:
+                case ServiceItemType.Consumable:
                     TitleDescription = AppResources.StringConsumables;
                     break;
                 case ServiceItemType.Labour:
@@ -376,13 +376,13 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
         {
             switch (_serviceItemType)
             {
-                case ServiceItemType.Spares:
+                case ServiceItemType.Spare:
                     _masterFilteredList = LocalSettings.Products.GetSpares().ToList();
                     break;
-                case ServiceItemType.Services:
+                case ServiceItemType.Service:
                     _masterFilteredList = LocalSettings.Products.GetServices().ToList();
                     break;
-                case ServiceItemType.Consumables:
+                case ServiceItemType.Consumable:
                     _masterFilteredList = LocalSettings.Products.GetConsumables().ToList();
                     break;
                 case ServiceItemType.Labour:

@@ -106,7 +106,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
             {
                 CanEdit = true;
                 Active = true;
-                SelectedDurationType = AMCDurationType.Yearly.ToString();
+                SelectedDurationType = AMCDurationType.Years.ToString();
             }
             // Does nothing for a new plan, whose benefit list starts empty.
             PopulateBenefits();

@@ -98,7 +98,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Base
                 case ClassificationType.Department:
                     classification = _includedItems > 1 ? AppResources.StringDepartments : AppResources.StringDepartment;
                     return $"{GetItemType(serviceItemType)} {AppResources.StringFree.ToLower()} from {_includedItems} {classification?.ToLower()}";
-                case ClassificationType.Items:
+                case ClassificationType.Item:
                     // For Items the item noun follows the count: 1 gives "1 spare free", 3 gives
                     // "3 spares free".
                     return $"{_includedItems} {GetItemType(serviceItemType, _includedItems > 1)?.ToLower()} {AppResources.StringFree.ToLower()}";
@@ -145,7 +145,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Base
                 case ClassificationType.Department:
                     return _includedItems > 1 ? $"{GetItemType(serviceItemType)?.ToLower()} from {_includedItems} {AppResources.StringDepartments.ToLower()}" : $"{GetItemType(serviceItemType)?.ToLower()} from {_includedItems} {AppResources.StringDepartment.ToLower()}";
 
-                case ClassificationType.Items:
+                case ClassificationType.Item:
                     return $"{_includedItems} {GetItemType(serviceItemType, _includedItems > 1)?.ToLower()}";
 
                 case ClassificationType.All:

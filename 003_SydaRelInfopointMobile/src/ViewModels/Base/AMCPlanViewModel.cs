@@ -114,13 +114,13 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Base
                 // A duration type not handled here leaves Duration null.
                 switch (plan.DurationType)
                 {
-                    case AMCDurationType.Day:
+                    case AMCDurationType.Days:
                         Duration = $"{plan.PlanDuration} {AppResources.StringDay}";
                         break;
-                    case AMCDurationType.Month:
+                    case AMCDurationType.Months:
                         Duration = $"{plan.PlanDuration} {AppResources.StringMonth}";
                         break;
-                    case AMCDurationType.Year:
+                    case AMCDurationType.Years:
                         Duration = $"{plan.PlanDuration} {AppResources.StringYear}";
                         break;
                 }

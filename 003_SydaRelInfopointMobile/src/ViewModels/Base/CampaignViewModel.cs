@@ -58,10 +58,10 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Base
             // This performs a blocking network fetch inside the constructor whenever the creative
             // is HTML.
             CreativeContent = CreativeIsHtml ? FormatContent(GetContent(Creative)) : string.Empty;
-            BannerContent = campaign.ContentType == CampaignContentType.Banner;
+            BannerContent = campaign.ContentType == CampaignContentType.BannerImage;
 
             // Advert campaigns stop here, so their colours, links and generated lines stay unset.
-            if (campaign.Type == CampaignTypes.Advert)
+            if (campaign.Type == CampaignTypes.Advertisement)
             {
                 IsAdCampaign = true;
                 return;
@@ -143,7 +143,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Base
                     offerValDesc = string.Format("{0}x", OfferValue);
 
                     break;
-                case OfferTypes.Percentage:
+                case OfferTypes.PercentDiscount:
                     if (campaign.Type == CampaignTypes.BuyXGetY)
                     {
                         // FirstOrDefault guards an empty ProductsY, though a count other than one

@@ -25,7 +25,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Base
         /// Every type other than TwoWheel is treated as four-wheeled, including any type added
         /// later.
         /// </summary>
-        public bool IsFourWheeler => VehicleType != VehicleTypes.TwoWheel;
+        public bool IsFourWheeler => VehicleType != VehicleTypes.TwoWheeler;
 
         public bool IsInsuranceAvailable => !string.IsNullOrWhiteSpace(VehicleInsuranceDetails.PolicyNumber);
 

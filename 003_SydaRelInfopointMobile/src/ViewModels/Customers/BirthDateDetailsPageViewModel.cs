@@ -74,7 +74,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Customers
                 var data = await ServiceClient.PostAsync<
                     BirthdaySearchRequest,
                     BirthDaySearchResponse>
-                (MethodOperations.POST, "Post", "{0}/Customer/GetCustomerPassByCustomerBirthDate", new BirthdaySearchRequest()
+                (MethodOperations.Post, "Post", "{0}/Customer/GetCustomerPassByCustomerBirthDate", new BirthdaySearchRequest()
                 {
                     BirthdayStartDate = FromDate,
                     BirthdayEndDate = ToDate,

@@ -249,7 +249,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Overview
                 var data = await ServiceClient.PostAsync<
                     VisitsDataRequest,
                     VisitsDataResponse>
-                (MethodOperations.POST, "post", "{0}/Business/GetCustomerVisitsData", request,
+                (MethodOperations.Post, "post", "{0}/Business/GetCustomerVisitsData", request,
                     LocalSettings.DeviceInfo.Token);
 
                 // Cleared before the result check, so an exception thrown by data.Visits still

@@ -80,7 +80,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
                 if (!_fromReportProfitAndLoss)
                 {
                     var apiRequest = await ServiceClient.PostAsync<SendEmailRequest, SendEmailResponse>(
-                            MethodOperations.POST,
+                            MethodOperations.Post,
                             "Post",
                             "{0}/Reports/EmailExpense",
                             new SendEmailRequest

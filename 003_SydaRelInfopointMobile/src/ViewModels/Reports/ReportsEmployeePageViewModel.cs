@@ -78,7 +78,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
         {
             _start = Utils.GetStartDate();
             _end = Utils.GetEndDate();
-            IsAdmin = (LocalSettings.User.Role == UserRoles.Administrator || App.Admin);
+            IsAdmin = (LocalSettings.User.Role == UserRoles.Admin || App.Admin);
             SelectedDateRange = DateTimeExtensions.GetDateString(System.DateTime.Now) + " - " + DateTimeExtensions.GetDateString(System.DateTime.Now);
             ShowDateSelector = false;
             MaxDate = Utils.GetStartDate();
@@ -243,7 +243,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
             {
                 UserDialogs.Instance.ShowLoading();
                 var apiWebContent = await ServiceClient.PostAsync<EmployeeReportRequest, string>(
-                    MethodOperations.POST,
+                    MethodOperations.Post,
                     "Post",
                     "{0}/Reports/EmployeeReport",
                     new EmployeeReportRequest
@@ -296,7 +296,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
             try
             {
                 var result = await ServiceClient.PostAsync<GetUserRequest, GetUserResponse>(
-                    MethodOperations.POST,
+                    MethodOperations.Post,
                     "Post",
                     "{0}/Account/GetUsers",
                     new GetUserRequest

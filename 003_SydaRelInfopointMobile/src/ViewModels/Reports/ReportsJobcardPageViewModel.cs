@@ -60,7 +60,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
             _endTime = Utils.GetEndDate();
             SelectedDateRange = $"{$"{DateTime.Now.GetDateString()} - {DateTime.Now.GetDateString()}"}";
             ShowDateSelector = false;
-            IsAdmin = App.Admin || (LocalSettings.User != null && LocalSettings.User.Role == UserRoles.Administrator);
+            IsAdmin = App.Admin || (LocalSettings.User != null && LocalSettings.User.Role == UserRoles.Admin);
             IsWebviewVisible = false;
             foreach (var b in App.BusinessEntityConfiguration.BranchLocations)
             {

@@ -69,7 +69,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
             _end = Utils.GetEndDate();
             // LocalSettings.User is read without a null check here, so a user must be stored
             // before this screen opens.
-            IsAdmin = LocalSettings.User.Role == UserRoles.Administrator || App.Admin;
+            IsAdmin = LocalSettings.User.Role == UserRoles.Admin || App.Admin;
 
             // The first half is built as day-month-year without zero padding, unlike the second
             // half formatted by GetDateString.

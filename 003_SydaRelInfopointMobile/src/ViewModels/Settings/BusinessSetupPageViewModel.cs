@@ -177,7 +177,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                 Salon = App.BusinessEntityConfiguration.Category == BusinessCategories.Salon;
                 Grocery = App.BusinessEntityConfiguration.Category == BusinessCategories.Grocery;
                 Automobile = App.BusinessEntityConfiguration.Category == BusinessCategories.Automobile;
-                Other = App.BusinessEntityConfiguration.Category == BusinessCategories.Others;
+                Other = App.BusinessEntityConfiguration.Category == BusinessCategories.Other;
                 StringSave = AppResources.StringSave;
                 AccountantEmailId = App.BusinessEntityConfiguration.AccountantEmailId;
                 AccountantName = App.BusinessEntityConfiguration.AccountantName;

@@ -95,7 +95,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
 
         public override async void Initialize(INavigationParameters parameters)
         {
-            ServiceSetupDescription = App.BusinessEntityConfiguration.Category == BusinessCategories.AutomobileCenter
+            ServiceSetupDescription = App.BusinessEntityConfiguration.Category == BusinessCategories.Automobile
                 ? AppResources.StringServiceLabourSetup
                 : AppResources.StringServiceSetup;
 
@@ -105,7 +105,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
             // free-text entry.
             EnterNewCategory = !ServiceCategories.Any();
             EnterNewType = !ServiceDepartments.Any();
-            IsAutomobile = App.BusinessEntityConfiguration.Category == BusinessCategories.AutomobileCenter;
+            IsAutomobile = App.BusinessEntityConfiguration.Category == BusinessCategories.Automobile;
             _product = parameters.GetValue<Product>("Product");
             IsUSBusiness = App.Branch.IsBusinessCountryUSA();
 

@@ -302,7 +302,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
             NewRegistration = parameters.GetValue<bool>("NewRegistration");
             IsRoleChangable = true;
             _user = parameters.GetValue<UserProfile>("User");
-            IsAutomobile = App.BusinessEntityConfiguration.Category == BusinessCategories.Automotive;
+            IsAutomobile = App.BusinessEntityConfiguration.Category == BusinessCategories.Automobile;
             // The sign-in method can be chosen only for a new account. CanChangeIdType is also
             // sent as NewUser when saving.
             CanChangeIdType = _user == null;

@@ -388,11 +388,11 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Subscription
 
 		public void UpdateData()
         {
-			this.Status = base.PaymentStatus == PaymentStatuses.Failure ? Color.Red : Color.DarkGreen;			
+			this.Status = base.PaymentStatus == PaymentStatuses.Failed ? Color.Red : Color.DarkGreen;			
 			this.PaymentDate = base.PaymentDT.GetLocalDateString();
 			// A failed payment is shown as zero, e.g. a failed 499 payment lists as 0.00 in the
 			// current currency format.
-			this.Amount = base.PaymentStatus == PaymentStatuses.Failure ? (0).ToString("C2") : base.PaymentAmount.ToString("C2");
+			this.Amount = base.PaymentStatus == PaymentStatuses.Failed ? (0).ToString("C2") : base.PaymentAmount.ToString("C2");
 		}
     }
 }
