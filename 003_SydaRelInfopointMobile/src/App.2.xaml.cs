@@ -73,6 +73,10 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.Admin.BusinessConfigPage, ViewModels.Admin.BusinessConfigPageViewModel>();
             // The last step of a USA sign-up (and the staff user page).
             containerRegistry.RegisterForNavigation<Views.Settings.UserSetupPage, ViewModels.Settings.UserSetupPageViewModel>();
+            // AMC plans and campaigns: a campaign with its products and creative.
+            containerRegistry.RegisterForNavigation<AddCampaignPage, AddCampaignPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Campaigns.SelectProductsPage, ViewModels.Campaigns.SelectProductsPageViewModel>();
+            containerRegistry.RegisterForNavigation<CreativePage, ViewModels.Campaigns.CreativePageViewModel>();
         }
     }
 }

@@ -96,6 +96,11 @@ namespace SydaRel.Infopoint.Phone
                 }
             }
             Walk(shown, null);
+            foreach (var page in chain.Where(page => page.Parent is NavigationPage && NavigationPage.GetHasNavigationBar(page)))
+            {
+                // The page's own view in the navigation bar (its title and buttons), after the page's content.
+                Walk(NavigationPage.GetTitleView(page), null);
+            }
             return new Screen(shown, string.Join(Environment.NewLine, header), elements, dialog);
         }
 
@@ -214,7 +219,7 @@ namespace SydaRel.Infopoint.Phone
                 case CheckBox checkBox:
                     return new ScreenElement { Kind = "check", Text = checkBox.IsChecked ? "[x]" : "[ ]", Target = checkBox, IsEnabled = enabled, IsTappable = true };
                 case RadioButton radioButton:
-                    return new ScreenElement { Kind = "radio", Text = (radioButton.IsChecked ? "(o) " : "( ) ") + radioButton.Content, Target = radioButton, IsEnabled = enabled, IsTappable = true };
+                    return new ScreenElement { Kind = "radio", Text = (radioButton.IsChecked ? "(o) " : "( ) ") + (radioButton.Content is Label content ? content.Text : radioButton.Content), Target = radioButton, IsEnabled = enabled, IsTappable = true };
                 case Picker picker:
                     return new ScreenElement
                     {
@@ -250,6 +255,10 @@ namespace SydaRel.Infopoint.Phone
             if (view != null && HasScanMethod(view))
             {
                 return new ScreenElement { Kind = "scanner", Text = "a camera scanning codes (scan TEXT)", Target = view };
+            }
+            if (view != null && HasPostMethod(view))
+            {
+                return new ScreenElement { Kind = "web", Text = view.GetType().GetProperty("Uri")?.GetValue(view) + " (post TEXT)", Target = view };
             }
             if (view != null && HasTap(view))
             {
@@ -537,6 +546,15 @@ namespace SydaRel.Infopoint.Phone
         {
             return target.GetType().FullName.StartsWith("ZXing.", StringComparison.Ordinal)
                 && target.GetType().GetMethod("Scan", new[] { typeof(string) }) != null;
+        }
+
+        /// <summary>
+        /// The app's hybrid web view: a page of its own whose script posts text back (InvokeAction).
+        /// </summary>
+        internal static bool HasPostMethod(object target)
+        {
+            return target is View && target.GetType().Name == "HybridWebView"
+                && target.GetType().GetMethod("InvokeAction", new[] { typeof(string) }) != null;
         }
 
         private static bool IsFormsType(Type type)

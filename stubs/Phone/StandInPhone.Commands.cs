@@ -24,6 +24,7 @@ namespace SydaRel.Infopoint.Phone
             "back                     the hardware back button\n" +
             "answer TEXT              answer the alert/action sheet (a button) or prompt (the text)\n" +
             "scan TEXT                hold a barcode reading TEXT to the camera\n" +
+            "post TEXT                the app's own web page on the screen posts TEXT back to the app\n" +
             "sleep | resume           the phone goes to sleep / wakes up\n" +
             "link URL                 open an app link\n" +
             "wait [TEXT]              wait until the screen settles (or shows TEXT, up to 30 s)\n" +
@@ -71,6 +72,8 @@ namespace SydaRel.Infopoint.Phone
                     return Answer(rest);
                 case "scan":
                     return Scan(Required(rest, "scan TEXT"));
+                case "post":
+                    return Post(rest);
                 case "sleep":
                     return Sleep();
                 case "resume":

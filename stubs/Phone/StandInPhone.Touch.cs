@@ -1,4 +1,4 @@
-// Stand-in for the phone: the touches a person makes (tap, type, pick, toggle, dates, tabs, back, answers, the camera).
+// Stand-in for the phone: the touches a person makes (tap, type, pick, toggle, dates, tabs, back, answers, the camera, a web page's post).
 using System;
 using System.Globalization;
 using System.Linq;
@@ -333,6 +333,21 @@ namespace SydaRel.Infopoint.Phone
                     throw new InvalidOperationException("The scanner is not scanning.");
                 }
                 return "scanned " + text;
+            });
+        }
+
+        /// <summary>
+        /// The app's own web page on the screen (there is no browser engine to run its script) posts this text
+        /// back to the app, as its script would: the hybrid web view's InvokeAction(text).
+        /// </summary>
+        public string Post(string text)
+        {
+            return Act(() =>
+            {
+                var page = ReadScreenOnLoop().Elements.Select(element => element.Target).FirstOrDefault(target => target != null && ScreenReader.HasPostMethod(target))
+                    ?? throw new InvalidOperationException("No web page of the app is on the screen.");
+                page.GetType().GetMethod("InvokeAction", new[] { typeof(string) }).Invoke(page, new object[] { text });
+                return "posted " + text;
             });
         }
 

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 
-using SydaRel.Infopoint.Base.Enums;
-using SydaRel.Infopoint.Base.ReturnObjects.Campaigns;
 using SydaRel.Infopoint.Mobile.Extensions;
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
 using SydaRel.Infopoint.Mobile.ViewModels.Campaigns;
@@ -12,7 +10,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AddCampaignPage : ContentPage
     {
         /// <summary>

@@ -1,10 +1,9 @@
-using SydaRel.Infopoint.Mobile.ViewModels.Campaigns;
+using SydaRel.Infopoint.Mobile.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AddCampaignPage : ContentPage
     {
         public AddCampaignPage(AddCampaignPageViewModel vm)

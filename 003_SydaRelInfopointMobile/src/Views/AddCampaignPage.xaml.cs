@@ -1,8 +1,5 @@
 using SydaRel.Infopoint.Mobile.Controls;
 using SydaRel.Infopoint.Mobile.Helpers;
-using SydaRel.Infopoint.Mobile.Resources;
-using SydaRel.Infopoint.Mobile.Services;
-using SydaRel.Infopoint.Mobile.Validatables.Rules;
 using SydaRel.Infopoint.Mobile.ViewModels;
 using Rg.Plugins.Popup.Services;
 using Xamarin.CommunityToolkit.Extensions;

@@ -61,6 +61,8 @@ namespace SydaRel.Infopoint.Server.Outside
 
         public void SendEmail(string emailId, string text) => Send("email", emailId, text);
 
+        public void SendPush(string customerId, string text) => Send("push", customerId, text);
+
         private void Send(string channel, string recipient, string text)
         {
             var message = new SentMessage(channel, recipient, text);

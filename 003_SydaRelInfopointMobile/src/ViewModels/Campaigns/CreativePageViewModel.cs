@@ -1,7 +1,7 @@
 using Acr.UserDialogs;
 using SydaRel.Infopoint.Mobile.Controls;
 using SydaRel.Infopoint.Mobile.Core;
-using SydaRel.Infopoint.Mobile.Pages.Campaigns;
+using SydaRel.Infopoint.Mobile.Views;
 using SydaRel.Infopoint.Mobile.Resx;
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
 using Prism.Navigation;

@@ -1,9 +1,5 @@
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
 using SydaRel.Infopoint.Mobile.ViewModels.Campaigns;
-using SydaRel.Infopoint.Common.Models;
-using SydaRel.Infopoint.Business.Entities;
-using SydaRel.Infopoint.Mobile.Entities;
-using SydaRel.Infopoint.Mobile.Services;
 using SydaRel.Infopoint.Mobile.ViewModels;
 using SydaRel.Infopoint.Mobile.Views.Controls;
 using Prism.Navigation;
@@ -11,11 +7,9 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Services;
 using Prism.Events;
-using SydaRel.Infopoint.Mobile.Events;
 using DevExpress.XamarinForms.Scheduler;
 using DevExpress.XamarinForms.Scheduler.Internal;
 using Xamarin.CommunityToolkit.UI.Views.Options;
-using SydaRel.Infopoint.Business.Entities.Inventories;
 using ZXing.Net.Mobile.Forms;
 using Color = Xamarin.Forms.Color;
 

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views.Campaigns
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SelectProductsPage : ContentPage
     {
         private static DataTemplate CreateProductItemTemplate()

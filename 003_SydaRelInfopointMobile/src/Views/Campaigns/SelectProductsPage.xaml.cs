@@ -9,6 +9,7 @@ namespace SydaRel.Infopoint.Mobile.Views.Campaigns
         {
             // Builds the controls from the XAML layout; must run before they are used.
             InitializeComponent();
+            listView.ItemTemplate = CreateProductTemplate();
         }
     }
 }
