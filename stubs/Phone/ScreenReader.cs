@@ -214,7 +214,7 @@ namespace SydaRel.Infopoint.Phone
                 case CheckBox checkBox:
                     return new ScreenElement { Kind = "check", Text = checkBox.IsChecked ? "[x]" : "[ ]", Target = checkBox, IsEnabled = enabled, IsTappable = true };
                 case RadioButton radioButton:
-                    return new ScreenElement { Kind = "radio", Text = (radioButton.IsChecked ? "(o) " : "( ) ") + radioButton.Content, Target = radioButton, IsEnabled = enabled, IsTappable = true };
+                    return new ScreenElement { Kind = "radio", Text = (radioButton.IsChecked ? "(o) " : "( ) ") + ContentText(radioButton.Content), Target = radioButton, IsEnabled = enabled, IsTappable = true };
                 case Picker picker:
                     return new ScreenElement
                     {
@@ -517,6 +517,26 @@ namespace SydaRel.Infopoint.Phone
         {
             var text = string.Join(" · ", inside.Where(element => element.Kind != "item" && element.Text.Length > 0 && element.Kind != "list").Select(element => element.Text));
             return text.Length > SummaryLength ? text.Substring(0, SummaryLength) + "…" : text;
+        }
+
+        /// <summary>
+        /// A content as the screen shows it: a string itself, a view by the text of its labels.
+        /// </summary>
+        private static string ContentText(object content)
+        {
+            switch (content)
+            {
+                case Label label:
+                    return LabelText(label);
+                case Layout<View> layout:
+                    return string.Join(" ", layout.Children.Select(ContentText).Where(text => text.Length > 0));
+                case ContentView contentView:
+                    return ContentText(contentView.Content);
+                case View _:
+                    return string.Empty;
+                default:
+                    return content?.ToString() ?? string.Empty;
+            }
         }
 
         private static string LabelText(Label label)

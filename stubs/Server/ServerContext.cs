@@ -11,6 +11,7 @@ using SydaRel.Infopoint.Server.Data;
 using SydaRel.Infopoint.Server.Outside;
 using SydaRel.Infopoint.Server.Protocol;
 using SydaRel.Infopoint.Server.Routes;
+using ZXing;
 
 namespace SydaRel.Infopoint.Server
 {
@@ -76,6 +77,22 @@ namespace SydaRel.Infopoint.Server
             lock (_logGate)
             {
                 Console.WriteLine($"[call] {DateTime.Now:HH:mm:ss} {line}");
+            }
+        }
+
+        /// <summary>
+        /// Gives each branch of the business document that has none the address of a QR code image
+        /// of this server's making, which holds the branch's id.
+        /// </summary>
+        public void GiveBranchesQRCodes(JObject business)
+        {
+            foreach (var branch in business["BranchLocations"] as JArray ?? new JArray())
+            {
+                var branchId = branch.Value<string>("BranchId");
+                if (string.IsNullOrWhiteSpace(branch.Value<string>("QRCodeUrl")) && !string.IsNullOrWhiteSpace(branchId))
+                {
+                    branch["QRCodeUrl"] = CodeImageRoutes.ImageAddress(Url, BarcodeFormat.QR_CODE, branchId);
+                }
             }
         }
 
@@ -197,6 +214,14 @@ namespace SydaRel.Infopoint.Server
                 AppConfiguration = AppConfiguration()
             });
             response["User"] = user;
+            // The reply carries the user's previous access; this login is the last access from now on.
+            Store.Atomically(() =>
+            {
+                var accessed = Store.FindUser(profile.Id);
+                accessed["LastAccessed"] = Json.FromTyped(DateTime.UtcNow);
+                Store.Upsert(nameof(UserProfile), accessed);
+                return true;
+            });
             if (loggedInWith != null)
             {
                 response["LoggedInWith"] = loggedInWith;

@@ -1,9 +1,11 @@
 // Part of the stand-in for ZXing.Net.Mobile.Forms: a small PNG writer for the barcode images its
-// image view shows (8-bit RGB, no filtering, zlib-compressed).
+// image view shows (8-bit RGB, no filtering, zlib-compressed); the server stand-in draws its code
+// images with it too.
 using System;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
+using ZXing.Common;
 
 namespace StandIn.Imaging
 {
@@ -12,6 +14,27 @@ namespace StandIn.Imaging
         private static readonly byte[] Signature = { 0x89, (byte)'P', (byte)'N', (byte)'G', 0x0D, 0x0A, 0x1A, 0x0A };
 
         private static readonly uint[] CrcTable = CreateCrcTable();
+
+        /// <summary>
+        /// Encodes a code drawn by ZXing: black modules on white.
+        /// </summary>
+        public static byte[] WriteCode(BitMatrix matrix)
+        {
+            var rgb = new byte[matrix.Width * matrix.Height * 3];
+            for (int y = 0; y < matrix.Height; y++)
+            {
+                for (int x = 0; x < matrix.Width; x++)
+                {
+                    byte shade = matrix[x, y] ? (byte)0 : (byte)255;
+                    int offset = (y * matrix.Width + x) * 3;
+                    rgb[offset] = shade;
+                    rgb[offset + 1] = shade;
+                    rgb[offset + 2] = shade;
+                }
+            }
+
+            return WriteRgb(matrix.Width, matrix.Height, rgb);
+        }
 
         /// <summary>
         /// Encodes an image given as <paramref name="width"/> × <paramref name="height"/> pixels of

@@ -63,20 +63,7 @@ namespace ZXing.Net.Mobile.Forms
             var options = BarcodeOptions ?? new EncodingOptions { Width = 300, Height = 300 };
             var matrix = new MultiFormatWriter().encode(BarcodeValue, BarcodeFormat, options.Width, options.Height, options.Hints);
 
-            var rgb = new byte[matrix.Width * matrix.Height * 3];
-            for (int y = 0; y < matrix.Height; y++)
-            {
-                for (int x = 0; x < matrix.Width; x++)
-                {
-                    byte shade = matrix[x, y] ? (byte)0 : (byte)255;
-                    int offset = (y * matrix.Width + x) * 3;
-                    rgb[offset] = shade;
-                    rgb[offset + 1] = shade;
-                    rgb[offset + 2] = shade;
-                }
-            }
-
-            var png = PngImageWriter.WriteRgb(matrix.Width, matrix.Height, rgb);
+            var png = PngImageWriter.WriteCode(matrix);
             Source = ImageSource.FromStream(() => new MemoryStream(png));
         }
     }

@@ -179,6 +179,7 @@ namespace SydaRel.Infopoint.Server.Routes
             user.EnterpriseId = null;
 
             var businessDocument = (JObject)Json.FromTyped(business);
+            _context.GiveBranchesQRCodes(businessDocument);
             var userDocument = (JObject)Json.FromTyped(user);
             // The checks and the inserts in one step, so two sign-ups at once cannot both take
             // the same login id or registration id.

@@ -184,6 +184,11 @@ namespace SydaRel.Infopoint.Server.Routes
             document["LastModifiedDT"] = now;
             document["LastModifiedUser"] = call.SessionUserId;
             document["Sync"] = true;
+            if (type == nameof(BusinessEntity))
+            {
+                _context.GiveBranchesQRCodes(document);
+            }
+
             _context.Store.Upsert(type, document);
 
             return ServiceReply.Ok(true);

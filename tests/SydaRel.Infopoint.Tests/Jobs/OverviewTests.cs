@@ -53,6 +53,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             // The revenue of that range by product, computed from the visits the server returns.
             phone.Tap(screen.Find("Revenue", "label"));
             screen = phone.WaitForText("Colouring");
+            Assert.Equal(new[] { "(o) Product", "( ) Category", "( ) Department" }, screen.Elements.Where(element => element.Kind == "radio").Select(element => element.Text));
             Assert.Equal("$120.00", AmountAfter(screen, "Colouring"));
             Assert.Equal("$40.00", AmountAfter(screen, "Haircut"));
             Assert.Equal("$25.00", AmountAfter(screen, "Shampoo"));

@@ -103,10 +103,19 @@ namespace SydaRel.Infopoint.Tests.Jobs
 
             // Now the owner's login opens the dashboard and starts a session on the server.
             LogIn(harness, OwnerMobile, OwnerMobile);
-            phone.WaitForText($"Hello {CompanyName}!");
+            var dashboard = phone.WaitForText($"Hello {CompanyName}!");
             var session = harness.Server.Store.InBusiness(nameof(LoginActivity), business.Id).Single().ToObject<LoginActivity>();
             Assert.Equal(owner.Id, session.UserId);
             Assert.True(session.AcessedByOtp);
+
+            // The dashboard shows the owner's previous login (today's, held by the subscription
+            // check) and the QR code image the server made for the registered branch.
+            Assert.True(dashboard.Shows("Last Login " + DateTime.Now.ToString("MMM dd yyyy")), dashboard.Text);
+            var qrCode = business.BranchLocations.Single().QRCodeUrl;
+            Assert.StartsWith(harness.Server.Url + "/codes/QR_CODE/", qrCode);
+            Assert.NotNull(dashboard.Find(qrCode, "image"));
+            using var http = new System.Net.Http.HttpClient();
+            Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, (await http.GetByteArrayAsync(qrCode)).Take(4));
         }
 
         /// <summary>
