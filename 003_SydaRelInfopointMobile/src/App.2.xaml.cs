@@ -73,6 +73,9 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.Admin.BusinessConfigPage, ViewModels.Admin.BusinessConfigPageViewModel>();
             // The last step of a USA sign-up (and the staff user page).
             containerRegistry.RegisterForNavigation<Views.Settings.UserSetupPage, ViewModels.Settings.UserSetupPageViewModel>();
+
+            // The business's subscription.
+            containerRegistry.RegisterForNavigation<Views.Subscription.SubscriptionsPage, ViewModels.Subscription.SubscriptionsPageViewModel>();
         }
     }
 }

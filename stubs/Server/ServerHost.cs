@@ -89,6 +89,7 @@ namespace SydaRel.Infopoint.Server
             new BusinessLicenceRoutes(context).Map(application);
             new MapsRoutes(context).Map(application);
             new CodeImageRoutes().Map(application);
+            new SubscriptionRoutes(context).Map(application);
             application.MapFallback(async httpContext =>
             {
                 context.Log($"{httpContext.Request.Method} {httpContext.Request.Path} -> 404 (no such route in the stand-in)");

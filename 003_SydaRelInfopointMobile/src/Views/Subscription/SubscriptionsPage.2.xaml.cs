@@ -16,6 +16,11 @@ namespace SydaRel.Infopoint.Mobile.Views.Subscription
             // Throws if the "ThemeColor" resource is missing or isn't a Color, since the cast is
             // unchecked.
             BackgroundColor = (Color)Application.Current.Resources["ThemeColor"];
+
+            // The rows are the templates built in code: a plan card that subscribes when tapped,
+            // and a payment row.
+            plansList.ItemTemplate = new DataTemplate(new dp().LoadDataTemplate);
+            paymentsList.ItemTemplate = new DataTemplate(LoadDataTemplate);
         }
     }
 }

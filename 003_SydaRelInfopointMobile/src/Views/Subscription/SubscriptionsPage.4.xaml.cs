@@ -1,6 +1,5 @@
 using DevExpress.XamarinForms.Scheduler;
 using DevExpress.XamarinForms.Scheduler.Internal;
-using SydaRel.Infopoint.Mobile.CrossCutting.ViewServices;
 using SydaRel.Infopoint.Mobile.ViewModels.Subscription;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
@@ -9,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views.Subscription
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SubscriptionsPage : ContentPage
     {
         private static DataTemplate CreatePlanTemplate()

@@ -1,5 +1,4 @@
 using SydaRel.Infopoint.Mobile.ViewModels.Subscription;
-using SydaRel.Infopoint.Base.API;
 using SydaRel.Infopoint.Mobile.Helpers;
 using SydaRel.Infopoint.Mobile.Services;
 using Xamarin.Forms;
@@ -9,7 +8,6 @@ namespace SydaRel.Infopoint.Mobile.Views.Subscription
 {
     // Learn more about making custom code visible in the Xamarin.Forms previewer
     // by visiting https://aka.ms/xamarinforms-previewer
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SubscriptionsPage : ContentPage
     {
         private static DataTemplate CreateSubscriptionTemplate()
