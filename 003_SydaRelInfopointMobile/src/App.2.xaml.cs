@@ -73,6 +73,15 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.Admin.BusinessConfigPage, ViewModels.Admin.BusinessConfigPageViewModel>();
             // The last step of a USA sign-up (and the staff user page).
             containerRegistry.RegisterForNavigation<Views.Settings.UserSetupPage, ViewModels.Settings.UserSetupPageViewModel>();
+            // Customers: add and edit with vehicles, the licence scan, pick a customer or a vehicle, and the dashboard's follow-ups.
+            containerRegistry.RegisterForNavigation<AddCustomerPage, AddCustomerPageViewModel>();
+            containerRegistry.RegisterForNavigation<AddVehiclePage, AddVehiclePageViewModel>();
+            containerRegistry.RegisterForNavigation<ScanDLPage, ScanDLPageViewModel>();
+            containerRegistry.RegisterForNavigation<VehiclesPage, VehiclesPageViewModel>();
+            containerRegistry.RegisterForNavigation<SelectCustomerPage, SelectCustomerPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Customers.BirthDateDetailsPage, ViewModels.Customers.BirthDateDetailsPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Customers.ServiceReminderPage, ViewModels.Customers.ServiceReminderPageViewModel>();
+            containerRegistry.RegisterForNavigation<InsuranceReminderPage, InsuranceReminderPageViewModel>();
         }
     }
 }

@@ -96,6 +96,11 @@ namespace SydaRel.Infopoint.Phone
                 }
             }
             Walk(shown, null);
+            // The navigation bar's own view (a page's NavigationPage.TitleView) comes after the page.
+            foreach (var page in chain)
+            {
+                Walk(NavigationPage.GetTitleView(page), null);
+            }
             return new Screen(shown, string.Join(Environment.NewLine, header), elements, dialog);
         }
 

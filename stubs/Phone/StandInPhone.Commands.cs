@@ -23,7 +23,7 @@ namespace SydaRel.Infopoint.Phone
             "tab NAME                 open the tab NAME\n" +
             "back                     the hardware back button\n" +
             "answer TEXT              answer the alert/action sheet (a button) or prompt (the text)\n" +
-            "scan TEXT                hold a barcode reading TEXT to the camera\n" +
+            "scan TEXT                hold a barcode reading TEXT to the camera (\\n starts a new line)\n" +
             "sleep | resume           the phone goes to sleep / wakes up\n" +
             "link URL                 open an app link\n" +
             "wait [TEXT]              wait until the screen settles (or shows TEXT, up to 30 s)\n" +
@@ -70,7 +70,7 @@ namespace SydaRel.Infopoint.Phone
                 case "answer":
                     return Answer(rest);
                 case "scan":
-                    return Scan(Required(rest, "scan TEXT"));
+                    return Scan(Required(rest, "scan TEXT").Replace("\\n", "\n"));
                 case "sleep":
                     return Sleep();
                 case "resume":

@@ -16,7 +16,6 @@ using SydaRel.Infopoint.Mobile.Extensions;
 using SydaRel.Infopoint.Mobile.Helpers;
 using SydaRel.Infopoint.Mobile.Resx;
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
-using SydaRel.Infopoint.Mobile.Views.Popups;
 using System.Reflection;
 using System.Resources;
 using System.Threading;
@@ -245,10 +244,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     State = App.Branch.State;
                 }
 
-                if (_customerPass != null)
+                // The licence scan returns a customer without a pass.
+                if (_customerPass != null && pass != null)
                 {
-                    // pass is read from the same parameters but is not null-checked. It is assumed
-                    // to travel together with "Customer".
                     _customerPass.VehicleDetails = pass.VehicleDetails;
                 }
             }
@@ -663,7 +661,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             // mobile check uses the stored number when masked, because the visible value is then
             // the masked form. Note that the later MobileNumber clause still reads the displayed
             // value and requires exactly 10 characters.
-            IsDetailsFilled = (await IsMobileNumberValid(Mask == true ? _customer.MobileNumber : MobileNumber, showPopup: false)) &&
+            IsDetailsFilled = (await IsMobileNumberValid(Mask == true ? _customer.MobileNumber : MobileNumber, showAlert: false)) &&
                          (UseCustomAddress == true && !string.IsNullOrWhiteSpace(AddressLine1) && !string.IsNullOrWhiteSpace(City) && !string.IsNullOrWhiteSpace(State) && !string.IsNullOrWhiteSpace(Pincode)
                           || (!string.IsNullOrWhiteSpace(Address))) &&
                          (!string.IsNullOrWhiteSpace(FirstName)) &&

@@ -19,7 +19,6 @@ using Plugin.Media.Abstractions;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
 using Xamarin.Essentials;
-using SydaRel.Infopoint.Mobile.Behavior;
 using Microsoft.AppCenter.Analytics;
 using System.Text.RegularExpressions;
 using System.Collections.ObjectModel;

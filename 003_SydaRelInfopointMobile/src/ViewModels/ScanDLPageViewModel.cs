@@ -33,7 +33,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             await this.NavigationService.GoBackAsync();
         }
 
-        public async Task ProcessDLScan(Result result)
+        public async Task ProcessDLScan(ZXing.Result result)
         {
             // When the scan text is empty, the method neither navigates nor reports anything.
             if (!string.IsNullOrWhiteSpace(result.Text))

@@ -1,16 +1,8 @@
 using System.IO;
-using SydaRel.Infopoint.Base.Authorizations;
-using SydaRel.Infopoint.Base.Communications;
-using SydaRel.Infopoint.Base.Loggings;
-using SydaRel.Infopoint.Base.Request;
 using SydaRel.Infopoint.Base.Struct;
 using SydaRel.Infopoint.Mobile.Controls;
-using SydaRel.Infopoint.Mobile.Resources.Strings;
-using SydaRel.Infopoint.Mobile.SqlDatabase;
-using SydaRel.Infopoint.Mobile.Utilities;
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
 using SydaRel.Infopoint.Mobile.ViewModels.Customers;
-using SydaRel.Infopoint.Mobile.Views.PopupPages;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -24,6 +24,9 @@ namespace SydaRel.Infopoint.Mobile.Views
             var homeItem = new ToolbarItem { Text = "Home" };
             homeItem.SetBinding(MenuItem.CommandProperty, nameof(AddVehiclePageViewModel.CommandGoHome));
             ToolbarItems.Add(homeItem);
+            var saveItem = new ToolbarItem { Text = "Save" };
+            saveItem.SetBinding(MenuItem.CommandProperty, nameof(AddVehiclePageViewModel.CommandSave));
+            ToolbarItems.Add(saveItem);
 
             this.SetBinding(TitleProperty, nameof(AddVehiclePageViewModel.Title));
 

@@ -145,7 +145,7 @@ namespace SydaRel.Infopoint.Mobile.Views
             };
             var vehicleList = new StackLayout();
             vehicleList.SetBinding(BindableLayout.ItemsSourceProperty, "Vehicles");
-            BindableLayout.SetItemTemplate(vehicleList, new DataTemplate(LoadVehicleTemplate));
+            BindableLayout.SetItemTemplate(vehicleList, new DataTemplate(CreateInsuranceDetailsView));
             scrollView.Content = vehicleList;
             listFrame.Content = scrollView;
             mainGrid.Children.Add(listFrame);

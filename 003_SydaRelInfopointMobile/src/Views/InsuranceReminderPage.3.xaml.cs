@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class InsuranceReminderPage : ContentPage
 	{
 		/// <summary>

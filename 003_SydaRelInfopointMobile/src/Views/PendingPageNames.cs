@@ -1,4 +1,4 @@
-// The pages the dashboard and the pickers navigate to by nameof(Views.X) that are not in the build
+// The pages the dashboard, the pickers and the service reminder navigate to by nameof(Views.X) that are not in the build
 // yet. Empty partial declarations: they only give those names to the compiler and join the real
 // page classes once those come into the build; nothing is registered for navigation here. Remove a
 // line when its page is in the build, and the file when none is left.
@@ -7,7 +7,6 @@ namespace SydaRel.Infopoint.Mobile.Views
 {
     public partial class CheckInsPage { }
     public partial class CheckOutPage { }
-    public partial class InsuranceReminderPage { }
     public partial class PayoutsPage { }
     public partial class PayoutsPageTablet { }
     public partial class QRCodePage { }
@@ -22,8 +21,7 @@ namespace SydaRel.Infopoint.Mobile.Views.AMC
 
 namespace SydaRel.Infopoint.Mobile.Views.Customers
 {
-    public partial class BirthDateDetailsPage { }
-    public partial class ServiceReminderPage { }
+    public partial class JobcardDetailsPage { }
 }
 
 namespace SydaRel.Infopoint.Mobile.Views.Settings

@@ -62,7 +62,7 @@ namespace SydaRel.Infopoint.Server.Routes
             return ServiceReply.Ok(new JObject { [nameof(CustomerSearchResponse.PassList)] = passes });
         }
 
-        private static bool Matches(CustomerPass pass, string text, bool automobile)
+        internal static bool Matches(CustomerPass pass, string text, bool automobile)
         {
             if (Contains(pass.UserName, text) || Contains(pass.EmailId, text))
             {

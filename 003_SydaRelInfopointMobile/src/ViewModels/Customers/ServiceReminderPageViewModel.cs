@@ -138,7 +138,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Customers
         async void VisitDetails(CustomerVisitViewModel customerVisitViewModel)
         {
             CanNavigate = false;
-            await NavigationService.NavigateAsync(nameof(Pages.Customers.JobcardDetailsPage), new NavigationParameters { { "Visit", customerVisitViewModel } });
+            await NavigationService.NavigateAsync(nameof(Views.Customers.JobcardDetailsPage), new NavigationParameters { { "Visit", customerVisitViewModel } });
             CanNavigate = true;
         }
 

@@ -40,6 +40,7 @@ namespace SydaRel.Infopoint.Mobile.Views.Customers
 
             VisitsView = new StackLayout();
             VisitsView.SetBinding(BindableLayout.ItemsSourceProperty, nameof(ServiceReminderPageViewModel.CustomerVisits));
+            BindableLayout.SetItemTemplate(VisitsView, new DataTemplate(() => new ServiceReminderItemTemplate().LoadDataTemplate()));
 
             Content = new StackLayout
             {
