@@ -12,8 +12,8 @@ namespace SydaRel.Infopoint.Tests.Jobs
 {
     /// <summary>
     /// The Customers area of an automobile business: add and edit customers with their vehicles,
-    /// the driving-licence scan, delete, and the dashboard's follow-ups, on the phone against the
-    /// server stand-in.
+    /// the driving-licence scan, delete, the vehicle picker of a new jobcard, and the dashboard's
+    /// follow-ups, on the phone against the server stand-in.
     /// </summary>
     [Collection("Phone")]
     public class CustomersTests
@@ -51,6 +51,57 @@ namespace SydaRel.Infopoint.Tests.Jobs
             var customer = harness.Server.Store.Typed<Customer>(BusinessId).Single(c => c.Id == pass.CustomerId);
             Assert.Equal(("Female", new DateTime(1985, 3, 14)), (customer.Gender, customer.Dob));
             Assert.Equal("Springfield", customer.City);
+        }
+
+        [Fact]
+        public async Task ANewCustomerWithTheMobileNumberOfAnotherIsRefused()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedGarage(harness, "+1");
+            SeedCustomer(harness, "c-dana", "Dana", "Brooks", "5551234567", new DateTime(1985, 3, 14));
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, "+1", owner);
+            OpenNewCustomer(phone);
+
+            phone.Type("First Name", "Dan");
+            phone.Type("Last Name", "Brook");
+            phone.Type("Mobile Number", "5551234567");
+            phone.Type("Address", "12 Elm Street, Springfield, Illinois, 62701, US");
+            phone.Tap("Save");
+            phone.WaitForDialog();
+            phone.Answer("Ok");
+
+            Assert.Contains("already exists", phone.WaitForDialog().Text);
+            phone.Answer("OK");
+            Assert.True(phone.WaitForText("New Customer").Shows("Dan"));
+            Assert.Single(harness.Server.Store.Typed<CustomerPass>(BusinessId));
+        }
+
+        [Fact]
+        public async Task RaisingAJobcardForACustomerWithTwoVehiclesAsksWhichAndWarnsOfOneOpenToday()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedGarage(harness, "+91", jobcards: true);
+            SeedCustomer(harness, "c-meena", "Meena", "Iyer", "9876511111", new DateTime(1988, 6, 20), Vehicle(1, "TN01AB1234", "White", default), Vehicle(2, "TN02CD5678", "Grey", default));
+            harness.Seed(new CustomerVisit { Id = "v-open", BusinessId = BusinessId, BranchId = "br-main", CustomerId = "c-meena", CheckIn = DateTime.UtcNow, VehicleDetails = new VehicleDetails { Number = "TN 02 CD 5678" } });
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, "+91", owner);
+
+            var screen = Search(phone, "meena", "Iyer");
+            phone.Tap(RowAction(screen, "Meena Iyer", 1));
+            phone.WaitForText("Edit Customer");
+            phone.Type("Address", "4 Mount Road, Chennai, Tamil Nadu, 600002, IN");
+            phone.Tap("Save");
+            phone.WaitForDialog();
+            phone.Answer("Ok");
+            Assert.Contains("Raise a jobcard", phone.WaitForDialog().Text);
+            phone.Answer("Yes");
+
+            screen = phone.WaitUntil(s => s.Page is VehiclesPage && s.Shows("TN01AB1234") && s.Shows("TN02CD5678"));
+            phone.Tap(screen.Find("TN02CD5678", "tap"));
+            Assert.Contains("TN02CD5678", phone.WaitForDialog().Text);
+            phone.Answer("Cancel");
+            Assert.IsType<VehiclesPage>(phone.ReadScreen().Page);
         }
 
         [Fact]
@@ -176,14 +227,14 @@ namespace SydaRel.Infopoint.Tests.Jobs
             return phone.WaitForText("New Customer");
         }
 
-        private static Screen Search(StandInPhone phone, string text)
+        private static Screen Search(StandInPhone phone, string text, string shown = "Brooks")
         {
             phone.WaitForText("Birthday");
             phone.Tab("Customers");
             phone.WaitUntil(s => s.Page is CustomersPage);
             phone.Type("Name or Phone Number", text);
             phone.Enter("Name or Phone Number");
-            return phone.WaitForText("Brooks");
+            return phone.WaitForText(shown);
         }
 
         /// <summary>
@@ -232,7 +283,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
         /// An automobile business with a paid-up subscription, one car branch in the country of
         /// this code, a default tier and an owner, whose mobile number is returned.
         /// </summary>
-        private static string SeedGarage(JobHarness harness, string countryCode)
+        private static string SeedGarage(JobHarness harness, string countryCode, bool jobcards = false)
         {
             harness.Seed(new BusinessEntity
             {
@@ -244,7 +295,8 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 TrialEndDate = DateTime.UtcNow.AddDays(-30),
                 SubscriptionEndDate = DateTime.UtcNow.Date.AddMonths(6),
                 BranchLocations = new List<BranchLocation> { new BranchLocation { BranchId = "br-main", BranchName = "Pit Stop Main", CountryCode = countryCode, City = "Springfield", VehicleType = VehicleTypes.Car } },
-                Tiers = new List<Tier> { new Tier { Name = "Silver", Level = "1", Default = true, PointsEarnRatio = 1, PointsRedemptionRatio = 1 } }
+                Tiers = new List<Tier> { new Tier { Name = "Silver", Level = "1", Default = true, PointsEarnRatio = 1, PointsRedemptionRatio = 1 } },
+                EnabledModules = jobcards ? new List<AppModule> { new AppModule { Key = "Jobcard", IsAvailableOnTrial = true } } : new List<AppModule>()
             });
 
             var mobileNumber = countryCode == "+1" ? "5550002222" : "9876500022";
