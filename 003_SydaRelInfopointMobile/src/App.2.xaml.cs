@@ -73,6 +73,12 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.Admin.BusinessConfigPage, ViewModels.Admin.BusinessConfigPageViewModel>();
             // The last step of a USA sign-up (and the staff user page).
             containerRegistry.RegisterForNavigation<Views.Settings.UserSetupPage, ViewModels.Settings.UserSetupPageViewModel>();
+            // Visits, jobcards and check-in.
+            containerRegistry.RegisterForNavigation<ImageViewerPage, ImageViewerPageViewModel>();
+            containerRegistry.RegisterForNavigation<VideoViewerPage, VideoViewerPageViewModel>();
+            containerRegistry.RegisterForNavigation<AutomobileCheckInPage, AutomobileCheckInPageViewModel>();
+            containerRegistry.RegisterForNavigation<ProductLookupPage, ProductLookupPageViewModel>();
+            containerRegistry.RegisterForNavigation<ProductDetailPage, ProductDetailPageViewModel>();
         }
     }
 }

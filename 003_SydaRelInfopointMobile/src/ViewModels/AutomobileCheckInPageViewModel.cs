@@ -3,7 +3,6 @@ using DevExpress.XamarinForms.Scheduler;
 using SydaRel.Infopoint.Base;
 using SydaRel.Infopoint.Base.Core;
 using SydaRel.Infopoint.Base.GoogleMaps;
-using SydaRel.Infopoint.Base.Idp;
 using SydaRel.Infopoint.Base.Service;
 using SydaRel.Infopoint.Base.Struct;
 using SydaRel.Infopoint.Mobile.Core;

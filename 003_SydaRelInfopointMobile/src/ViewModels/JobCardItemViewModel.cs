@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using SydaRel.Infopoint.Base;
 using SydaRel.Infopoint.Base.Struct;
 using SydaRel.Infopoint.Mobile.Helpers;
-using SydaRel.Infopoint.Mobile.Service;
 using Prism.Navigation;
 using System.ComponentModel;
 

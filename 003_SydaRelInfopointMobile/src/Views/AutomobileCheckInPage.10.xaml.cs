@@ -1,4 +1,3 @@
-using LanguagePlugins = SydaRel.Infopoint.Mobile.Resources.Languages;
 using SydaRel.Infopoint.Mobile.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

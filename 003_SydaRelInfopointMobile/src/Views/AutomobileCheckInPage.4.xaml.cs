@@ -1,6 +1,4 @@
 using DevExpress.XamarinForms.Scheduler;
-using SydaRel.Infopoint.Base.Enums;
-using SydaRel.Infopoint.Mobile.Resources;
 using SydaRel.Infopoint.Mobile.ViewModels;
 using Polly;
 using Xamarin.Forms;
@@ -8,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class AutomobileCheckInPage : ContentPage
 	{
 		/// <summary>

@@ -1,4 +1,3 @@
-using SydaRel.Infopoint.Enumerators;
 using SydaRel.Infopoint.Mobile.Extensions;
 using Prism.Navigation;
 using Xamarin.Forms;

@@ -13,6 +13,7 @@ namespace SydaRel.Infopoint.Mobile.Views
         {
             // Must run first so XAML-named elements exist before use.
             InitializeComponent();
+            SetItemTemplates();
         }
     }
 }

@@ -1,19 +1,18 @@
-using SydaRel.Infopoint.Mobile.ViewModels.CheckOut;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views
 {
-    [XamlFilePath("Views\\CheckOut\\ProductDetailPage.xaml")]
     public partial class ProductDetailPage : ContentPage
     {
         /// <summary>
-        /// Page is built in code; its layout comes from the XAML file named by XamlFilePath.
+        /// The XAML gives the title; the details view is built in code (CreateProductDetailsLayout).
         /// </summary>
         public ProductDetailPage()
         {
             // Must run before touching any named XAML element, or those fields are still null.
             InitializeComponent();
+            Content = CreateProductDetailsLayout();
         }
     }
 }

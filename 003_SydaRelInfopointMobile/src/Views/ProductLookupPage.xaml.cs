@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using static SydaRel.Infopoint.Mobile.Helpers.Constant;
 
 namespace SydaRel.Infopoint.Mobile.Views
 {
