@@ -88,6 +88,7 @@ namespace SydaRel.Infopoint.Server
             new RegistrationRoutes(context).Map(application);
             new BusinessLicenceRoutes(context).Map(application);
             new MapsRoutes(context).Map(application);
+            new VisitRoutes(context).Map(application);
             new CodeImageRoutes().Map(application);
             application.MapFallback(async httpContext =>
             {

@@ -1,0 +1,119 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using SydaRel.Infopoint.Base;
+using SydaRel.Infopoint.Base.Struct;
+using SydaRel.Infopoint.Mobile.Views;
+using SydaRel.Infopoint.Phone;
+using Xunit;
+
+namespace SydaRel.Infopoint.Tests.Jobs
+{
+    /// <summary>
+    /// Visits and jobcards of an automobile service centre, on the phone against the server
+    /// stand-in.
+    /// </summary>
+    [Collection("Phone")]
+    public class VisitTests
+    {
+        private const string BusinessId = "biz-garage";
+        private const string OwnerMobile = "9876500013";
+
+        [Fact]
+        public async Task AJobcardIsOpenedForTheCustomersVehicleWithItsItemsPhotoAndChecklist()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            SeedGarage(harness);
+            var phone = harness.Launch(fingerprint: true);
+            File.WriteAllBytes(Path.Combine(harness.Folder, "phone", "camera", "front.jpg"), new byte[] { 0xFF, 0xD8, 0xFF, 0xD9 });
+            SavedLogin.LogIn(harness, "+91", OwnerMobile);
+
+            // From the dashboard to the customer, and on to the check-in of the only vehicle.
+            phone.Tap(phone.WaitForText("Raise Job Card").Find("Raise Job Card", "button"));
+            phone.WaitForText("Vehicle Number or Name or Phone Number");
+            phone.Type("Vehicle Number or Name or Phone Number", "arjun");
+            phone.Enter("Vehicle Number or Name or Phone Number");
+            phone.WaitForText("Arjun Rao");
+            phone.Tap("Arjun Rao");
+            phone.WaitForPage<AutomobileCheckInPage>();
+            var screen = phone.WaitUntil(s => s.FindField("Vehicle Number", "entry")?.Text == "KA01AB1234" && s.Shows("Sunil"));
+            Assert.Equal("KA01AB1234", screen.FindField("Vehicle Number", "entry", "editor").Text);
+            Assert.Equal("Arjun", screen.FindField("Name", "entry", "editor").Text);
+
+            // With the customer's request empty and no items the jobcard cannot be saved yet.
+            Assert.False(screen.Find("Save", "button").IsEnabled);
+
+            // Two items found by lookup, the customer's request, a job type, the service advisor, a photo.
+            phone.Tap(screen.Find("Products", "button"));
+            phone.WaitForText("Search here...");
+            phone.Type("Search here...", "e");
+            phone.Enter("Search here...");
+            phone.WaitForText("Brake Pads");
+            phone.Tap("Brake Pads");
+            phone.Tap("Engine Oil");
+            phone.Tap(phone.ReadScreen().Find("Ok", "button"));
+            screen = phone.WaitUntil(s => s.Shows("Brake Pads") && s.Shows("Engine Oil") && s.Page is AutomobileCheckInPage);
+            phone.Type(screen.FindField("Customers Request", "entry", "editor"), "Brakes squeal");
+            phone.Tap(screen.Elements[screen.Find("A/C", "label").Number - 2]);
+            phone.Pick("Service Advisor", "Sunil");
+            phone.Tap(screen.Find("Take Photo", "button"));
+            phone.WaitUntil(s => s.Elements.Any(e => e.Kind == "image" && e.Text.Contains("/photos/")));
+
+            phone.Tap(phone.ReadScreen().Find("Save", "button"));
+            Assert.Contains("saved", phone.WaitForDialog().Text, StringComparison.OrdinalIgnoreCase);
+            phone.Answer("Ok");
+
+            var jobcard = harness.Server.Store.Typed<CustomerVisit>(BusinessId).Single();
+            Assert.Equal("cus-arjun", jobcard.CustomerId);
+            Assert.Equal(VisitStatuses.Open.ToString(), jobcard.Status);
+            Assert.Equal("KA01AB1234", jobcard.VehicleDetails.Number);
+            Assert.Equal(new[] { "Brake Pads", "Engine Oil" }, jobcard.ServiceItems.Select(i => i.Description).OrderBy(d => d));
+            Assert.Equal(1800m + 1800m * 0.18m + 600m + 600m * 0.18m, jobcard.PaymentAmount);
+            Assert.Contains("A/C", jobcard.VehicleServiceDetails.JobTypes);
+            Assert.Equal("Brakes squeal", jobcard.VehicleServiceDetails.CustomerRequest);
+            Assert.Equal("user-tech", jobcard.VehicleServiceDetails.TechnicianId);
+            Assert.Single(jobcard.VehicleServiceDetails.ImageUrls);
+            Assert.Contains(harness.Server.Outbox, m => m.Recipient == "+919000000013" && m.Text.Contains("KA01AB1234"));
+        }
+
+        /// <summary>
+        /// An automobile service centre in India with the jobcard module and a paid-up
+        /// subscription, its owner, a technician, two parts and a customer with one car.
+        /// </summary>
+        private static void SeedGarage(JobHarness harness)
+        {
+            harness.Seed(new BusinessEntity
+            {
+                Id = BusinessId,
+                BusinessId = BusinessId,
+                CompanyName = "Rao Motors",
+                Category = BusinessCategories.Automobile,
+                Currency = "INR",
+                AuthMode = AuthModes.OTP,
+                TrialEndDate = DateTime.UtcNow.AddDays(-30),
+                SubscriptionEndDate = DateTime.UtcNow.Date.AddDays(90),
+                EnabledModules = new List<AppModule> { new AppModule { Key = "Jobcard" }, new AppModule { Key = "JobcardStatusIndication" } },
+                BranchLocations = new List<BranchLocation> { new BranchLocation { BranchId = "br-main", BranchName = "MG Road", CountryCode = "+91", VehicleType = VehicleTypes.FourWheeler } },
+                Tiers = new List<Tier> { new Tier { Name = "Silver", Default = true } }
+            });
+            harness.Seed(new UserProfile { Id = "user-owner", BusinessId = BusinessId, BranchId = "br-main", CountryCode = "+91", MobileNumber = OwnerMobile, UserName = "Vikram Rao", FirstName = "Vikram", Active = true, Role = UserRoles.BranchAdmin });
+            harness.Seed(new UserProfile { Id = "user-tech", BusinessId = BusinessId, BranchId = "br-main", CountryCode = "+91", MobileNumber = "9876500099", UserName = "Sunil Tech", FirstName = "Sunil", Active = true, Role = UserRoles.Technician });
+            harness.Seed(new Product { Id = "prod-pads", BusinessId = BusinessId, ShortDesc = "Brake Pads", Code = "BP100", Price = 1800m, TaxPercent = 18m, Active = true });
+            harness.Seed(new Product { Id = "prod-oil", BusinessId = BusinessId, ShortDesc = "Engine Oil", Code = "EO200", Price = 600m, TaxPercent = 18m, Active = true });
+            harness.Seed(new Customer { Id = "cus-arjun", BusinessId = BusinessId, FirstName = "Arjun", CountryCode = "+91", MobileNumber = "9000000013", Address = "12 Park Street" });
+            harness.Seed(new CustomerPass
+            {
+                Id = "pass-arjun",
+                BusinessId = BusinessId,
+                CustomerId = "cus-arjun",
+                UserName = "Arjun Rao",
+                CountryCode = "+91",
+                MobileNumber = "9000000013",
+                TierName = "Silver",
+                VehicleDetails = new List<VehicleDetails> { new VehicleDetails { Number = "KA01AB1234", Make = "Maruti", Model = "Swift", FuelType = "Petrol", VehicleType = VehicleTypes.FourWheeler } }
+            });
+        }
+    }
+}
