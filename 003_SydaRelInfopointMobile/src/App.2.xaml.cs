@@ -85,6 +85,12 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.Customers.BirthDateDetailsPage, ViewModels.Customers.BirthDateDetailsPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Customers.ServiceReminderPage, ViewModels.Customers.ServiceReminderPageViewModel>();
             containerRegistry.RegisterForNavigation<InsuranceReminderPage, InsuranceReminderPageViewModel>();
+            // Visits, jobcards and check-in.
+            containerRegistry.RegisterForNavigation<ImageViewerPage, ImageViewerPageViewModel>();
+            containerRegistry.RegisterForNavigation<VideoViewerPage, VideoViewerPageViewModel>();
+            containerRegistry.RegisterForNavigation<AutomobileCheckInPage, AutomobileCheckInPageViewModel>();
+            containerRegistry.RegisterForNavigation<ProductLookupPage, ProductLookupPageViewModel>();
+            containerRegistry.RegisterForNavigation<ProductDetailPage, ProductDetailPageViewModel>();
         }
     }
 }

@@ -88,6 +88,7 @@ namespace SydaRel.Infopoint.Server
             new RegistrationRoutes(context).Map(application);
             new BusinessLicenceRoutes(context).Map(application);
             new MapsRoutes(context).Map(application);
+            new VisitRoutes(context).Map(application);
             new CodeImageRoutes().Map(application);
             new SubscriptionRoutes(context).Map(application);
             new CustomersAreaRoutes(context).Map(application);
