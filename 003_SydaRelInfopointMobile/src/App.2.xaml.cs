@@ -73,6 +73,11 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.Admin.BusinessConfigPage, ViewModels.Admin.BusinessConfigPageViewModel>();
             // The last step of a USA sign-up (and the staff user page).
             containerRegistry.RegisterForNavigation<Views.Settings.UserSetupPage, ViewModels.Settings.UserSetupPageViewModel>();
+            // Reservations: the month and day calendars (one view model), a reservation, one made outside the app.
+            containerRegistry.RegisterForNavigation<ReservationsMonthPage, ReservationsPageViewModel>();
+            containerRegistry.RegisterForNavigation<ReservationsPage, ReservationsPageViewModel>();
+            containerRegistry.RegisterForNavigation<ReservationPage, ReservationPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Reservations.ExternalReservationDetailsPage, ViewModels.Reservations.ExternalReservationDetailsPageViewModel>();
         }
     }
 }

@@ -83,7 +83,7 @@ namespace SydaRel.Infopoint.Base.Struct
         /// and visit may each be null, which leaves their fields null, zero, false or
         /// DateTime.MinValue, but businessEntity must not be null.
         /// </summary>
-        public Reservation(BusinessEntity businessEntity, CustomerPass pass, CustomerVisit visit)
+        public Reservation(BusinessEntity businessEntity, CustomerPass pass, CustomerVisit visit = null)
         {
             BranchId = visit?.BranchId;
             BusinessId = pass?.BusinessId;

@@ -1,22 +1,18 @@
 using Acr.UserDialogs;
 using SydaRel.Infopoint.Base;
-using SydaRel.Infopoint.Base.Integration;
 using SydaRel.Infopoint.Base.Service;
 using SydaRel.Infopoint.Base.Struct;
 using SydaRel.Infopoint.Base.Struct.Integration;
 using SydaRel.Infopoint.Mobile.Controls;
 using SydaRel.Infopoint.Mobile.Core;
 using SydaRel.Infopoint.Mobile.Resx;
-using SydaRel.Infopoint.Mobile.Services.SignalR;
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
 using SydaRel.Infopoint.Mobile.Views;
-using SydaRel.Infopoint.Mobile.Views.Templates;
 using Octane.Xamarin.Forms.VideoPlayer;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using Prism.Commands;
 using Prism.Navigation;
-using Sharpnado.Presentation.Forms;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -64,7 +60,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
         ObservableCollection<ReservationTimeViewModel> _times = new ObservableCollection<ReservationTimeViewModel>();
         ObservableCollection<ProductViewModel> _products = new ObservableCollection<ProductViewModel>();
         List<CustomerVisit> _reseravtionsOnSelectedDate = new List<CustomerVisit>();
-        bool Confirm { get; set; }
+        bool Confirm { get; set; } = true;
 
         //Commands
         public ICommand CommandProductDetails => new Command(ProductDetails);

@@ -11,7 +11,6 @@ namespace SydaRel.Infopoint.Mobile.Views
     public partial class PayoutsPage { }
     public partial class PayoutsPageTablet { }
     public partial class QRCodePage { }
-    public partial class ReservationsMonthPage { }
     public partial class VisitsPage { }
 }
 

@@ -6,13 +6,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 namespace SydaRel.Infopoint.Mobile.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ReservationPage : ContentPage
 	{
-		public ReservationPage()
-		{
-			InitializeComponent();
-		}
 		static Color ThemeColor(Color light, Color dark)
 		{
 			// With no current Application, this falls back to the light color.

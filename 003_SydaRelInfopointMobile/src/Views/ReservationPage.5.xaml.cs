@@ -2,15 +2,9 @@ using System;
 using System.Reflection;
 
 using Acr.UserDialogs;
-using SydaRel.Infopoint.Mobile.Helper;
 using SydaRel.Infopoint.Mobile.Interfaces;
-using SydaRel.Infopoint.Mobile.Models.BusinessModels;
-using SydaRel.Infopoint.Mobile.Models.DapperModels;
 using SydaRel.Infopoint.Mobile.Resx;
-using SydaRel.Infopoint.Mobile.ServiceRequest;
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
-using SydaRel.Infopoint.Mobile.ViewModels.Common;
-using Sharpnado.Presentation.Forms.CustomViews;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -21,6 +15,9 @@ namespace SydaRel.Infopoint.Mobile.Views
     {
         private sealed partial class ProductTemplate
         {
+            // Elements whose resources are searched before the application's; none here.
+            internal object[] parentValues;
+
             internal object LoadDataTemplate()
             {
                 var cell = new ViewCell();

@@ -17,6 +17,8 @@ namespace SydaRel.Infopoint.Mobile.Views
         public ReservationPage()
         {
             InitializeComponent();
+            TimesView.ItemTemplate = LoadDataTemplate();
+            ProductsView.ItemTemplate = new DataTemplate(new ProductTemplate().LoadDataTemplate);
         }
     }
 }

@@ -1,8 +1,6 @@
 using System.Diagnostics;
 using System.Net.Http;
 using System.Net.Sockets;
-using DevExpress.Schedule;
-using DevExpress.Utils.Views;
 using DevExpress.XamarinForms.Scheduler;
 using Microsoft.AppCenter.Crashes;
 using SydaRel.Infopoint.Mobile.Extensions;
@@ -22,58 +20,6 @@ namespace SydaRel.Infopoint.Mobile.Views
 {
     public partial class ReservationsPage : ContentPage
     {
-        public ReservationsPage()
-        {
-            InitializeComponent();
-        }
-
-        public async void DayView_Longpress(object sender, SchedulerGestureEventArgs e)
-        {
-            // Long presses are ignored while the connection mode is above Loading, so no selection
-            // or time change happens then.
-            if (((DataViewModel)BindingContext).ViewCurrent.ConnectionMode > Constants.ConnectionModes.Loading)
-            {
-                return;
-            }
-
-            if (e.HitInfo.AppointmentPart == AppointmentHitPart.Body)
-            {
-                // SelectedItems[0] is read below, so an empty scheduler must return here first.
-                if (((DayView)sender).DataItemCount <= 0)
-                {
-                    return;
-                }
-                var selectedData = ((DayView)sender).SelectedItems[0];
-                var source = ((DataSource)((DayView)sender).DataStorage.DataSource).AppointmentsSource;
-
-                foreach (ReservationViewModel item in source)
-                {
-                    // A null appointment Id is compared as -1, so it matches only a reservation
-                    // whose Id is -1.
-                    if (item.Id == ((selectedData.Id ?? (object)-1)))
-                    {
-                        break;
-                    }
-                }
-            }
-            else
-            {
-                // Pressing outside an appointment copies the pressed cell interval into StartDT
-                // and EndDT, which prefill the time block entries.
-                var selectedTime = ((DayView)sender).SelectedInterval;
-
-                Debug.Write(selectedTime.Start);
-                Debug.Write(selectedTime.Duration);
-
-                ((ReservationsPageViewModel)this.BindingContext).StartDT = selectedTime.Start;
-                ((ReservationsPageViewModel)this.BindingContext).EndDT = selectedTime.End;
-            }
-        }
-
-        public void DayView_Tap(object sender, SchedulerGestureEventArgs e)
-        {
-        }
-
         /// <summary>
         /// Builds the page in code: title buttons, the day scheduler, and a time block panel shown
         /// over a dimmed overlay when ShowTimeBlock is true.
@@ -82,7 +28,7 @@ namespace SydaRel.Infopoint.Mobile.Views
         {
             this.SetAppThemeColor(BackgroundColorProperty, Color.FromHex("#F1F3F5"), Color.FromHex("#F1F3F5"));
 
-            var radioButtonTemplate = new ControlTemplate(CreateRadioButtonTemplate);
+            var radioButtonTemplate = new ControlTemplate(LoadDataTemplate);
             Resources.Add("RadioButtonTemplate", radioButtonTemplate);
             var radioButtonStyle = new Style(typeof(RadioButton));
             radioButtonStyle.Setters.Add(new Setter { Property = TemplatedView.ControlTemplateProperty, Value = radioButtonTemplate });
@@ -338,6 +284,47 @@ namespace SydaRel.Infopoint.Mobile.Views
             // Throws KeyNotFoundException if the key is missing from the application resources,
             // and InvalidCastException if the value is not T.
             return (T)Application.Current.Resources[key];
+        }
+
+        /// <summary>
+        /// A row of the blocked-times list: the delete mark, then the time range and description,
+        /// which select the entry for editing.
+        /// </summary>
+        private static object CreateBlockedTimeCell()
+        {
+            var viewModel = new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(ReservationsPageViewModel));
+
+            var deleteIcon = new FontImageSource { Glyph = "\uF128", Color = Color.Red };
+            deleteIcon.SetDynamicResource(FontImageSource.FontFamilyProperty, "IconizeShapesFontFamily");
+            var deleteTap = new TapGestureRecognizer();
+            deleteTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding(nameof(ReservationsPageViewModel.CommandDeleteTimeBlock), source: viewModel));
+            deleteTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, ".");
+            var deleteButton = new Grid { VerticalOptions = LayoutOptions.CenterAndExpand };
+            deleteButton.GestureRecognizers.Add(deleteTap);
+            deleteButton.Children.Add(new Image { Source = deleteIcon });
+
+            var timeframeLabel = new Label { FontAttributes = FontAttributes.Bold, FontSize = AppResource<double>("FontSize12") };
+            timeframeLabel.SetBinding(Label.TextProperty, nameof(TimeframeViewModel.TimeframeString));
+            var descriptionLabel = new Label { FontSize = AppResource<double>("FontSize12"), TextColor = Color.Gray };
+            Grid.SetRow(descriptionLabel, 1);
+            descriptionLabel.SetBinding(Label.TextProperty, nameof(TimeframeViewModel.Description));
+            var selectTap = new TapGestureRecognizer();
+            selectTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding(nameof(ReservationsPageViewModel.CommandSelectTimeBlock), source: viewModel));
+            selectTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, ".");
+            var details = new Grid { RowSpacing = 0, VerticalOptions = LayoutOptions.CenterAndExpand };
+            Grid.SetColumn(details, 1);
+            details.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            details.RowDefinitions.Add(new RowDefinition());
+            details.GestureRecognizers.Add(selectTap);
+            details.Children.Add(timeframeLabel);
+            details.Children.Add(descriptionLabel);
+
+            var row = new Grid();
+            row.ColumnDefinitions.Add(new ColumnDefinition { Width = 30 });
+            row.ColumnDefinitions.Add(new ColumnDefinition());
+            row.Children.Add(deleteButton);
+            row.Children.Add(details);
+            return new ViewCell { View = row };
         }
     }
 }

@@ -3,7 +3,6 @@ using global::Xamarin.Forms.Xaml;
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
 
 namespace SydaRel.Infopoint.Mobile.Views {
-    [global::Xamarin.Forms.Xaml.XamlFilePathAttribute("Views\\Reservations\\ReservationsPage.xaml")]
     public partial class ReservationsPage : global::Xamarin.Forms.ContentPage {
         /// <summary>
         /// Looks up each entry by its XAML name and binds its Text two-way, so typed text is

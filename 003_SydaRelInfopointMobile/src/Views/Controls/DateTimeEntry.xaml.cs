@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml.Diagnostics;
 using Xamarin.Forms.Xaml.Internals;
 
 namespace SydaRel.Infopoint.Mobile.Views.Controls {
-	[XamlFilePath("Views\\Controls\\DateTimeEntry.xaml")]
 	public partial class DateTimeEntry : Grid {
 		
 		private System.TimeSpan _time;
