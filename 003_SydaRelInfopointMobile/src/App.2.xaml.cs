@@ -91,6 +91,11 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<AutomobileCheckInPage, AutomobileCheckInPageViewModel>();
             containerRegistry.RegisterForNavigation<ProductLookupPage, ProductLookupPageViewModel>();
             containerRegistry.RegisterForNavigation<ProductDetailPage, ProductDetailPageViewModel>();
+            // Reservations: the month and day calendars (one view model), a reservation, one made outside the app.
+            containerRegistry.RegisterForNavigation<ReservationsMonthPage, ReservationsPageViewModel>();
+            containerRegistry.RegisterForNavigation<ReservationsPage, ReservationsPageViewModel>();
+            containerRegistry.RegisterForNavigation<ReservationPage, ReservationPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Reservations.ExternalReservationDetailsPage, ViewModels.Reservations.ExternalReservationDetailsPageViewModel>();
         }
     }
 }
