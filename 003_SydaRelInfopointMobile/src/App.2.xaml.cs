@@ -73,6 +73,9 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.Admin.BusinessConfigPage, ViewModels.Admin.BusinessConfigPageViewModel>();
             // The last step of a USA sign-up (and the staff user page).
             containerRegistry.RegisterForNavigation<Views.Settings.UserSetupPage, ViewModels.Settings.UserSetupPageViewModel>();
+
+            // Settings: the business, its branches, its staff and its customer programme.
+            containerRegistry.RegisterForNavigation<Views.Settings.BranchesPage, ViewModels.Settings.BranchesPageViewModel>();
         }
     }
 }

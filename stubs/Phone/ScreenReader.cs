@@ -95,6 +95,11 @@ namespace SydaRel.Infopoint.Phone
                     Add(new ScreenElement { Kind = "toolbar", Text = toolbarItem.Text ?? IconName(toolbarItem.IconImageSource), Target = toolbarItem, IsEnabled = toolbarItem.IsEnabled, IsTappable = true }, null);
                 }
             }
+            foreach (var page in chain)
+            {
+                // A page's own navigation bar view (its title and the buttons drawn in it).
+                Walk(NavigationPage.GetTitleView(page), null);
+            }
             Walk(shown, null);
             return new Screen(shown, string.Join(Environment.NewLine, header), elements, dialog);
         }

@@ -10,7 +10,7 @@ namespace SydaRel.Infopoint.Mobile.Views.Settings
         /// The page has no XAML: its view is the form built in code, with the job types, the
         /// inventory check items and the invoice labels drawn by their row templates, followed by
         /// the contact, opening hours and reservation fields the view model checks and the save
-        /// button.
+        /// button, and the delete button for an existing branch (a platform admin's).
         /// </summary>
         private void InitializeComponent()
         {
@@ -58,6 +58,11 @@ namespace SydaRel.Infopoint.Mobile.Views.Settings
             form.Children.Add(reservationFields);
             form.Children.Add(invoiceLabels);
             form.Children.Add(save);
+
+            var delete = new Button { Text = AppResources.StringDelete };
+            delete.SetBinding(Button.CommandProperty, nameof(BranchSetupPageViewModel.CommandDelete));
+            delete.SetBinding(VisualElement.IsVisibleProperty, nameof(BranchSetupPageViewModel.CanDelete));
+            form.Children.Add(delete);
 
             Content = scroll;
         }
