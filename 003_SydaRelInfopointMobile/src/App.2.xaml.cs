@@ -96,6 +96,8 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<ReservationsPage, ReservationsPageViewModel>();
             containerRegistry.RegisterForNavigation<ReservationPage, ReservationPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Reservations.ExternalReservationDetailsPage, ViewModels.Reservations.ExternalReservationDetailsPageViewModel>();
+            // Settings: the business, its branches, its staff and its customer programme.
+            containerRegistry.RegisterForNavigation<Views.Settings.BranchesPage, ViewModels.Settings.BranchesPageViewModel>();
         }
     }
 }

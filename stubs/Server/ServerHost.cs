@@ -93,6 +93,7 @@ namespace SydaRel.Infopoint.Server
             new SubscriptionRoutes(context).Map(application);
             new CustomersAreaRoutes(context).Map(application);
             new ReservationRoutes(context).Map(application);
+            new SettingsRoutes(context).Map(application);
             application.MapFallback(async httpContext =>
             {
                 context.Log($"{httpContext.Request.Method} {httpContext.Request.Path} -> 404 (no such route in the stand-in)");
