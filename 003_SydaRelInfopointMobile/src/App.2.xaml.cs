@@ -73,6 +73,18 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.Admin.BusinessConfigPage, ViewModels.Admin.BusinessConfigPageViewModel>();
             // The last step of a USA sign-up (and the staff user page).
             containerRegistry.RegisterForNavigation<Views.Settings.UserSetupPage, ViewModels.Settings.UserSetupPageViewModel>();
+            // Reports and platform administration.
+            containerRegistry.RegisterForNavigation<Views.Reports.StatementPage, ViewModels.Reports.StatementPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Reports.ReportsExpensePage, ViewModels.Reports.ReportsExpensePageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Reports.WebViewPage, ViewModels.Reports.WebViewPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Reports.EmailPopupPage, ViewModels.Reports.EmailPopupPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Reports.ReportsProfitandLossPage, ViewModels.Reports.ReportsProfitandLossPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Admin.AdminUsersPage, ViewModels.Admin.AdminUsersPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Admin.AdminUserSetupPage, ViewModels.Admin.AdminUserSetupPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Admin.SystemConfigPage, ViewModels.Admin.SystemConfigPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Admin.SystemSettingsPage, ViewModels.Admin.SystemSettingsPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Admin.SystemLogsPage, ViewModels.Admin.SystemLogsPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Admin.SystemLogPage, ViewModels.Admin.SystemLogPageViewModel>();
         }
     }
 }

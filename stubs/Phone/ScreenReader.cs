@@ -1,4 +1,4 @@
-// Stand-in for the phone: reads the shown page into numbered screen elements, drawing list items through their templates.
+// Stand-in for the phone: reads the shown page (its navigation-bar title view first) into numbered screen elements, drawing list items through their templates; a web view shows the text of its page.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,6 +15,8 @@ namespace SydaRel.Infopoint.Phone
     internal sealed class ScreenReader
     {
         private const int SummaryLength = 80;
+
+        private static readonly Dictionary<string, string> loadedPages = new Dictionary<string, string>();
 
         /// <summary>
         /// The views drawn for collection view items, kept per view and item (the item object itself, so that two equal
@@ -95,6 +97,8 @@ namespace SydaRel.Infopoint.Phone
                     Add(new ScreenElement { Kind = "toolbar", Text = toolbarItem.Text ?? IconName(toolbarItem.IconImageSource), Target = toolbarItem, IsEnabled = toolbarItem.IsEnabled, IsTappable = true }, null);
                 }
             }
+            // The title view a page puts in its navigation bar (a title, often a tappable icon).
+            Walk(NavigationPage.GetTitleView(shown), null);
             Walk(shown, null);
             return new Screen(shown, string.Join(Environment.NewLine, header), elements, dialog);
         }
@@ -238,7 +242,7 @@ namespace SydaRel.Infopoint.Phone
                 case ProgressBar progressBar:
                     return new ScreenElement { Kind = "progress", Text = Math.Round(progressBar.Progress * 100) + "%", Target = progressBar };
                 case WebView webView:
-                    return new ScreenElement { Kind = "web", Text = WebAddress(webView.Source), Target = webView };
+                    return new ScreenElement { Kind = "web", Text = WebText(webView.Source), Target = webView };
                 case ListView _:
                 case ItemsView _:
                     return new ScreenElement { Kind = "list", Target = element };
@@ -564,14 +568,22 @@ namespace SydaRel.Infopoint.Phone
             }
         }
 
-        private static string WebAddress(WebViewSource source)
+        /// <summary>
+        /// A web view's address and the text of its page (a page on this machine, loaded once per address).
+        /// </summary>
+        private static string WebText(WebViewSource source)
         {
             switch (source)
             {
-                case UrlWebViewSource url:
-                    return url.Url ?? "";
+                case UrlWebViewSource url when !string.IsNullOrEmpty(url.Url):
+                    if (!loadedPages.TryGetValue(url.Url, out var text))
+                    {
+                        text = Xamarin.Essentials.WebPageText.LoadAsync(url.Url).GetAwaiter().GetResult();
+                        loadedPages[url.Url] = text;
+                    }
+                    return url.Url + Environment.NewLine + text;
                 case HtmlWebViewSource html:
-                    return "(page of html" + (string.IsNullOrEmpty(html.BaseUrl) ? "" : " at " + html.BaseUrl) + ")";
+                    return "(page of html" + (string.IsNullOrEmpty(html.BaseUrl) ? "" : " at " + html.BaseUrl) + ")" + Environment.NewLine + Xamarin.Essentials.WebPageText.FromHtml(html.Html);
                 default:
                     return "";
             }

@@ -3,6 +3,7 @@
 
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using SydaRel.Infopoint.Base;
@@ -69,13 +70,21 @@ namespace SydaRel.Infopoint.Server
             .ToList();
 
         /// <summary>
-        /// Writes one log line.
+        /// Where the log of calls is kept, one file a day (UTC): beside the data file, in a folder
+        /// named after it ("infopoint.json" → "infopoint-logs").
+        /// </summary>
+        public string LogFolder => Path.ChangeExtension(Store.FilePath, null) + "-logs";
+
+        /// <summary>
+        /// Writes one log line, on the console and in the day's log file.
         /// </summary>
         public void Log(string line)
         {
             lock (_logGate)
             {
                 Console.WriteLine($"[call] {DateTime.Now:HH:mm:ss} {line}");
+                Directory.CreateDirectory(LogFolder);
+                File.AppendAllText(Path.Combine(LogFolder, $"log-{DateTime.UtcNow:yyyy-MM-dd}.txt"), $"{DateTime.UtcNow:HH:mm:ss} {line}{Environment.NewLine}");
             }
         }
 

@@ -1,5 +1,6 @@
 // Stand-in for Xamarin.Essentials: Browser, Share and PhoneDialer. The stand-in phone has no other apps,
-// so each call prints one line on the console saying what would open or be sent.
+// so each call prints one line on the console saying what would open or be sent; the browser also prints
+// the text of a page on this machine.
 using System;
 using System.Threading.Tasks;
 
@@ -21,7 +22,12 @@ namespace Xamarin.Essentials
         public static Task OpenAsync(string uri, BrowserLaunchMode launchMode)
         {
             Console.WriteLine($"[browser] {uri}");
-            return Task.CompletedTask;
+            return PrintPageAsync(uri);
+        }
+
+        private static async Task PrintPageAsync(string uri)
+        {
+            Console.WriteLine(await WebPageText.LoadAsync(uri).ConfigureAwait(false));
         }
 
         public static Task OpenAsync(Uri uri)

@@ -292,6 +292,18 @@ namespace SydaRel.Infopoint.Server.Data
         }
 
         /// <summary>
+        /// Keeps these app options (a platform admin's System Config, the admin users list).
+        /// </summary>
+        public void SaveAppOptions(AppOptions options)
+        {
+            lock (_gate)
+            {
+                _appOptions = (JObject)Json.FromTyped(options);
+                Save();
+            }
+        }
+
+        /// <summary>
         /// The vehicle makes and models kept for a country code, or an empty set.
         /// </summary>
         public MakeAndModels MakeAndModelsFor(string countryCode)

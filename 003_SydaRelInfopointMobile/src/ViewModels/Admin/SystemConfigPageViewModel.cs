@@ -47,7 +47,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Admin
 			{
 				CanNavigate = false;
 				// The chosen group name is passed to SystemSettingsPage under the key "GroupName".
-				await NavigationService.NavigateAsync(nameof(Pages.SystemSettingsPage), new NavigationParameters { { "GroupName", group } });
+				await NavigationService.NavigateAsync(nameof(Views.Admin.SystemSettingsPage), new NavigationParameters { { "GroupName", group } });
 			}
 			finally
 			{

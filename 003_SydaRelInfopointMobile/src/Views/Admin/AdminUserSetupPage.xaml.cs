@@ -1,6 +1,4 @@
-using SydaRel.Infopoint.HTTPAPI;
 using SydaRel.Infopoint.Mobile.Extensions;
-using SydaRel.Infopoint.Mobile.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -227,7 +227,7 @@ namespace SydaRel.Infopoint.Mobile.Views.Reports {
             mainGrid.Children.Add(actionStack);
 
             var relativeLayout = new RelativeLayout();
-            relativeLayout.Children.Add(mainGrid);
+            ((ICollection<View>)relativeLayout.Children).Add(mainGrid);
 
             // Date selector
             var dateSelectorFrame = new Frame {
@@ -273,7 +273,7 @@ namespace SydaRel.Infopoint.Mobile.Views.Reports {
             closeStack.Children.Add(closeButton);
             dateSelectorGrid.Children.Add(closeStack);
             dateSelectorFrame.Content = dateSelectorGrid;
-            relativeLayout.Children.Add(dateSelectorFrame);
+            ((ICollection<View>)relativeLayout.Children).Add(dateSelectorFrame);
 
             var contentGrid = new Grid();
             contentGrid.Children.Add(relativeLayout);

@@ -1,5 +1,4 @@
 using SydaRel.Infopoint.Mobile.Helpers;
-using SydaRel.Infopoint.Mobile.Services.Interfaces;
 using SydaRel.Infopoint.Mobile.ViewModels;
 using Prism.Navigation;
 using Xamarin.Forms;

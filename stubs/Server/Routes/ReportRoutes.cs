@@ -1,0 +1,286 @@
+// Stand-in for the app's backend server: the business reports. The pages the app opens in the
+// browser or a web view (/reports/…) are plain HTML computed from the stored data, behind the
+// token the app builds with Utils.BuildToken; the report calls (/Reports/…) answer the same HTML
+// or e-mail it (e-mails print a line).
+
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Routing;
+using SydaRel.Infopoint.Base.Service;
+using SydaRel.Infopoint.Base.Struct;
+using SydaRel.Infopoint.Server.Data;
+using SydaRel.Infopoint.Server.Protocol;
+
+namespace SydaRel.Infopoint.Server.Routes
+{
+    /// <summary>
+    /// Sales, expense, and profit and loss reports.
+    /// </summary>
+    public sealed class ReportRoutes
+    {
+        private readonly ServerContext _context;
+        private readonly ReportFigures _reports;
+
+        public ReportRoutes(ServerContext context)
+        {
+            _context = context;
+            _reports = new ReportFigures(context.Figures);
+        }
+
+        public void Map(IEndpointRouteBuilder routes)
+        {
+            routes.MapGet("/reports/GetSalesTransaction", httpContext => Page(httpContext, SalesTransactions));
+            routes.MapGet("/reports/GetSalesSummary", httpContext => Page(httpContext, SalesSummaryPage));
+            routes.MapGet("/reports/GetExpenseSummary", httpContext => Page(httpContext, period => ExpensePage(period, false)));
+            routes.MapGet("/reports/GetExpenseDetailed", httpContext => Page(httpContext, period => ExpensePage(period, true)));
+            routes.MapService(_context, "/Reports/EmailExpense", RouteAccess.Session, EmailExpense);
+            routes.MapService(_context, "/Reports/ProfitandLossReport", RouteAccess.Session, ProfitAndLoss);
+        }
+
+        /// <summary>
+        /// Reads the period from the query (businessId, branchId, startDate, endDate as UTC) and
+        /// answers the page, or 401 when the token is not one the app built in the last minutes.
+        /// </summary>
+        private async Task Page(HttpContext httpContext, Func<ReportPeriod, string> render)
+        {
+            var query = httpContext.Request.Query;
+            var path = httpContext.Request.Path.Value;
+            if (_context.Tokens.ValidatePreLoginToken(query["token"].ToString()) == null)
+            {
+                _context.Log($"GET {path} -> 401 (report token not accepted)");
+                httpContext.Response.StatusCode = StatusCodes.Status401Unauthorized;
+                await httpContext.Response.WriteAsync("The report link has expired or is not valid.");
+                return;
+            }
+
+            var period = new ReportPeriod
+            {
+                BusinessId = query["businessId"].ToString(),
+                BranchId = query["branchId"].ToString(),
+                StartUtc = ParseUtc(query["startDate"].ToString()) ?? DateTime.MinValue,
+                EndUtc = ParseUtc(query["endDate"].ToString()) ?? DateTime.MaxValue
+            };
+            if (_context.Business(period.BusinessId) == null)
+            {
+                _context.Log($"GET {path} -> 404 (no business {period.BusinessId})");
+                httpContext.Response.StatusCode = StatusCodes.Status404NotFound;
+                await httpContext.Response.WriteAsync("No such business.");
+                return;
+            }
+
+            _context.Log($"GET {path} business={period.BusinessId} branch={period.BranchId} -> ok");
+            httpContext.Response.ContentType = "text/html; charset=utf-8";
+            await httpContext.Response.WriteAsync(render(period));
+        }
+
+        /// <summary>
+        /// A time the app sent as UTC without a zone ("yyyy-MM-ddTHH:mm:ss[.fff]").
+        /// </summary>
+        public static DateTime? ParseUtc(string text)
+        {
+            return DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out var value) ? value : null;
+        }
+
+        private string SalesTransactions(ReportPeriod period)
+        {
+            var sales = _reports.Sales(period);
+            var total = ReportFigures.Summarise(sales);
+            var html = new Html(Title("Sales transactions", period));
+            html.Table(new[] { "Date", "Invoice", "Customer", "Cash", "Card", "UPI", "Amount" },
+                sales.Select(v => new[] { Time(ReportFigures.SaleDate(v)), v.InvoiceNumber ?? v.Id, v.CustomerName, Money(v.CashPayment), Money(v.CardPayment), Money(v.UpiPayment), Money(ReportFigures.PaidOf(v)) }),
+                new[] { "Total", total.Count + " sales", string.Empty, Money(total.Cash), Money(total.Card), Money(total.Upi), Money(total.Paid) });
+            return html.ToString();
+        }
+
+        private string SalesSummaryPage(ReportPeriod period)
+        {
+            var total = ReportFigures.Summarise(_reports.Sales(period));
+            var html = new Html(Title("Sales summary", period));
+            html.Table(new[] { "Figure", "Value" }, new[]
+            {
+                new[] { "Sales", total.Count.ToString(CultureInfo.InvariantCulture) },
+                new[] { "Gross sales", Money(total.Spend) },
+                new[] { "Discounts", Money(total.Discount) },
+                new[] { "Tax", Money(total.Tax) },
+                new[] { "Tips", Money(total.Tip) },
+                new[] { "Cash", Money(total.Cash) },
+                new[] { "Card", Money(total.Card) },
+                new[] { "UPI", Money(total.Upi) },
+                new[] { "Net banking", Money(total.NetBanking) },
+                new[] { "Other", Money(total.Other) }
+            }, new[] { "Total paid", Money(total.Paid) });
+            return html.ToString();
+        }
+
+        private string ExpensePage(ReportPeriod period, bool detailed)
+        {
+            var expenses = _reports.Expenses(period);
+            var html = new Html(Title(detailed ? "Expenses (detailed)" : "Expenses (summary)", period));
+            var total = new[] { "Total", Money(expenses.Sum(e => (decimal)e.Amount)) };
+            if (detailed)
+            {
+                html.Table(new[] { "Date", "Category", "Description", "By", "Amount" },
+                    expenses.Select(e => new[] { Time(Json.ToUtc(e.ExpenseDateUtc)), e.Category, e.Description, e.UserName, Money(e.Amount) }),
+                    new[] { total[0], string.Empty, string.Empty, string.Empty, total[1] });
+            }
+            else
+            {
+                html.Table(new[] { "Category", "Count", "Amount" },
+                    ReportFigures.ByCategory(expenses).Select(c => new[] { c.Category, c.Count.ToString(CultureInfo.InvariantCulture), Money(c.Amount) }),
+                    new[] { total[0], expenses.Count.ToString(CultureInfo.InvariantCulture), total[1] });
+            }
+
+            return html.ToString();
+        }
+
+        /// <summary>
+        /// E-mails the expense report of the request's period and branch (every branch for an
+        /// admin who chose none) to each address.
+        /// </summary>
+        private ServiceReply EmailExpense(ServiceCall call)
+        {
+            var request = call.DataAs<SendEmailRequest>() ?? new SendEmailRequest();
+            if (!_context.MayUseBusiness(call, request.BusinessId))
+            {
+                return ServiceReply.Refuse("You do not have access to this business.");
+            }
+
+            var addresses = (request.EmailIds ?? new List<string>()).Where(a => !string.IsNullOrWhiteSpace(a)).ToList();
+            if (addresses.Count == 0)
+            {
+                return ServiceReply.Refuse("No e-mail address was given.");
+            }
+
+            var period = new ReportPeriod
+            {
+                BusinessId = request.BusinessId,
+                BranchId = request.IsAdmin ? string.Empty : request.BranchId,
+                StartUtc = Json.ToUtc(request.StartDate),
+                EndUtc = Json.ToUtc(request.EndDate)
+            };
+            var text = Html.Text(ExpensePage(period, request.IsDetailed));
+            foreach (var address in addresses)
+            {
+                _context.Outside.SendEmail(address, $"{request.CompanyName}: {text}");
+            }
+
+            return ServiceReply.Ok(new SendEmailResponse { Success = true });
+        }
+
+        /// <summary>
+        /// Income (sales paid in the period) less expenses, as HTML; e-mailed when asked.
+        /// </summary>
+        private ServiceReply ProfitAndLoss(ServiceCall call)
+        {
+            var request = call.DataAs<ProfitandLossRequest>() ?? new ProfitandLossRequest();
+            if (!_context.MayUseBusiness(call, request.BusinessId))
+            {
+                return ServiceReply.Refuse("You do not have access to this business.");
+            }
+
+            var period = new ReportPeriod
+            {
+                BusinessId = request.BusinessId,
+                BranchId = request.IsAdmin ? string.Empty : request.BranchId,
+                StartUtc = Json.ToUtc(request.StartDate),
+                EndUtc = Json.ToUtc(request.EndDate)
+            };
+            var income = ReportFigures.Summarise(_reports.Sales(period));
+            var expenses = _reports.Expenses(period);
+            var spent = expenses.Sum(e => (decimal)e.Amount);
+            var html = new Html(Title("Profit and loss", period));
+            html.Table(new[] { "Item", "Amount" },
+                new[] { new[] { "Income (" + income.Count + " sales)", Money(income.Paid) } }
+                    .Concat(ReportFigures.ByCategory(expenses).Select(c => new[] { "Expense: " + c.Category, Money(-c.Amount) })),
+                new[] { income.Paid >= spent ? "Profit" : "Loss", Money(income.Paid - spent) });
+            var content = html.ToString();
+
+            var emailSent = false;
+            if (request.IsSendEmail && !string.IsNullOrWhiteSpace(request.EmailId))
+            {
+                _context.Outside.SendEmail(request.EmailId, $"{request.CompanyName}: {Html.Text(content)}");
+                emailSent = true;
+            }
+
+            return ServiceReply.Ok(new ProfitandLossResponse { WebContent = content, IsEmail = request.IsSendEmail, EmailSent = emailSent });
+        }
+
+        private static string Title(string report, ReportPeriod period)
+        {
+            return $"{report}, {Time(period.StartUtc)} to {Time(period.EndUtc)} (UTC)";
+        }
+
+        private static string Time(DateTime utc)
+        {
+            return utc == DateTime.MinValue || utc == DateTime.MaxValue ? "-" : utc.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
+        }
+
+        private static string Money(decimal amount)
+        {
+            return amount.ToString("0.00", CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// A plain HTML page: a heading and tables.
+        /// </summary>
+        public sealed class Html
+        {
+            private readonly StringBuilder _body = new StringBuilder();
+            private readonly string _title;
+
+            public Html(string title)
+            {
+                _title = title;
+            }
+
+            public void Table(string[] headings, IEnumerable<string[]> rows, string[] footer)
+            {
+                _body.Append("<table border=\"1\">\n");
+                Row("th", headings);
+                foreach (var row in rows)
+                {
+                    Row("td", row);
+                }
+
+                Row("th", footer);
+                _body.Append("</table>\n");
+            }
+
+            public override string ToString()
+            {
+                var title = WebUtility.HtmlEncode(_title);
+                return $"<html><head><meta charset=\"utf-8\"><title>{title}</title></head><body>\n<h3>{title}</h3>\n{_body}</body></html>";
+            }
+
+            /// <summary>
+            /// The page as text (an e-mail's body): one line per heading, paragraph and table row,
+            /// cells separated by " | ".
+            /// </summary>
+            public static string Text(string html)
+            {
+                var text = System.Text.RegularExpressions.Regex.Replace(html, "<title>.*?</title>", string.Empty);
+                text = System.Text.RegularExpressions.Regex.Replace(text, "</t[dh]>\\s*(?=<t[dh])", " | ");
+                text = System.Text.RegularExpressions.Regex.Replace(text, "<[^>]+>", string.Empty);
+                return string.Join(" / ", WebUtility.HtmlDecode(text).Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0));
+            }
+
+            private void Row(string cell, string[] values)
+            {
+                _body.Append("<tr>");
+                foreach (var value in values)
+                {
+                    _body.Append('<').Append(cell).Append('>').Append(WebUtility.HtmlEncode(value ?? string.Empty)).Append("</").Append(cell).Append('>');
+                }
+
+                _body.Append("</tr>\n");
+            }
+        }
+    }
+}

@@ -1,0 +1,218 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using SydaRel.Infopoint.Base;
+using SydaRel.Infopoint.Base.Struct;
+using SydaRel.Infopoint.Mobile.Views.Reports;
+using SydaRel.Infopoint.Phone;
+using Xunit;
+
+namespace SydaRel.Infopoint.Tests.Jobs
+{
+    /// <summary>
+    /// The Settings tab's business reports, on the phone against the server stand-in, for a
+    /// business with visits, payments and expenses of last month (and some outside it).
+    /// </summary>
+    [Collection("Phone")]
+    public class ReportsTests
+    {
+        private const string BusinessId = "biz-harbour";
+        private const string OwnerMobile = "5550102030";
+
+        private static readonly DateTime LastMonth = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1).AddMonths(-1);
+
+        [Fact]
+        public async Task TheStatementShowsLastMonthsSalesAndTheirSummary()
+        {
+            await using var harness = await StartWithSalesAsync();
+            var phone = harness.Phone;
+
+            OpenReport(phone, "Statement");
+            PickLastMonth(phone, phone.WaitForPage<StatementPage>());
+            var mark = phone.OutputMark;
+            phone.Tap("Show Statement");
+            var page = WaitForOutput(phone, mark, "Total |");
+            Assert.Contains("Total | 2 sales |  | 40.00 | 100.00 | 0.00 | 140.00", page);
+            Assert.Contains("Customer of v-early", page);
+            Assert.DoesNotContain("Customer of v-older", page);
+
+            phone.Tap(phone.ReadScreen().Find("Summary", "radio"));
+            mark = phone.OutputMark;
+            phone.Tap("Show Statement");
+            page = WaitForOutput(phone, mark, "Total paid");
+            Assert.Contains("Gross sales | 150.00", page);
+            Assert.Contains("Discounts | 10.00", page);
+            Assert.Contains("Total paid | 140.00", page);
+        }
+
+        [Fact]
+        public async Task TheExpenseReportShowsLastMonthsExpensesAndIsEmailedToTheAddressTyped()
+        {
+            await using var harness = await StartWithSalesAsync();
+            var phone = harness.Phone;
+
+            OpenReport(phone, "Expense");
+            PickLastMonth(phone, phone.WaitForPage<ReportsExpensePage>());
+            phone.Tap(phone.ReadScreen().Find("Summary", "radio"));
+            phone.Tap("Show Expenses");
+            var report = phone.WaitUntil(s => s.Elements.Any(e => e.Kind == "web" && e.Text.Contains("Total |")));
+            var page = report.Elements.Single(e => e.Kind == "web").Text;
+            Assert.Contains("Rent | 1 | 70.00", page);
+            Assert.Contains("Pantry | 2 | 8.00", page);
+            Assert.Contains("Total | 3 | 78.00", page);
+
+            phone.Back();
+            phone.Tap(phone.WaitForText("Show Expenses").Find("Email", "button"));
+            phone.WaitForText("Send");
+            // With the address left empty, Send does nothing: no message and no e-mail.
+            phone.Tap("Send");
+            Assert.Null(phone.Dialog);
+            Assert.DoesNotContain(harness.Server.Outbox, m => m.Channel == "email");
+
+            phone.Type(phone.ReadScreen().Elements.First(e => e.Kind == "entry"), "books@harbour.example");
+            phone.Tap("Send");
+            Assert.Equal("E-mail sent.", phone.WaitForDialog().Message);
+            var email = Assert.Single(harness.Server.Outbox, m => m.Channel == "email");
+            Assert.Equal("books@harbour.example", email.Recipient);
+            Assert.Contains("Total | 3 | 78.00", email.Text);
+        }
+
+        [Fact]
+        public async Task TheProfitAndLossOfLastMonthIsItsSalesLessItsExpenses()
+        {
+            await using var harness = await StartWithSalesAsync();
+            var phone = harness.Phone;
+
+            OpenReport(phone, "Profit and Loss");
+            PickLastMonth(phone, phone.WaitForPage<ReportsProfitandLossPage>());
+            var report = phone.WaitUntil(s => s.Elements.Any(e => e.Kind == "web" && e.Text.Contains("Profit |")));
+            var page = report.Elements.Single(e => e.Kind == "web").Text;
+            Assert.Contains("Income (2 sales) | 140.00", page);
+            Assert.Contains("Expense: Rent | -70.00", page);
+            Assert.Contains("Profit | 62.00", page);
+        }
+
+        /// <summary>
+        /// The server with the business, its owner, last month's sales and expenses (and some that
+        /// do not count), and the owner logged in on the dashboard.
+        /// </summary>
+        private static async Task<JobHarness> StartWithSalesAsync(params string[] adminMobiles)
+        {
+            var harness = await JobHarness.StartServerAsync(adminMobiles);
+            harness.Seed(new BusinessEntity
+            {
+                Id = BusinessId,
+                BusinessId = BusinessId,
+                CompanyName = "Harbour Garage",
+                Category = BusinessCategories.Salon,
+                AuthMode = AuthModes.OTP,
+                SubscriptionEndDate = DateTime.UtcNow.Date.AddMonths(6),
+                BranchLocations = new[] { new BranchLocation { BranchId = "br-quay", BranchName = "Harbour Quay", CountryCode = "+1", City = "Springfield" } }.ToList()
+            });
+            harness.Seed(new UserProfile
+            {
+                Id = "user-harbour",
+                BusinessId = BusinessId,
+                BranchId = "br-quay",
+                FirstName = "Hana",
+                UserName = "Hana Owner",
+                EmailId = "hana@harbour.example",
+                CountryCode = "+1",
+                MobileNumber = OwnerMobile,
+                Role = UserRoles.SuperDealer,
+                Active = true
+            });
+            SeedSale(harness, "v-early", LastMonth.AddDays(4).AddHours(11), spend: 50m, discount: 10m, cash: 40m, card: 0m);
+            SeedSale(harness, "v-late", LastMonth.AddDays(19).AddHours(15), spend: 100m, discount: 0m, cash: 0m, card: 100m);
+            SeedSale(harness, "v-older", LastMonth.AddMonths(-1).AddDays(9).AddHours(10), spend: 500m, discount: 0m, cash: 500m, card: 0m);
+            SeedExpense(harness, "e-rent", LastMonth.AddDays(2).AddHours(9), "Rent", "Workshop rent", 70);
+            SeedExpense(harness, "e-tea", LastMonth.AddDays(12).AddHours(9), "Pantry", "Tea and milk", 5);
+            SeedExpense(harness, "e-oil", LastMonth.AddDays(25).AddHours(9), "Pantry", "Biscuits", 3);
+            SeedExpense(harness, "e-old", LastMonth.AddMonths(-1).AddDays(3).AddHours(9), "Rent", "Older rent", 70);
+
+            harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, "+1", OwnerMobile);
+            harness.Phone.WaitForText("Harbour Quay");
+            return harness;
+        }
+
+        private static void SeedSale(JobHarness harness, string visitId, DateTime paidLocal, decimal spend, decimal discount, decimal cash, decimal card)
+        {
+            harness.Seed(new CustomerVisit
+            {
+                Id = visitId,
+                BusinessId = BusinessId,
+                BranchId = "br-quay",
+                CustomerId = "customer-" + visitId,
+                CustomerName = "Customer of " + visitId,
+                CustomerEmailId = visitId + "@customer.example",
+                InvoiceNumber = "INV-" + visitId,
+                CheckIn = paidLocal.ToUniversalTime().AddMinutes(-30),
+                CheckOut = paidLocal.ToUniversalTime(),
+                PaidDT = paidLocal.ToUniversalTime(),
+                Spend = spend,
+                Discount = discount,
+                CashPayment = cash,
+                CardPayment = card,
+                PaidAmount = cash + card,
+                Paid = true,
+                Status = "Paid",
+                ServiceItems = new[] { new ServiceItem { ProductId = "p-service", Description = "Service", Quantity = 1, Price = spend, TotalPrice = spend, Service = true } }.ToList()
+            });
+        }
+
+        private static void SeedExpense(JobHarness harness, string id, DateTime local, string category, string description, int amount)
+        {
+            harness.Seed(new Expense
+            {
+                Id = id,
+                BusinessId = BusinessId,
+                BranchId = "br-quay",
+                ExpenseDateUtc = local.ToUniversalTime(),
+                Category = category,
+                Description = description,
+                Amount = amount,
+                UserName = "Hana Owner",
+                Status = ExpenseStatus.Active
+            });
+        }
+
+        private static void OpenReport(StandInPhone phone, string item)
+        {
+            phone.Tab("Settings");
+            phone.Tap(phone.WaitForText(item).Find(item));
+        }
+
+        /// <summary>
+        /// Opens the report's date-range calendar and picks the first and the last day of last month.
+        /// </summary>
+        private static void PickLastMonth(StandInPhone phone, Screen screen)
+        {
+            phone.Tap(screen.Elements.First(e => e.Kind == "tap" && e.Text.Contains(" - ")));
+            screen = phone.WaitForText(DateTime.Today.ToString("MMMM yyyy"));
+            // The arrow before the month's title (an icon glyph) goes back a month.
+            phone.Tap(screen[screen.Find(DateTime.Today.ToString("MMMM yyyy"), "button").Number - 1]);
+            screen = phone.WaitForText(LastMonth.ToString("MMMM yyyy"));
+            phone.Tap(screen.Find("1", "button"));
+            screen = phone.ReadScreen();
+            phone.Tap(screen.Find(DateTime.DaysInMonth(LastMonth.Year, LastMonth.Month).ToString(), "button"));
+            phone.WaitUntil(s => !s.Shows(LastMonth.ToString("MMMM yyyy")));
+        }
+
+        /// <summary>
+        /// Waits until the phone's output since the mark holds the text, and returns that output.
+        /// </summary>
+        private static string WaitForOutput(StandInPhone phone, int mark, string text)
+        {
+            var until = DateTime.UtcNow.AddSeconds(20);
+            while (!phone.ReadOutputSince(mark).Contains(text) && DateTime.UtcNow < until)
+            {
+                phone.Settle();
+            }
+
+            var output = phone.ReadOutputSince(mark);
+            Assert.True(output.Contains(text), output);
+            return output;
+        }
+    }
+}
