@@ -5,8 +5,8 @@ using Xamarin.Forms;
 namespace SydaRel.Infopoint.Mobile.Start
 {
     /// <summary>
-    /// The platform's print dialog on the stand-in phone: it prints a line saying what the web view
-    /// holds, as the page that would go to the printer.
+    /// The platform's print dialog on the stand-in phone: it prints what the web view holds (its
+    /// address, or the text of its page), as the page that would go to the printer.
     /// </summary>
     public class PrintService : IPrintService
     {
@@ -19,7 +19,7 @@ namespace SydaRel.Infopoint.Mobile.Start
                     page = url.Url;
                     break;
                 case HtmlWebViewSource html:
-                    page = $"a page of {html.Html?.Length ?? 0} characters";
+                    page = Xamarin.Essentials.WebPageText.FromHtml(html.Html);
                     break;
                 default:
                     page = "an empty page";

@@ -4,15 +4,15 @@ using System;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
-using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 
-[assembly: InternalsVisibleTo("Phone")]
-
 namespace Xamarin.Essentials
 {
-    internal static class WebPageText
+    /// <summary>
+    /// Not a Xamarin.Essentials member: the stand-in phone's own page reader, shared by its browser, web views and printer.
+    /// </summary>
+    public static class WebPageText
     {
         private static readonly HttpClient httpClient = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 

@@ -21,7 +21,7 @@ using SydaRel.Infopoint.Server.Protocol;
 namespace SydaRel.Infopoint.Server.Routes
 {
     /// <summary>
-    /// Sales, expense, and profit and loss reports.
+    /// Sales, expense, and profit and loss reports, and the invoices of visits.
     /// </summary>
     public sealed class ReportRoutes
     {
@@ -42,6 +42,8 @@ namespace SydaRel.Infopoint.Server.Routes
             routes.MapGet("/reports/GetExpenseDetailed", httpContext => Page(httpContext, period => ExpensePage(period, true)));
             routes.MapService(_context, "/Reports/EmailExpense", RouteAccess.Session, EmailExpense);
             routes.MapService(_context, "/Reports/ProfitandLossReport", RouteAccess.Session, ProfitAndLoss);
+            routes.MapGet("/home/invoice", Invoice);
+            routes.MapService(_context, "/Customer/EmailInvoice", RouteAccess.Session, EmailInvoice);
         }
 
         /// <summary>
@@ -210,6 +212,65 @@ namespace SydaRel.Infopoint.Server.Routes
             }
 
             return ServiceReply.Ok(new ProfitandLossResponse { WebContent = content, IsEmail = request.IsSendEmail, EmailSent = emailSent });
+        }
+
+        /// <summary>
+        /// The invoice of a visit (bid, cid and vid, as the app's invoice links name them).
+        /// </summary>
+        private async Task Invoice(HttpContext httpContext)
+        {
+            var query = httpContext.Request.Query;
+            var visit = Json.ToTyped<CustomerVisit>(_context.Store.Find(nameof(CustomerVisit), query["bid"].ToString(), query["vid"].ToString()));
+            if (visit == null || visit.CustomerId != query["cid"].ToString())
+            {
+                _context.Log($"GET /home/invoice -> 404 (no visit {query["vid"]})");
+                httpContext.Response.StatusCode = StatusCodes.Status404NotFound;
+                await httpContext.Response.WriteAsync("No such invoice.");
+                return;
+            }
+
+            _context.Log($"GET /home/invoice business={visit.BusinessId} visit={visit.Id} -> ok");
+            httpContext.Response.ContentType = "text/html; charset=utf-8";
+            await httpContext.Response.WriteAsync(InvoicePage(visit));
+        }
+
+        private string InvoicePage(CustomerVisit visit)
+        {
+            var business = Json.ToTyped<BusinessEntity>(_context.Business(visit.BusinessId));
+            var html = new Html($"{business?.CompanyName}: invoice {visit.InvoiceNumber ?? visit.Id}");
+            html.Table(new[] { "Customer", "Date", "Item", "Quantity", "Amount" },
+                (visit.ServiceItems ?? new List<ServiceItem>()).Select(i => new[] { visit.CustomerName, Time(ReportFigures.SaleDate(visit)), i.Description, i.Quantity.ToString("0.##", CultureInfo.InvariantCulture), Money(i.TotalPrice != 0 ? i.TotalPrice : i.Price * i.Quantity) }),
+                new[] { "Total", string.Empty, "Discount " + Money(visit.Discount) + ", tax " + Money(visit.Tax), string.Empty, Money(visit.PaymentAmount != 0 ? visit.PaymentAmount : visit.Spend) });
+            return html.ToString();
+        }
+
+        /// <summary>
+        /// E-mails the invoice of each visit to each address.
+        /// </summary>
+        private ServiceReply EmailInvoice(ServiceCall call)
+        {
+            var request = call.DataAs<SendEmailRequest>() ?? new SendEmailRequest();
+            if (!_context.MayUseBusiness(call, request.BusinessId))
+            {
+                return ServiceReply.Refuse("You do not have access to this business.");
+            }
+
+            var addresses = (request.EmailIds ?? new List<string>()).Where(a => !string.IsNullOrWhiteSpace(a)).ToList();
+            var visits = (request.VisitIds ?? new List<string>()).Select(id => Json.ToTyped<CustomerVisit>(_context.Store.Find(nameof(CustomerVisit), request.BusinessId, id))).Where(v => v != null).ToList();
+            if (addresses.Count == 0 || visits.Count == 0)
+            {
+                return ServiceReply.Refuse("No e-mail address or invoice was given.");
+            }
+
+            foreach (var address in addresses)
+            {
+                foreach (var visit in visits)
+                {
+                    _context.Outside.SendEmail(address, Html.Text(InvoicePage(visit)));
+                }
+            }
+
+            return ServiceReply.Ok(new SendEmailResponse { Success = true });
         }
 
         private static string Title(string report, ReportPeriod period)

@@ -22,6 +22,45 @@ namespace SydaRel.Infopoint.Tests.Jobs
         private static readonly DateTime LastMonth = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1).AddMonths(-1);
 
         [Fact]
+        public async Task AnInvoiceOfLastMonthIsOpenedEmailedAndPrinted()
+        {
+            await using var harness = await StartWithSalesAsync();
+            harness.Seed(new CustomerPass { Id = BusinessId + "customer-v-late", BusinessId = BusinessId, CustomerId = "customer-v-late", UserName = "Customer of v-late", CountryCode = "+1", MobileNumber = "5550109999" });
+            var phone = harness.Phone;
+
+            OpenReport(phone, "Invoice");
+            PickLastMonth(phone, phone.WaitForPage<ReportsInvoicePage>());
+            var screen = phone.WaitUntil(s => s.Shows("INV-v-late") && s.Shows("INV-v-early"));
+            Assert.False(screen.Shows("INV-v-older"), screen.Text);
+
+            // Nothing ticked: the code asks for an invoice first.
+            phone.Tap(screen.Find("Email", "button"));
+            Assert.Equal("Please select at least one invoice.", phone.WaitForDialog().Message);
+            phone.Answer("OK");
+
+            var row = screen.Elements.First(e => e.Kind == "tap" && e.Text.Contains("INV-v-late"));
+            phone.Tap(screen.Elements.First(e => e.Kind == "check" && e.Number > row.Number));
+            phone.Tap(screen.Find("Email", "button"));
+            Assert.Equal("E-mail sent.", phone.WaitForDialog().Message);
+            phone.Answer("OK");
+            var email = Assert.Single(harness.Server.Outbox, m => m.Channel == "email");
+            Assert.Equal("hana@harbour.example", email.Recipient);
+            Assert.Contains("invoice INV-v-late", email.Text);
+            Assert.Contains("Total |  | Discount 0.00, tax 0.00 |  | 100.00", email.Text);
+
+            var mark = phone.OutputMark;
+            phone.Tap(screen.Find("PRINT", "button"));
+            var printed = WaitForOutput(phone, mark, "Net Amount");
+            Assert.Contains("[print] |" + Environment.NewLine + "Harbour Garage", printed);
+            Assert.Contains("0 | Service | 1 | $100.00  | $0.00  | $100.00", printed);
+            Assert.Contains("Net Amount: $100.00", printed);
+
+            mark = phone.OutputMark;
+            phone.Tap(row);
+            Assert.Contains("Total |  | Discount 0.00, tax 0.00 |  | 100.00", WaitForOutput(phone, mark, "Total |"));
+        }
+
+        [Fact]
         public async Task TheStatementShowsLastMonthsSalesAndTheirSummary()
         {
             await using var harness = await StartWithSalesAsync();
@@ -155,6 +194,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 CashPayment = cash,
                 CardPayment = card,
                 PaidAmount = cash + card,
+                PaymentAmount = cash + card,
                 Paid = true,
                 Status = "Paid",
                 ServiceItems = new[] { new ServiceItem { ProductId = "p-service", Description = "Service", Quantity = 1, Price = spend, TotalPrice = spend, Service = true } }.ToList()

@@ -1,6 +1,4 @@
 using SydaRel.Infopoint.Mobile.Views.Base;
-using SydaRel.Infopoint.Models.Reports;
-using SydaRel.Infopoint.Models.Responses;
 using SydaRel.Infopoint.Mobile.ViewModels.Reports;
 using System;
 using System.Reflection;
@@ -16,11 +14,6 @@ namespace SydaRel.Infopoint.Mobile.Views.Reports
 		/// frame and setters.
 		/// </summary>
 		private static readonly ControlTemplate OptionTemplate = new ControlTemplate(CreateOptionFrame);
-
-		public ReportsInvoicePage()
-		{
-			InitializeComponent();
-		}
 
 		private static object CreateOptionFrame()
 		{

@@ -6,13 +6,6 @@ namespace SydaRel.Infopoint.Mobile.Views.Reports
 {
     public partial class ReportsInvoicePage : ContentPage
     {
-        public ReportsInvoicePage()
-        {
-            InitializeComponent();
-
-            BindingContext = App.CurrentApp.Resolve<ReportsInvoicePageViewModel>();
-        }
-
         private sealed partial class InvoiceCellTemplate
         {
             internal object LoadDataTemplate()

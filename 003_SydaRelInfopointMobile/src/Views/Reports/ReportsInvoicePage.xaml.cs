@@ -9,6 +9,8 @@ namespace SydaRel.Infopoint.Mobile.Views.Reports
         public ReportsInvoicePage()
         {
             InitializeComponent();
+            InvoiceList.ItemTemplate = new DataTemplate(() => new InvoiceCellTemplate().LoadDataTemplate());
+            AllOption.ControlTemplate = GSTOption.ControlTemplate = NonGSTOption.ControlTemplate = OptionTemplate;
         }
 
         protected override void OnAppearing()
