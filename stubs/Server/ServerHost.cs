@@ -94,6 +94,8 @@ namespace SydaRel.Infopoint.Server
             new CustomersAreaRoutes(context).Map(application);
             new ReservationRoutes(context).Map(application);
             new SettingsRoutes(context).Map(application);
+            new ReportRoutes(context).Map(application);
+            new AdminRoutes(context).Map(application);
             application.MapFallback(async httpContext =>
             {
                 context.Log($"{httpContext.Request.Method} {httpContext.Request.Path} -> 404 (no such route in the stand-in)");
