@@ -73,6 +73,12 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.Admin.BusinessConfigPage, ViewModels.Admin.BusinessConfigPageViewModel>();
             // The last step of a USA sign-up (and the staff user page).
             containerRegistry.RegisterForNavigation<Views.Settings.UserSetupPage, ViewModels.Settings.UserSetupPageViewModel>();
+
+            // The counter: check-out, payment, the business QR code and the barcode scanner.
+            containerRegistry.RegisterForNavigation<CheckOutPage, CheckOutPageViewModel>();
+            containerRegistry.RegisterForNavigation<PaymentPage, PaymentPageViewModel>();
+            containerRegistry.RegisterForNavigation<QRCodePage, QRCodePageViewModel>();
+            containerRegistry.RegisterForNavigation<BarcodePage, BarcodePageViewModel>();
         }
     }
 }

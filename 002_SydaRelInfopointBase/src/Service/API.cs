@@ -308,6 +308,7 @@ namespace SydaRel.Infopoint.Base.Service
     public class SendSMSResponse
     {
         public bool Success { get; set; }
+        public string Message { get; set; }
     }
 
     public class ServiceReminderRequest

@@ -19,5 +19,7 @@ namespace SydaRel.Infopoint.Base.Service
         public List<CustomerPass> CheckIns { get; set; }
         public List<Reservation> Reservations { get; set; }
         public List<CustomerVisit> Visits { get; set; }
+        public string BookingRef { get; set; }
+        public decimal PaidAmount { get; set; }
     }
 }

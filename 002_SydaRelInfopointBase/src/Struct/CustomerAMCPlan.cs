@@ -41,6 +41,9 @@ namespace SydaRel.Infopoint.Base.Struct
         /// </summary>
         public int RemainingRedemptions { get; set; }
         public List<Redemption> Redemptions { get; set; } = new List<Redemption>();
+        public bool IsActive { get; set; }
+        public int? VisitLimit { get; set; }
+        public int CurrentVisitForBenefit { get; set; }
     }
     public class Redemption
     {

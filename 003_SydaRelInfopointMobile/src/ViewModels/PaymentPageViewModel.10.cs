@@ -11,7 +11,6 @@ using SydaRel.Infopoint.Base;
 using SydaRel.Infopoint.Base.Core;
 using SydaRel.Infopoint.Base.Service;
 using SydaRel.Infopoint.Base.Struct;
-using SydaRel.Infopoint.Mobile.Common;
 using SydaRel.Infopoint.Mobile.Core;
 using SydaRel.Infopoint.Mobile.Helpers;
 using SydaRel.Infopoint.Mobile.Resx;

@@ -529,7 +529,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 // prevents a second SMS when the receipt was already sent manually.
                 if (!string.IsNullOrWhiteSpace(Mask ? Pass?.MobileNumber : MobileNumbers) && !_smsSent)
                 {
-                    await SendSMSReceipt();
+                    await SendSMSInvoice();
                 }
             }
 
@@ -538,7 +538,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 // The _emailSent flag likewise prevents sending a second e-mail receipt.
                 if (!string.IsNullOrWhiteSpace(Mask ? Pass?.EmailId : EmailIds) && !_emailSent)
                 {
-                    await SendEmailReceipt();
+                    await ExecuteSendEmailCommand();
                 }
             }
 

@@ -3,18 +3,21 @@ using Microsoft.AppCenter.Crashes;
 using SydaRel.Infopoint.Base;
 using SydaRel.Infopoint.Base.GoogleMaps;
 using SydaRel.Infopoint.Base.Service;
-using SydaRel.Infopoint.Base.Service.Terminal;
 using SydaRel.Infopoint.Base.Service.WhatsApp;
 using SydaRel.Infopoint.Base.Struct;
 using SydaRel.Infopoint.Mobile.Core;
 using SydaRel.Infopoint.Mobile.Helpers;
+using SydaRel.Infopoint.Mobile.Interfaces;
 using SydaRel.Infopoint.Mobile.Resx;
+using SydaRel.Infopoint.Mobile.ViewModels.Base;
 using Plugin.Fingerprint;
 using Prism;
 using Prism.Commands;
 using Prism.Navigation;
 using SignaturePad.Forms;
 using StarIoWrapper;
+using ZalvoVel.iOS;
+using PeripheralChannel = ZalvoVel.iOS.SCBPeripheralChannel;
 using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -347,13 +350,15 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
         private void PrintReceipt()
         {
             CanNavigate = false;
+            var html = ProvisionalInvoiceHelper.InvoiceHtml(new InvoiceViewModel(App.BusinessEntityConfiguration, Pass ?? new CustomerPass(), _visit));
+            DependencyService.Get<IPrintService>().Print(new WebView { Source = new HtmlWebViewSource { Html = html } });
             CanNavigate = true;
         }
 
         private async void SMSReceipt()
         {
             CanNavigate = false;
-            await SendSMSReceipt();
+            await SendSMSInvoice();
             CanNavigate = true;
         }
 
@@ -410,7 +415,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
         private async void EmailReceipt()
         {
             CanNavigate = false;
-            await SendEmailReceipt();
+            await ExecuteSendEmailCommand();
             CanNavigate = true;
         }
 

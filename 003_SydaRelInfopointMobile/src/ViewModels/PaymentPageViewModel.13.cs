@@ -7,9 +7,7 @@ using SydaRel.Infopoint.Mobile.Core;
 using SydaRel.Infopoint.Mobile.Helpers;
 using SydaRel.Infopoint.Mobile.Resx;
 using SydaRel.Infopoint.Mobile.Services;
-using SydaRel.Infopoint.Mobile.Services.ServiceRepository;
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
-using SydaRel.Infopoint.Mobile.ViewModels.Service;
 using Plugin.Permissions.Abstractions;
 using Prism.Common;
 using Prism.Navigation;
@@ -151,7 +149,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             {
                 _compServiceItem = serviceItem;
                 Comps.Clear();
-                foreach (Discount d in _serviceItemList.Where(c => c.ServiceItemId == serviceItem.ProductId).FirstOrDefault()?.Discounts)
+                foreach (Discount d in _serviceItemList.Where(c => c.ProductId == serviceItem.ProductId).FirstOrDefault()?.Discounts)
                 {
                     Comps.Add(d);
                 }

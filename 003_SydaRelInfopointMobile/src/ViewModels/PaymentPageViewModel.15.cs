@@ -2,7 +2,6 @@ using Acr.UserDialogs;
 using SydaRel.Infopoint.Base;
 using SydaRel.Infopoint.Base.Service;
 using SydaRel.Infopoint.Base.Struct;
-using SydaRel.Infopoint.Mobile.Client;
 using SydaRel.Infopoint.Mobile.Controls;
 using SydaRel.Infopoint.Mobile.Core;
 using SydaRel.Infopoint.Mobile.Extensions;
@@ -26,7 +25,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
         /// Emails a receipt, or an invoice for an "IN" branch when SendInvoice is set, for the
         /// current visit, at most once per page while the visit is not being edited.
         /// </summary>
-        protected override async Task ExecuteSendEmailCommand()
+        protected async Task ExecuteSendEmailCommand()
         {
             try
             {
@@ -93,7 +92,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
         /// Texts the customer about the current visit, at most once per page while the visit is not
         /// being edited.
         /// </summary>
-        protected override async Task ExecuteSendSmsCommand()
+        protected async Task ExecuteSendSmsCommand()
         {
             try
             {
@@ -101,7 +100,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 // block.
                 CanNavigate = false;
 
-                if (string.IsNullOrWhiteSpace(MobileNo) || _smsSent || _isVisitEdit)
+                if (string.IsNullOrWhiteSpace(MobileNumbers) || _smsSent || _isVisitEdit)
                     return;
 
                 UserDialogs.Instance.ShowLoading();
@@ -113,9 +112,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                             BusinessId = App.BusinessEntityConfiguration.Id,
                             CompanyName = App.BusinessEntityConfiguration.CompanyName,
                             CustomerName = CustomerName,
-                            MobileNos = Mask ? (Pass?.MobileNo?.Split(',')).ToList() : MobileNo?.Split(',').ToList(),
+                            MobileNumbers = Mask ? (Pass?.MobileNumber?.Split(',')).ToList() : MobileNumbers?.Split(',').ToList(),
                             ServiceUrl = Utils.GetServiceUrl(),
-                            VisitIds = new List<string> { _visit.Id }
+                            VisitId = _visit.Id
                         },
                         LocalSettings.DeviceInfo.Token
                 );
@@ -167,7 +166,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
         /// Applies a pay-now payment only when one of its visits matches this page's booking
         /// reference; other payments are ignored.
         /// </summary>
-        protected override void ExecuteApplyPayNow(CustomerPaymentResponse payment)
+        protected void ExecuteApplyPayNow(CustomerPaymentResponse payment)
         {
             if (payment?.Visits?.Any(c => c.BookingRef == _bookingRef) == true)
             {

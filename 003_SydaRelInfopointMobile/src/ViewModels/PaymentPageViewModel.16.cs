@@ -4,7 +4,6 @@ using Microsoft.AppCenter.Crashes;
 using SydaRel.Infopoint.Base;
 using SydaRel.Infopoint.Base.Service;
 using SydaRel.Infopoint.Base.Struct;
-using SydaRel.Infopoint.Base.Struct.Enum;
 using SydaRel.Infopoint.Mobile.Core;
 using SydaRel.Infopoint.Mobile.Helpers;
 using SydaRel.Infopoint.Mobile.Resx;

@@ -100,7 +100,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             CommandComments = new DelegateCommand(SetShowComments).ObservesCanExecute(() => CanNavigate);
             CommandSaveComments = new DelegateCommand(SaveComments).ObservesCanExecute(() => CanNavigate);
             CommandItemDiscount = new DelegateCommand<ServiceItemViewModel>(DisplayItemComp).ObservesCanExecute(() => CanNavigate);
-            CommandShare = new DelegateCommand(ShareReceipt).ObservesCanExecute(() => CanNavigate);
+            CommandShare = new DelegateCommand(ShareDetails).ObservesCanExecute(() => CanNavigate);
             // The UPI buttons are enabled by ProcessingUpi, not by CanNavigate, so they stay
             // usable while a UPI payment is pending.
             CommandUpiCancel = new DelegateCommand(UpiCancel).ObservesCanExecute(() => ProcessingUpi);
@@ -244,6 +244,16 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
         #endregion Constructors
 
         #region Private Methods
+
+        /// <summary>
+        /// The customer's payment from their phone has arrived: a part of it, or (no amount) all
+        /// that was asked.
+        /// </summary>
+        private void SetCustomerPaid(decimal paidAmount)
+        {
+            Paid = paidAmount > 0.0M ? paidAmount : PaymentAmount;
+            PayNowReceived = true;
+        }
 
         private void ToggleRadiobutton(RadioButton radioButton)
         {

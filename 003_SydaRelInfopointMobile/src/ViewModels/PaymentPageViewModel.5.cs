@@ -8,8 +8,6 @@ using SydaRel.Infopoint.Base.Struct;
 using SydaRel.Infopoint.Mobile.Core;
 using SydaRel.Infopoint.Mobile.Resx;
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
-using SydaRel.Infopoint.Mobile.Views.Popups;
-using SydaRel.Infopoint.Mobile.Views.Transactions;
 using Prism.Navigation;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -360,7 +358,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 						foreach (var item in _serviceItemList)
 						{
 							// The voucher's event is matched on the string form of EventType.
-							var @event = Pass.Events.Find(e => e?.Id == offerViewModel.EventType.ToString());
+							var @event = Pass.Events.Find(e => e?.Type.ToString() == offerViewModel.EventType.ToString());
 
 							// The event's ProductsY works like a campaign's reward list. Basket
 							// lines get a discount; missing products become free lines awaiting
@@ -516,12 +514,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
 					if (Pass != null)
 					{
-						// An empty pass tier matches the configured tier whose TierId is null. Any
-						// other Tier value must parse as an integer.
+						// The pass's tier is the configured tier of the same level.
 						var pointsConfig = App.BusinessEntityConfiguration.Tiers.FirstOrDefault(
-							s => s.TierId == (string.IsNullOrWhiteSpace(Pass.Tier)
-								     ? (int?) null
-								     : int.Parse(Pass.Tier)));
+							s => s.Level == Pass.TierLevel);
 
 						foreach (var offer in Offers.Where(c =>
 							c.CampaignType != CampaignTypes.Product ||
@@ -593,7 +588,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 								UserDialogs.Instance.ShowLoading();
 
 								var serviceItems =
-									_applicableServiceItems.FirstOrDefault(c => c.IssueDetailId == offerViewModel.IssueDetailId)
+									_applicableServiceItems.FirstOrDefault(c => c.BenefitId == offerViewModel.BenefitId)
 										?.ApplicableItems;
 
 								// Each applicable item gets a discount of price × OfferValue, for
@@ -664,7 +659,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 							{
 								var serviceItems =
 									_applicableServiceItems.FirstOrDefault(c =>
-										c.IssueDetailId == offerViewModel.IssueDetailId)
+										c.BenefitId == offerViewModel.BenefitId)
 										?.ApplicableItems;
 
 								foreach (var item in serviceItems)
@@ -689,7 +684,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 							{
 								var serviceItems =
 									_applicableServiceItems.FirstOrDefault(c =>
-										c.IssueDetailId == offerViewModel.IssueDetailId)
+										c.BenefitId == offerViewModel.BenefitId)
 										?.ApplicableItems;
 
 								foreach (var item in serviceItems)
@@ -701,7 +696,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 										// Non-free benefits remove only the discounts tied to this
 										// issue detail, leaving other offers' discounts in place.
 										serviceItem.Discounts.RemoveAll(d =>
-											d.IssueDetailId == offerViewModel.IssueDetailId);
+											d.BenefitId == offerViewModel.BenefitId);
 									}
 								}
 							}

@@ -1,40 +1,22 @@
 using Acr.UserDialogs;
-using InfopointMobileCore.Helpers;
-using InfopointMobileCore.Interfaces;
 using SydaRel.Infopoint.Base;
-using SydaRel.Infopoint.Base.APICommands;
-using SydaRel.Infopoint.Base.Auth.Core;
-using SydaRel.Infopoint.Base.Extensions;
 using SydaRel.Infopoint.Base.GoogleMaps;
-using SydaRel.Infopoint.Base.Models;
-using SydaRel.Infopoint.Base.Models.ControlModels;
-using SydaRel.Infopoint.Base.Services;
-using SydaRel.Infopoint.Base.Shippo;
 using SydaRel.Infopoint.Base.Struct;
-using SydaRel.Infopoint.Base.Ticketing.TicketingModels;
-using SydaRel.Infopoint.Base.Ticketing.TicketingModels.Reservations;
-using SydaRel.Infopoint.Base.Ticketing.TicketingModels.Tickets;
 using SydaRel.Infopoint.Mobile.Helpers;
 using SydaRel.Infopoint.Mobile.Models;
 using SydaRel.Infopoint.Mobile.Resx;
 using SydaRel.Infopoint.Mobile.Services;
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
-using SydaRel.Infopoint.Mobile.Views.ControlViews;
-using SydaRel.Infopoint.Mobile.Views.MenusCatalogTablet;
-using SydaRel.Infopoint.Mobile.Views.MenusCatalogTablet.CartProcessing;
-using SydaRel.Infopoint.Mobile.Views.MenusCatalogTablet.CartProcessing.ReservationProcessing;
 using Octane.Xamarin.Forms.VideoPlayer;
 using Plugin.Media.Abstractions;
 using Prism.Mvvm;
 using Prism.Plugin.Popups;
 using RestSharp;
-using Sharpnado.Presentation.Forms.CustomViews;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using static InfopointMobileCore.Helpers.LoggingHelper;
 using DiscountType = SydaRel.Infopoint.Base.OfferTypes;
 
 namespace SydaRel.Infopoint.Mobile.ViewModels
@@ -296,7 +278,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             KeypadValue = "0";
             ShowKeypad = !ShowKeypad;
             // The money shortcut keys are shown only for cash comps, not percentage comps.
-            ShowShortCut = SelectedCompType == DiscountType.Money;
+            ShowShortCut = SelectedCompType == DiscountType.Cash;
             CanNavigate = true;
         }
         private void KeypadAction(string action)
@@ -403,8 +385,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                         Complimentary = true,
                         Description = "Order Complimentary",
                         DescriptionDetail =
-                            $"{((SelectedCompType == DiscountType.Percentage) ? AppResources.StringPercentDiscount : AppResources.StringCashDiscount)} {((SelectedCompType == DiscountType.Percentage) ? (SelectedCompValue / 100).ToString("P2") : SelectedCompValue.ToString("C0"))}",
-                        DiscountTotal = (SelectedCompType == DiscountType.Percentage) ? Math.Round((_serviceItemList.Sum(c => c.TotalPrice - c.DiscountTotal) * SelectedCompValue) / 100, 2) : Math.Round(SelectedCompValue, 2), DiscountType = SelectedCompType, DiscountValue = SelectedCompValue
+                            $"{((SelectedCompType == DiscountType.PercentDiscount) ? AppResources.StringPercentDiscount : AppResources.StringCashDiscount)} {((SelectedCompType == DiscountType.PercentDiscount) ? (SelectedCompValue / 100).ToString("P2") : SelectedCompValue.ToString("C0"))}",
+                        DiscountTotal = (SelectedCompType == DiscountType.PercentDiscount) ? Math.Round((_serviceItemList.Sum(c => c.TotalPrice - c.DiscountTotal) * SelectedCompValue) / 100, 2) : Math.Round(SelectedCompValue, 2), DiscountType = SelectedCompType, DiscountValue = SelectedCompValue
                     });
                     // This snapshot is what the item branch walks to recompute order percentage
                     // comps, so it must be refreshed every time an order comp is added.
@@ -426,8 +408,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                         Complimentary = true,
                         Description = "Item Complimentary",
                         DescriptionDetail =
-                            $"{((SelectedCompType == DiscountType.Percentage) ? AppResources.StringPercentDiscount : AppResources.StringCashDiscount)} {((SelectedCompType == DiscountType.Percentage) ? (SelectedCompValue / 100).ToString("P2") : SelectedCompValue.ToString("C0"))}",
-                        DiscountTotal = (SelectedCompType == DiscountType.Percentage) ? Math.Round(((serviceItem.TotalPrice - serviceItem.DiscountTotal) * SelectedCompValue) / 100, 2) : Math.Round(SelectedCompValue, 2), DiscountType = SelectedCompType, DiscountValue = SelectedCompValue
+                            $"{((SelectedCompType == DiscountType.PercentDiscount) ? AppResources.StringPercentDiscount : AppResources.StringCashDiscount)} {((SelectedCompType == DiscountType.PercentDiscount) ? (SelectedCompValue / 100).ToString("P2") : SelectedCompValue.ToString("C0"))}",
+                        DiscountTotal = (SelectedCompType == DiscountType.PercentDiscount) ? Math.Round(((serviceItem.TotalPrice - serviceItem.DiscountTotal) * SelectedCompValue) / 100, 2) : Math.Round(SelectedCompValue, 2), DiscountType = SelectedCompType, DiscountValue = SelectedCompValue
                     };
                     Comps.Add(discount);
                     serviceItem.Discounts.Add(discount);
@@ -437,7 +419,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     // Order-level percentage comps are recomputed after the item's DiscountTotal
                     // changes, so they apply to the reduced subtotal. For example, a 10% order
                     // comp on 100.00 is 10.00; after a 20.00 item comp it becomes 8.00.
-                    foreach (var orderComp in _orderComps.Where(c => c.DiscountType == DiscountType.Percentage))
+                    foreach (var orderComp in _orderComps.Where(c => c.DiscountType == DiscountType.PercentDiscount))
                     {
                         // Order-level cash comps keep their fixed amount and are not recomputed
                         // here.

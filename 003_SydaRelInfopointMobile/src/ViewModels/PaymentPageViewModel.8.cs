@@ -1,15 +1,7 @@
 using SydaRel.Infopoint.Base;
-using SydaRel.Infopoint.Base.Request;
 using SydaRel.Infopoint.Base.Struct;
-using SydaRel.Infopoint.Base.Struct.Stripe;
-using SydaRel.Infopoint.Mobile.Api;
-using SydaRel.Infopoint.Mobile.Api.Enums;
-using SydaRel.Infopoint.Mobile.Api.Eunms;
 using SydaRel.Infopoint.Mobile.Core;
-using SydaRel.Infopoint.Mobile.Entities;
-using SydaRel.Infopoint.Mobile.Popups;
 using SydaRel.Infopoint.Mobile.Resx;
-using SydaRel.Infopoint.Mobile.Services.Interfaces;
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
 using SydaRel.Infopoint.Mobile.Views;
 using Prism.Navigation;

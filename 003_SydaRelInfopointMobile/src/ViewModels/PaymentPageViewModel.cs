@@ -1,5 +1,4 @@
 using SydaRel.Infopoint.Base;
-using SydaRel.Infopoint.Base.Constants;
 using SydaRel.Infopoint.Base.Struct;
 using SydaRel.Infopoint.Mobile.Controls;
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
@@ -176,12 +175,6 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
         #endregion
 
         #region Public Members
-        /// <summary>
-        /// This auto-property has its own storage and does not read or write _discount, so setting
-        /// one leaves the other unchanged.
-        /// </summary>
-        public decimal Discount { get; set; }
-
         /// <summary>
         /// The setter is private, so only this class can change whether booking is allowed.
         /// </summary>

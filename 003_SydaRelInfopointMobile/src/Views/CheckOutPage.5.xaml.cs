@@ -1,5 +1,4 @@
 using DevExpress.XamarinForms.Scheduler;
-using DevExpress.XamarinForms.Scheduler.Drawing;
 using DevExpress.XamarinForms.Scheduler.Internal;
 using SydaRel.Infopoint.Base.Struct;
 using SydaRel.Infopoint.Mobile.Extensions;
@@ -9,26 +8,9 @@ using Prism.Services.Dialogs;
 using Xamarin.CommunityToolkit.UI.Views.Options;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using SchedulerResource = DevExpress.XamarinForms.Scheduler.Resource;
 
 namespace SydaRel.Infopoint.Mobile.Views {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CheckOutPage : ContentPage {
-        public CheckOutPage()
-        {
-            InitializeComponent();
-        }
-
-        /// <summary>
-        /// Looks in the page's resources first, then in the application's. The application lookup
-        /// uses the indexer, so a key found in neither place throws rather than returning null.
-        /// </summary>
-        private object FindResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            return Application.Current.Resources[key];
-        }
 
         private ViewCell LoadServiceItemTemplate()
         {

@@ -7,13 +7,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CheckOutPage : ContentPage
     {
-        public CheckOutPage()
-        {
-            InitializeComponent();
-        }
 
         /// <summary>
         /// Builds one service tile: a themed frame with the short description over the price. Each

@@ -6,14 +6,16 @@ using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views
 {
-    [Xamarin.Forms.Xaml.XamlFilePath("Views\\CheckOut\\CheckOutPage.xaml")]
     public partial class CheckOutPage : ContentPage
     {
-        [GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-        private Entry Barcode;
         public CheckOutPage()
         {
             InitializeComponent();
+            ClassListView.ItemTemplate = new DataTemplate(() => new bd { parentValues = new object[] { this } }.LoadDataTemplate());
+            ProductsView.ItemTemplate = new DataTemplate(LoadServiceTemplate);
+            ServiceItemsView.ItemTemplate = new DataTemplate(LoadServiceItemTemplate);
+            CustomProductEntry.Content = BuildCustomProductEntry();
+            InvoiceView.Content = BuildWebContentView();
         }
 
         protected override void OnAppearing()

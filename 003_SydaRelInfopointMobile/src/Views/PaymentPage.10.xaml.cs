@@ -8,7 +8,6 @@ using SydaRel.Infopoint.Mobile.ViewModels.Base;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Pages;
-using SydaRel.Infopoint.Mobile.Views.Controls;
 
 namespace SydaRel.Infopoint.Mobile.Views
 {

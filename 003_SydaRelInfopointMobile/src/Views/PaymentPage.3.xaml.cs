@@ -6,7 +6,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PaymentPage : PopupPage {
         /// <summary>
         /// Subscriptions are made each time the popup appears and removed in OnDisappearing, so a

@@ -1,21 +1,12 @@
 using System;
-using SydaRel.Infopoint.Base.Api.Entities.CheckOut;
-using SydaRel.Infopoint.Base.Api.Entities.Common;
-using SydaRel.Infopoint.Base.Api.Entities.Tax;
-using SydaRel.Infopoint.Mobile.Configuration;
-using SydaRel.Infopoint.Mobile.Models.Order;
-using SydaRel.Infopoint.Mobile.Scanner.Enum;
-using SydaRel.Infopoint.Mobile.Services.Payment;
 using SydaRel.Infopoint.Mobile.ViewModels;
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Xamarin.Forms.PlatformConfiguration.TizenSpecific;
 
 namespace SydaRel.Infopoint.Mobile.Views
 {
-	[global::Xamarin.Forms.Xaml.XamlFilePath("Views\\CheckOut\\PaymentPage.xaml")]
 	public partial class PaymentPage : Rg.Plugins.Popup.Pages.PopupPage
 	{
 		// Item layout for the offers, bound to OfferViewModel.

@@ -1,5 +1,4 @@
 using SydaRel.Infopoint.Base;
-using SydaRel.Infopoint.Base.Models;
 using SydaRel.Infopoint.Base.Struct;
 using SydaRel.Infopoint.Mobile.ViewModels;
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
@@ -10,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PaymentPage : Rg.Plugins.Popup.Pages.PopupPage
     {
         /// <summary>

@@ -1,4 +1,3 @@
-using SydaRel.Infopoint.Base.ViewModels;
 using Plugin.Permissions.Abstractions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -12,6 +11,7 @@ namespace SydaRel.Infopoint.Mobile.Views
         {
             // Loads the XAML layout; named elements are null until this runs.
             InitializeComponent();
+            PaymentSummary.Content = CreatePaymentSummary();
         }
 
         protected override bool OnBackButtonPressed()

@@ -61,6 +61,8 @@ namespace SydaRel.Infopoint.Server.Outside
 
         public void SendEmail(string emailId, string text) => Send("email", emailId, text);
 
+        public void SendWhatsApp(string mobileNumber, string text) => Send("whatsapp", mobileNumber, text);
+
         private void Send(string channel, string recipient, string text)
         {
             var message = new SentMessage(channel, recipient, text);

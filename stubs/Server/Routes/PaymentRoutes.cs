@@ -1,0 +1,404 @@
+// Stand-in for the app's backend server: the counter's routes (/Payment/Book, /Payment/Cancel, the
+// walk-in saved as a customer, and the receipts by SMS, WhatsApp and e-mail, which print a line).
+
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.AspNetCore.Routing;
+using Newtonsoft.Json.Linq;
+using SydaRel.Infopoint.Base;
+using SydaRel.Infopoint.Base.Service;
+using SydaRel.Infopoint.Base.Struct;
+using SydaRel.Infopoint.Server.Data;
+using SydaRel.Infopoint.Server.Protocol;
+
+namespace SydaRel.Infopoint.Server.Routes
+{
+    /// <summary>
+    /// Taking payment for a visit and sending its receipt.
+    /// </summary>
+    public sealed class PaymentRoutes
+    {
+        private readonly ServerContext _context;
+
+        public PaymentRoutes(ServerContext context)
+        {
+            _context = context;
+        }
+
+        public void Map(IEndpointRouteBuilder routes)
+        {
+            routes.MapService(_context, "/Payment/Book", RouteAccess.Session, Book);
+            routes.MapService(_context, "/Payment/Cancel", RouteAccess.Session, Cancel);
+            routes.MapService(_context, "/Customer/SMSInvoice", RouteAccess.Session, SmsInvoice);
+            routes.MapService(_context, "/Customer/WhatsAppInvoice", RouteAccess.Session, WhatsAppInvoice);
+            routes.MapService(_context, "/Customer/EmailReceipt", RouteAccess.Session, EmailReceipt);
+            routes.MapService(_context, "/Customer/EmailInvoice", RouteAccess.Session, EmailReceipt);
+            routes.MapService(_context, "/Customer/SaveAnonymousCustomer", RouteAccess.Session, SaveAnonymousCustomer);
+        }
+
+        /// <summary>
+        /// Saves the visit (a new one, or the one VisitId names) with the items as the app sends
+        /// them, its totals (spend, discounts, tax unless tax free, tip), the payment by method
+        /// when Paid, and on the customer's pass the visit, the spend and the points earned and
+        /// redeemed. Answers the visit, the business, the branch's figures for today, its
+        /// check-ins and reservations, and the pass.
+        /// </summary>
+        private ServiceReply Book(ServiceCall call)
+        {
+            var request = call.DataAs<BookPaymentRequest>() ?? new BookPaymentRequest();
+            var businessId = string.IsNullOrEmpty(request.BusinessId) ? call.BusinessId : request.BusinessId;
+            if (!_context.MayUseBusiness(call, businessId))
+            {
+                return ServiceReply.Refuse("You do not have access to this business.");
+            }
+
+            var business = Json.ToTyped<BusinessEntity>(_context.Business(businessId));
+            var branchId = string.IsNullOrEmpty(request.BranchId) ? call.BranchId : request.BranchId;
+            var branch = business?.GetBranch(branchId);
+            if (branch == null)
+            {
+                return ServiceReply.Refuse("The branch was not found.");
+            }
+
+            if (request.ServiceItems == null || request.ServiceItems.Count == 0)
+            {
+                return ServiceReply.Refuse("There are no items to pay for.");
+            }
+
+            var now = DateTime.UtcNow;
+            return _context.Store.Atomically(() =>
+            {
+                var visit = string.IsNullOrEmpty(request.VisitId) ? null : Json.ToTyped<CustomerVisit>(_context.Store.Find(nameof(CustomerVisit), businessId, request.VisitId));
+                if (visit == null)
+                {
+                    visit = new CustomerVisit { Id = Guid.NewGuid().ToString("N"), BusinessId = businessId, CreatedDT = now, CheckIn = now, VisitType = VisitType.Checkout };
+                }
+                else if (visit.Paid && !request.UpdateVisit)
+                {
+                    return ServiceReply.Refuse("This visit is paid already.");
+                }
+
+                var pass = string.IsNullOrEmpty(request.PassId) ? null : Json.ToTyped<CustomerPass>(_context.Store.Find(nameof(CustomerPass), businessId, request.PassId));
+                visit.BranchId = branch.BranchId;
+                visit.CustomerId = request.CustomerId ?? pass?.CustomerId;
+                visit.CustomerName = pass?.UserName ?? visit.CustomerName;
+                visit.CustomerEmailId = pass?.EmailId ?? visit.CustomerEmailId;
+                visit.CustomerMobileNumber = pass?.MobileNumber ?? visit.CustomerMobileNumber;
+                visit.CustomerCountryCode = pass?.CountryCode ?? visit.CustomerCountryCode;
+                visit.BookingRef = request.BookingRef;
+                visit.Comments = request.Comments;
+                visit.PaymentReceivedBy = request.PaymentReceivedBy;
+                visit.ServiceItems = request.ServiceItems;
+                visit.Offers = request.Offers ?? new List<Discount>();
+                visit.TaxFree = request.TaxFree;
+                visit.IncludeFees = request.IncludeFees;
+                visit.InvoiceLabelDescription = request.InvoiceLabelDescription;
+                if (request.VehicleDetails != null)
+                {
+                    visit.VehicleDetails = request.VehicleDetails;
+                }
+
+                SetTotals(visit, request, pass, business);
+                visit.CheckOut = now;
+                visit.CheckOutUser = call.SessionUserId;
+                visit.LastModifiedDT = now;
+                if (request.Paid)
+                {
+                    SetPayment(visit, request, now);
+                }
+
+                _context.Store.Upsert(nameof(CustomerVisit), (JObject)Json.FromTyped(visit));
+
+                if (pass != null)
+                {
+                    pass.VisitId = visit.Id;
+                    pass.CheckOut = now;
+                    pass.CheckOutBranch = branch.BranchId;
+                    pass.Visits += 1;
+                    pass.Spend += visit.PaymentAmount;
+                    pass.PointsAccrued += visit.BasePoints;
+                    pass.PointsRedeemed += visit.PointsRedeemed;
+                    _context.Store.Upsert(nameof(CustomerPass), (JObject)Json.FromTyped(pass));
+                }
+
+                _context.Log($"visit {visit.Id} of {business.Id}: {visit.PaymentAmount} {(visit.Paid ? "paid by " + request.PaymentMethod : "not paid")}");
+
+                var (start, end) = BranchFigures.Today();
+                var reply = new JObject
+                {
+                    ["Visit"] = Json.FromTyped(visit),
+                    ["BusinessEntity"] = _context.Business(businessId),
+                    ["Stats"] = Json.FromTyped(_context.Figures.Stats(business, branch.BranchId, start, end)),
+                    ["CheckIns"] = new JArray(_context.Figures.CheckIns(businessId, branch.BranchId)),
+                    ["Reservations"] = new JArray(_context.Figures.Reservations(businessId, branch.BranchId, branch.ReservationMaxDays)),
+                    ["Pass"] = pass == null ? null : Json.FromTyped(pass)
+                };
+                return ServiceReply.Ok(reply);
+            });
+        }
+
+        /// <summary>
+        /// Spend is the items' total, the discount what the items' own discounts, the order comps
+        /// and the points redeemed take off, tax the items' tax unless the sale is tax free; the
+        /// amount to pay adds the tip. The customer earns the points of the tier's earn ratio on
+        /// what is paid for the items.
+        /// </summary>
+        public static void SetTotals(CustomerVisit visit, BookPaymentRequest request, CustomerPass pass, BusinessEntity business)
+        {
+            var items = request.ServiceItems ?? new List<ServiceItem>();
+            visit.Spend = items.Sum(i => i.TotalPrice);
+            visit.Cost = items.Sum(i => i.Cost * i.Quantity);
+            var points = request.PointsRedemption;
+            visit.Discount = items.Sum(i => i.DiscountTotal)
+                + (request.Comps ?? new List<Discount>()).Where(c => c.OrderLevel).Sum(c => c.DiscountTotal)
+                + (points?.DiscountTotal ?? 0);
+            visit.PointsRedeemed = points?.Quantity ?? 0;
+            visit.PointsValue = points?.DiscountTotal ?? 0;
+            visit.Tax = request.TaxFree ? 0 : items.Sum(i => i.TaxAmount);
+            visit.Tip = request.Tip;
+            visit.PaymentAmount = Math.Round(Math.Max(0, visit.Spend - visit.Discount) + visit.Tax + visit.Tip, 2);
+            var tier = pass == null ? null : business.Tiers?.FirstOrDefault(t => t.Level == pass.TierLevel);
+            visit.BasePoints = tier == null ? 0 : Math.Floor(Math.Max(0, visit.Spend - visit.Discount) * tier.PointsEarnRatio);
+        }
+
+        private static void SetPayment(CustomerVisit visit, BookPaymentRequest request, DateTime now)
+        {
+            visit.Paid = true;
+            visit.PaidDT = now;
+            visit.PaidAmount = visit.PaymentAmount;
+            visit.CashPayment = visit.UpiPayment = visit.CardPayment = visit.NetBankingPayment = 0;
+            switch (request.PaymentMethod)
+            {
+                case PaymentMethodTypes.Upi:
+                    visit.UpiPayment = visit.PaymentAmount;
+                    break;
+                case PaymentMethodTypes.Card:
+                    visit.CardPayment = visit.PaymentAmount;
+                    visit.NameOnCard = request.NameOnCard;
+                    visit.CardLast4 = request.CardLast4;
+                    break;
+                case PaymentMethodTypes.NetBanking:
+                    visit.NetBankingPayment = visit.PaymentAmount;
+                    break;
+                default:
+                    visit.CashPayment = visit.PaymentAmount;
+                    break;
+            }
+
+            visit.PaymentDesc = request.PaymentMethod.ToString();
+        }
+
+        /// <summary>
+        /// Voids an unpaid visit.
+        /// </summary>
+        private ServiceReply Cancel(ServiceCall call)
+        {
+            var request = call.DataAs<BookPaymentRequest>() ?? new BookPaymentRequest();
+            var businessId = string.IsNullOrEmpty(request.BusinessId) ? call.BusinessId : request.BusinessId;
+            if (!_context.MayUseBusiness(call, businessId))
+            {
+                return ServiceReply.Refuse("You do not have access to this business.");
+            }
+
+            return _context.Store.Atomically(() =>
+            {
+                var visit = Json.ToTyped<CustomerVisit>(_context.Store.Find(nameof(CustomerVisit), businessId, request.VisitId));
+                if (visit == null)
+                {
+                    return ServiceReply.Ok("Nothing to cancel.");
+                }
+
+                if (visit.Paid)
+                {
+                    return ServiceReply.Refuse("A paid visit cannot be cancelled.");
+                }
+
+                visit.VoidedDT = DateTime.UtcNow;
+                visit.VoidedUser = call.SessionUserId;
+                _context.Store.Upsert(nameof(CustomerVisit), (JObject)Json.FromTyped(visit));
+                return ServiceReply.Ok("Cancelled.");
+            });
+        }
+
+        private ServiceReply SmsInvoice(ServiceCall call)
+        {
+            var request = call.DataAs<SendSMSRequest>() ?? new SendSMSRequest();
+            var visit = ReceiptVisit(call, request.BusinessId, request.VisitId, out var refusal);
+            if (visit == null)
+            {
+                return refusal;
+            }
+
+            foreach (var number in Recipients(request.MobileNumbers))
+            {
+                _context.Outside.SendSms(WithCountryCode(request.CountryCode, number), ReceiptText(request.CompanyName, visit, request.ServiceUrl));
+            }
+
+            return ServiceReply.Ok(new JObject { ["Success"] = true });
+        }
+
+        private ServiceReply WhatsAppInvoice(ServiceCall call)
+        {
+            var request = call.DataAs<WhatsAppReceiptRequest>() ?? new WhatsAppReceiptRequest();
+            var visit = ReceiptVisit(call, request.BusinessId, request.VisitId, out var refusal);
+            if (visit == null)
+            {
+                return refusal;
+            }
+
+            foreach (var number in Recipients(request.MobileNumbers))
+            {
+                _context.Outside.SendWhatsApp(WithCountryCode(request.CountryCode, number), ReceiptText(request.CompanyName, visit, request.ServiceUrl));
+            }
+
+            return ServiceReply.Ok(true);
+        }
+
+        private ServiceReply EmailReceipt(ServiceCall call)
+        {
+            var request = call.DataAs<SendEmailRequest>() ?? new SendEmailRequest();
+            var visits = new List<CustomerVisit>();
+            foreach (var visitId in request.VisitIds ?? new List<string>())
+            {
+                var visit = ReceiptVisit(call, request.BusinessId, visitId, out var refusal);
+                if (visit == null)
+                {
+                    return refusal;
+                }
+
+                visits.Add(visit);
+            }
+
+            if (visits.Count == 0)
+            {
+                return ServiceReply.Refuse("No visit to send.");
+            }
+
+            foreach (var emailId in Recipients(request.EmailIds))
+            {
+                foreach (var visit in visits)
+                {
+                    _context.Outside.SendEmail(emailId, ReceiptText(request.CompanyName, visit, request.ServiceUrl));
+                }
+            }
+
+            return ServiceReply.Ok(new JObject { ["Success"] = true });
+        }
+
+        /// <summary>
+        /// Makes the walk-in of a paid visit a customer of the business (a pass in the business's
+        /// first tier, known by the e-mail or mobile number given, which finds an existing pass
+        /// first) and puts the visit on that customer.
+        /// </summary>
+        private ServiceReply SaveAnonymousCustomer(ServiceCall call)
+        {
+            var request = call.DataAs<AnonymousCustomerRequest>() ?? new AnonymousCustomerRequest();
+            var visitId = request.CustomerVisit?.Id;
+            var businessId = request.CustomerVisit?.BusinessId ?? call.BusinessId;
+            if (!_context.MayUseBusiness(call, businessId))
+            {
+                return ServiceReply.Refuse("You do not have access to this business.");
+            }
+
+            var emailId = request.EmailId?.Trim();
+            var mobileNumber = DataStore.Digits(request.MobileNumber);
+            if (string.IsNullOrEmpty(emailId) && string.IsNullOrEmpty(mobileNumber))
+            {
+                return ServiceReply.Refuse("An e-mail address or a mobile number is needed.");
+            }
+
+            return _context.Store.Atomically(() =>
+            {
+                var visit = string.IsNullOrEmpty(visitId) ? null : Json.ToTyped<CustomerVisit>(_context.Store.Find(nameof(CustomerVisit), businessId, visitId));
+                if (visit == null)
+                {
+                    return ServiceReply.Refuse("The visit was not found.");
+                }
+
+                var business = Json.ToTyped<BusinessEntity>(_context.Business(businessId));
+                var branch = business.GetBranch(visit.BranchId);
+                var pass = _context.Store.Typed<CustomerPass>(businessId).FirstOrDefault(p => !p.Deleted
+                    && ((!string.IsNullOrEmpty(emailId) && string.Equals(p.EmailId, emailId, StringComparison.OrdinalIgnoreCase))
+                        || (!string.IsNullOrEmpty(mobileNumber) && DataStore.Digits(p.MobileNumber) == mobileNumber)));
+                if (pass == null)
+                {
+                    var customerId = Guid.NewGuid().ToString("N");
+                    var tier = business.Tiers?.FirstOrDefault(t => t.Default) ?? business.Tiers?.FirstOrDefault();
+                    pass = new CustomerPass
+                    {
+                        Id = businessId + customerId,
+                        BusinessId = businessId,
+                        CustomerId = customerId,
+                        CreatedDT = DateTime.UtcNow,
+                        CreatedByBusiness = true,
+                        CountryCode = branch?.CountryCode,
+                        TierName = tier?.Name,
+                        TierLevel = tier?.Level,
+                        PointsEarnRatio = tier?.PointsEarnRatio ?? 0,
+                        PointsRedemptionRatio = tier?.PointsRedemptionRatio ?? 0
+                    };
+                }
+
+                pass.UserName = string.IsNullOrWhiteSpace(request.CustomerName) ? pass.UserName ?? emailId ?? request.MobileNumber : request.CustomerName.Trim();
+                pass.EmailId = string.IsNullOrEmpty(emailId) ? pass.EmailId : emailId;
+                pass.MobileNumber = string.IsNullOrEmpty(mobileNumber) ? pass.MobileNumber : request.MobileNumber.Trim();
+                pass.Locality = request.AddressDetails?.Locality ?? pass.Locality;
+                pass.VisitId = visit.Id;
+                pass.CheckOut = visit.CheckOut;
+                pass.CheckOutBranch = visit.BranchId;
+                pass.Visits += 1;
+                pass.Spend += visit.PaymentAmount;
+                _context.Store.Upsert(nameof(CustomerPass), (JObject)Json.FromTyped(pass));
+
+                visit.CustomerId = pass.CustomerId;
+                visit.CustomerName = pass.UserName;
+                visit.CustomerEmailId = pass.EmailId;
+                visit.CustomerMobileNumber = pass.MobileNumber;
+                visit.CustomerCountryCode = pass.CountryCode;
+                _context.Store.Upsert(nameof(CustomerVisit), (JObject)Json.FromTyped(visit));
+
+                return ServiceReply.Ok(new JObject { ["BusinessEntity"] = _context.Business(businessId) });
+            });
+        }
+
+        private CustomerVisit ReceiptVisit(ServiceCall call, string requestBusinessId, string visitId, out ServiceReply refusal)
+        {
+            var businessId = string.IsNullOrEmpty(requestBusinessId) ? call.BusinessId : requestBusinessId;
+            refusal = null;
+            if (!_context.MayUseBusiness(call, businessId))
+            {
+                refusal = ServiceReply.Refuse("You do not have access to this business.");
+                return null;
+            }
+
+            var visit = string.IsNullOrEmpty(visitId) ? null : Json.ToTyped<CustomerVisit>(_context.Store.Find(nameof(CustomerVisit), businessId, visitId));
+            if (visit == null)
+            {
+                refusal = ServiceReply.Refuse("The visit was not found.");
+            }
+
+            return visit;
+        }
+
+        private static IEnumerable<string> Recipients(IEnumerable<string> values)
+        {
+            return (values ?? Enumerable.Empty<string>()).Select(v => v?.Trim()).Where(v => !string.IsNullOrEmpty(v)).Distinct();
+        }
+
+        private static string WithCountryCode(string countryCode, string number)
+        {
+            return number.StartsWith("+", StringComparison.Ordinal) ? number : (countryCode ?? string.Empty) + number;
+        }
+
+        /// <summary>
+        /// The receipt's text: the business, the amount and how it was paid, and the link to the
+        /// receipt on the server's site.
+        /// </summary>
+        private static string ReceiptText(string companyName, CustomerVisit visit, string serviceUrl)
+        {
+            var paid = visit.Paid ? $"paid {visit.PaidAmount:0.00} ({visit.PaymentDesc})" : "not paid yet";
+            return $"{companyName}: receipt for {visit.PaymentAmount:0.00}, {paid}. {serviceUrl}/home/receipt?id={visit.Id}";
+        }
+    }
+}
