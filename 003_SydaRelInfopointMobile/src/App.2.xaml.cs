@@ -111,6 +111,11 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.Admin.SystemSettingsPage, ViewModels.Admin.SystemSettingsPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Admin.SystemLogsPage, ViewModels.Admin.SystemLogsPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Admin.SystemLogPage, ViewModels.Admin.SystemLogPageViewModel>();
+            // The counter: check-out, payment, the business QR code and the barcode scanner.
+            containerRegistry.RegisterForNavigation<CheckOutPage, CheckOutPageViewModel>();
+            containerRegistry.RegisterForNavigation<PaymentPage, PaymentPageViewModel>();
+            containerRegistry.RegisterForNavigation<QRCodePage, QRCodePageViewModel>();
+            containerRegistry.RegisterForNavigation<BarcodePage, BarcodePageViewModel>();
         }
     }
 }

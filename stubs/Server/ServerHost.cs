@@ -96,6 +96,7 @@ namespace SydaRel.Infopoint.Server
             new SettingsRoutes(context).Map(application);
             new ReportRoutes(context).Map(application);
             new AdminRoutes(context).Map(application);
+            new PaymentRoutes(context).Map(application);
             application.MapFallback(async httpContext =>
             {
                 context.Log($"{httpContext.Request.Method} {httpContext.Request.Path} -> 404 (no such route in the stand-in)");

@@ -1,41 +1,57 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using SydaRel.Infopoint.Base;
-using SydaRel.Infopoint.Base.Service;
 using SydaRel.Infopoint.Base.Struct;
 using SydaRel.Infopoint.Mobile.Core;
+using SydaRel.Infopoint.Mobile.Interfaces;
+using SydaRel.Infopoint.Mobile.ViewModels.Base;
+using SydaRel.Infopoint.Mobile.Views.Base;
 
 namespace SydaRel.Infopoint.Mobile.Helpers
 {
     /// <summary>
-    /// The invoice of a cart or jobcard before it is paid, as the server renders it.
+    /// A sale's invoice as HTML from the country's invoice template, before it is paid and after.
     /// </summary>
     public static class ProvisionalInvoiceHelper
     {
-        /// <summary>
-        /// Sends the items as a visit of the customer in the current branch to the server's
-        /// invoice preview and gives back its HTML; null when the call fails.
-        /// </summary>
-        public static async Task<string> GenerateProvisionalInvoice(IServiceClient serviceClient, List<ServiceItem> serviceItems, string customerId, VisitType visitType = VisitType.Checkout, VehicleDetails vehicleDetails = null, VehicleServiceDetails serviceDetails = null)
+        public static async Task<string> GenerateProvisionalInvoice(IServiceClient serviceClient, List<ServiceItem> serviceItems, string customerId,
+            VisitType visitType = VisitType.Checkout, VehicleDetails vehicleDetails = null, VehicleServiceDetails serviceDetails = null)
         {
+            var business = App.BusinessEntityConfiguration;
+            var customer = string.IsNullOrEmpty(customerId) ? null
+                : await new StorageClient(serviceClient).GetAsync<CustomerPass>(business.Id + customerId, business.Id);
             var visit = new CustomerVisit
             {
-                BusinessId = App.BusinessEntityConfiguration.Id,
+                BusinessId = business.Id,
                 BranchId = App.Branch.BranchId,
                 CustomerId = customerId,
-                ServiceItems = serviceItems,
                 VisitType = visitType,
-                VehicleDetails = vehicleDetails,
-                VehicleServiceDetails = serviceDetails
+                CheckOut = DateTime.UtcNow,
+                ServiceItems = serviceItems ?? new List<ServiceItem>(),
+                VehicleDetails = vehicleDetails ?? new VehicleDetails(),
+                VehicleServiceDetails = serviceDetails ?? new VehicleServiceDetails()
             };
+            return InvoiceHtml(new InvoiceViewModel(business, customer ?? new CustomerPass { CustomerId = customerId }, visit));
+        }
 
-            return await serviceClient.PostAsync<InvoiceBeforePaymentRequest, string>(MethodOperations.Post, "Post", "{0}/Payment/InvoiceBeforePayment", new InvoiceBeforePaymentRequest
+        /// <summary>
+        /// The invoice of the model's visit from the template of the branch's country (India, UAE,
+        /// else USA).
+        /// </summary>
+        public static string InvoiceHtml(InvoiceViewModel model)
+        {
+            if (App.Branch.IsBusinessCountryIndia())
             {
-                Mask = !App.Admin && LocalSettings.User != null && LocalSettings.User.MaskCustomerDetails,
-                CountryCode = App.Branch.CountryCode,
-                CustomerVisit = visit,
-                IsPreview = true
-            }, LocalSettings.DeviceInfo.Token);
+                return new InvoiceTemplateIN { Model = model }.GenerateString();
+            }
+
+            if (App.Branch.IsBusinessCountryUAE())
+            {
+                return new InvoiceTemplateAE { Model = model }.GenerateString();
+            }
+
+            return new InvoiceTemplateUS { Model = model }.GenerateString();
         }
     }
 }

@@ -6,10 +6,8 @@
 namespace SydaRel.Infopoint.Mobile.Views
 {
     public partial class CheckInsPage { }
-    public partial class CheckOutPage { }
     public partial class PayoutsPage { }
     public partial class PayoutsPageTablet { }
-    public partial class QRCodePage { }
     public partial class VisitsPage { }
 }
 
