@@ -73,6 +73,10 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.Admin.BusinessConfigPage, ViewModels.Admin.BusinessConfigPageViewModel>();
             // The last step of a USA sign-up (and the staff user page).
             containerRegistry.RegisterForNavigation<Views.Settings.UserSetupPage, ViewModels.Settings.UserSetupPageViewModel>();
+            // Catalogue and money: products, services, materials, labels, payout accounts, UPI, payouts, expenses.
+            containerRegistry.RegisterForNavigation<Views.Settings.ProductsPage, ViewModels.Settings.ProductsPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.ProductSetupPage, ViewModels.Settings.ProductSetupPageViewModel>();
+            containerRegistry.RegisterForNavigation<PrintProductCode, ViewModels.Settings.PrintProductCodeViewModel>();
         }
     }
 }

@@ -88,6 +88,7 @@ namespace SydaRel.Infopoint.Server
             new RegistrationRoutes(context).Map(application);
             new BusinessLicenceRoutes(context).Map(application);
             new MapsRoutes(context).Map(application);
+            new CatalogueRoutes(context).Map(application);
             application.MapFallback(async httpContext =>
             {
                 context.Log($"{httpContext.Request.Method} {httpContext.Request.Path} -> 404 (no such route in the stand-in)");

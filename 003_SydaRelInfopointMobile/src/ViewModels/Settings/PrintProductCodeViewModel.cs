@@ -4,6 +4,8 @@ using SydaRel.Infopoint.Mobile.ViewModels.Base;
 using Prism.Commands;
 using Prism.Navigation;
 using System;
+using System.Linq;
+using SydaRel.Infopoint.Mobile.Interfaces;
 using Acr.UserDialogs;
 using Microsoft.AppCenter.Crashes;
 using SydaRel.Infopoint.Mobile.Resx;
@@ -82,9 +84,17 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
             base.OnNavigatedTo(parameters);
         }
 
+        /// <summary>
+        /// Prints the labels as a web view through the platform's print service: the copies in
+        /// rows of the chosen number of barcodes, each the product's barcode image at the chosen
+        /// size with its code and short description.
+        /// </summary>
         private void Print()
         {
             CanNavigate = false;
+            var label = $"<div style=\"display:inline-block\"><img src=\"{_product?.BarcodeUrl}\" width=\"{BarcodeWidth}\" height=\"{BarcodeHeight}\" /><br/>{_product?.Code} {_product?.ShortDesc}</div>";
+            var labels = Enumerable.Repeat(label, Math.Max(NoOfCopies, 1)).Select((html, index) => (index + 1) % Math.Max(NoOfBarcodesInRow, 1) == 0 ? html + "<br/>" : html);
+            DependencyService.Get<IPrintService>().Print(new WebView { Source = new HtmlWebViewSource { Html = "<html><body>" + string.Concat(labels) + "</body></html>" } });
             CanNavigate = true;
         }
 

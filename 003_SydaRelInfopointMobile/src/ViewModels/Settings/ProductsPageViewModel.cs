@@ -186,6 +186,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
 
         public DelegateCommand CommandScan { get; set; }
 
+        public DelegateCommand<ProductViewModel> CommandPrint { get; set; }
+
         public DelegateCommand CommandFilterProducts { get; set; }
 
         public ICommand CommandDecreaseProduct { get { return new Command(DecreaseProduct); } }
@@ -209,6 +211,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
             CommandNewProduct = new DelegateCommand(NewProduct).ObservesCanExecute(() => CanNavigate);
             CommandEditProduct = new DelegateCommand<ProductViewModel>(EditProduct).ObservesCanExecute(() => CanNavigate);
             CommandScan = new DelegateCommand(ScanBarcode).ObservesCanExecute(() => CanNavigate);
+            CommandPrint = new DelegateCommand<ProductViewModel>(Print).ObservesCanExecute(() => CanNavigate);
             CommandFilterProducts = new DelegateCommand(FilterProducts).ObservesCanExecute(() => CanNavigate);
             CommandSaveStockingQty = new DelegateCommand(SaveStockingQty).ObservesCanExecute(() => CanNavigate);
         }

@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SydaRel.Infopoint.Mobile.Models;
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
-using SydaRel.Infopoint.Mobile.ViewModels.Dashboard;
 using SydaRel.Infopoint.Mobile.ViewModels.Settings;
 using SydaRel.Infopoint.Mobile.Views.Base;
 
@@ -11,11 +10,6 @@ namespace SydaRel.Infopoint.Mobile.Views.Settings
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProductsPage : ContentPage
     {
-        public ProductsPage()
-        {
-            InitializeComponent();
-        }
-
         private static DataTemplate CreateProductItemTemplate()
         {
             return new DataTemplate(() =>
