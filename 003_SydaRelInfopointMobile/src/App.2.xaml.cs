@@ -77,6 +77,9 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.Settings.ProductsPage, ViewModels.Settings.ProductsPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Settings.ProductSetupPage, ViewModels.Settings.ProductSetupPageViewModel>();
             containerRegistry.RegisterForNavigation<PrintProductCode, ViewModels.Settings.PrintProductCodeViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.ServicesPage, ViewModels.Settings.ProductsPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.ServiceSetupPage, ViewModels.Settings.ServiceSetupPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.MaterialSetupPage, ViewModels.Settings.MaterialSetupPageViewModel>();
         }
     }
 }

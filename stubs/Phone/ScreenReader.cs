@@ -1,4 +1,4 @@
-// Stand-in for the phone: reads the shown page into numbered screen elements, drawing list items through their templates.
+// Stand-in for the phone: reads the shown page (its title view first) into numbered screen elements, drawing list items through their templates.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -95,6 +95,7 @@ namespace SydaRel.Infopoint.Phone
                     Add(new ScreenElement { Kind = "toolbar", Text = toolbarItem.Text ?? IconName(toolbarItem.IconImageSource), Target = toolbarItem, IsEnabled = toolbarItem.IsEnabled, IsTappable = true }, null);
                 }
             }
+            Walk(NavigationPage.GetTitleView(shown), null);
             Walk(shown, null);
             return new Screen(shown, string.Join(Environment.NewLine, header), elements, dialog);
         }

@@ -72,6 +72,54 @@ namespace SydaRel.Infopoint.Tests.Jobs
             Assert.Contains($"[image {harness.Server.Url}/images/barcode/OF-02] OF-02 Oil filter [image {harness.Server.Url}/images/barcode/OF-02] OF-02 Oil filter", printed);
         }
 
+        [Fact]
+        public async Task AServiceAndAMaterialAreSetUp()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            SeedGarage(harness);
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, "+91", OwnerMobile);
+            phone.WaitUntil(_ => phone.Run(() => Xamarin.Forms.Application.Current.MainPage) is MainPage);
+
+            phone.Tab("Settings");
+            phone.Tap(phone.WaitForText("Service Labour Setup").Find("Service Labour Setup"));
+            phone.Tap(phone.WaitForPage<ServicesPage>().Elements.First(e => e.Kind == "tap"));
+            phone.WaitForPage<ServiceSetupPage>();
+            phone.Type("Short Description", "Wheel alignment");
+            phone.Type("Description", "Four-wheel alignment");
+            phone.Type("Code", "WA-1");
+            phone.Type("Category", "Tyres");
+            phone.Type("Price", "450");
+            SaveConfirmed(phone);
+            phone.WaitForPage<ServicesPage>();
+
+            phone.Back();
+            phone.Tap(phone.WaitForText("Consumables Setup").Find("Consumables Setup"));
+            phone.Tap(phone.WaitForPage<ServicesPage>().Elements.First(e => e.Kind == "tap"));
+            phone.WaitForPage<MaterialSetupPage>();
+            phone.Type("Short Description", "Engine oil");
+            phone.Type("Description", "Engine oil 1 litre");
+            phone.Type("Code", "EO-1");
+            SaveConfirmed(phone);
+            phone.WaitForPage<ServicesPage>();
+
+            var stored = harness.Server.Store.Typed<Product>("biz-garage");
+            var service = stored.Single(p => p.Code == "WA-1");
+            Assert.True(service.Service);
+            Assert.Equal(450m, service.Price);
+            Assert.Equal("Tyres", service.Class);
+            Assert.True(stored.Single(p => p.Code == "EO-1").IsMaterial);
+        }
+
+        private static void SaveConfirmed(StandInPhone phone)
+        {
+            phone.Tap("Save");
+            Assert.Contains("Save the changes?", phone.WaitForDialog().Text);
+            phone.Answer("Yes");
+            Assert.Contains("Changes saved.", phone.WaitForDialog().Text);
+            phone.Answer("Ok");
+        }
+
         /// <summary>
         /// From the products list: Add, the form's fields, Save, confirmed, back on the list.
         /// </summary>
@@ -84,11 +132,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.Type("Description", name + " for two-wheelers");
             phone.Type("Cost", cost);
             phone.Type("Price", price);
-            phone.Tap("Save");
-            Assert.Contains("Save the changes?", phone.WaitForDialog().Text);
-            phone.Answer("Yes");
-            Assert.Contains("Changes saved.", phone.WaitForDialog().Text);
-            phone.Answer("Ok");
+            SaveConfirmed(phone);
             phone.WaitForPage<ProductsPage>();
             // The list shows what a search finds; an empty search finds every product.
             phone.Enter("Search");

@@ -5,13 +5,6 @@ namespace SydaRel.Infopoint.Mobile.Views.Settings
 {
     public partial class MaterialSetupPage : ContentPage
     {
-        public MaterialSetupPage()
-        {
-            // The form is taller than most screens once the editor grows, so it sits in a
-            // ScrollView rather than directly in Content.
-            Content = new ScrollView { Content = CreateMaterialLayout() };
-        }
-
         /// <summary>
         /// Every binding here is by path only and resolves against the BindingContext set from
         /// outside the page; nameof keeps the paths in step with renamed view model members.

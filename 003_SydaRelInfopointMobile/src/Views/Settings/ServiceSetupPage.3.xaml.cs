@@ -8,11 +8,6 @@ namespace SydaRel.Infopoint.Mobile.Views.Settings
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ServiceSetupPage : ContentPage
     {
-        public ServiceSetupPage()
-        {
-            InitializeComponent();
-        }
-
         private DataTemplate CreateStaffTemplate()
         {
             return new DataTemplate(() =>
