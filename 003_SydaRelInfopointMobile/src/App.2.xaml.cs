@@ -80,6 +80,9 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.Settings.ServicesPage, ViewModels.Settings.ProductsPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Settings.ServiceSetupPage, ViewModels.Settings.ServiceSetupPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Settings.MaterialSetupPage, ViewModels.Settings.MaterialSetupPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.PayoutBranchesPage, ViewModels.Settings.PayoutBranchesPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.PayoutSetupPage, ViewModels.Settings.PayoutSetupPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.UPISetupPage, ViewModels.Settings.UPISetupPageViewModel>();
         }
     }
 }

@@ -36,6 +36,8 @@ namespace SydaRel.Infopoint.Server.Routes
             routes.MapService(_context, "/Product/SaveProduct", RouteAccess.Session, SaveProduct);
             routes.MapService(_context, "/Product/DeleteProduct", RouteAccess.Session, DeleteProduct);
             routes.MapGet(BarcodePath + "/{code}", Barcode);
+            routes.MapService(_context, "/Payout/SetupPayout", RouteAccess.Session, SetupPayout);
+            routes.MapService(_context, "/Payout/SetupUPI", RouteAccess.Session, SetupUpi);
         }
 
         #region Products
@@ -131,6 +133,73 @@ namespace SydaRel.Infopoint.Server.Routes
 
             httpContext.Response.ContentType = "image/svg+xml";
             await httpContext.Response.WriteAsync(writer.Write(code).Content);
+        }
+
+        #endregion
+
+        #region Payout accounts
+
+        /// <summary>
+        /// Keeps the branch's payout accounts (one per payout type, each with its name, number and
+        /// bank code); answers the business.
+        /// </summary>
+        private ServiceReply SetupPayout(ServiceCall call)
+        {
+            var request = call.DataAs<PayoutSetupRequest>() ?? new PayoutSetupRequest();
+            var payouts = request.Payouts ?? new System.Collections.Generic.List<PayoutSettings>();
+            if (payouts.Count == 0 || payouts.Any(p => string.IsNullOrWhiteSpace(p.PayoutType) || string.IsNullOrWhiteSpace(p.PayoutAccountName)
+                || string.IsNullOrWhiteSpace(p.PayoutAccountNumber) || string.IsNullOrWhiteSpace(p.PayoutAccountFICode)))
+            {
+                return ServiceReply.Refuse("Each payout account needs its type, name, number and bank code.");
+            }
+
+            if (payouts.GroupBy(p => p.PayoutType).Any(g => g.Count() > 1))
+            {
+                return ServiceReply.Refuse("Each payout type takes one account.");
+            }
+
+            return ChangeBranch(call, request.BusinessId, request.BranchId, branch => branch["Payout"] = Json.FromTyped(payouts));
+        }
+
+        /// <summary>
+        /// Keeps the branch's UPI id and payee name; answers the business.
+        /// </summary>
+        private ServiceReply SetupUpi(ServiceCall call)
+        {
+            var request = call.DataAs<UPISetupRequest>() ?? new UPISetupRequest();
+            if (string.IsNullOrWhiteSpace(request.UPIId) || string.IsNullOrWhiteSpace(request.UPIPayeeName))
+            {
+                return ServiceReply.Refuse("A UPI id and a payee name are needed.");
+            }
+
+            return ChangeBranch(call, request.BusinessId, request.BranchId, branch => branch["UPI"] = Json.FromTyped(new UPI { UPIId = request.UPIId.Trim(), UPIPayeeName = request.UPIPayeeName.Trim() }));
+        }
+
+        /// <summary>
+        /// Changes the stored branch of the business and answers the business as PayoutSetupResponse.
+        /// </summary>
+        private ServiceReply ChangeBranch(ServiceCall call, string businessId, string branchId, Action<JObject> change)
+        {
+            businessId = string.IsNullOrEmpty(businessId) ? call.BusinessId : businessId;
+            if (!_context.MayUseBusiness(call, businessId))
+            {
+                return ServiceReply.Refuse("You do not have access to this business.");
+            }
+
+            return _context.Store.Atomically(() =>
+            {
+                var business = _context.Business(businessId);
+                var branch = (business?["BranchLocations"] as JArray)?.OfType<JObject>().FirstOrDefault(b => b.Value<string>("BranchId") == branchId);
+                if (branch == null)
+                {
+                    return ServiceReply.Refuse("The branch was not found.");
+                }
+
+                change(branch);
+                _context.Store.Upsert(nameof(BusinessEntity), business);
+
+                return ServiceReply.Ok(new JObject { ["Business"] = business });
+            });
         }
 
         #endregion

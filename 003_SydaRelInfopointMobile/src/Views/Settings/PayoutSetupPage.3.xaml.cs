@@ -14,15 +14,6 @@ namespace SydaRel.Infopoint.Mobile.Views.Settings
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PayoutSetupPage : ContentPage
     {
-		#region  ----- View Setup -----
-
-		public PayoutSetupPage() 
-		{
-			InitializeComponent();
-		}
-
-		#endregion
-
 		#region  ----- Payout Template -----
 
 		private static string Translate(string key)

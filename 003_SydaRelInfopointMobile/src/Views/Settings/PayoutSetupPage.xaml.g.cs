@@ -95,7 +95,7 @@ namespace SydaRel.Infopoint.Mobile.Views.Settings {
             var settingsLayout = new StackLayout();
             settingsLayout.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("PayoutSettings"));
             settingsLayout.Spacing = 0;
-            BindableLayout.SetItemTemplate(settingsLayout, new DataTemplate(() => new global::SydaRel.Infopoint.Mobile.Views.Controls.PayoutDetailsFormView()));
+            BindableLayout.SetItemTemplate(settingsLayout, new DataTemplate(LoadPayoutTemplate));
             scrollView.Content = settingsLayout;
             mainGrid.Children.Add(scrollView);
 
