@@ -116,6 +116,16 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<PaymentPage, PaymentPageViewModel>();
             containerRegistry.RegisterForNavigation<QRCodePage, QRCodePageViewModel>();
             containerRegistry.RegisterForNavigation<BarcodePage, BarcodePageViewModel>();
+            // Catalogue and money: products, services, materials, labels, payout accounts, UPI, payouts, expenses.
+            containerRegistry.RegisterForNavigation<Views.Settings.ProductsPage, ViewModels.Settings.ProductsPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.ProductSetupPage, ViewModels.Settings.ProductSetupPageViewModel>();
+            containerRegistry.RegisterForNavigation<PrintProductCode, ViewModels.Settings.PrintProductCodeViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.ServicesPage, ViewModels.Settings.ProductsPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.ServiceSetupPage, ViewModels.Settings.ServiceSetupPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.MaterialSetupPage, ViewModels.Settings.MaterialSetupPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.PayoutBranchesPage, ViewModels.Settings.PayoutBranchesPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.PayoutSetupPage, ViewModels.Settings.PayoutSetupPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.UPISetupPage, ViewModels.Settings.UPISetupPageViewModel>();
         }
     }
 }
