@@ -126,6 +126,10 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.Settings.PayoutBranchesPage, ViewModels.Settings.PayoutBranchesPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Settings.PayoutSetupPage, ViewModels.Settings.PayoutSetupPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Settings.UPISetupPage, ViewModels.Settings.UPISetupPageViewModel>();
+            // AMC plans and campaigns: a campaign with its products and creative.
+            containerRegistry.RegisterForNavigation<AddCampaignPage, AddCampaignPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Campaigns.SelectProductsPage, ViewModels.Campaigns.SelectProductsPageViewModel>();
+            containerRegistry.RegisterForNavigation<CreativePage, ViewModels.Campaigns.CreativePageViewModel>();
         }
     }
 }

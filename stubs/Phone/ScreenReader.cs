@@ -258,6 +258,10 @@ namespace SydaRel.Infopoint.Phone
             {
                 return new ScreenElement { Kind = "scanner", Text = "a camera scanning codes (scan TEXT)", Target = view };
             }
+            if (view != null && HasPostMethod(view))
+            {
+                return new ScreenElement { Kind = "web", Text = view.GetType().GetProperty("Uri")?.GetValue(view) + " (post TEXT)", Target = view };
+            }
             if (view != null && HasTap(view))
             {
                 return new ScreenElement { Kind = "tap", Target = view, IsEnabled = enabled, IsTappable = true };
@@ -564,6 +568,15 @@ namespace SydaRel.Infopoint.Phone
         {
             return target.GetType().FullName.StartsWith("ZXing.", StringComparison.Ordinal)
                 && target.GetType().GetMethod("Scan", new[] { typeof(string) }) != null;
+        }
+
+        /// <summary>
+        /// The app's hybrid web view: a page of its own whose script posts text back (InvokeAction).
+        /// </summary>
+        internal static bool HasPostMethod(object target)
+        {
+            return target is View && target.GetType().Name == "HybridWebView"
+                && target.GetType().GetMethod("InvokeAction", new[] { typeof(string) }) != null;
         }
 
         private static bool IsFormsType(Type type)
