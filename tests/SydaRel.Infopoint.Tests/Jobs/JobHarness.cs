@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using SydaRel.Infopoint.Mobile;
+using SydaRel.Infopoint.Mobile.Core;
 using SydaRel.Infopoint.Mobile.Helpers;
 using SydaRel.Infopoint.Mobile.Start;
 using SydaRel.Infopoint.Phone;
@@ -75,9 +76,14 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 DataFolder = Path.Combine(Folder, "phone"),
                 EchoOutput = false,
             });
-            // A new process would start with the app's lock flags unset; the tests share one process.
+            // A new process would start with the app's lock flags unset and no user or session in
+            // memory; the tests share one process.
             App.Paused = false;
             App.Authenticating = false;
+            LocalSettings.User = null;
+            LocalSettings.DeviceInfo = null;
+            LocalSettings.LoginSessionId = null;
+            LocalSettings.CountryCode = string.Empty;
             App = AppStart.Launch(Phone, Server.Url);
             Phone.Settle();
 
