@@ -138,6 +138,18 @@ namespace SydaRel.Infopoint.Server.Data
         }
 
         /// <summary>
+        /// The jobcards (not deleted or voided) opened in the period at the branch, oldest first.
+        /// </summary>
+        public List<StoredDocument<CustomerVisit>> Jobcards(ReportPeriod period)
+        {
+            return _figures.Documents<CustomerVisit>(period.BusinessId)
+                .Where(d => d.Typed.VisitType == VisitType.Jobcard && !d.Typed.Deleted && d.Typed.VoidedDT == default && period.InBranch(d.Typed.BranchId)
+                    && period.Holds(Protocol.Json.ToUtc(BranchFigures.VisitDate(d.Typed))))
+                .OrderBy(d => BranchFigures.VisitDate(d.Typed))
+                .ToList();
+        }
+
+        /// <summary>
         /// The expenses' total per category (an expense without one counts as "Other"), largest first.
         /// </summary>
         public static List<(string Category, int Count, decimal Amount)> ByCategory(IEnumerable<Expense> expenses)

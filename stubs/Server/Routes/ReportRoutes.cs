@@ -21,7 +21,7 @@ using SydaRel.Infopoint.Server.Protocol;
 namespace SydaRel.Infopoint.Server.Routes
 {
     /// <summary>
-    /// Sales, expense, and profit and loss reports, and the invoices of visits.
+    /// Sales, expense, profit and loss, and jobcard reports, and the invoices of visits.
     /// </summary>
     public sealed class ReportRoutes
     {
@@ -42,6 +42,8 @@ namespace SydaRel.Infopoint.Server.Routes
             routes.MapGet("/reports/GetExpenseDetailed", httpContext => Page(httpContext, period => ExpensePage(period, true)));
             routes.MapService(_context, "/Reports/EmailExpense", RouteAccess.Session, EmailExpense);
             routes.MapService(_context, "/Reports/ProfitandLossReport", RouteAccess.Session, ProfitAndLoss);
+            routes.MapGet("/reports/GetJobcardReport", httpContext => Page(httpContext, period => JobcardPage(period, httpContext.Request.Query["summary"].ToString() == bool.TrueString)));
+            routes.MapService(_context, "/Reports/GetJobcardReport", RouteAccess.Session, JobcardReport);
             routes.MapGet("/home/invoice", Invoice);
             routes.MapService(_context, "/Customer/EmailInvoice", RouteAccess.Session, EmailInvoice);
         }
@@ -212,6 +214,46 @@ namespace SydaRel.Infopoint.Server.Routes
             }
 
             return ServiceReply.Ok(new ProfitandLossResponse { WebContent = content, IsEmail = request.IsSendEmail, EmailSent = emailSent });
+        }
+
+        /// <summary>
+        /// The jobcard report of the request's period and branch (every branch when none), as HTML.
+        /// </summary>
+        private ServiceReply JobcardReport(ServiceCall call)
+        {
+            var request = call.DataAs<GetJobcardReportRequest>() ?? new GetJobcardReportRequest();
+            if (!_context.MayUseBusiness(call, request.BusinessId))
+            {
+                return ServiceReply.Refuse("You do not have access to this business.");
+            }
+
+            var period = new ReportPeriod { BusinessId = request.BusinessId, BranchId = request.BranchId, StartUtc = Json.ToUtc(request.StartDT), EndUtc = Json.ToUtc(request.EndDT) };
+            return ServiceReply.Ok(new Newtonsoft.Json.Linq.JValue(JobcardPage(period, request.Summary)));
+        }
+
+        /// <summary>
+        /// Jobcards by status (summary), or one row each (detailed), with the amounts.
+        /// </summary>
+        private string JobcardPage(ReportPeriod period, bool summary)
+        {
+            var jobcards = _reports.Jobcards(period);
+            var html = new Html(Title(summary ? "Jobcards (summary)" : "Jobcards (detailed)", period));
+            var total = new[] { "Total", jobcards.Count.ToString(CultureInfo.InvariantCulture), Money(jobcards.Sum(j => j.Typed.Spend)) };
+            if (summary)
+            {
+                html.Table(new[] { "Status", "Jobcards", "Amount" },
+                    jobcards.GroupBy(j => string.IsNullOrEmpty(j.Status) ? "Open" : j.Status).OrderBy(g => g.Key, StringComparer.Ordinal)
+                        .Select(g => new[] { g.Key, g.Count().ToString(CultureInfo.InvariantCulture), Money(g.Sum(j => j.Typed.Spend)) }),
+                    total);
+            }
+            else
+            {
+                html.Table(new[] { "Date", "Jobcard", "Customer", "Vehicle", "Status", "Amount" },
+                    jobcards.Select(j => new[] { Time(Json.ToUtc(BranchFigures.VisitDate(j.Typed))), j.Typed.JobcardNumber ?? j.Typed.Id, j.Typed.CustomerName, j.Typed.VehicleDetails?.Number, j.Status, Money(j.Typed.Spend) }),
+                    new[] { total[0], total[1] + " jobcards", string.Empty, string.Empty, string.Empty, total[2] });
+            }
+
+            return html.ToString();
         }
 
         /// <summary>

@@ -61,6 +61,30 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         [Fact]
+        public async Task TheJobcardReportCountsLastMonthsJobcardsByStatus()
+        {
+            await using var harness = await StartWithSalesAsync("+91", new AppModule { Key = "JobcardReport", DisplayName = "Jobcard report" });
+            SeedJobcard(harness, "jc-1", LastMonth.AddDays(3).AddHours(10), "Open", 200m);
+            SeedJobcard(harness, "jc-2", LastMonth.AddDays(8).AddHours(10), "Completed", 300m);
+            SeedJobcard(harness, "jc-3", LastMonth.AddMonths(-1).AddDays(8).AddHours(10), "Completed", 900m);
+            var phone = harness.Phone;
+
+            OpenReport(phone, "JobCards Report");
+            PickLastMonth(phone, phone.WaitForPage<ReportsJobcardPage>());
+            phone.Tap(phone.ReadScreen().Find("Summary", "radio"));
+            phone.Tap("Get Report");
+            var report = phone.WaitUntil(s => s.Elements.Any(e => e.Kind == "web" && e.Text.Contains("Total |")));
+            var page = report.Elements.Single(e => e.Kind == "web").Text;
+            Assert.Contains("Completed | 1 | 300.00", page);
+            Assert.Contains("Open | 1 | 200.00", page);
+            Assert.Contains("Total | 2 | 500.00", page);
+
+            var mark = phone.OutputMark;
+            phone.Tap("Open");
+            Assert.Contains("Total | 2 | 500.00", WaitForOutput(phone, mark, "Total |"));
+        }
+
+        [Fact]
         public async Task TheStatementShowsLastMonthsSalesAndTheirSummary()
         {
             await using var harness = await StartWithSalesAsync();
@@ -135,9 +159,9 @@ namespace SydaRel.Infopoint.Tests.Jobs
         /// The server with the business, its owner, last month's sales and expenses (and some that
         /// do not count), and the owner logged in on the dashboard.
         /// </summary>
-        private static async Task<JobHarness> StartWithSalesAsync(params string[] adminMobiles)
+        private static async Task<JobHarness> StartWithSalesAsync(string countryCode = "+1", params AppModule[] modules)
         {
-            var harness = await JobHarness.StartServerAsync(adminMobiles);
+            var harness = await JobHarness.StartServerAsync();
             harness.Seed(new BusinessEntity
             {
                 Id = BusinessId,
@@ -146,7 +170,8 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 Category = BusinessCategories.Salon,
                 AuthMode = AuthModes.OTP,
                 SubscriptionEndDate = DateTime.UtcNow.Date.AddMonths(6),
-                BranchLocations = new[] { new BranchLocation { BranchId = "br-quay", BranchName = "Harbour Quay", CountryCode = "+1", City = "Springfield" } }.ToList()
+                EnabledModules = modules.ToList(),
+                BranchLocations = new[] { new BranchLocation { BranchId = "br-quay", BranchName = "Harbour Quay", CountryCode = countryCode, City = "Springfield" } }.ToList()
             });
             harness.Seed(new UserProfile
             {
@@ -156,7 +181,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 FirstName = "Hana",
                 UserName = "Hana Owner",
                 EmailId = "hana@harbour.example",
-                CountryCode = "+1",
+                CountryCode = countryCode,
                 MobileNumber = OwnerMobile,
                 Role = UserRoles.SuperDealer,
                 Active = true
@@ -170,7 +195,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             SeedExpense(harness, "e-old", LastMonth.AddMonths(-1).AddDays(3).AddHours(9), "Rent", "Older rent", 70);
 
             harness.Launch(fingerprint: true);
-            SavedLogin.LogIn(harness, "+1", OwnerMobile);
+            SavedLogin.LogIn(harness, countryCode, OwnerMobile);
             harness.Phone.WaitForText("Harbour Quay");
             return harness;
         }
@@ -198,6 +223,23 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 Paid = true,
                 Status = "Paid",
                 ServiceItems = new[] { new ServiceItem { ProductId = "p-service", Description = "Service", Quantity = 1, Price = spend, TotalPrice = spend, Service = true } }.ToList()
+            });
+        }
+
+        private static void SeedJobcard(JobHarness harness, string id, DateTime checkedInLocal, string status, decimal spend)
+        {
+            harness.Seed(new CustomerVisit
+            {
+                Id = id,
+                BusinessId = BusinessId,
+                BranchId = "br-quay",
+                VisitType = VisitType.Jobcard,
+                JobcardNumber = "JC-" + id,
+                CustomerId = "customer-" + id,
+                CustomerName = "Customer of " + id,
+                CheckIn = checkedInLocal.ToUniversalTime(),
+                Spend = spend,
+                Status = status
             });
         }
 
