@@ -141,6 +141,33 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         [Fact]
+        public async Task AnExpenseReportOfThirtyOneDaysOrMoreIsRefused()
+        {
+            await using var harness = await StartWithSalesAsync();
+            var phone = harness.Phone;
+
+            // From the first day of the month before last to the last day of last month.
+            OpenReport(phone, "Expense");
+            var screen = phone.WaitForPage<ReportsExpensePage>();
+            phone.Tap(screen.Elements.First(e => e.Kind == "tap" && e.Text.Contains(" - ")));
+            screen = phone.WaitForText(DateTime.Today.ToString("MMMM yyyy"));
+            var back = screen[screen.Find(DateTime.Today.ToString("MMMM yyyy"), "button").Number - 1];
+            phone.Tap(back);
+            phone.Tap(back);
+            phone.Tap(phone.WaitForText(LastMonth.AddMonths(-1).ToString("MMMM yyyy")).Find("1", "button"));
+            phone.Tap(back.Number + 2);
+            screen = phone.WaitForText(LastMonth.ToString("MMMM yyyy"));
+            phone.Tap(screen.Find(DateTime.DaysInMonth(LastMonth.Year, LastMonth.Month).ToString(), "button"));
+            phone.WaitUntil(s => !s.Shows(LastMonth.ToString("MMMM yyyy")));
+
+            phone.Tap(phone.ReadScreen().Find("Summary", "radio"));
+            phone.Tap("Show Expenses");
+            Assert.Equal("Please choose a valid date range.", phone.WaitForDialog().Message);
+            phone.Answer("OK");
+            Assert.IsType<ReportsExpensePage>(phone.ReadScreen().Page);
+        }
+
+        [Fact]
         public async Task TheProfitAndLossOfLastMonthIsItsSalesLessItsExpenses()
         {
             await using var harness = await StartWithSalesAsync();
