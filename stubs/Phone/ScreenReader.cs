@@ -97,8 +97,11 @@ namespace SydaRel.Infopoint.Phone
                     Add(new ScreenElement { Kind = "toolbar", Text = toolbarItem.Text ?? IconName(toolbarItem.IconImageSource), Target = toolbarItem, IsEnabled = toolbarItem.IsEnabled, IsTappable = true }, null);
                 }
             }
-            // The title view a page puts in its navigation bar (a title, often a tappable icon).
-            Walk(NavigationPage.GetTitleView(shown), null);
+            foreach (var page in chain)
+            {
+                // A page's own navigation bar view (its title and the buttons drawn in it).
+                Walk(NavigationPage.GetTitleView(page), null);
+            }
             Walk(shown, null);
             return new Screen(shown, string.Join(Environment.NewLine, header), elements, dialog);
         }
@@ -218,7 +221,7 @@ namespace SydaRel.Infopoint.Phone
                 case CheckBox checkBox:
                     return new ScreenElement { Kind = "check", Text = checkBox.IsChecked ? "[x]" : "[ ]", Target = checkBox, IsEnabled = enabled, IsTappable = true };
                 case RadioButton radioButton:
-                    return new ScreenElement { Kind = "radio", Text = (radioButton.IsChecked ? "(o) " : "( ) ") + radioButton.Content, Target = radioButton, IsEnabled = enabled, IsTappable = true };
+                    return new ScreenElement { Kind = "radio", Text = (radioButton.IsChecked ? "(o) " : "( ) ") + ContentText(radioButton.Content), Target = radioButton, IsEnabled = enabled, IsTappable = true };
                 case Picker picker:
                     return new ScreenElement
                     {
@@ -254,6 +257,10 @@ namespace SydaRel.Infopoint.Phone
             if (view != null && HasScanMethod(view))
             {
                 return new ScreenElement { Kind = "scanner", Text = "a camera scanning codes (scan TEXT)", Target = view };
+            }
+            if (view != null && HasPostMethod(view))
+            {
+                return new ScreenElement { Kind = "web", Text = view.GetType().GetProperty("Uri")?.GetValue(view) + " (post TEXT)", Target = view };
             }
             if (view != null && HasTap(view))
             {
@@ -523,6 +530,26 @@ namespace SydaRel.Infopoint.Phone
             return text.Length > SummaryLength ? text.Substring(0, SummaryLength) + "…" : text;
         }
 
+        /// <summary>
+        /// A content as the screen shows it: a string itself, a view by the text of its labels.
+        /// </summary>
+        private static string ContentText(object content)
+        {
+            switch (content)
+            {
+                case Label label:
+                    return LabelText(label);
+                case Layout<View> layout:
+                    return string.Join(" ", layout.Children.Select(ContentText).Where(text => text.Length > 0));
+                case ContentView contentView:
+                    return ContentText(contentView.Content);
+                case View _:
+                    return string.Empty;
+                default:
+                    return content?.ToString() ?? string.Empty;
+            }
+        }
+
         private static string LabelText(Label label)
         {
             if (label.FormattedText != null && label.FormattedText.Spans.Count > 0)
@@ -541,6 +568,15 @@ namespace SydaRel.Infopoint.Phone
         {
             return target.GetType().FullName.StartsWith("ZXing.", StringComparison.Ordinal)
                 && target.GetType().GetMethod("Scan", new[] { typeof(string) }) != null;
+        }
+
+        /// <summary>
+        /// The app's hybrid web view: a page of its own whose script posts text back (InvokeAction).
+        /// </summary>
+        internal static bool HasPostMethod(object target)
+        {
+            return target is View && target.GetType().Name == "HybridWebView"
+                && target.GetType().GetMethod("InvokeAction", new[] { typeof(string) }) != null;
         }
 
         private static bool IsFormsType(Type type)

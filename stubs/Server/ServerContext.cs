@@ -12,6 +12,7 @@ using SydaRel.Infopoint.Server.Data;
 using SydaRel.Infopoint.Server.Outside;
 using SydaRel.Infopoint.Server.Protocol;
 using SydaRel.Infopoint.Server.Routes;
+using ZXing;
 
 namespace SydaRel.Infopoint.Server
 {
@@ -85,6 +86,22 @@ namespace SydaRel.Infopoint.Server
                 Console.WriteLine($"[call] {DateTime.Now:HH:mm:ss} {line}");
                 Directory.CreateDirectory(LogFolder);
                 File.AppendAllText(Path.Combine(LogFolder, $"log-{DateTime.UtcNow:yyyy-MM-dd}.txt"), $"{DateTime.UtcNow:HH:mm:ss} {line}{Environment.NewLine}");
+            }
+        }
+
+        /// <summary>
+        /// Gives each branch of the business document that has none the address of a QR code image
+        /// of this server's making, which holds the branch's id.
+        /// </summary>
+        public void GiveBranchesQRCodes(JObject business)
+        {
+            foreach (var branch in business["BranchLocations"] as JArray ?? new JArray())
+            {
+                var branchId = branch.Value<string>("BranchId");
+                if (string.IsNullOrWhiteSpace(branch.Value<string>("QRCodeUrl")) && !string.IsNullOrWhiteSpace(branchId))
+                {
+                    branch["QRCodeUrl"] = CodeImageRoutes.ImageAddress(Url, BarcodeFormat.QR_CODE, branchId);
+                }
             }
         }
 
@@ -206,6 +223,14 @@ namespace SydaRel.Infopoint.Server
                 AppConfiguration = AppConfiguration()
             });
             response["User"] = user;
+            // The reply carries the user's previous access; this login is the last access from now on.
+            Store.Atomically(() =>
+            {
+                var accessed = Store.FindUser(profile.Id);
+                accessed["LastAccessed"] = Json.FromTyped(DateTime.UtcNow);
+                Store.Upsert(nameof(UserProfile), accessed);
+                return true;
+            });
             if (loggedInWith != null)
             {
                 response["LoggedInWith"] = loggedInWith;
