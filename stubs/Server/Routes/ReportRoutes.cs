@@ -45,7 +45,6 @@ namespace SydaRel.Infopoint.Server.Routes
             routes.MapGet("/reports/GetJobcardReport", httpContext => Page(httpContext, period => JobcardPage(period, httpContext.Request.Query["summary"].ToString() == bool.TrueString)));
             routes.MapService(_context, "/Reports/GetJobcardReport", RouteAccess.Session, JobcardReport);
             routes.MapGet("/home/invoice", Invoice);
-            routes.MapService(_context, "/Customer/EmailInvoice", RouteAccess.Session, EmailInvoice);
         }
 
         /// <summary>
@@ -284,35 +283,6 @@ namespace SydaRel.Infopoint.Server.Routes
                 (visit.ServiceItems ?? new List<ServiceItem>()).Select(i => new[] { visit.CustomerName, Time(ReportFigures.SaleDate(visit)), i.Description, i.Quantity.ToString("0.##", CultureInfo.InvariantCulture), Money(i.TotalPrice != 0 ? i.TotalPrice : i.Price * i.Quantity) }),
                 new[] { "Total", string.Empty, "Discount " + Money(visit.Discount) + ", tax " + Money(visit.Tax), string.Empty, Money(visit.PaymentAmount != 0 ? visit.PaymentAmount : visit.Spend) });
             return html.ToString();
-        }
-
-        /// <summary>
-        /// E-mails the invoice of each visit to each address.
-        /// </summary>
-        private ServiceReply EmailInvoice(ServiceCall call)
-        {
-            var request = call.DataAs<SendEmailRequest>() ?? new SendEmailRequest();
-            if (!_context.MayUseBusiness(call, request.BusinessId))
-            {
-                return ServiceReply.Refuse("You do not have access to this business.");
-            }
-
-            var addresses = (request.EmailIds ?? new List<string>()).Where(a => !string.IsNullOrWhiteSpace(a)).ToList();
-            var visits = (request.VisitIds ?? new List<string>()).Select(id => Json.ToTyped<CustomerVisit>(_context.Store.Find(nameof(CustomerVisit), request.BusinessId, id))).Where(v => v != null).ToList();
-            if (addresses.Count == 0 || visits.Count == 0)
-            {
-                return ServiceReply.Refuse("No e-mail address or invoice was given.");
-            }
-
-            foreach (var address in addresses)
-            {
-                foreach (var visit in visits)
-                {
-                    _context.Outside.SendEmail(address, Html.Text(InvoicePage(visit)));
-                }
-            }
-
-            return ServiceReply.Ok(new SendEmailResponse { Success = true });
         }
 
         private static string Title(string report, ReportPeriod period)

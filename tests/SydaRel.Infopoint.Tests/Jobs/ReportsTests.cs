@@ -45,8 +45,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.Answer("OK");
             var email = Assert.Single(harness.Server.Outbox, m => m.Channel == "email");
             Assert.Equal("hana@harbour.example", email.Recipient);
-            Assert.Contains("invoice INV-v-late", email.Text);
-            Assert.Contains("Total |  | Discount 0.00, tax 0.00 |  | 100.00", email.Text);
+            Assert.Contains("receipt for 100.00", email.Text);
 
             var mark = phone.OutputMark;
             phone.Tap(screen.Find("PRINT", "button"));
