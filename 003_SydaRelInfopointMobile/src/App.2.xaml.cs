@@ -73,6 +73,10 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.Admin.BusinessConfigPage, ViewModels.Admin.BusinessConfigPageViewModel>();
             // The last step of a USA sign-up (and the staff user page).
             containerRegistry.RegisterForNavigation<Views.Settings.UserSetupPage, ViewModels.Settings.UserSetupPageViewModel>();
+
+            // The business's subscription.
+            containerRegistry.RegisterForNavigation<Views.Subscription.SubscriptionsPage, ViewModels.Subscription.SubscriptionsPageViewModel>();
+
             // Customers: add and edit with vehicles, the licence scan, pick a customer or a vehicle, and the dashboard's follow-ups.
             containerRegistry.RegisterForNavigation<AddCustomerPage, AddCustomerPageViewModel>();
             containerRegistry.RegisterForNavigation<AddVehiclePage, AddVehiclePageViewModel>();

@@ -88,6 +88,8 @@ namespace SydaRel.Infopoint.Server
             new RegistrationRoutes(context).Map(application);
             new BusinessLicenceRoutes(context).Map(application);
             new MapsRoutes(context).Map(application);
+            new CodeImageRoutes().Map(application);
+            new SubscriptionRoutes(context).Map(application);
             new CustomersAreaRoutes(context).Map(application);
             application.MapFallback(async httpContext =>
             {

@@ -281,7 +281,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
 
         /// <summary>
         /// An automobile business with a paid-up subscription, one car branch in the country of
-        /// this code, a default tier and an owner, whose mobile number is returned.
+        /// this code, a default tier and its business admin, whose mobile number is returned.
         /// </summary>
         private static string SeedGarage(JobHarness harness, string countryCode, bool jobcards = false)
         {
@@ -309,7 +309,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 UserName = "Sam Owner",
                 CountryCode = countryCode,
                 MobileNumber = mobileNumber,
-                Role = UserRoles.SuperDealer,
+                Role = UserRoles.BusinessAdmin,
                 Active = true
             });
 

@@ -75,9 +75,10 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 DataFolder = Path.Combine(Folder, "phone"),
                 EchoOutput = false,
             });
-            // A new process would start with the app's lock flags unset; the tests share one process.
+            // A new process would start with the app's lock flags unset and no user; the tests share one process.
             App.Paused = false;
             App.Authenticating = false;
+            SydaRel.Infopoint.Mobile.Core.LocalSettings.User = null;
             App = AppStart.Launch(Phone, Server.Url);
             Phone.Settle();
 
