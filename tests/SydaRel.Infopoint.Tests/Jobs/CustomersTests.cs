@@ -105,6 +105,29 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         [Fact]
+        public async Task AVehicleOfAFutureYearIsNotAdded()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedGarage(harness, "+1");
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, "+1", owner);
+            OpenNewCustomer(phone);
+            phone.Type("First Name", "Dana");
+            phone.Type("Last Name", "Brooks");
+            phone.Type("Mobile Number", "5551234567");
+            phone.Type("Address", "12 Elm Street, Springfield, Illinois, 62701, US");
+
+            phone.Tap("Add Vehicle");
+            phone.WaitForText("Vehicle number");
+            phone.Type("Vehicle number", "IL4821");
+            phone.Type("Year", (DateTime.Today.Year + 1).ToString());
+            phone.Tap("Save");
+            Assert.Contains("cannot be in the future", phone.WaitForDialog().Text);
+            phone.Answer("OK");
+            Assert.True(phone.WaitForText("Vehicle number").Shows("IL4821"));
+        }
+
+        [Fact]
         public async Task AnOwnerFindsACustomerAndEditsOneVehicle()
         {
             await using var harness = await JobHarness.StartServerAsync();
