@@ -88,9 +88,17 @@ namespace SydaRel.Infopoint.Server
             new RegistrationRoutes(context).Map(application);
             new BusinessLicenceRoutes(context).Map(application);
             new MapsRoutes(context).Map(application);
+            new VisitRoutes(context).Map(application);
             new CodeImageRoutes().Map(application);
             new SubscriptionRoutes(context).Map(application);
             new CustomersAreaRoutes(context).Map(application);
+            new ReservationRoutes(context).Map(application);
+            new SettingsRoutes(context).Map(application);
+            new ReportRoutes(context).Map(application);
+            new AdminRoutes(context).Map(application);
+            new PaymentRoutes(context).Map(application);
+            new CatalogueRoutes(context).Map(application);
+            new CampaignRoutes(context).Map(application);
             application.MapFallback(async httpContext =>
             {
                 context.Log($"{httpContext.Request.Method} {httpContext.Request.Path} -> 404 (no such route in the stand-in)");
