@@ -83,7 +83,7 @@ namespace SydaRel.Infopoint.Server.Routes
             return automobile && (pass.VehicleDetails ?? new List<VehicleDetails>()).Any(v => Contains(Plate(v.Number), Plate(text)));
         }
 
-        internal static string Plate(string number)
+        private static string Plate(string number)
         {
             return (number ?? string.Empty).Replace(" ", string.Empty).Replace("-", string.Empty);
         }

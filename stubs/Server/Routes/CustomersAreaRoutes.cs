@@ -1,6 +1,6 @@
-// Stand-in for the app's backend server: the Customer routes of the Customers area's saves, deletes,
-// vehicle pick and follow-ups (/Customer/Save, /Customer/Delete, /Customer/GetConflictingJobcard, and
-// the customers due for a birthday, a service or an insurance renewal in a date range).
+// Stand-in for the app's backend server: the Customer routes of the Customers area's saves, deletes
+// and follow-ups (/Customer/Save, /Customer/Delete, and the customers due for a birthday, a service
+// or an insurance renewal in a date range).
 
 using System;
 using System.Collections.Generic;
@@ -30,7 +30,6 @@ namespace SydaRel.Infopoint.Server.Routes
         {
             routes.MapService(_context, "/Customer/Save", RouteAccess.Session, Save);
             routes.MapService(_context, "/Customer/Delete", RouteAccess.Session, Delete);
-            routes.MapService(_context, "/Customer/GetConflictingJobcard", RouteAccess.Session, OpenJobcardsOfTheDay);
             routes.MapService(_context, "/Customer/GetCustomerPassByCustomerBirthDate", RouteAccess.Session, BirthdaysInRange);
             routes.MapService(_context, "/Customer/GetServiceReminderByNextServiceDate", RouteAccess.Session, ServicesDueInRange);
             routes.MapService(_context, "/Customer/GetCustomerPassByVehicleInsuranceExpDate", RouteAccess.Session, InsuranceExpiringInRange);
@@ -141,28 +140,6 @@ namespace SydaRel.Infopoint.Server.Routes
                 var passes = _context.Store.Typed<CustomerPass>(businessId).Where(p => !p.Deleted).ToList();
                 return ServiceReply.Ok(new CustomerResponse { CustomerId = request.CustomerId, Passes = passes });
             });
-        }
-
-        /// <summary>
-        /// The business's jobcards for the vehicle (its number, spaces and dashes ignored) opened on
-        /// the request's day (UTC) and not yet checked out or voided.
-        /// </summary>
-        private ServiceReply OpenJobcardsOfTheDay(ServiceCall call)
-        {
-            var request = call.DataAs<GetJobcardRequest>() ?? new GetJobcardRequest();
-            var businessId = string.IsNullOrEmpty(request.BusinessId) ? call.BusinessId : request.BusinessId;
-            if (!_context.MayUseBusiness(call, businessId))
-            {
-                return ServiceReply.Refuse("You do not have access to this business.");
-            }
-
-            var plate = CustomerRoutes.Plate(request.VehicleNumber);
-            var day = Json.ToUtc(request.CreatedDT).Date;
-            var open = _context.Store.Typed<CustomerVisit>(businessId)
-                .Where(v => !v.Deleted && v.VoidedDT == default && v.CheckOut == default && Json.ToUtc(v.CheckIn).Date == day
-                    && plate.Length > 0 && string.Equals(CustomerRoutes.Plate(v.VehicleDetails?.Number), plate, StringComparison.OrdinalIgnoreCase))
-                .ToList();
-            return ServiceReply.Ok(open);
         }
 
         /// <summary>
