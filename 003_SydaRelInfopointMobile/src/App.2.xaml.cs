@@ -76,6 +76,7 @@ namespace SydaRel.Infopoint.Mobile
 
             // The business's subscription.
             containerRegistry.RegisterForNavigation<Views.Subscription.SubscriptionsPage, ViewModels.Subscription.SubscriptionsPageViewModel>();
+
             // Customers: add and edit with vehicles, the licence scan, pick a customer or a vehicle, and the dashboard's follow-ups.
             containerRegistry.RegisterForNavigation<AddCustomerPage, AddCustomerPageViewModel>();
             containerRegistry.RegisterForNavigation<AddVehiclePage, AddVehiclePageViewModel>();
