@@ -343,6 +343,9 @@ namespace DevExpress.XamarinForms.Scheduler {
         }
         public override void Populate(IRecurrenceInfo recurrenceInfo) {
             recurrenceInfo.Type = RecurrenceType.Yearly;
+            // The yearly editor offers no interval: the rule repeats every year, whatever an
+            // earlier daily, weekly or monthly choice left in it.
+            recurrenceInfo.Periodicity = 1;
             switch (YearRepeat) {
                 case YearlyRecurrenceType.InMonth:
                     recurrenceInfo.DayNumber = InMonth.Day;

@@ -96,6 +96,11 @@ namespace SydaRel.Infopoint.Phone
                 }
             }
             Walk(shown, null);
+            var titleView = NavigationPage.GetTitleView(shown);
+            if (titleView != null)
+            {
+                Walk(titleView, null);
+            }
             return new Screen(shown, string.Join(Environment.NewLine, header), elements, dialog);
         }
 
@@ -214,7 +219,7 @@ namespace SydaRel.Infopoint.Phone
                 case CheckBox checkBox:
                     return new ScreenElement { Kind = "check", Text = checkBox.IsChecked ? "[x]" : "[ ]", Target = checkBox, IsEnabled = enabled, IsTappable = true };
                 case RadioButton radioButton:
-                    return new ScreenElement { Kind = "radio", Text = (radioButton.IsChecked ? "(o) " : "( ) ") + radioButton.Content, Target = radioButton, IsEnabled = enabled, IsTappable = true };
+                    return new ScreenElement { Kind = "radio", Text = (radioButton.IsChecked ? "(o) " : "( ) ") + (radioButton.Content is Label content ? content.Text : radioButton.Content), Target = radioButton, IsEnabled = enabled, IsTappable = true };
                 case Picker picker:
                     return new ScreenElement
                     {

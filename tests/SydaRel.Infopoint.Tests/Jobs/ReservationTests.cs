@@ -40,6 +40,166 @@ namespace SydaRel.Infopoint.Tests.Jobs
             Assert.True(screen.Shows("16:00"), "The day should list the branch's working hours.");
         }
 
+        [Fact]
+        public async Task BlockingATimeShowsItOnTheDayAndStoresItForTheUser()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedBusiness(harness);
+            var day = DateTime.Today.AddDays(1);
+            var phone = OpenDay(harness, owner, day, null);
+
+            var screen = phone.ReadScreen();
+            var titleButtons = screen.Elements.Where(e => e.Kind == "tap").ToList();
+            phone.Tap(titleButtons[titleButtons.Count - 2]);
+            screen = phone.WaitForText("Add");
+            phone.Type(screen.Elements.First(e => e.Kind == "entry"), "Staff training");
+            var times = screen.Elements.Where(e => e.Kind == "time").ToList();
+            phone.SetTime(times[0], TimeSpan.FromHours(12));
+            phone.SetTime(times[1], TimeSpan.FromHours(13));
+            phone.Tap("Add");
+            screen = phone.WaitUntil(s => s.Shows("Staff training"));
+            phone.Tap(screen.Find("Save", "button"));
+
+            phone.WaitUntil(s => s.Elements.Any(e => e.Text == "12:00-13:00 Staff training"));
+            var user = harness.Server.Store.FindUser("user-owner");
+            var blocked = user["BlockedTimes"].Single();
+            Assert.Equal("Staff training", blocked.Value<string>("Description"));
+            Assert.Equal(day.AddHours(12).ToUniversalTime(), blocked.Value<DateTime>("Start").ToUniversalTime());
+        }
+
+        [Fact]
+        public async Task MovingAReservationToAnotherTimeSavesTheNewTimeAfterAskingForAMissingOne()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedBusiness(harness);
+            var day = DateTime.Today.AddDays(1);
+            SeedReservation(harness, "v-ana", "c-ana", "Ana Lopez", day.AddHours(10));
+            var phone = OpenReservation(harness, owner, day, "10:00-11:00 Ana Lopez");
+
+            // Another day, with no time picked: the page asks for a time.
+            var otherDay = day.AddDays(1);
+            var screen = phone.ReadScreen();
+            if (otherDay.Month != day.Month)
+            {
+                phone.Tap(screen.Find(">", "button"));
+                screen = phone.WaitForText(otherDay.ToString("MMMM yyyy"));
+            }
+            phone.Tap(screen.Find(otherDay.Day.ToString(), "button"));
+            phone.Settle();
+            phone.Tap(phone.ReadScreen().Find("Change", "button"));
+            Assert.Contains("Please select a time for the reservation.", phone.WaitForDialog().Message);
+            phone.Answer("OK");
+
+            // Back on the first day, 2 PM.
+            screen = phone.ReadScreen();
+            if (otherDay.Month != day.Month)
+            {
+                phone.Tap(screen.Find("<", "button"));
+                screen = phone.WaitForText(day.ToString("MMMM yyyy"));
+            }
+            phone.Tap(screen.Find(day.Day.ToString(), "button"));
+            phone.Settle();
+            screen = phone.WaitForText("02:00 PM");
+            phone.Tap(screen.Find("02:00 PM", "tap"));
+            phone.Tap(phone.ReadScreen().Find("Change", "button"));
+            Assert.Contains("Save this reservation?", phone.WaitForDialog().Message);
+            phone.Answer("OK");
+
+            phone.WaitUntil(s => s.Elements.Any(e => e.Text.StartsWith("14:00-15:00 Ana Lopez")));
+            var visit = harness.Server.Store.Find(nameof(CustomerVisit), BusinessId, "v-ana");
+            Assert.Equal(day.AddHours(14).ToUniversalTime(), visit.Value<DateTime>("ReservationDT").ToUniversalTime());
+        }
+
+        [Fact]
+        public async Task CheckingInTodaysReservationMakesItAVisit()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedBusiness(harness);
+            var start = DateTime.Today.AddHours(DateTime.Now.Hour);
+            SeedReservation(harness, "v-ana", "c-ana", "Ana Lopez", start);
+            var phone = OpenReservation(harness, owner, DateTime.Today, start.ToString("HH:mm") + "-" + start.AddHours(1).ToString("HH:mm") + " Ana Lopez");
+
+            phone.Tap(phone.ReadScreen().Find("Check In", "button"));
+            Assert.Contains("Check in this reservation?", phone.WaitForDialog().Message);
+            phone.Answer("Yes");
+            Assert.Contains("Ana Lopez has been checked in.", phone.WaitForDialog().Message);
+            phone.Answer("OK");
+
+            phone.WaitUntil(s => s.Page?.GetType().Name == "ReservationsPage");
+            var visit = Json<CustomerVisit>(harness.Server.Store.Find(nameof(CustomerVisit), BusinessId, "v-ana"));
+            Assert.Equal(ReservationStatuses.CheckedIn, visit.GetReservationStatus());
+            var pass = harness.Server.Store.Find(nameof(CustomerPass), BusinessId, BusinessId + "c-ana");
+            Assert.Equal("v-ana", pass.Value<string>("VisitId"));
+        }
+
+        [Fact]
+        public async Task CancellingAReservationTakesItOffTheCalendar()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedBusiness(harness);
+            var day = DateTime.Today.AddDays(1);
+            SeedReservation(harness, "v-ana", "c-ana", "Ana Lopez", day.AddHours(10));
+            SeedReservation(harness, "v-ben", "c-ben", "Ben Stone", day.AddHours(11));
+            var phone = OpenReservation(harness, owner, day, "11:00-12:00 Ben Stone");
+
+            phone.Tap(phone.ReadScreen().Find("Cancel", "button"));
+            Assert.Contains("Delete this reservation?", phone.WaitForDialog().Message);
+            phone.Answer("OK");
+
+            var screen = phone.WaitUntil(s => s.Page?.GetType().Name == "ReservationsPage" && !s.Shows("Ben Stone"));
+            Assert.Contains(screen.Elements, e => e.Text.StartsWith("10:00-11:00 Ana Lopez"));
+            var visit = Json<CustomerVisit>(harness.Server.Store.Find(nameof(CustomerVisit), BusinessId, "v-ben"));
+            Assert.Equal(ReservationStatuses.Canceled, visit.GetReservationStatus());
+        }
+
+        [Fact]
+        public async Task AReservationMadeOutsideTheAppShowsItsVehicleAndDetails()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedBusiness(harness);
+            var day = DateTime.Today.AddDays(1);
+            SeedReservation(harness, "v-ana", "c-ana", "Ana Lopez", day.AddHours(10), new VehicleServiceDetails
+            {
+                VehicleType = "Hatchback",
+                AdditionalData = new List<SydaRel.Infopoint.Base.Struct.Integration.AdditionalServiceData>
+                {
+                    new SydaRel.Infopoint.Base.Struct.Integration.AdditionalServiceData { Name = "Pick-up", Description = "From the office at 9" }
+                }
+            });
+            var phone = OpenReservation(harness, owner, day, "10:00-11:00 Ana Lopez");
+
+            phone.Tap(phone.ReadScreen().Find("Details", "button"));
+            var screen = phone.WaitForText("Hatchback");
+            Assert.True(screen.Shows("Pick-up") && screen.Shows("From the office at 9"), screen.Text);
+        }
+
+        private static StandInPhone OpenDay(JobHarness harness, string owner, DateTime day, string reservation)
+        {
+            var phone = OpenCalendar(harness, owner);
+            var screen = phone.WaitUntil(s => s.Find(day.ToString("ddd dd"), "label") != null && (reservation == null || s.Elements.Any(e => e.Text.Trim().StartsWith(reservation.Substring(0, 5) + reservation.Substring(11)))));
+            phone.Tap(screen.Find(day.ToString("ddd dd"), "label"));
+            phone.WaitUntil(s => s.Page?.GetType().Name == "ReservationsPage" && (reservation == null || s.Elements.Any(e => e.Text.StartsWith(reservation))));
+            return phone;
+        }
+
+        /// <summary>
+        /// Opens the reservation whose row on the day starts with this text, and waits until its
+        /// times are loaded.
+        /// </summary>
+        private static StandInPhone OpenReservation(JobHarness harness, string owner, DateTime day, string reservation)
+        {
+            var phone = OpenDay(harness, owner, day, reservation);
+            phone.Tap(phone.ReadScreen().Elements.First(e => e.Text.StartsWith(reservation)));
+            phone.WaitUntil(s => s.Page?.GetType().Name == "ReservationPage" && s.Elements.Any(e => e.Kind == "picker"));
+            phone.Settle();
+            return phone;
+        }
+
+        private static T Json<T>(Newtonsoft.Json.Linq.JObject document)
+        {
+            return SydaRel.Infopoint.Server.Protocol.Json.ToTyped<T>(document);
+        }
+
         /// <summary>
         /// Logs the owner in and opens the calendar from the dashboard's reservations figure.
         /// </summary>
@@ -103,7 +263,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
         /// <summary>
         /// A customer's pass and a reservation (a visit with its reservation time) at the branch.
         /// </summary>
-        private static void SeedReservation(JobHarness harness, string visitId, string customerId, string name, DateTime localStart)
+        private static void SeedReservation(JobHarness harness, string visitId, string customerId, string name, DateTime localStart, VehicleServiceDetails external = null)
         {
             harness.Seed(new CustomerPass
             {
@@ -123,7 +283,9 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 CustomerName = name,
                 ReservationDT = localStart.ToUniversalTime(),
                 ReservationCode = "R-" + visitId,
-                ServiceTime = 60
+                ServiceTime = 60,
+                ExternalReservation = external != null,
+                VehicleServiceDetails = external ?? new VehicleServiceDetails()
             });
         }
     }
