@@ -3,6 +3,7 @@
 
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using SydaRel.Infopoint.Base;
@@ -11,6 +12,7 @@ using SydaRel.Infopoint.Server.Data;
 using SydaRel.Infopoint.Server.Outside;
 using SydaRel.Infopoint.Server.Protocol;
 using SydaRel.Infopoint.Server.Routes;
+using ZXing;
 
 namespace SydaRel.Infopoint.Server
 {
@@ -69,13 +71,37 @@ namespace SydaRel.Infopoint.Server
             .ToList();
 
         /// <summary>
-        /// Writes one log line.
+        /// Where the log of calls is kept, one file a day (UTC): beside the data file, in a folder
+        /// named after it ("infopoint.json" → "infopoint-logs").
+        /// </summary>
+        public string LogFolder => Path.ChangeExtension(Store.FilePath, null) + "-logs";
+
+        /// <summary>
+        /// Writes one log line, on the console and in the day's log file.
         /// </summary>
         public void Log(string line)
         {
             lock (_logGate)
             {
                 Console.WriteLine($"[call] {DateTime.Now:HH:mm:ss} {line}");
+                Directory.CreateDirectory(LogFolder);
+                File.AppendAllText(Path.Combine(LogFolder, $"log-{DateTime.UtcNow:yyyy-MM-dd}.txt"), $"{DateTime.UtcNow:HH:mm:ss} {line}{Environment.NewLine}");
+            }
+        }
+
+        /// <summary>
+        /// Gives each branch of the business document that has none the address of a QR code image
+        /// of this server's making, which holds the branch's id.
+        /// </summary>
+        public void GiveBranchesQRCodes(JObject business)
+        {
+            foreach (var branch in business["BranchLocations"] as JArray ?? new JArray())
+            {
+                var branchId = branch.Value<string>("BranchId");
+                if (string.IsNullOrWhiteSpace(branch.Value<string>("QRCodeUrl")) && !string.IsNullOrWhiteSpace(branchId))
+                {
+                    branch["QRCodeUrl"] = CodeImageRoutes.ImageAddress(Url, BarcodeFormat.QR_CODE, branchId);
+                }
             }
         }
 
@@ -197,6 +223,14 @@ namespace SydaRel.Infopoint.Server
                 AppConfiguration = AppConfiguration()
             });
             response["User"] = user;
+            // The reply carries the user's previous access; this login is the last access from now on.
+            Store.Atomically(() =>
+            {
+                var accessed = Store.FindUser(profile.Id);
+                accessed["LastAccessed"] = Json.FromTyped(DateTime.UtcNow);
+                Store.Upsert(nameof(UserProfile), accessed);
+                return true;
+            });
             if (loggedInWith != null)
             {
                 response["LoggedInWith"] = loggedInWith;

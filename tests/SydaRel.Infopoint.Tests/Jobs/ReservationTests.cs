@@ -50,7 +50,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
 
             var screen = phone.ReadScreen();
             var titleButtons = screen.Elements.Where(e => e.Kind == "tap").ToList();
-            phone.Tap(titleButtons[titleButtons.Count - 2]);
+            phone.Tap(titleButtons[1]);
             screen = phone.WaitForText("Add");
             phone.Type(screen.Elements.First(e => e.Kind == "entry"), "Staff training");
             var times = screen.Elements.Where(e => e.Kind == "time").ToList();
