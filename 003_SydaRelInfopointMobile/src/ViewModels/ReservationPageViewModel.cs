@@ -201,7 +201,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     }
                     else if (Reservation.Status != ReservationStatuses.Confirmed && 
                         Reservation.Status != ReservationStatuses.CheckedIn &&
-                        Reservation.Status != ReservationStatuses.Pending)
+                        Reservation.Status != ReservationStatuses.Pending &&
+                        Reservation.Status != ReservationStatuses.Created)
                     {
                         ViewOnly = true;
                         CanCheckIn = CanCancel = Reservation.Status == ReservationStatuses.Confirmed;
@@ -225,8 +226,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     }
                     else
                     {
-                        // This branch is reached only for checked bookings. It shows the start
-                        // given by the caller, or the same time tomorrow.
+                        // This branch is reached for a new booking (Created) and for checked
+                        // bookings. It shows the start given by the caller, or the same time
+                        // tomorrow.
                         if (_start != default(DateTime))
                         {
                             SelectedDate = _start;

@@ -41,6 +41,38 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         [Fact]
+        public async Task BookingAReservationForACustomerAtAFreeTimePutsItOnTheDay()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedBusiness(harness);
+            var day = DateTime.Today.AddDays(1);
+            SeedReservation(harness, "v-ben", "c-ben", "Ben Stone", day.AddHours(10));
+            SeedReservation(harness, "v-old", "c-ana", "Ana Lopez", DateTime.Today.AddDays(-3).AddHours(10));
+            var phone = OpenDay(harness, owner, day, "10:00-11:00 Ben Stone");
+
+            var titleButtons = phone.ReadScreen().Elements.Where(e => e.Kind == "tap").ToList();
+            phone.Tap(titleButtons[2]);
+            phone.Type(phone.WaitForText("Search here...").FindField("Search here...", "entry"), "Ana");
+            phone.Enter("Search here...");
+            phone.Tap(phone.WaitForText("Ana Lopez").Find("Ana Lopez"));
+
+            // Ben holds 10:00, one reservation a slot: it is not offered.
+            phone.WaitUntil(s => s.Page?.GetType().Name == "ReservationPage" && s.Shows("11:00 AM"));
+            phone.Settle();
+            var screen = phone.ReadScreen();
+            Assert.Null(screen.Find("10:00 AM", "tap"));
+            phone.Tap(screen.Find("11:00 AM", "tap"));
+            phone.Tap(phone.ReadScreen().Find("Confirm", "button"));
+            Assert.Contains("Save this reservation?", phone.WaitForDialog().Message);
+            phone.Answer("OK");
+
+            phone.WaitUntil(s => s.Elements.Any(e => e.Text.StartsWith("11:00-12:00 Ana Lopez")));
+            var visit = Json<CustomerVisit>(harness.Server.Store.InBusiness(nameof(CustomerVisit), BusinessId).Single(v => v.Value<string>("CustomerId") == "c-ana" && v.Value<string>("Id") != "v-old"));
+            Assert.Equal(day.AddHours(11).ToUniversalTime(), visit.ReservationDT.ToUniversalTime());
+            Assert.Equal("user-owner", visit.ReservationByUserId);
+        }
+
+        [Fact]
         public async Task BlockingATimeShowsItOnTheDayAndStoresItForTheUser()
         {
             await using var harness = await JobHarness.StartServerAsync();
