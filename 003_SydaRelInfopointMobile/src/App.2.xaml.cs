@@ -83,6 +83,8 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.Settings.PayoutBranchesPage, ViewModels.Settings.PayoutBranchesPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Settings.PayoutSetupPage, ViewModels.Settings.PayoutSetupPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Settings.UPISetupPage, ViewModels.Settings.UPISetupPageViewModel>();
+            containerRegistry.RegisterForNavigation<PayoutsPage, PayoutsPageViewModel>();
+            containerRegistry.RegisterForNavigation<PayoutsPageTablet, PayoutsPageViewModel>();
         }
     }
 }

@@ -38,6 +38,7 @@ namespace SydaRel.Infopoint.Server.Routes
             routes.MapGet(BarcodePath + "/{code}", Barcode);
             routes.MapService(_context, "/Payout/SetupPayout", RouteAccess.Session, SetupPayout);
             routes.MapService(_context, "/Payout/SetupUPI", RouteAccess.Session, SetupUpi);
+            routes.MapService(_context, "/Payout/SettlePayoutForVisits", RouteAccess.Session, SettlePayoutForVisits);
         }
 
         #region Products
@@ -173,6 +174,119 @@ namespace SydaRel.Infopoint.Server.Routes
             }
 
             return ChangeBranch(call, request.BusinessId, request.BranchId, branch => branch["UPI"] = Json.FromTyped(new UPI { UPIId = request.UPIId.Trim(), UPIPayeeName = request.UPIPayeeName.Trim() }));
+        }
+
+        /// <summary>
+        /// Settles the branch's payments of these visits that are not settled yet: a card or
+        /// online payment gets a payout of what the business is owed, less the fees its visit
+        /// carries, to the branch's payout account for the visit's kind; a cash payment has its
+        /// fees marked settled. Answers the branch's payments with their visits.
+        /// </summary>
+        private ServiceReply SettlePayoutForVisits(ServiceCall call)
+        {
+            var request = call.DataAs<PayoutRequest>() ?? new PayoutRequest();
+            var businessId = string.IsNullOrEmpty(request.BusinessId) ? call.BusinessId : request.BusinessId;
+            if (!_context.MayUseBusiness(call, businessId))
+            {
+                return ServiceReply.Refuse("You do not have access to this business.");
+            }
+
+            var visitIds = request.VisitIds ?? new System.Collections.Generic.List<string>();
+            var branch = Json.ToTyped<BusinessEntity>(_context.Business(businessId))?.BranchLocations?.FirstOrDefault(b => b.BranchId == request.BranchId);
+            if (branch == null)
+            {
+                return ServiceReply.Refuse("The branch was not found.");
+            }
+
+            var user = Json.ToTyped<UserProfile>(_context.SessionUser(call));
+            _context.Store.Atomically(() =>
+            {
+                var visits = _context.Store.Typed<CustomerVisit>(businessId);
+                foreach (var payment in _context.Store.Typed<Payment>(businessId).Where(p => p.PayToBusinessBranchId == request.BranchId && visitIds.Contains(p.PaidByCustomerVisitId)))
+                {
+                    var visit = visits.FirstOrDefault(v => v.Id == payment.PaidByCustomerVisitId);
+                    var fees = VisitFees(payment, visit);
+                    if (payment.Cash)
+                    {
+                        if (payment.FeeSettled == true)
+                        {
+                            continue;
+                        }
+
+                        payment.FeeSettled = true;
+                        payment.FeeSettledAmount = fees;
+                    }
+                    else
+                    {
+                        if (payment.Settled)
+                        {
+                            continue;
+                        }
+
+                        var owed = payment.PayToBusinessAmount - payment.SettledAmount;
+                        var payoutType = visit?.ServiceItems?.Any(i => i.Service) == true ? "Service" : "Product";
+                        var account = branch.Payout?.FirstOrDefault(a => a.PayoutType == payoutType) ?? branch.Payout?.FirstOrDefault();
+                        payment.Payouts.Add(new PayoutInfo
+                        {
+                            PayoutId = "payout-" + Guid.NewGuid().ToString("N"),
+                            PayoutType = payoutType,
+                            PayoutAmount = (long)Math.Round((owed - fees) * 100),
+                            PayoutFees = fees,
+                            PayoutAccountId = account?.PayoutAccountId,
+                            PayoutIFSC = account?.PayoutAccountFICode,
+                            PayoutBankName = account?.PayoutAccountBankName,
+                            PayoutStatus = "processed",
+                            Settled = true,
+                            SettledAmount = owed,
+                            SettledUser = user?.Id,
+                            SettledUsername = user?.UserName,
+                            SettledDT = DateTime.UtcNow
+                        });
+                    }
+
+                    _context.Store.Upsert(nameof(Payment), (JObject)Json.FromTyped(payment));
+                }
+
+                return true;
+            });
+
+            var payments = new StorageQueries(_context).Run(nameof(Payment), "AllPaymentsWithVisits", new System.Collections.Generic.List<string> { businessId, request.BranchId, string.Empty });
+            return ServiceReply.Ok(new JObject { ["Payments"] = new JArray(payments) });
+        }
+
+        /// <summary>
+        /// The processing fees of the payment's visit, by the rule the payouts page shows: for
+        /// each item whose spend less discount (at most the spend) plus tax, and for the first
+        /// item the visit's tip, is positive, a fixed fee is the method's value and a mixed fee
+        /// that percentage of it, plus the method's constant once; other methods take none. The
+        /// payment's own fees when its visit is unknown.
+        /// </summary>
+        public static decimal VisitFees(Payment payment, CustomerVisit visit)
+        {
+            if (visit == null)
+            {
+                return payment.Fees;
+            }
+
+            var method = visit.FeeMethod;
+            decimal fees = 0;
+            var first = true;
+            foreach (var item in visit.ServiceItems ?? new System.Collections.Generic.List<ServiceItem>())
+            {
+                var total = item.TotalPrice - Math.Min(Math.Round(item.DiscountTotal, 2), item.TotalPrice) + item.TaxAmount + (first ? visit.Tip : 0);
+                if (total > 0 && method?.Type == Base.FeeTypes.Fixed)
+                {
+                    fees += method.Value;
+                }
+                else if (total > 0 && method?.Type == Base.FeeTypes.Mixed)
+                {
+                    fees += total * method.Value / 100m + (first ? method.Constant : 0);
+                }
+
+                first = false;
+            }
+
+            return Math.Round(fees, 2);
         }
 
         /// <summary>

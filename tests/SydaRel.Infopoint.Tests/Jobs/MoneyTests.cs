@@ -77,6 +77,42 @@ namespace SydaRel.Infopoint.Tests.Jobs
             Assert.Equal(("cornercafe@okbank", "Corner Cafe"), (upi.UPIId, upi.UPIPayeeName));
         }
 
+        [Fact]
+        public async Task PaidVisitsAreSettledLessTheirFees()
+        {
+            // Payouts are shown to a USA super dealer and settled by a platform admin.
+            await using var harness = await JobHarness.StartServerAsync("+15550001111");
+            Seed(harness, "biz-shop", "+1", "US", "5550001718");
+            var admin = harness.Server.Store.FindUserByMobile("5550001111", "+1");
+            admin["Role"] = Newtonsoft.Json.Linq.JToken.FromObject(UserRoles.SuperDealer);
+            harness.Server.Store.Upsert(nameof(UserProfile), admin);
+            var today = DateTime.UtcNow;
+            // A card payment of a visit with a mixed fee (2.5% + 0.30 of 100 + 8 tax + 2 tip = 3.05)
+            // and a cash payment of a visit with a fixed fee of 1.00.
+            harness.Seed(new CustomerVisit { Id = "visit-card", BusinessId = "biz-shop", BranchId = "br-biz-shop", Paid = true, PaidDT = today, CheckOut = today, Tip = 2, FeeMethod = new FeeMethod { Type = FeeTypes.Mixed, Value = 2.5m, Constant = 0.30m }, ServiceItems = new List<ServiceItem> { new ServiceItem { TotalPrice = 100, TaxAmount = 8 } } });
+            harness.Seed(new CustomerVisit { Id = "visit-cash", BusinessId = "biz-shop", BranchId = "br-biz-shop", Paid = true, PaidDT = today, CheckOut = today, FeeMethod = new FeeMethod { Type = FeeTypes.Fixed, Value = 1 }, ServiceItems = new List<ServiceItem> { new ServiceItem { TotalPrice = 50 } } });
+            harness.Seed(new Payment { Id = "pay-card", BusinessId = "biz-shop", PayToBusinessBranchId = "br-biz-shop", PaidByCustomerVisitId = "visit-card", CreatedDT = today, Spend = 100, Tax = 8, Tip = 2, PayToBusinessAmount = 110 });
+            harness.Seed(new Payment { Id = "pay-cash", BusinessId = "biz-shop", PayToBusinessBranchId = "br-biz-shop", PaidByCustomerVisitId = "visit-cash", CreatedDT = today, Spend = 50, Cash = true, CashAmount = 50, PayToBusinessAmount = 50 });
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, "+1", "5550001111");
+            phone.Tap(phone.WaitForText("Corner Shop").Find("Main Street"));
+
+            phone.Tap(phone.WaitForText("Payouts").Find("Payouts", "tap"));
+            phone.WaitForPage<PayoutsPage>();
+            var payouts = phone.WaitForText("105.95");
+            phone.Tap(payouts.Elements.FirstOrDefault(e => e.Kind == "tap" && e.Text.Contains("Unpaid")) ?? throw new InvalidOperationException(phone.ReadScreen().Text));
+            phone.Tap(phone.WaitUntil(screen => screen.Find("Pay $105.95", "button") != null).Find("Pay $105.95", "button"));
+            Assert.Contains("Pay out", phone.WaitForDialog().Text);
+            phone.Answer("Yes");
+            phone.WaitUntil(_ => harness.Server.Store.Typed<Payment>("biz-shop").Single(p => p.Id == "pay-card").Settled);
+
+            var payments = harness.Server.Store.Typed<Payment>("biz-shop");
+            var payout = payments.Single(p => p.Id == "pay-card").Payouts.Single();
+            Assert.Equal((110m, 10695L, 3.05m), (payout.SettledAmount, payout.PayoutAmount, payout.PayoutFees));
+            var cash = payments.Single(p => p.Id == "pay-cash");
+            Assert.Equal((true, 1m), (cash.FeeSettled, cash.FeeSettledAmount));
+        }
+
         /// <summary>
         /// The entry of the app's titled entry control: its title label comes after the entry.
         /// </summary>
@@ -90,7 +126,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
         /// <summary>
         /// A shop with one branch in the country and its owner.
         /// </summary>
-        internal static void Seed(JobHarness harness, string businessId, string countryCode, string country, string mobile)
+        internal static void Seed(JobHarness harness, string businessId, string countryCode, string country, string mobile, UserRoles role = UserRoles.BranchAdmin)
         {
             harness.Seed(new BusinessEntity
             {
@@ -102,7 +138,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 AuthMode = AuthModes.OTP,
                 TrialEndDate = DateTime.UtcNow.AddDays(-30),
                 SubscriptionEndDate = DateTime.UtcNow.Date.AddDays(60),
-                BranchLocations = new List<BranchLocation> { new BranchLocation { BranchId = "br-" + businessId, BranchName = "Main Street", CountryCode = countryCode, Country = country } },
+                BranchLocations = new List<BranchLocation> { new BranchLocation { BranchId = "br-" + businessId, BranchName = "Main Street", CountryCode = countryCode, Country = country, PayoutsEnabled = true } },
                 Tiers = new List<Tier> { new Tier { Name = "Silver", Default = true } }
             });
             harness.Seed(new UserProfile
@@ -116,7 +152,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 FirstName = "Dana",
                 EmailId = "dana@shop.example",
                 Active = true,
-                Role = UserRoles.BranchAdmin
+                Role = role
             });
         }
     }

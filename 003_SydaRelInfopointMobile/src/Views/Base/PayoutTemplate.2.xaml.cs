@@ -6,11 +6,6 @@ namespace SydaRel.Infopoint.Mobile.Views.Base
 {
     public partial class PayoutTemplate : ContentView
     {
-        public PayoutTemplate()
-        {
-            InitializeComponent();
-        }
-
         private void InitializeComponent()
         {
             var dateFormatConverter = new DateFormatConverter();
