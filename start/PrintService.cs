@@ -1,5 +1,3 @@
-using System.Net;
-using System.Text.RegularExpressions;
 using SydaRel.Infopoint.Mobile.Interfaces;
 using SydaRel.Infopoint.Phone;
 using Xamarin.Forms;
@@ -7,9 +5,8 @@ using Xamarin.Forms;
 namespace SydaRel.Infopoint.Mobile.Start
 {
     /// <summary>
-    /// The platform's print dialog on the stand-in phone: it prints a line saying what the web view
-    /// holds, as the page that would go to the printer: its address, or its text with its images'
-    /// addresses.
+    /// The platform's print dialog on the stand-in phone: it prints what the web view holds (its
+    /// address, or the text of its page), as the page that would go to the printer.
     /// </summary>
     public class PrintService : IPrintService
     {
@@ -22,7 +19,7 @@ namespace SydaRel.Infopoint.Mobile.Start
                     page = url.Url;
                     break;
                 case HtmlWebViewSource html:
-                    page = $"a page of {html.Html?.Length ?? 0} characters: {PageText(html.Html)}";
+                    page = Xamarin.Essentials.WebPageText.FromHtml(html.Html);
                     break;
                 default:
                     page = "an empty page";
@@ -30,17 +27,6 @@ namespace SydaRel.Infopoint.Mobile.Start
             }
 
             StandInPhone.Current?.Print($"[print] {page}");
-        }
-
-        /// <summary>
-        /// What the page shows: its text, and each image as [image address].
-        /// </summary>
-        private static string PageText(string html)
-        {
-            var text = Regex.Replace(html ?? string.Empty, "<img[^>]*src=\"([^\"]*)\"[^>]*>", " [image $1] ", RegexOptions.IgnoreCase);
-            text = Regex.Replace(text, "<[^>]*>", " ");
-
-            return Regex.Replace(WebUtility.HtmlDecode(text), @"\s+", " ").Trim();
         }
     }
 }

@@ -69,7 +69,8 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.Tap(phone.ReadScreen().FindAll("PRINT").Last());
             phone.Settle();
             var printed = phone.ReadOutputSince(mark);
-            Assert.Contains($"[image {harness.Server.Url}/images/barcode/OF-02] OF-02 Oil filter [image {harness.Server.Url}/images/barcode/OF-02] OF-02 Oil filter", printed);
+            var label = $"[image {harness.Server.Url}/images/barcode/OF-02]{Environment.NewLine}OF-02 Oil filter";
+            Assert.Equal(2, printed.Split(label).Length - 1);
         }
 
         [Fact]
