@@ -61,10 +61,10 @@ namespace SydaRel.Infopoint.Tests.Jobs
             // The label shows the barcode the server draws for the product's code.
             list = phone.WaitForText("Oil filter");
             phone.Tap(list.FindAll("PRINT").ElementAt(1));
-            phone.WaitForPage<PrintProductCode>();
-            phone.Type("Number of Copies", "2");
-            phone.Type("Width", "200");
-            phone.Type("Height", "60");
+            var popup = phone.WaitForPage<PrintProductCode>();
+            phone.Type(MoneyTests.EntryTitled(popup, "Number of Copies"), "2");
+            phone.Type(MoneyTests.EntryTitled(popup, "Width"), "200");
+            phone.Type(MoneyTests.EntryTitled(popup, "Height"), "60");
             var mark = phone.OutputMark;
             phone.Tap(phone.ReadScreen().FindAll("PRINT").Last());
             phone.Settle();
