@@ -128,6 +128,8 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.Settings.PayoutBranchesPage, ViewModels.Settings.PayoutBranchesPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Settings.PayoutSetupPage, ViewModels.Settings.PayoutSetupPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Settings.UPISetupPage, ViewModels.Settings.UPISetupPageViewModel>();
+            containerRegistry.RegisterForNavigation<PayoutsPage, PayoutsPageViewModel>();
+            containerRegistry.RegisterForNavigation<PayoutsPageTablet, PayoutsPageViewModel>();
             // AMC plans and campaigns: a campaign with its products and creative.
             containerRegistry.RegisterForNavigation<AddCampaignPage, AddCampaignPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Campaigns.SelectProductsPage, ViewModels.Campaigns.SelectProductsPageViewModel>();

@@ -6,8 +6,6 @@
 namespace SydaRel.Infopoint.Mobile.Views
 {
     public partial class CheckInsPage { }
-    public partial class PayoutsPage { }
-    public partial class PayoutsPageTablet { }
     public partial class VisitsPage { }
 }
 
