@@ -76,6 +76,18 @@ namespace SydaRel.Infopoint.Mobile
 
             // Settings: the business, its branches, its staff and its customer programme.
             containerRegistry.RegisterForNavigation<Views.Settings.BranchesPage, ViewModels.Settings.BranchesPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.UsersPage, ViewModels.Settings.UsersPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.BusinessDeleteConfirmationPage, ViewModels.Settings.BusinessDeleteConfirmationPageViewModel>();
+            containerRegistry.RegisterForNavigation<SettingsLanguagePage, SettingsLanguagePageViewModel>();
+            containerRegistry.RegisterForNavigation<ShowWebsitePage, ShowWebsitePageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.OTPPage, ViewModels.Settings.OTPPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.TiersPage, ViewModels.Settings.TiersPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.TierSetupPage, ViewModels.Settings.TierSetupPageViewModel>(AppPages.TierSetupPage.ToString());
+            containerRegistry.RegisterForNavigation<Views.Settings.CustomerGroupsPage, ViewModels.Settings.CustomerGroupsPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.CustomerGroupSetupPage, ViewModels.Settings.CustomerGroupSetupPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.CustomerSetupPage, ViewModels.Settings.CustomerSetupPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.CustomerEnquiriesPage, ViewModels.Settings.CustomerEnquiriesPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.ViewCustomerEnquiryPage, ViewModels.Settings.ViewCustomerEnquiryPageViewModel>();
         }
     }
 }

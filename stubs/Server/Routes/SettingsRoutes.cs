@@ -40,6 +40,8 @@ namespace SydaRel.Infopoint.Server.Routes
             routes.MapService(_context, "/Account/SaveUser", RouteAccess.Session, SaveUser);
             routes.MapService(_context, "/Account/DeleteUser", RouteAccess.Session, DeleteUser);
             routes.MapGet("/images/{name}", ServePicture);
+            routes.MapService(_context, "/Business/GetCustomerEnquiry", RouteAccess.Session, GetCustomerEnquiry);
+            routes.MapGet("/Business/ClearCustomerEnquiry", ClearCustomerEnquiry);
         }
 
         #region Branches
@@ -317,6 +319,59 @@ namespace SydaRel.Infopoint.Server.Routes
         }
 
         private string PictureFolder => Path.Combine(Path.GetDirectoryName(_context.Store.FilePath), "images");
+
+        #endregion
+
+        #region Customer enquiries
+
+        /// <summary>
+        /// The business's enquiries made between StartDate and EndDate (the cleared ones only
+        /// when IncludeCleared), newest first.
+        /// </summary>
+        private ServiceReply GetCustomerEnquiry(ServiceCall call)
+        {
+            if (!_context.MayUseBusiness(call, call.BusinessId))
+            {
+                return ServiceReply.Refuse("You do not have access to this business.");
+            }
+
+            var request = call.DataAs<GetCustomerEnquiryRequest>() ?? new GetCustomerEnquiryRequest();
+            var start = Json.ToUtc(request.StartDate);
+            var end = request.EndDate == default ? DateTime.MaxValue : Json.ToUtc(request.EndDate);
+            var enquiries = _context.Store.Typed<CustomerEnquiry>(call.BusinessId)
+                .Where(e => request.IncludeCleared || !e.IsCleared)
+                .Where(e => Json.ToUtc(e.CreatedDT) >= start && Json.ToUtc(e.CreatedDT) <= end)
+                .OrderByDescending(e => e.CreatedDT)
+                .ToList();
+
+            return ServiceReply.Ok(new CustomerEnquiryResponse { CustomerEnquiries = enquiries });
+        }
+
+        /// <summary>
+        /// GET ?bid=&amp;qid=, with the session token: marks the enquiry cleared and answers true.
+        /// </summary>
+        private IResult ClearCustomerEnquiry(HttpRequest request, string bid, string qid)
+        {
+            var userId = _context.Tokens.ValidateSessionToken(ServiceEndpoints.BearerToken(request));
+            if (userId == null || !_context.MayUserUseBusiness(userId, bid))
+            {
+                return Results.Unauthorized();
+            }
+
+            var enquiry = _context.Store.Find(nameof(CustomerEnquiry), bid, qid);
+            if (enquiry == null)
+            {
+                return Results.NotFound();
+            }
+
+            enquiry["IsCleared"] = true;
+            enquiry["LastModifiedDT"] = Json.FromTyped(DateTime.UtcNow);
+            enquiry["LastModifiedUser"] = userId;
+            _context.Store.Upsert(nameof(CustomerEnquiry), enquiry);
+            _context.Log($"enquiry {qid} of {bid} cleared by {userId}");
+
+            return Results.Json(true);
+        }
 
         #endregion
 

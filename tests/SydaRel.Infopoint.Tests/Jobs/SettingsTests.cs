@@ -80,6 +80,364 @@ namespace SydaRel.Infopoint.Tests.Jobs
             Assert.Equal(new[] { "001" }, StoredBusiness(harness).BranchLocations.Select(b => b.BranchId));
         }
 
+        [Fact]
+        public async Task TheOwnerAddsTwoUsersEditsOneAndDeletesTheOther()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            SeedSalon(harness, maximumBranches: 1);
+            var phone = LogInToSettings(harness, "+91", OwnerMobile);
+
+            OpenMenuItem(phone, "User Setup");
+            phone.WaitForText("Ravi Kumar");
+
+            // Meera signs in by e-mail, left empty at first: refused, and nobody is added.
+            AddUser(phone, string.Empty, "meera", "nair", "9876500041");
+            Assert.Contains("Enter the user's e-mail address", phone.WaitForDialog().Message);
+            phone.Answer("OK");
+            Assert.Single(harness.Server.Store.Typed<UserProfile>(BusinessId));
+            phone.Type("Email", "meera@glow.example");
+            SaveNewUser(phone);
+            ConfirmChangesSaved(phone);
+            AddUser(phone, "arjun@glow.example", "arjun", "das", "9876500042");
+            ConfirmChangesSaved(phone);
+            var users = phone.WaitUntil(screen => screen.Page is UsersPage && screen.Shows("Arjun Das"));
+            Assert.True(users.Shows("Meera Nair"));
+
+            phone.Tap(users.Find("Meera Nair"));
+            phone.WaitForPage<UserSetupPage>();
+            phone.Type("Job title", "Senior Stylist");
+            phone.Tap("SAVE");
+            Assert.Equal("Save the changes?", phone.WaitForDialog().Message);
+            phone.Answer("Yes");
+            Assert.Equal("Changes saved.", phone.WaitForDialog().Message);
+            phone.Answer("Ok");
+
+            phone.Tap(phone.WaitUntil(screen => screen.Page is UsersPage).Find("Arjun Das"));
+            phone.WaitForPage<UserSetupPage>();
+            phone.Tap("DELETE");
+            Assert.Equal("Delete this user?", phone.WaitForDialog().Message);
+            phone.Answer("Yes");
+            phone.WaitUntil(screen => screen.Page is UsersPage && !screen.Shows("Arjun Das") && screen.Shows("Meera Nair"));
+
+            var stored = harness.Server.Store.Typed<UserProfile>(BusinessId);
+            Assert.Equal(new[] { "Meera Nair", "Ravi Kumar" }, stored.Select(u => u.UserName).OrderBy(n => n));
+            var meera = stored.Single(u => u.UserName == "Meera Nair");
+            Assert.Equal(("meera@glow.example", LoginTypes.Email, UserRoles.Operator, "Senior Stylist", "001"), (meera.EmailId, meera.LogInWith, meera.Role, meera.JobTitle, meera.BranchId));
+        }
+
+        [Fact]
+        public async Task TheOwnerEditsTheBusinessAndAsksForItsDeletion()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            SeedSalon(harness, maximumBranches: 1);
+            var phone = LogInToSettings(harness, "+91", OwnerMobile);
+
+            OpenMenuItem(phone, "Business Setup");
+            phone.WaitForPage<BusinessSetupPage>();
+            phone.Type("Company Name", "Glow Salon and Spa");
+            phone.Type("Website", "www.glowspa.example");
+            phone.Toggle(phone.ReadScreen().Elements.Single(element => element.Kind == "check"));
+            SaveAndConfirm(phone, "Save");
+            Assert.Equal("Changes saved.", phone.WaitForDialog().Message);
+            phone.Answer("Ok");
+            var business = StoredBusiness(harness);
+            Assert.Equal(("Glow Salon and Spa", "https://www.glowspa.example:443/"), (business.CompanyName, business.Website));
+            Assert.Equal(60, Math.Round((business.SubscriptionEndDate - DateTime.UtcNow).TotalDays));
+
+            phone.Tap(phone.ReadScreen().Find("Delete", "button"));
+            phone.WaitForPage<BusinessDeleteConfirmationPage>();
+            phone.Toggle(phone.ReadScreen().Elements.Single(element => element.Kind == "check"));
+            phone.Tap(phone.ReadScreen().FindAll("Confirm").Last());
+            Assert.Equal("Your request to delete the business has been received.", phone.WaitForDialog().Message);
+            phone.Answer("Ok");
+            phone.WaitForPage<SettingsPage>();
+            Assert.True(StoredBusiness(harness).IsDeleteRequested);
+        }
+
+        [Fact]
+        public async Task APlatformAdminDeletesABusiness()
+        {
+            await using var harness = await JobHarness.StartServerAsync(AdminMobile);
+            SeedSalon(harness, maximumBranches: 1);
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, "+1", "5550001111");
+            phone.Tap(phone.WaitForText("Glow Salon").Find("Main Road"));
+            phone.WaitForText("Hello Platform!");
+            phone.Tab("Settings");
+
+            OpenMenuItem(phone, "Business Setup");
+            phone.WaitForPage<BusinessSetupPage>();
+            phone.Tap("Delete business");
+            Assert.Equal("Delete this business?", phone.WaitForDialog().Message);
+            phone.Answer("Yes");
+
+            phone.WaitForPage<SelectBusinessPage>();
+            Assert.Empty(harness.Server.Store.All(nameof(BusinessEntity)));
+            Assert.Empty(harness.Server.Store.InBusiness(nameof(UserProfile), BusinessId));
+        }
+
+        [Fact]
+        public async Task TheOwnerChangesTheProfilePicture()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            SeedSalon(harness, maximumBranches: 1);
+            var phone = LogInToSettings(harness, "+91", OwnerMobile);
+            var camera = System.IO.Path.Combine(harness.Folder, "phone", "camera");
+            System.IO.Directory.CreateDirectory(camera);
+            System.IO.File.WriteAllBytes(System.IO.Path.Combine(camera, "me.jpg"), new byte[] { 0xFF, 0xD8, 0xFF, 0xE0, 0, 16, (byte)'J', (byte)'F', (byte)'I', (byte)'F', 0, 1, 0xFF, 0xD9 });
+
+            phone.Tap(phone.WaitForText("Ravi Kumar").Elements.First(element => element.Kind == "image"));
+            phone.WaitForDialog();
+            phone.Answer("Select Picture");
+            Assert.Equal("Changes saved.", phone.WaitForDialog().Message);
+            phone.Answer("Ok");
+
+            var pictureUrl = harness.Server.Store.Typed<UserProfile>(BusinessId).Single().PictureURL;
+            Assert.StartsWith(harness.Server.Url + "/images/", pictureUrl);
+            phone.WaitUntil(screen => screen.Elements.Any(element => element.Kind == "image" && element.Text == pictureUrl));
+        }
+
+        [Fact]
+        public async Task TheMenuChangesTheLanguageShowsThePricingPageAndSharesTheReferralCode()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            SeedSalon(harness, maximumBranches: 1);
+            var phone = LogInToSettings(harness, "+91", OwnerMobile);
+
+            OpenMenuItem(phone, "Language");
+            phone.Tap(phone.WaitForPage<SettingsLanguagePage>().Find("Tamil - தமிழ்"));
+            phone.WaitUntil(screen => screen.Page is SettingsPage && screen.Shows("Tamil - தமிழ்"));
+            Assert.Equal("Tamil", phone.Run(() => Xamarin.Essentials.Preferences.Get("Language", string.Empty)));
+
+            OpenMenuItem(phone, "Pricing");
+            var website = phone.WaitForPage<ShowWebsitePage>();
+            Assert.Equal("https://www.vendor.example/pricing-in.html", website.Elements.Single(element => element.Kind == "web").Text);
+            phone.Tap("Close");
+            phone.WaitForPage<SettingsPage>();
+
+            var mark = phone.OutputMark;
+            OpenMenuItem(phone, "Referral Code");
+            phone.WaitUntil(_ => phone.ReadOutputSince(mark).Contains("GLOW2026"));
+
+            phone.Toggle(phone.ReadScreen().Find("Fixed POS Terminal", "switch"));
+            phone.Type(phone.ReadScreen().Find("Terminal ID", "entry"), "T-7");
+            phone.Settle();
+            Assert.True(phone.Run(() => Xamarin.Essentials.Preferences.Get("FixedPOSTerminal", false)));
+            Assert.Equal("T-7", phone.Run(() => Xamarin.Essentials.Preferences.Get("TerminalId", string.Empty)));
+        }
+
+        [Fact]
+        public async Task TheOwnerAddsTwoTiersEditsOneAndDeletesTheOther()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            SeedSalon(harness, maximumBranches: 1);
+            var phone = LogInToSettings(harness, "+91", OwnerMobile);
+
+            OpenMenuItem(phone, "Tier Setup");
+            phone.WaitForText("Silver");
+            AddTier(phone, "Gold", "2", "1000", "4999");
+            AddTier(phone, "Platinum", "3", "5000", "20000");
+
+            phone.Tap(phone.WaitUntil(screen => screen.Page is TiersPage && screen.Shows("Platinum")).Find("Gold"));
+            phone.WaitForPage<TierSetupPage>();
+            phone.Type("Points Earn Ratio", "2.5");
+            SaveAndConfirm(phone, "Save");
+            Assert.Equal("Changes saved.", phone.WaitForDialog().Message);
+            phone.Answer("Ok");
+
+            phone.Tap(phone.WaitForPage<TiersPage>().Find("Platinum"));
+            phone.WaitForPage<TierSetupPage>();
+            phone.Tap("Delete");
+            Assert.Equal("Delete this tier?", phone.WaitForDialog().Message);
+            phone.Answer("Yes");
+            phone.WaitUntil(screen => screen.Page is TiersPage && !screen.Shows("Platinum"));
+
+            var tiers = StoredBusiness(harness).Tiers;
+            Assert.Equal(new[] { "Silver", "Gold" }, tiers.Select(t => t.Name));
+            Assert.Equal((1000, 4999, 2.5m, false), (tiers[1].PointsRangeStart, tiers[1].PointsRangeEnd, tiers[1].PointsEarnRatio, tiers[1].Default));
+        }
+
+        [Fact]
+        public async Task TheOwnerReadsTheWeeksEnquiriesAndClearsOne()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            SeedSalon(harness, maximumBranches: 1, countryCode: "+1");
+            harness.Seed(new CustomerEnquiry { Id = "enq-1", BusinessId = BusinessId, Name = "Dana Whitfield", PhoneNumber = "2125550147", Email = "dana@example.com", Description = "Do you open on Sundays?", CreatedDT = DateTime.UtcNow.AddDays(-2) });
+            harness.Seed(new CustomerEnquiry { Id = "enq-2", BusinessId = BusinessId, Name = "Lee Park", Description = "Gift cards?", CreatedDT = DateTime.UtcNow.AddDays(-1) });
+            harness.Seed(new CustomerEnquiry { Id = "enq-old", BusinessId = BusinessId, Name = "Old Asker", Description = "Last month", CreatedDT = DateTime.UtcNow.AddDays(-30) });
+            var phone = LogInToSettings(harness, "+1", OwnerMobile);
+
+            OpenMenuItem(phone, "Enquiries");
+            var list = phone.WaitUntil(screen => screen.Page is CustomerEnquiriesPage && screen.Shows("Dana Whitfield") && screen.Shows("Lee Park"));
+            Assert.False(list.Shows("Old Asker"));
+            phone.Tap(list.Find("Dana Whitfield"));
+            phone.WaitForText("Do you open on Sundays?");
+            phone.Tap("Clear");
+            Assert.Equal("Save the changes?", phone.WaitForDialog().Message);
+            phone.Answer("Yes");
+
+            phone.WaitForPage<CustomerEnquiriesPage>();
+            Assert.True(harness.Server.Store.Typed<CustomerEnquiry>(BusinessId).Single(e => e.Id == "enq-1").IsCleared);
+        }
+
+        [Fact]
+        public async Task TheOwnerAddsTwoCustomerGroupsRenamesOneAndDeletesTheOther()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            SeedSalon(harness, maximumBranches: 1);
+            harness.Seed(new CustomerPass { Id = "pass-meena", BusinessId = BusinessId, CustomerId = "cus-meena", UserName = "Meena Iyer", CountryCode = "+91", MobileNumber = "9000000001" });
+            harness.Seed(new CustomerPass { Id = "pass-suresh", BusinessId = BusinessId, CustomerId = "cus-suresh", UserName = "Suresh Nair", CountryCode = "+91", MobileNumber = "9000000002" });
+            harness.Seed(new CustomerPass { Id = "pass-kavya", BusinessId = BusinessId, CustomerId = "cus-kavya", UserName = "Kavya Rao", CountryCode = "+91", MobileNumber = "9000000003" });
+            var phone = LogInToSettings(harness, "+91", OwnerMobile);
+
+            OpenMenuItem(phone, "Customer Group Setup");
+            AddGroup(phone, "Bridal Clients", "Meena Iyer", "Suresh Nair");
+            AddGroup(phone, "Weekend Regulars", "Kavya Rao");
+
+            phone.WaitUntil(screen => screen.Page is CustomerGroupsPage && screen.Shows("Weekend Regulars"));
+            WaitUntilLoaded(phone);
+            phone.Tap(phone.ReadScreen().Find("Bridal Clients"));
+            phone.WaitForText("Selected (2)");
+            phone.Type(NameEntry(phone), "Bridal Parties");
+            SaveAndConfirm(phone, "Save");
+            phone.WaitUntil(screen => screen.Page is CustomerGroupsPage && screen.Shows("Bridal Parties"));
+            WaitUntilLoaded(phone);
+            phone.Tap(phone.ReadScreen().Find("Weekend Regulars"));
+            phone.WaitForPage<CustomerGroupSetupPage>();
+            phone.Tap(phone.ReadScreen().Find("Delete", "button"));
+            Assert.Equal("Delete this group?", phone.WaitForDialog().Message);
+            phone.Answer("Yes");
+            phone.WaitUntil(screen => screen.Page is CustomerGroupsPage && !screen.Shows("Weekend Regulars"));
+
+            var group = harness.Server.Store.Typed<CustomerGroup>(BusinessId).Single();
+            Assert.Equal("Bridal Parties", group.Name);
+            Assert.Equal(new[] { "pass-meena", "pass-suresh" }, group.Customers.Select(c => c.CustomerId).OrderBy(id => id));
+        }
+
+        /// <summary>
+        /// The group page's name field: the first entry (its caption is drawn under it).
+        /// </summary>
+        private static ScreenElement NameEntry(StandInPhone phone)
+        {
+            return phone.ReadScreen().Elements.First(element => element.Kind == "entry");
+        }
+
+        /// <summary>
+        /// Adds a group from the groups list, its customers found by their numbers.
+        /// </summary>
+        private static void AddGroup(StandInPhone phone, string name, params string[] customers)
+        {
+            phone.WaitUntil(screen => screen.Page is CustomerGroupsPage);
+            WaitUntilLoaded(phone);
+            phone.Tap(phone.ReadScreen().Elements.First(element => element.Kind == "tap"));
+            var page = phone.WaitForPage<CustomerGroupSetupPage>();
+            phone.Type(page.Elements.Where(element => element.Kind == "entry").ElementAt(1), "9000");
+            foreach (var customer in customers)
+            {
+                phone.Tap(phone.WaitForText(customer).Find(customer));
+            }
+
+            // The name is checked as it is typed, with the customers chosen.
+            phone.WaitForText($"Selected ({customers.Length})");
+            phone.Type(NameEntry(phone), name);
+            phone.WaitUntil(screen => screen.Find("Save", "button").IsEnabled);
+            SaveAndConfirm(phone, "Save");
+        }
+
+        [Fact]
+        public async Task TheOwnerSetsTheSignUpAndBirthdayRewards()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            SeedSalon(harness, maximumBranches: 1);
+            var phone = LogInToSettings(harness, "+91", OwnerMobile);
+
+            OpenMenuItem(phone, "Customer Setup");
+            phone.WaitForPage<CustomerSetupPage>();
+            phone.Pick("Signup offer", "Cash");
+            phone.Tap(phone.ReadScreen().FindAll("Edit").First());
+            phone.Tap(phone.ReadScreen().Find("200", "button"));
+            phone.Tap(phone.ReadScreen().Find("OK", "button"));
+            phone.Pick("Birthday offer", "Free");
+            Assert.True(phone.ReadScreen().Shows("Select Product"));
+            phone.Pick("Birthday offer", "Discount");
+            var plus = phone.ReadScreen().Elements.Where(element => element.Kind == "button" && element.Text == "+").Last();
+            phone.Tap(plus);
+            phone.Tap(plus);
+            SaveAndConfirm(phone, "Save");
+            Assert.Equal("Changes saved.", phone.WaitForDialog().Message);
+            phone.Answer("Ok");
+
+            var events = StoredBusiness(harness).Events;
+            Assert.Equal((OfferTypes.Cash, 200m), events.Where(e => e.Type == EventTypes.Signup).Select(e => (e.OfferType, e.OfferValue)).Single());
+            Assert.Equal((OfferTypes.Discount, 2m), events.Where(e => e.Type == EventTypes.Birthday).Select(e => (e.OfferType, e.OfferValue)).Single());
+        }
+
+        /// <summary>
+        /// Waits until the page has loaded what it shows and takes taps again.
+        /// </summary>
+        private static void WaitUntilLoaded(StandInPhone phone)
+        {
+            phone.WaitUntil(screen => phone.Run(() => screen.Page?.BindingContext is SydaRel.Infopoint.Mobile.ViewModels.Base.ViewModelBase viewModel && viewModel.CanNavigate));
+        }
+
+        /// <summary>
+        /// Adds a tier from the tiers list.
+        /// </summary>
+        private static void AddTier(StandInPhone phone, string name, string level, string start, string end)
+        {
+            phone.Tap(phone.WaitUntil(screen => screen.Page is TiersPage).Elements.First(element => element.Kind == "tap"));
+            phone.WaitForPage<TierSetupPage>();
+            phone.Type("Name", name);
+            phone.Type("Level", level);
+            phone.Type("Card Color", "#FFD700");
+            phone.Type("Points Range Start", start);
+            phone.Type("Points Range End", end);
+            phone.Type("Points Expiry Days", "365");
+            phone.Type("Points Earn Ratio", "1");
+            phone.Type("Points Redemption Ratio", "0.5");
+            SaveAndConfirm(phone, "Save");
+            Assert.Equal("Changes saved.", phone.WaitForDialog().Message);
+            phone.Answer("Ok");
+        }
+
+        /// <summary>
+        /// Fills the new-user page for an operator who signs in with the e-mail address, from the
+        /// users list, and saves it.
+        /// </summary>
+        private static void AddUser(StandInPhone phone, string email, string firstName, string lastName, string mobile)
+        {
+            phone.Tap(phone.WaitUntil(screen => screen.Page is UsersPage).Elements.First(element => element.Kind == "tap"));
+            phone.WaitForPage<UserSetupPage>();
+            phone.Type("Email", email);
+            phone.Type("First name", firstName);
+            phone.Type("Last name", lastName);
+            phone.Type("Job title", "Stylist");
+            phone.Type("Mobile number", mobile);
+            phone.Pick("Role", "Operator");
+            SaveNewUser(phone);
+        }
+
+        /// <summary>
+        /// Saves a new user: the login method noted, the changes confirmed.
+        /// </summary>
+        private static void SaveNewUser(StandInPhone phone)
+        {
+            phone.Tap("SAVE");
+            Assert.Equal("The login method cannot be changed.", phone.WaitForDialog().Message);
+            phone.Answer("Ok");
+            Assert.Equal("Save the changes?", phone.WaitForDialog().Message);
+            phone.Answer("Yes");
+        }
+
+        /// <summary>
+        /// The saved user's confirmation, which returns to the list.
+        /// </summary>
+        private static void ConfirmChangesSaved(StandInPhone phone)
+        {
+            Assert.Equal("Changes saved.", phone.WaitForDialog().Message);
+            phone.Answer("Ok");
+        }
+
         /// <summary>
         /// Launches the app, logs the user in and opens the Settings tab.
         /// </summary>
@@ -114,17 +472,17 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         /// <summary>
-        /// A salon in India with its main branch (and any other branches given), within its
+        /// A salon in India (or the country given) with its main branch (and another if given), within its
         /// subscription, and its owner.
         /// </summary>
-        private static void SeedSalon(JobHarness harness, int maximumBranches, params BranchLocation[] otherBranches)
+        private static void SeedSalon(JobHarness harness, int maximumBranches, BranchLocation otherBranch = null, string countryCode = "+91")
         {
             var main = new BranchLocation
             {
                 BranchId = "001",
                 BranchName = "Main Road",
                 Address = "12 MG Road, Bengaluru, Karnataka, 560001, India",
-                CountryCode = "+91",
+                CountryCode = countryCode,
                 ContactName = "Ravi Kumar",
                 ContactPhoneNumber = OwnerMobile,
                 ContactEmailId = "main@glow.example",
@@ -137,19 +495,20 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 BusinessId = BusinessId,
                 CompanyName = "Glow Salon",
                 Category = BusinessCategories.Salon,
-                Currency = "INR",
+                Currency = countryCode == "+1" ? "USD" : "INR",
                 AuthMode = AuthModes.OTP,
+                ReferralCode = "GLOW2026",
                 SubscriptionEndDate = DateTime.UtcNow.AddDays(60),
                 MaximumAllowedBranches = maximumBranches,
-                BranchLocations = new[] { main }.Concat(otherBranches).ToList(),
-                Tiers = new List<Tier> { new Tier { Name = "Silver", Default = true } }
+                BranchLocations = new[] { main, otherBranch }.Where(branch => branch != null).ToList(),
+                Tiers = new List<Tier> { new Tier { Name = "Silver", Level = "1", PointsRangeStart = 0, PointsRangeEnd = 999, Default = true } }
             });
             harness.Seed(new UserProfile
             {
                 Id = "user-ravi",
                 BusinessId = BusinessId,
                 BranchId = "001",
-                CountryCode = "+91",
+                CountryCode = countryCode,
                 MobileNumber = OwnerMobile,
                 UserName = "Ravi Kumar",
                 FirstName = "Ravi",

@@ -56,6 +56,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
 			// Blocks the new and edit commands while loading, since both observe CanNavigate.
 			CanNavigate = false;
 			await GetGroups(true);
+			UserDialogs.Instance.HideLoading();
 			CanNavigate = true;
 		}
 
@@ -63,7 +64,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
 		{
 			CanNavigate = false;
 			UserDialogs.Instance.ShowLoading();
-			IEnumerable<CustomerPass> customerPasses = await StorageClient.GetListAsync<CustomerPass>("AllCustomersForBusinessEntity", new List<string> { App.BusinessEntityConfiguration.Id }, ignoreErrors: false, passwordProtected: false);
+			IEnumerable<CustomerPass> customerPasses = await StorageClient.GetListAsync<CustomerPass>("AllCustomersForBusinessEntity", new List<string> { App.BusinessEntityConfiguration.Id }, false, false);
+			UserDialogs.Instance.HideLoading();
 			await NavigationService.NavigateAsync("CustomerGroupSetupPage", new NavigationParameters {
 				{ "Customers", customerPasses }
 			});
@@ -78,7 +80,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
 		{
 			CanNavigate = false;
 			UserDialogs.Instance.ShowLoading();
-			IEnumerable<CustomerPass> customerPasses = await StorageClient.GetListAsync<CustomerPass>("AllCustomersForBusinessEntity", new List<string> { App.BusinessEntityConfiguration.Id }, ignoreErrors: false, passwordProtected: false);
+			IEnumerable<CustomerPass> customerPasses = await StorageClient.GetListAsync<CustomerPass>("AllCustomersForBusinessEntity", new List<string> { App.BusinessEntityConfiguration.Id }, false, false);
+			UserDialogs.Instance.HideLoading();
 			await NavigationService.NavigateAsync("CustomerGroupSetupPage", new NavigationParameters {
 				{ "Customers", customerPasses },
 				{ "Group", Group }

@@ -578,6 +578,12 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                             await UserDialogs.Instance.AlertAsync(msg, AppResources.StringError, AppResources.StringOK);
                         }
                     }
+                    else if (CanChangeIdType)
+                    {
+                        // A refused new user is built again, with the login ID from the corrected
+                        // fields.
+                        _user = null;
+                    }
                 }
                 else
                 {

@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace SydaRel.Infopoint.Mobile.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SettingsLanguagePage : ContentPage
+    {
+        public SettingsLanguagePage()
+        {
+            InitializeComponent();
+        }
+    }
+}
