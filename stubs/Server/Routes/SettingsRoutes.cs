@@ -431,7 +431,14 @@ namespace SydaRel.Infopoint.Server.Routes
         {
             foreach (var field in BusinessLicenceRoutes.LicenceFields.Concat(new[] { "Id", "BusinessId", "CreatedDT", "EnterpriseId", "IsDeleteRequested", "DeleteRequestedOn" }))
             {
-                changed[field] = stored[field]?.DeepClone();
+                if (stored[field] == null)
+                {
+                    changed.Remove(field);
+                }
+                else
+                {
+                    changed[field] = stored[field].DeepClone();
+                }
             }
 
             return changed;

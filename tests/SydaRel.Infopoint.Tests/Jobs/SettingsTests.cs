@@ -438,6 +438,24 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.Answer("Ok");
         }
 
+        [Fact]
+        public async Task OnATabletTheMenuOpensTheCurrentBranchForEditing()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            SeedSalon(harness, maximumBranches: 1);
+            var phone = harness.Launch(tablet: true, fingerprint: true);
+            SavedLogin.LogIn(harness, "+91", OwnerMobile);
+            phone.WaitUntil(_ => phone.Run(() => Xamarin.Forms.Application.Current.MainPage) is MainPageTablet);
+            phone.Tab("Settings");
+
+            OpenMenuItem(phone, "Branch Setup");
+            var branch = phone.WaitForPage<BranchSetupPage>();
+            Assert.Equal("Main Road", branch.FindField("Branch name", "entry").Text);
+            phone.Type("Contact name", "Anita Rao");
+            SaveAndConfirm(phone, "Save");
+            phone.WaitUntil(_ => StoredBusiness(harness).BranchLocations.Single().ContactName == "Anita Rao");
+        }
+
         /// <summary>
         /// Launches the app, logs the user in and opens the Settings tab.
         /// </summary>
