@@ -1,11 +1,11 @@
 namespace SydaRel.Infopoint.Mobile.Core
 {
     /// <summary>
-    /// Keys of the navigation parameters pages hand each other.
+    /// Names of the navigation parameters pages hand to each other.
     /// </summary>
     public static class AppNavigationParameters
     {
-        public const string Tier = "Tier";
         public const string NavToHome = "NavToHome";
+        public const string Tier = "Tier";
     }
 }

@@ -1,7 +1,7 @@
 namespace SydaRel.Infopoint.Mobile.Core
 {
     /// <summary>
-    /// Controller and action names of the server's routes, joined as "{0}/Controller/Action".
+    /// Controller and action names of the server's routes ("{0}/Controller/Action").
     /// </summary>
     public static class ServiceConstants
     {
