@@ -78,6 +78,9 @@ namespace SydaRel.Infopoint.Tests.Jobs
             // A new process would start with the app's lock flags unset; the tests share one process.
             App.Paused = false;
             App.Authenticating = false;
+            // Nor would it hold the last test's user or platform-admin mark.
+            App.Admin = false;
+            SydaRel.Infopoint.Mobile.Core.LocalSettings.User = null;
             App = AppStart.Launch(Phone, Server.Url);
             Phone.Settle();
 
