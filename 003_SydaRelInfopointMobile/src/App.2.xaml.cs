@@ -76,6 +76,7 @@ namespace SydaRel.Infopoint.Mobile
 
             // The business's subscription.
             containerRegistry.RegisterForNavigation<Views.Subscription.SubscriptionsPage, ViewModels.Subscription.SubscriptionsPageViewModel>();
+
             // Customers: add and edit with vehicles, the licence scan, pick a customer or a vehicle, and the dashboard's follow-ups.
             containerRegistry.RegisterForNavigation<AddCustomerPage, AddCustomerPageViewModel>();
             containerRegistry.RegisterForNavigation<AddVehiclePage, AddVehiclePageViewModel>();
@@ -117,6 +118,7 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.Reports.EmailPopupPage, ViewModels.Reports.EmailPopupPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Reports.ReportsProfitandLossPage, ViewModels.Reports.ReportsProfitandLossPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Reports.ReportsInvoicePage, ViewModels.Reports.ReportsInvoicePageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Reports.ReportsJobcardPage, ViewModels.Reports.ReportsJobcardPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Admin.AdminUsersPage, ViewModels.Admin.AdminUsersPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Admin.AdminUserSetupPage, ViewModels.Admin.AdminUserSetupPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Admin.SystemConfigPage, ViewModels.Admin.SystemConfigPageViewModel>();
