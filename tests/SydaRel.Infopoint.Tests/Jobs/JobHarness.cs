@@ -80,6 +80,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             // memory; the tests share one process.
             App.Paused = false;
             App.Authenticating = false;
+            App.Admin = false;
             LocalSettings.User = null;
             LocalSettings.DeviceInfo = null;
             LocalSettings.LoginSessionId = null;
