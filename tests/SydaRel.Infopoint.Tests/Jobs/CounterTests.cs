@@ -42,7 +42,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             screen = phone.WaitUntil(s => s.Shows("46.50"));
             phone.Tap(screen.Find("Payment", "button"));
 
-            screen = phone.WaitForText("Book");
+            screen = phone.WaitForText("Amount due 46.50");
             phone.Tap(screen.Find("Book", "button"));
             phone.Tap(phone.WaitForText("Cash").Find("Cash", "button"));
 
@@ -71,7 +71,8 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         /// <summary>
-        /// A US salon with a paid-up subscription, one loyalty tier and one branch, and its owner
+        /// A US salon with a paid-up subscription, one loyalty tier and one branch (with the invoice
+        /// label the payment page totals under), and its owner
         /// (a super dealer) whose mobile number is returned.
         /// </summary>
         private static string SeedBusiness(JobHarness harness, string businessId, string companyName, string branchId)
@@ -87,7 +88,8 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 Tiers = new System.Collections.Generic.List<Tier> { new Tier { Name = "Member", Level = "1", PointsEarnRatio = 1, Default = true } },
                 BranchLocations = new System.Collections.Generic.List<BranchLocation>
                 {
-                    new BranchLocation { BranchId = branchId, BranchName = "Bloom Main Street", CountryCode = CountryCode, Country = "US", City = "Springfield" }
+                    new BranchLocation { BranchId = branchId, BranchName = "Bloom Main Street", CountryCode = CountryCode, Country = "US", City = "Springfield",
+                        InvoiceLabels = new System.Collections.Generic.List<InvoiceLabel> { new InvoiceLabel { Description = "Invoice", Active = true, TaxIncluded = true } } }
                 }
             });
 
