@@ -74,9 +74,10 @@ namespace SydaRel.Infopoint.Mobile
             // The last step of a USA sign-up (and the staff user page).
             containerRegistry.RegisterForNavigation<Views.Settings.UserSetupPage, ViewModels.Settings.UserSetupPageViewModel>();
 
-            // The counter: check-out, payment, the business QR code and the barcode scanner.
+            // The counter: check-out, payment, the card reader, the business QR code and the barcode scanner.
             containerRegistry.RegisterForNavigation<CheckOutPage, CheckOutPageViewModel>();
             containerRegistry.RegisterForNavigation<PaymentPage, PaymentPageViewModel>();
+            containerRegistry.RegisterForNavigation<PaymentTerminalsPage, PaymentTerminalsPageViewModel>();
             containerRegistry.RegisterForNavigation<QRCodePage, QRCodePageViewModel>();
             containerRegistry.RegisterForNavigation<BarcodePage, BarcodePageViewModel>();
         }

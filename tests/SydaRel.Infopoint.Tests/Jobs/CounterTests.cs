@@ -3,7 +3,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using SydaRel.Infopoint.Base;
 using SydaRel.Infopoint.Base.Struct;
+using Prism.Ioc;
 using SydaRel.Infopoint.Phone;
+using Xamarin.Stripe.Terminal.Forms;
 using Xunit;
 
 namespace SydaRel.Infopoint.Tests.Jobs
@@ -68,6 +70,38 @@ namespace SydaRel.Infopoint.Tests.Jobs
             var customer = harness.Server.Store.All(nameof(CustomerPass)).Select(p => p.ToObject<CustomerPass>()).Single();
             Assert.Equal("ana@example.com", customer.EmailId);
             Assert.Equal(customer.CustomerId, harness.Server.Store.All(nameof(CustomerVisit)).Single().Value<string>("CustomerId"));
+        }
+
+        [Fact]
+        public async Task ACardPaymentWithNoReaderAsksToPairOneAndTheReaderInReachIsPaired()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedBusiness(harness, "biz-bloom", "Bloom Salon", "br-main");
+            SeedProduct(harness, "biz-bloom", "p-haircut", "Haircut", 30m, service: true);
+
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, CountryCode, owner);
+            var screen = phone.WaitForText("Bloom Main Street");
+            phone.Tap(screen.Find("Check Out", "button"));
+            phone.Tap(phone.WaitForText("Haircut").Find("Haircut"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
+            phone.Tap(phone.WaitForText("Amount due 30.00").Find("Book", "button"));
+            phone.Tap(phone.WaitForText("Card reader").Find("Card reader", "button"));
+
+            // No reader in reach: the search ends with the code's question.
+            var dialog = phone.WaitForDialog();
+            Assert.Contains("No payment terminals found", dialog.Message);
+            var reader = new StripeTerminalReader("CHB20X0012345", 0.8f);
+            StripeTerminalService.ConfiguredReaders.Add(reader);
+            phone.Answer("Find");
+
+            screen = phone.WaitForText("CHB20X0012345");
+            phone.Tap(screen.Find("CHB20X0012345"));
+            phone.WaitUntil(s => s.Shows("Amount due 30.00") && !s.Shows("Select Payment Terminal"));
+            var terminal = phone.Run(() => harness.App.Container.Resolve<IStripeTerminalService>());
+            Assert.True(terminal.IsTerminalConnected);
+            Assert.Empty(harness.Server.Store.All(nameof(CustomerVisit)));
         }
 
         /// <summary>
