@@ -4,7 +4,9 @@ using System.Threading.Tasks;
 using SydaRel.Infopoint.Base;
 using SydaRel.Infopoint.Base.Struct;
 using Prism.Ioc;
+using StarIoWrapper;
 using SydaRel.Infopoint.Phone;
+using Xamarin.Essentials;
 using Xamarin.Stripe.Terminal.Forms;
 using Xunit;
 
@@ -104,6 +106,75 @@ namespace SydaRel.Infopoint.Tests.Jobs
             Assert.Empty(harness.Server.Store.All(nameof(CustomerVisit)));
         }
 
+        [Fact]
+        public async Task ACashSaleOpensTheInstalledDrawerBeforeBookingAndTheDashboardButtonOpensItAgain()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedBusiness(harness, "biz-bloom", "Bloom Salon", "br-main");
+            SeedProduct(harness, "biz-bloom", "p-comb", "Comb", 4m, service: false);
+
+            var phone = harness.Launch(fingerprint: true);
+            phone.Run(() => Preferences.Set("CashDrawerInstalled", true));
+            Port.DevicesInReach.Add(new PortInfo("BT:mPOP-drawer", "mPOP"));
+            var console = Console.Out;
+            var deviceOutput = new System.IO.StringWriter();
+            Console.SetOut(System.IO.TextWriter.Synchronized(deviceOutput));
+            try
+            {
+                SavedLogin.LogIn(harness, CountryCode, owner);
+                var screen = phone.WaitForText("Bloom Main Street");
+                phone.Tap(screen.Find("Check Out", "button"));
+                phone.Tap(phone.WaitForText("Comb").Find("Comb"));
+                phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
+                phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
+                phone.Tap(phone.WaitForText("Amount due 4.00").Find("Book", "button"));
+                phone.Tap(phone.WaitForText("Cash").Find("Cash", "button"));
+
+                phone.WaitForText("Receipt");
+                Assert.Contains("[star device BT:mPOP-drawer] received", deviceOutput.ToString());
+                Assert.True(harness.Server.Store.All(nameof(CustomerVisit)).Single().ToObject<CustomerVisit>().Paid);
+                phone.Tap(phone.ReadScreen().Find("Done", "button"));
+
+                screen = phone.WaitUntil(s => !s.Shows("Receipt") && s.Find("Cash drawer", "button") != null);
+                var opened = deviceOutput.ToString().Split('\n').Count(line => line.Contains("[star device BT:mPOP-drawer] received"));
+                phone.Tap(screen.Find("Cash drawer", "button"));
+                phone.WaitUntil(s => deviceOutput.ToString().Split('\n').Count(line => line.Contains("[star device BT:mPOP-drawer] received")) == opened + 1);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+        }
+
+        [Fact]
+        public async Task TheBusinessQRCodeIsShownFromTheDashboard()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedBusiness(harness, "biz-bloom", "Bloom Salon", "br-main");
+
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, CountryCode, owner);
+            var screen = phone.WaitForText("Bloom Main Street");
+            phone.Tap(screen.Find("qrcodes/br-main.png", "image"));
+
+            // The stand-in screen lists no picture without a tap; the page's image shows the branch's code.
+            screen = phone.WaitForPage<SydaRel.Infopoint.Mobile.Views.QRCodePage>();
+            var shown = phone.Run(() => FindImage(screen.Page)?.Source as Xamarin.Forms.UriImageSource);
+            Assert.Equal("http://127.0.0.1/qrcodes/br-main.png", shown?.Uri.ToString());
+            phone.Tap(screen.Find("Close", "button"));
+            phone.WaitUntil(s => s.Page is not SydaRel.Infopoint.Mobile.Views.QRCodePage && s.Shows("Bloom Main Street"));
+        }
+
+        private static Xamarin.Forms.Image FindImage(Xamarin.Forms.Element element)
+        {
+            if (element is Xamarin.Forms.Image image)
+            {
+                return image;
+            }
+
+            return ((Xamarin.Forms.IElementController)element).LogicalChildren.Select(FindImage).FirstOrDefault(found => found != null);
+        }
+
         /// <summary>
         /// A US salon with a paid-up subscription, one loyalty tier and one branch (with the invoice
         /// label the payment page totals under), and its owner
@@ -123,6 +194,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 BranchLocations = new System.Collections.Generic.List<BranchLocation>
                 {
                     new BranchLocation { BranchId = branchId, BranchName = "Bloom Main Street", CountryCode = CountryCode, Country = "US", City = "Springfield",
+                        QRCodeUrl = "http://127.0.0.1/qrcodes/br-main.png",
                         InvoiceLabels = new System.Collections.Generic.List<InvoiceLabel> { new InvoiceLabel { Description = "Invoice", Active = true, TaxIncluded = true } } }
                 }
             });
