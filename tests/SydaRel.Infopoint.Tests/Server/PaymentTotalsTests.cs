@@ -1,0 +1,64 @@
+using System.Collections.Generic;
+using SydaRel.Infopoint.Base.Service;
+using SydaRel.Infopoint.Base.Struct;
+using SydaRel.Infopoint.Server.Routes;
+using Xunit;
+
+namespace SydaRel.Infopoint.Tests.Server
+{
+    /// <summary>
+    /// The totals the server keeps on a booked visit: items less their discounts, order comps and
+    /// redeemed points, plus tax unless tax free and the tip; points earned at the tier's ratio.
+    /// </summary>
+    public class PaymentTotalsTests
+    {
+        private static readonly BusinessEntity Business = new BusinessEntity
+        {
+            Tiers = new List<Tier> { new Tier { Level = "1", PointsEarnRatio = 2 }, new Tier { Level = "2", PointsEarnRatio = 5 } }
+        };
+
+        [Fact]
+        public void DiscountsCompsAndPointsComeOffTheSpendAndTaxAndTipAreAdded()
+        {
+            var request = Request(taxFree: false);
+            var visit = new CustomerVisit();
+
+            PaymentRoutes.SetTotals(visit, request, new CustomerPass { TierLevel = "2" }, Business);
+
+            Assert.Equal(100m, visit.Spend);
+            Assert.Equal(10m + 5m + 3m, visit.Discount);
+            Assert.Equal(40m, visit.PointsRedeemed);
+            Assert.Equal(8m, visit.Tax);
+            Assert.Equal(100m - 18m + 8m + 4m, visit.PaymentAmount);
+            Assert.Equal(5m * 82m, visit.BasePoints);
+        }
+
+        [Fact]
+        public void ATaxFreeSaleToAWalkInPaysNoTaxAndEarnsNoPoints()
+        {
+            var visit = new CustomerVisit();
+
+            PaymentRoutes.SetTotals(visit, Request(taxFree: true), null, Business);
+
+            Assert.Equal(0m, visit.Tax);
+            Assert.Equal(100m - 18m + 4m, visit.PaymentAmount);
+            Assert.Equal(0m, visit.BasePoints);
+        }
+
+        private static BookPaymentRequest Request(bool taxFree)
+        {
+            return new BookPaymentRequest
+            {
+                TaxFree = taxFree,
+                Tip = 4m,
+                ServiceItems = new List<ServiceItem>
+                {
+                    new ServiceItem { Quantity = 2, Price = 30m, TotalPrice = 60m, DiscountTotal = 10m, TaxAmount = 5m },
+                    new ServiceItem { Quantity = 1, Price = 40m, TotalPrice = 40m, TaxAmount = 3m }
+                },
+                Comps = new List<Discount> { new Discount { OrderLevel = true, DiscountTotal = 5m }, new Discount { OrderLevel = false, DiscountTotal = 7m } },
+                PointsRedemption = new Discount { PointsRedemption = true, Quantity = 40m, DiscountTotal = 3m }
+            };
+        }
+    }
+}
