@@ -1,4 +1,4 @@
-// Stand-in for the phone: reads the shown page into numbered screen elements, drawing list items through their templates.
+// Stand-in for the phone: reads the shown page (its navigation-bar title view first) into numbered screen elements, drawing list items through their templates; a web view shows the text of its page.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,6 +15,8 @@ namespace SydaRel.Infopoint.Phone
     internal sealed class ScreenReader
     {
         private const int SummaryLength = 80;
+
+        private static readonly Dictionary<string, string> loadedPages = new Dictionary<string, string>();
 
         /// <summary>
         /// The views drawn for collection view items, kept per view and item (the item object itself, so that two equal
@@ -94,6 +96,11 @@ namespace SydaRel.Infopoint.Phone
                 {
                     Add(new ScreenElement { Kind = "toolbar", Text = toolbarItem.Text ?? IconName(toolbarItem.IconImageSource), Target = toolbarItem, IsEnabled = toolbarItem.IsEnabled, IsTappable = true }, null);
                 }
+            }
+            foreach (var page in chain)
+            {
+                // A page's own navigation bar view (its title and the buttons drawn in it).
+                Walk(NavigationPage.GetTitleView(page), null);
             }
             Walk(shown, null);
             return new Screen(shown, string.Join(Environment.NewLine, header), elements, dialog);
@@ -214,7 +221,7 @@ namespace SydaRel.Infopoint.Phone
                 case CheckBox checkBox:
                     return new ScreenElement { Kind = "check", Text = checkBox.IsChecked ? "[x]" : "[ ]", Target = checkBox, IsEnabled = enabled, IsTappable = true };
                 case RadioButton radioButton:
-                    return new ScreenElement { Kind = "radio", Text = (radioButton.IsChecked ? "(o) " : "( ) ") + radioButton.Content, Target = radioButton, IsEnabled = enabled, IsTappable = true };
+                    return new ScreenElement { Kind = "radio", Text = (radioButton.IsChecked ? "(o) " : "( ) ") + ContentText(radioButton.Content), Target = radioButton, IsEnabled = enabled, IsTappable = true };
                 case Picker picker:
                     return new ScreenElement
                     {
@@ -238,7 +245,7 @@ namespace SydaRel.Infopoint.Phone
                 case ProgressBar progressBar:
                     return new ScreenElement { Kind = "progress", Text = Math.Round(progressBar.Progress * 100) + "%", Target = progressBar };
                 case WebView webView:
-                    return new ScreenElement { Kind = "web", Text = WebAddress(webView.Source), Target = webView };
+                    return new ScreenElement { Kind = "web", Text = WebText(webView.Source), Target = webView };
                 case ListView _:
                 case ItemsView _:
                     return new ScreenElement { Kind = "list", Target = element };
@@ -250,6 +257,10 @@ namespace SydaRel.Infopoint.Phone
             if (view != null && HasScanMethod(view))
             {
                 return new ScreenElement { Kind = "scanner", Text = "a camera scanning codes (scan TEXT)", Target = view };
+            }
+            if (view != null && HasPostMethod(view))
+            {
+                return new ScreenElement { Kind = "web", Text = view.GetType().GetProperty("Uri")?.GetValue(view) + " (post TEXT)", Target = view };
             }
             if (view != null && HasTap(view))
             {
@@ -519,6 +530,26 @@ namespace SydaRel.Infopoint.Phone
             return text.Length > SummaryLength ? text.Substring(0, SummaryLength) + "…" : text;
         }
 
+        /// <summary>
+        /// A content as the screen shows it: a string itself, a view by the text of its labels.
+        /// </summary>
+        private static string ContentText(object content)
+        {
+            switch (content)
+            {
+                case Label label:
+                    return LabelText(label);
+                case Layout<View> layout:
+                    return string.Join(" ", layout.Children.Select(ContentText).Where(text => text.Length > 0));
+                case ContentView contentView:
+                    return ContentText(contentView.Content);
+                case View _:
+                    return string.Empty;
+                default:
+                    return content?.ToString() ?? string.Empty;
+            }
+        }
+
         private static string LabelText(Label label)
         {
             if (label.FormattedText != null && label.FormattedText.Spans.Count > 0)
@@ -537,6 +568,15 @@ namespace SydaRel.Infopoint.Phone
         {
             return target.GetType().FullName.StartsWith("ZXing.", StringComparison.Ordinal)
                 && target.GetType().GetMethod("Scan", new[] { typeof(string) }) != null;
+        }
+
+        /// <summary>
+        /// The app's hybrid web view: a page of its own whose script posts text back (InvokeAction).
+        /// </summary>
+        internal static bool HasPostMethod(object target)
+        {
+            return target is View && target.GetType().Name == "HybridWebView"
+                && target.GetType().GetMethod("InvokeAction", new[] { typeof(string) }) != null;
         }
 
         private static bool IsFormsType(Type type)
@@ -564,14 +604,22 @@ namespace SydaRel.Infopoint.Phone
             }
         }
 
-        private static string WebAddress(WebViewSource source)
+        /// <summary>
+        /// A web view's address and the text of its page (a page on this machine, loaded once per address).
+        /// </summary>
+        private static string WebText(WebViewSource source)
         {
             switch (source)
             {
-                case UrlWebViewSource url:
-                    return url.Url ?? "";
+                case UrlWebViewSource url when !string.IsNullOrEmpty(url.Url):
+                    if (!loadedPages.TryGetValue(url.Url, out var text))
+                    {
+                        text = Xamarin.Essentials.WebPageText.LoadAsync(url.Url).GetAwaiter().GetResult();
+                        loadedPages[url.Url] = text;
+                    }
+                    return url.Url + Environment.NewLine + text;
                 case HtmlWebViewSource html:
-                    return "(page of html" + (string.IsNullOrEmpty(html.BaseUrl) ? "" : " at " + html.BaseUrl) + ")";
+                    return "(page of html" + (string.IsNullOrEmpty(html.BaseUrl) ? "" : " at " + html.BaseUrl) + ")" + Environment.NewLine + Xamarin.Essentials.WebPageText.FromHtml(html.Html);
                 default:
                     return "";
             }

@@ -4,14 +4,16 @@ using Xamarin.Forms;
 namespace SydaRel.Infopoint.Mobile.Controls
 {
     /// <summary>
-    /// A web view of one of the app's own pages (Uri, relative to the app's web content) whose
-    /// script answers the app through the action registered with RegisterAction.
+    /// A web view showing one of the app's own pages (Uri, e.g. "creative.html?content=…"), whose
+    /// script posts text back to the app: the platform's view hands each post to InvokeAction,
+    /// which passes it to the action registered with RegisterAction.
     /// </summary>
-    public class HybridWebView : WebView
+    public class HybridWebView : View
     {
         private Action<string> _action;
 
-        public static readonly BindableProperty UriProperty = BindableProperty.Create(nameof(Uri), typeof(string), typeof(HybridWebView), default(string));
+        public static readonly BindableProperty UriProperty =
+            BindableProperty.Create(nameof(Uri), typeof(string), typeof(HybridWebView), default(string));
 
         public string Uri
         {
@@ -25,7 +27,7 @@ namespace SydaRel.Infopoint.Mobile.Controls
         }
 
         /// <summary>
-        /// Called by the page's script bridge with the data the page sends back.
+        /// What the page posted (its script's invokeCSharpAction(data)).
         /// </summary>
         public void InvokeAction(string data)
         {
