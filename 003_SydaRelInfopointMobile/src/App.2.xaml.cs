@@ -77,6 +77,7 @@ namespace SydaRel.Infopoint.Mobile
             // The counter: check-out, payment, the card reader, the business QR code and the barcode scanner.
             // The business's subscription.
             containerRegistry.RegisterForNavigation<Views.Subscription.SubscriptionsPage, ViewModels.Subscription.SubscriptionsPageViewModel>();
+
             // Customers: add and edit with vehicles, the licence scan, pick a customer or a vehicle, and the dashboard's follow-ups.
             containerRegistry.RegisterForNavigation<AddCustomerPage, AddCustomerPageViewModel>();
             containerRegistry.RegisterForNavigation<AddVehiclePage, AddVehiclePageViewModel>();
@@ -106,6 +107,7 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.Reports.EmailPopupPage, ViewModels.Reports.EmailPopupPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Reports.ReportsProfitandLossPage, ViewModels.Reports.ReportsProfitandLossPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Reports.ReportsInvoicePage, ViewModels.Reports.ReportsInvoicePageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Reports.ReportsJobcardPage, ViewModels.Reports.ReportsJobcardPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Admin.AdminUsersPage, ViewModels.Admin.AdminUsersPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Admin.AdminUserSetupPage, ViewModels.Admin.AdminUserSetupPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Admin.SystemConfigPage, ViewModels.Admin.SystemConfigPageViewModel>();

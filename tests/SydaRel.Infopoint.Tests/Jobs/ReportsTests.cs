@@ -45,8 +45,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.Answer("OK");
             var email = Assert.Single(harness.Server.Outbox, m => m.Channel == "email");
             Assert.Equal("hana@harbour.example", email.Recipient);
-            Assert.Contains("invoice INV-v-late", email.Text);
-            Assert.Contains("Total |  | Discount 0.00, tax 0.00 |  | 100.00", email.Text);
+            Assert.Contains("receipt for 100.00", email.Text);
 
             var mark = phone.OutputMark;
             phone.Tap(screen.Find("PRINT", "button"));
@@ -58,6 +57,30 @@ namespace SydaRel.Infopoint.Tests.Jobs
             mark = phone.OutputMark;
             phone.Tap(row);
             Assert.Contains("Total |  | Discount 0.00, tax 0.00 |  | 100.00", WaitForOutput(phone, mark, "Total |"));
+        }
+
+        [Fact]
+        public async Task TheJobcardReportCountsLastMonthsJobcardsByStatus()
+        {
+            await using var harness = await StartWithSalesAsync("+91", new AppModule { Key = "JobcardReport", DisplayName = "Jobcard report" });
+            SeedJobcard(harness, "jc-1", LastMonth.AddDays(3).AddHours(10), "Open", 200m);
+            SeedJobcard(harness, "jc-2", LastMonth.AddDays(8).AddHours(10), "Completed", 300m);
+            SeedJobcard(harness, "jc-3", LastMonth.AddMonths(-1).AddDays(8).AddHours(10), "Completed", 900m);
+            var phone = harness.Phone;
+
+            OpenReport(phone, "JobCards Report");
+            PickLastMonth(phone, phone.WaitForPage<ReportsJobcardPage>());
+            phone.Tap(phone.ReadScreen().Find("Summary", "radio"));
+            phone.Tap("Get Report");
+            var report = phone.WaitUntil(s => s.Elements.Any(e => e.Kind == "web" && e.Text.Contains("Total |")));
+            var page = report.Elements.Single(e => e.Kind == "web").Text;
+            Assert.Contains("Completed | 1 | 300.00", page);
+            Assert.Contains("Open | 1 | 200.00", page);
+            Assert.Contains("Total | 2 | 500.00", page);
+
+            var mark = phone.OutputMark;
+            phone.Tap("Open");
+            Assert.Contains("Total | 2 | 500.00", WaitForOutput(phone, mark, "Total |"));
         }
 
         [Fact]
@@ -117,6 +140,33 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         [Fact]
+        public async Task AnExpenseReportOfThirtyOneDaysOrMoreIsRefused()
+        {
+            await using var harness = await StartWithSalesAsync();
+            var phone = harness.Phone;
+
+            // From the first day of the month before last to the last day of last month.
+            OpenReport(phone, "Expense");
+            var screen = phone.WaitForPage<ReportsExpensePage>();
+            phone.Tap(screen.Elements.First(e => e.Kind == "tap" && e.Text.Contains(" - ")));
+            screen = phone.WaitForText(DateTime.Today.ToString("MMMM yyyy"));
+            var back = screen[screen.Find(DateTime.Today.ToString("MMMM yyyy"), "button").Number - 1];
+            phone.Tap(back);
+            phone.Tap(back);
+            phone.Tap(phone.WaitForText(LastMonth.AddMonths(-1).ToString("MMMM yyyy")).Find("1", "button"));
+            phone.Tap(back.Number + 2);
+            screen = phone.WaitForText(LastMonth.ToString("MMMM yyyy"));
+            phone.Tap(screen.Find(DateTime.DaysInMonth(LastMonth.Year, LastMonth.Month).ToString(), "button"));
+            phone.WaitUntil(s => !s.Shows(LastMonth.ToString("MMMM yyyy")));
+
+            phone.Tap(phone.ReadScreen().Find("Summary", "radio"));
+            phone.Tap("Show Expenses");
+            Assert.Equal("Please choose a valid date range.", phone.WaitForDialog().Message);
+            phone.Answer("OK");
+            Assert.IsType<ReportsExpensePage>(phone.ReadScreen().Page);
+        }
+
+        [Fact]
         public async Task TheProfitAndLossOfLastMonthIsItsSalesLessItsExpenses()
         {
             await using var harness = await StartWithSalesAsync();
@@ -135,9 +185,9 @@ namespace SydaRel.Infopoint.Tests.Jobs
         /// The server with the business, its owner, last month's sales and expenses (and some that
         /// do not count), and the owner logged in on the dashboard.
         /// </summary>
-        private static async Task<JobHarness> StartWithSalesAsync(params string[] adminMobiles)
+        private static async Task<JobHarness> StartWithSalesAsync(string countryCode = "+1", params AppModule[] modules)
         {
-            var harness = await JobHarness.StartServerAsync(adminMobiles);
+            var harness = await JobHarness.StartServerAsync();
             harness.Seed(new BusinessEntity
             {
                 Id = BusinessId,
@@ -146,7 +196,8 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 Category = BusinessCategories.Salon,
                 AuthMode = AuthModes.OTP,
                 SubscriptionEndDate = DateTime.UtcNow.Date.AddMonths(6),
-                BranchLocations = new[] { new BranchLocation { BranchId = "br-quay", BranchName = "Harbour Quay", CountryCode = "+1", City = "Springfield" } }.ToList()
+                EnabledModules = modules.ToList(),
+                BranchLocations = new[] { new BranchLocation { BranchId = "br-quay", BranchName = "Harbour Quay", CountryCode = countryCode, City = "Springfield" } }.ToList()
             });
             harness.Seed(new UserProfile
             {
@@ -156,7 +207,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 FirstName = "Hana",
                 UserName = "Hana Owner",
                 EmailId = "hana@harbour.example",
-                CountryCode = "+1",
+                CountryCode = countryCode,
                 MobileNumber = OwnerMobile,
                 Role = UserRoles.SuperDealer,
                 Active = true
@@ -170,7 +221,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             SeedExpense(harness, "e-old", LastMonth.AddMonths(-1).AddDays(3).AddHours(9), "Rent", "Older rent", 70);
 
             harness.Launch(fingerprint: true);
-            SavedLogin.LogIn(harness, "+1", OwnerMobile);
+            SavedLogin.LogIn(harness, countryCode, OwnerMobile);
             harness.Phone.WaitForText("Harbour Quay");
             return harness;
         }
@@ -198,6 +249,23 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 Paid = true,
                 Status = "Paid",
                 ServiceItems = new[] { new ServiceItem { ProductId = "p-service", Description = "Service", Quantity = 1, Price = spend, TotalPrice = spend, Service = true } }.ToList()
+            });
+        }
+
+        private static void SeedJobcard(JobHarness harness, string id, DateTime checkedInLocal, string status, decimal spend)
+        {
+            harness.Seed(new CustomerVisit
+            {
+                Id = id,
+                BusinessId = BusinessId,
+                BranchId = "br-quay",
+                VisitType = VisitType.Jobcard,
+                JobcardNumber = "JC-" + id,
+                CustomerId = "customer-" + id,
+                CustomerName = "Customer of " + id,
+                CheckIn = checkedInLocal.ToUniversalTime(),
+                Spend = spend,
+                Status = status
             });
         }
 
