@@ -61,15 +61,16 @@ namespace SydaRel.Infopoint.Tests.Jobs
             // The label shows the barcode the server draws for the product's code.
             list = phone.WaitForText("Oil filter");
             phone.Tap(list.FindAll("PRINT").ElementAt(1));
-            phone.WaitForPage<PrintProductCode>();
-            phone.Type("Number of Copies", "2");
-            phone.Type("Width", "200");
-            phone.Type("Height", "60");
+            var popup = phone.WaitForPage<PrintProductCode>();
+            phone.Type(MoneyTests.EntryTitled(popup, "Number of Copies"), "2");
+            phone.Type(MoneyTests.EntryTitled(popup, "Width"), "200");
+            phone.Type(MoneyTests.EntryTitled(popup, "Height"), "60");
             var mark = phone.OutputMark;
             phone.Tap(phone.ReadScreen().FindAll("PRINT").Last());
             phone.Settle();
             var printed = phone.ReadOutputSince(mark);
-            Assert.Contains($"[image {harness.Server.Url}/images/barcode/OF-02] OF-02 Oil filter [image {harness.Server.Url}/images/barcode/OF-02] OF-02 Oil filter", printed);
+            var label = $"[image {harness.Server.Url}/images/barcode/OF-02]{Environment.NewLine}OF-02 Oil filter";
+            Assert.Equal(2, printed.Split(label).Length - 1);
         }
 
         [Fact]
