@@ -3,7 +3,11 @@ using System.Linq;
 using System.Threading.Tasks;
 using SydaRel.Infopoint.Base;
 using SydaRel.Infopoint.Base.Struct;
+using Prism.Ioc;
+using StarIoWrapper;
 using SydaRel.Infopoint.Phone;
+using Xamarin.Essentials;
+using Xamarin.Stripe.Terminal.Forms;
 using Xunit;
 
 namespace SydaRel.Infopoint.Tests.Jobs
@@ -42,7 +46,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             screen = phone.WaitUntil(s => s.Shows("46.50"));
             phone.Tap(screen.Find("Payment", "button"));
 
-            screen = phone.WaitForText("Book");
+            screen = phone.WaitForText("Amount due 46.50");
             phone.Tap(screen.Find("Book", "button"));
             phone.Tap(phone.WaitForText("Cash").Find("Cash", "button"));
 
@@ -70,8 +74,110 @@ namespace SydaRel.Infopoint.Tests.Jobs
             Assert.Equal(customer.CustomerId, harness.Server.Store.All(nameof(CustomerVisit)).Single().Value<string>("CustomerId"));
         }
 
+        [Fact]
+        public async Task ACardPaymentWithNoReaderAsksToPairOneAndTheReaderInReachIsPaired()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedBusiness(harness, "biz-bloom", "Bloom Salon", "br-main");
+            SeedProduct(harness, "biz-bloom", "p-haircut", "Haircut", 30m, service: true);
+
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, CountryCode, owner);
+            var screen = phone.WaitForText("Bloom Main Street");
+            phone.Tap(screen.Find("Check Out", "button"));
+            phone.Tap(phone.WaitForText("Haircut").Find("Haircut"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
+            phone.Tap(phone.WaitForText("Amount due 30.00").Find("Book", "button"));
+            phone.Tap(phone.WaitForText("Card reader").Find("Card reader", "button"));
+
+            // No reader in reach: the search ends with the code's question.
+            var dialog = phone.WaitForDialog();
+            Assert.Contains("No payment terminals found", dialog.Message);
+            var reader = new StripeTerminalReader("CHB20X0012345", 0.8f);
+            StripeTerminalService.ConfiguredReaders.Add(reader);
+            phone.Answer("Find");
+
+            screen = phone.WaitForText("CHB20X0012345");
+            phone.Tap(screen.Find("CHB20X0012345"));
+            phone.WaitUntil(s => s.Shows("Amount due 30.00") && !s.Shows("Select Payment Terminal"));
+            var terminal = phone.Run(() => harness.App.Container.Resolve<IStripeTerminalService>());
+            Assert.True(terminal.IsTerminalConnected);
+            Assert.Empty(harness.Server.Store.All(nameof(CustomerVisit)));
+        }
+
+        [Fact]
+        public async Task ACashSaleOpensTheInstalledDrawerBeforeBookingAndTheDashboardButtonOpensItAgain()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedBusiness(harness, "biz-bloom", "Bloom Salon", "br-main");
+            SeedProduct(harness, "biz-bloom", "p-comb", "Comb", 4m, service: false);
+
+            var phone = harness.Launch(fingerprint: true);
+            phone.Run(() => Preferences.Set("CashDrawerInstalled", true));
+            Port.DevicesInReach.Add(new PortInfo("BT:mPOP-drawer", "mPOP"));
+            var console = Console.Out;
+            var deviceOutput = new System.IO.StringWriter();
+            Console.SetOut(System.IO.TextWriter.Synchronized(deviceOutput));
+            try
+            {
+                SavedLogin.LogIn(harness, CountryCode, owner);
+                var screen = phone.WaitForText("Bloom Main Street");
+                phone.Tap(screen.Find("Check Out", "button"));
+                phone.Tap(phone.WaitForText("Comb").Find("Comb"));
+                phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
+                phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
+                phone.Tap(phone.WaitForText("Amount due 4.00").Find("Book", "button"));
+                phone.Tap(phone.WaitForText("Cash").Find("Cash", "button"));
+
+                phone.WaitForText("Receipt");
+                Assert.Contains("[star device BT:mPOP-drawer] received", deviceOutput.ToString());
+                Assert.True(harness.Server.Store.All(nameof(CustomerVisit)).Single().ToObject<CustomerVisit>().Paid);
+                phone.Tap(phone.ReadScreen().Find("Done", "button"));
+
+                screen = phone.WaitUntil(s => !s.Shows("Receipt") && s.Find("Cash drawer", "button") != null);
+                var opened = deviceOutput.ToString().Split('\n').Count(line => line.Contains("[star device BT:mPOP-drawer] received"));
+                phone.Tap(screen.Find("Cash drawer", "button"));
+                phone.WaitUntil(s => deviceOutput.ToString().Split('\n').Count(line => line.Contains("[star device BT:mPOP-drawer] received")) == opened + 1);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+        }
+
+        [Fact]
+        public async Task TheBusinessQRCodeIsShownFromTheDashboard()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedBusiness(harness, "biz-bloom", "Bloom Salon", "br-main");
+
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, CountryCode, owner);
+            var screen = phone.WaitForText("Bloom Main Street");
+            phone.Tap(screen.Find("qrcodes/br-main.png", "image"));
+
+            // The stand-in screen lists no picture without a tap; the page's image shows the branch's code.
+            screen = phone.WaitForPage<SydaRel.Infopoint.Mobile.Views.QRCodePage>();
+            var shown = phone.Run(() => FindImage(screen.Page)?.Source as Xamarin.Forms.UriImageSource);
+            Assert.Equal("http://127.0.0.1/qrcodes/br-main.png", shown?.Uri.ToString());
+            phone.Tap(screen.Find("Close", "button"));
+            phone.WaitUntil(s => s.Page is not SydaRel.Infopoint.Mobile.Views.QRCodePage && s.Shows("Bloom Main Street"));
+        }
+
+        private static Xamarin.Forms.Image FindImage(Xamarin.Forms.Element element)
+        {
+            if (element is Xamarin.Forms.Image image)
+            {
+                return image;
+            }
+
+            return ((Xamarin.Forms.IElementController)element).LogicalChildren.Select(FindImage).FirstOrDefault(found => found != null);
+        }
+
         /// <summary>
-        /// A US salon with a paid-up subscription, one loyalty tier and one branch, and its owner
+        /// A US salon with a paid-up subscription, one loyalty tier and one branch (with the invoice
+        /// label the payment page totals under), and its owner
         /// (a super dealer) whose mobile number is returned.
         /// </summary>
         private static string SeedBusiness(JobHarness harness, string businessId, string companyName, string branchId)
@@ -87,7 +193,9 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 Tiers = new System.Collections.Generic.List<Tier> { new Tier { Name = "Member", Level = "1", PointsEarnRatio = 1, Default = true } },
                 BranchLocations = new System.Collections.Generic.List<BranchLocation>
                 {
-                    new BranchLocation { BranchId = branchId, BranchName = "Bloom Main Street", CountryCode = CountryCode, Country = "US", City = "Springfield" }
+                    new BranchLocation { BranchId = branchId, BranchName = "Bloom Main Street", CountryCode = CountryCode, Country = "US", City = "Springfield",
+                        QRCodeUrl = "http://127.0.0.1/qrcodes/br-main.png",
+                        InvoiceLabels = new System.Collections.Generic.List<InvoiceLabel> { new InvoiceLabel { Description = "Invoice", Active = true, TaxIncluded = true } } }
                 }
             });
 
