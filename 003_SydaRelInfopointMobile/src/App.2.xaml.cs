@@ -79,6 +79,8 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<AutomobileCheckInPage, AutomobileCheckInPageViewModel>();
             containerRegistry.RegisterForNavigation<ProductLookupPage, ProductLookupPageViewModel>();
             containerRegistry.RegisterForNavigation<ProductDetailPage, ProductDetailPageViewModel>();
+            containerRegistry.RegisterForNavigation<CheckInsPage, CheckInsPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Customers.SelectCheckoutOptionsPage, ViewModels.Customers.SelectCheckoutOptionsPageViewModel>();
         }
     }
 }

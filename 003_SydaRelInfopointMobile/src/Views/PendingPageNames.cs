@@ -5,13 +5,13 @@
 
 namespace SydaRel.Infopoint.Mobile.Views
 {
-    public partial class CheckInsPage { }
     public partial class CheckOutPage { }
     public partial class InsuranceReminderPage { }
     public partial class PayoutsPage { }
     public partial class PayoutsPageTablet { }
     public partial class QRCodePage { }
     public partial class ReservationsMonthPage { }
+    public partial class VehiclesPage { }
     public partial class VisitsPage { }
 }
 

@@ -51,6 +51,7 @@ namespace SydaRel.Infopoint.Server.Routes
             routes.MapService(_context, "/Account/GetUsers", RouteAccess.Session, GetUsers);
             routes.MapService(_context, "/Customer/GetConflictingJobcard", RouteAccess.Session, GetConflictingJobcard);
             routes.MapService(_context, "/Customer/InitiateVisit", RouteAccess.Session, InitiateVisit);
+            routes.MapService(_context, "/Customer/GetCheckIns", RouteAccess.Session, GetCheckIns);
             routes.MapService(_context, "/Customer/UploadVehiclePhoto", RouteAccess.Session, UploadPhoto);
             routes.MapService(_context, "/Customer/UploadCustomerSignature", RouteAccess.Session, UploadPhoto);
             routes.MapService(_context, "/Payment/InvoiceBeforePayment", RouteAccess.Session, InvoiceBeforePayment);
@@ -105,9 +106,10 @@ namespace SydaRel.Infopoint.Server.Routes
 
         /// <summary>
         /// Opens a jobcard for the customer (a new visit, numbered in the business, status Open,
-        /// checked in now), or saves the changes to an existing one (UpdateVisit, or a VisitId
-        /// that is stored). The customer's pass gets the vehicle; a new jobcard is told to the
-        /// customer by SMS and to the business's other devices through the action hub.
+        /// the customer checked in now at the caller's branch), or saves the changes to an
+        /// existing one (UpdateVisit, or a VisitId that is stored). The customer's pass gets the
+        /// vehicle; a new jobcard is told to the customer by SMS and to the business's other
+        /// devices through the action hub.
         /// </summary>
         private ServiceReply InitiateVisit(ServiceCall call)
         {
@@ -159,8 +161,16 @@ namespace SydaRel.Infopoint.Server.Routes
                 {
                     vehicles.Add(visit.VehicleDetails);
                     passDocument[nameof(CustomerPass.VehicleDetails)] = Json.FromTyped(vehicles);
-                    _context.Store.Upsert(nameof(CustomerPass), passDocument);
                 }
+
+                if (isNew)
+                {
+                    passDocument[nameof(CustomerPass.CheckIn)] = Json.FromTyped(visit.CheckIn);
+                    passDocument[nameof(CustomerPass.CheckInBranch)] = visit.BranchId;
+                    passDocument[nameof(CustomerPass.VisitId)] = visit.Id;
+                }
+
+                _context.Store.Upsert(nameof(CustomerPass), passDocument);
 
                 return (IsNew: isNew, Visit: visit, VisitDocument: visitDocument);
             });
@@ -183,6 +193,20 @@ namespace SydaRel.Infopoint.Server.Routes
                 [nameof(InitiateVisitResponse.CustomerVisit)] = reply.VisitDocument,
                 [nameof(InitiateVisitResponse.CustomerPass)] = passDocument
             });
+        }
+
+        /// <summary>
+        /// The customers checked in at the branch and not checked out since.
+        /// </summary>
+        private ServiceReply GetCheckIns(ServiceCall call)
+        {
+            var request = call.DataAs<CheckInsRequest>() ?? new CheckInsRequest();
+            if (!_context.MayUseBusiness(call, request.BusinessId))
+            {
+                return ServiceReply.Refuse("You do not have access to this business.");
+            }
+
+            return ServiceReply.Ok(new JObject { [nameof(CheckInsResponse.PassList)] = new JArray(_context.Figures.CheckIns(request.BusinessId, request.BranchId)) });
         }
 
         private CustomerVisit NewJobcard(ServiceCall call, InitiateVisitRequest request)

@@ -78,6 +78,67 @@ namespace SydaRel.Infopoint.Tests.Jobs
             Assert.Contains(harness.Server.Outbox, m => m.Recipient == "+919000000013" && m.Text.Contains("KA01AB1234"));
         }
 
+        [Fact]
+        public async Task AnAutomobileCustomerIsOfferedAJobcardOrADirectCheckout()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            SeedGarage(harness);
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, "+91", OwnerMobile);
+
+            phone.WaitForText("Raise Job Card");
+            phone.Tab("Customers");
+            phone.Type("Vehicle Number or Name or Phone Number", "9000000013");
+            phone.Enter("Vehicle Number or Name or Phone Number");
+            phone.WaitForText("Arjun Rao");
+            phone.Tap("Arjun Rao");
+            phone.WaitForPage<SydaRel.Infopoint.Mobile.Views.Customers.SelectCheckoutOptionsPage>();
+
+            // A direct checkout asks whether to bill a vehicle, then goes on to the checkout page.
+            var mark = phone.ReadOutput().Length;
+            phone.Tap(phone.WaitForText("Check Out").Find("Check Out"));
+            phone.WaitForDialog();
+            phone.Answer("Yes");
+            phone.WaitUntil(_ => phone.ReadOutputSince(mark).Contains("[navigation] CheckOutPage"));
+
+            // The jobcard goes to the check-in of the customer's only vehicle.
+            phone.Tap(phone.ReadScreen().Find("Raise Job Card"));
+            phone.WaitForPage<AutomobileCheckInPage>();
+            phone.WaitUntil(s => s.FindField("Vehicle Number", "entry")?.Text == "KA01AB1234");
+        }
+
+        [Fact]
+        public async Task TheCheckedInCustomersAreListedAndOneIsServed()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            harness.Seed(new BusinessEntity
+            {
+                Id = "biz-bloom",
+                BusinessId = "biz-bloom",
+                CompanyName = "Bloom Salon",
+                Category = BusinessCategories.Salon,
+                AuthMode = AuthModes.OTP,
+                SubscriptionEndDate = DateTime.UtcNow.Date.AddMonths(6),
+                BranchLocations = new List<BranchLocation> { new BranchLocation { BranchId = "br-main", BranchName = "Bloom Main Street", CountryCode = "+1", City = "Springfield" } },
+                Tiers = new List<Tier> { new Tier { Name = "Silver", Default = true } }
+            });
+            harness.Seed(new UserProfile { Id = "user-sam", BusinessId = "biz-bloom", BranchId = "br-main", CountryCode = "+1", MobileNumber = "5550001313", UserName = "Sam Owner", FirstName = "Sam", Active = true, Role = UserRoles.SuperDealer });
+            harness.Seed(new CustomerPass { Id = "pass-maya", BusinessId = "biz-bloom", CustomerId = "cus-maya", UserName = "Maya Lee", CountryCode = "+1", MobileNumber = "5550002001", TierName = "Silver", CheckIn = DateTime.UtcNow.AddMinutes(-10), CheckInBranch = "br-main" });
+            harness.Seed(new CustomerPass { Id = "pass-tom", BusinessId = "biz-bloom", CustomerId = "cus-tom", UserName = "Tom Hill", CountryCode = "+1", MobileNumber = "5550002002", TierName = "Silver", CheckIn = DateTime.UtcNow.AddHours(-3), CheckOut = DateTime.UtcNow.AddHours(-2), CheckInBranch = "br-main" });
+
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, "+1", "5550001313");
+
+            phone.Tap(phone.WaitForText("Checked In").Find("Checked In"));
+            var screen = phone.WaitForText("Maya Lee");
+            Assert.IsType<CheckInsPage>(screen.Page);
+            Assert.False(screen.Shows("Tom Hill"));
+
+            var mark = phone.ReadOutput().Length;
+            phone.Tap("Maya Lee");
+            phone.WaitUntil(_ => phone.ReadOutputSince(mark).Contains("[navigation] CheckOutPage"));
+        }
+
         /// <summary>
         /// An automobile service centre in India with the jobcard module and a paid-up
         /// subscription, its owner, a technician, two parts and a customer with one car.

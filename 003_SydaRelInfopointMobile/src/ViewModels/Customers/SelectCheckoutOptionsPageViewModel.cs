@@ -71,7 +71,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Customers
 
         async Task NavigateToCheckout(VehicleDetails vehicleDetail = null)
         {
-            await NavigationService.NavigateAsync(nameof(Pages.Customers.CheckOutPage), new NavigationParameters()
+            await NavigationService.NavigateAsync(nameof(Views.CheckOutPage), new NavigationParameters()
                  {
                      { "Pass", pass },
                      { "FromSelectCheckout", true },
@@ -110,7 +110,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Customers
                     }
                     else
                     {
-                        await NavigationService.NavigateAsync(nameof(Pages.Customers.VehiclesPage), new NavigationParameters
+                        await NavigationService.NavigateAsync(nameof(Views.VehiclesPage), new NavigationParameters
                         {
                             { "Pass", pass },
                             { "FromSelectCheckout", true },
