@@ -1,5 +1,5 @@
 // Stand-in for the app's backend server: the action hub, which pushes check-ins, reservations,
-// payments and refreshed lists to the app. It only takes the app's connections so far.
+// payments and refreshed lists to the app. The routes push through it (VisitRoutes: jobcards).
 
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.SignalR;
