@@ -73,6 +73,18 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.Admin.BusinessConfigPage, ViewModels.Admin.BusinessConfigPageViewModel>();
             // The last step of a USA sign-up (and the staff user page).
             containerRegistry.RegisterForNavigation<Views.Settings.UserSetupPage, ViewModels.Settings.UserSetupPageViewModel>();
+
+            // The business's subscription.
+            containerRegistry.RegisterForNavigation<Views.Subscription.SubscriptionsPage, ViewModels.Subscription.SubscriptionsPageViewModel>();
+            // Customers: add and edit with vehicles, the licence scan, pick a customer or a vehicle, and the dashboard's follow-ups.
+            containerRegistry.RegisterForNavigation<AddCustomerPage, AddCustomerPageViewModel>();
+            containerRegistry.RegisterForNavigation<AddVehiclePage, AddVehiclePageViewModel>();
+            containerRegistry.RegisterForNavigation<ScanDLPage, ScanDLPageViewModel>();
+            containerRegistry.RegisterForNavigation<VehiclesPage, VehiclesPageViewModel>();
+            containerRegistry.RegisterForNavigation<SelectCustomerPage, SelectCustomerPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Customers.BirthDateDetailsPage, ViewModels.Customers.BirthDateDetailsPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Customers.ServiceReminderPage, ViewModels.Customers.ServiceReminderPageViewModel>();
+            containerRegistry.RegisterForNavigation<InsuranceReminderPage, InsuranceReminderPageViewModel>();
             // Visits, jobcards and check-in.
             containerRegistry.RegisterForNavigation<ImageViewerPage, ImageViewerPageViewModel>();
             containerRegistry.RegisterForNavigation<VideoViewerPage, VideoViewerPageViewModel>();
@@ -81,6 +93,45 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<ProductDetailPage, ProductDetailPageViewModel>();
             containerRegistry.RegisterForNavigation<CheckInsPage, CheckInsPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Customers.SelectCheckoutOptionsPage, ViewModels.Customers.SelectCheckoutOptionsPageViewModel>();
+            // Reservations: the month and day calendars (one view model), a reservation, one made outside the app.
+            containerRegistry.RegisterForNavigation<ReservationsMonthPage, ReservationsPageViewModel>();
+            containerRegistry.RegisterForNavigation<ReservationsPage, ReservationsPageViewModel>();
+            containerRegistry.RegisterForNavigation<ReservationPage, ReservationPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Reservations.ExternalReservationDetailsPage, ViewModels.Reservations.ExternalReservationDetailsPageViewModel>();
+            // Settings: the business, its branches, its staff and its customer programme.
+            containerRegistry.RegisterForNavigation<Views.Settings.BranchesPage, ViewModels.Settings.BranchesPageViewModel>();
+            // Reports and platform administration.
+            containerRegistry.RegisterForNavigation<Views.Reports.StatementPage, ViewModels.Reports.StatementPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Reports.ReportsExpensePage, ViewModels.Reports.ReportsExpensePageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Reports.WebViewPage, ViewModels.Reports.WebViewPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Reports.EmailPopupPage, ViewModels.Reports.EmailPopupPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Reports.ReportsProfitandLossPage, ViewModels.Reports.ReportsProfitandLossPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Reports.ReportsInvoicePage, ViewModels.Reports.ReportsInvoicePageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Admin.AdminUsersPage, ViewModels.Admin.AdminUsersPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Admin.AdminUserSetupPage, ViewModels.Admin.AdminUserSetupPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Admin.SystemConfigPage, ViewModels.Admin.SystemConfigPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Admin.SystemSettingsPage, ViewModels.Admin.SystemSettingsPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Admin.SystemLogsPage, ViewModels.Admin.SystemLogsPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Admin.SystemLogPage, ViewModels.Admin.SystemLogPageViewModel>();
+            // The counter: check-out, payment, the business QR code and the barcode scanner.
+            containerRegistry.RegisterForNavigation<CheckOutPage, CheckOutPageViewModel>();
+            containerRegistry.RegisterForNavigation<PaymentPage, PaymentPageViewModel>();
+            containerRegistry.RegisterForNavigation<QRCodePage, QRCodePageViewModel>();
+            containerRegistry.RegisterForNavigation<BarcodePage, BarcodePageViewModel>();
+            // Catalogue and money: products, services, materials, labels, payout accounts, UPI, payouts, expenses.
+            containerRegistry.RegisterForNavigation<Views.Settings.ProductsPage, ViewModels.Settings.ProductsPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.ProductSetupPage, ViewModels.Settings.ProductSetupPageViewModel>();
+            containerRegistry.RegisterForNavigation<PrintProductCode, ViewModels.Settings.PrintProductCodeViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.ServicesPage, ViewModels.Settings.ProductsPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.ServiceSetupPage, ViewModels.Settings.ServiceSetupPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.MaterialSetupPage, ViewModels.Settings.MaterialSetupPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.PayoutBranchesPage, ViewModels.Settings.PayoutBranchesPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.PayoutSetupPage, ViewModels.Settings.PayoutSetupPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.UPISetupPage, ViewModels.Settings.UPISetupPageViewModel>();
+            // AMC plans and campaigns: a campaign with its products and creative.
+            containerRegistry.RegisterForNavigation<AddCampaignPage, AddCampaignPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Campaigns.SelectProductsPage, ViewModels.Campaigns.SelectProductsPageViewModel>();
+            containerRegistry.RegisterForNavigation<CreativePage, ViewModels.Campaigns.CreativePageViewModel>();
         }
     }
 }

@@ -61,6 +61,9 @@ namespace SydaRel.Infopoint.Server.Outside
 
         public void SendEmail(string emailId, string text) => Send("email", emailId, text);
 
+        public void SendWhatsApp(string mobileNumber, string text) => Send("whatsapp", mobileNumber, text);
+        public void SendPush(string customerId, string text) => Send("push", customerId, text);
+
         private void Send(string channel, string recipient, string text)
         {
             var message = new SentMessage(channel, recipient, text);

@@ -62,7 +62,7 @@ namespace SydaRel.Infopoint.Server.Routes
             return ServiceReply.Ok(new JObject { [nameof(CustomerSearchResponse.PassList)] = passes });
         }
 
-        private static bool Matches(CustomerPass pass, string text, bool automobile)
+        internal static bool Matches(CustomerPass pass, string text, bool automobile)
         {
             if (Contains(pass.UserName, text) || Contains(pass.EmailId, text))
             {
@@ -83,7 +83,7 @@ namespace SydaRel.Infopoint.Server.Routes
             return automobile && (pass.VehicleDetails ?? new List<VehicleDetails>()).Any(v => Contains(Plate(v.Number), Plate(text)));
         }
 
-        private static string Plate(string number)
+        internal static string Plate(string number)
         {
             return (number ?? string.Empty).Replace(" ", string.Empty).Replace("-", string.Empty);
         }

@@ -45,15 +45,18 @@ namespace SydaRel.Infopoint.Tests.Jobs
             // With the customer's request empty and no items the jobcard cannot be saved yet.
             Assert.False(screen.Find("Save", "button").IsEnabled);
 
-            // Two items found by lookup, the customer's request, a job type, the service advisor, a photo.
+            // An item found by lookup and one by its scanned barcode, the customer's request, a job type, the service advisor, a photo.
             phone.Tap(screen.Find("Products", "button"));
             phone.WaitForText("Search here...");
             phone.Type("Search here...", "e");
             phone.Enter("Search here...");
             phone.WaitForText("Brake Pads");
             phone.Tap("Brake Pads");
-            phone.Tap("Engine Oil");
             phone.Tap(phone.ReadScreen().Find("Ok", "button"));
+            screen = phone.WaitUntil(s => s.Shows("Brake Pads") && s.Page is AutomobileCheckInPage);
+            phone.Tap(screen.Find("Scan QR Code", "button"));
+            phone.WaitForPage<BarcodePage>();
+            phone.Scan("EO200");
             screen = phone.WaitUntil(s => s.Shows("Brake Pads") && s.Shows("Engine Oil") && s.Page is AutomobileCheckInPage);
             phone.Type(screen.FindField("Customers Request", "entry", "editor"), "Brakes squeal");
             phone.Tap(screen.Elements[screen.Find("A/C", "label").Number - 2]);
@@ -95,14 +98,14 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.WaitForPage<SydaRel.Infopoint.Mobile.Views.Customers.SelectCheckoutOptionsPage>();
 
             // A direct checkout asks whether to bill a vehicle, then goes on to the checkout page.
-            var mark = phone.ReadOutput().Length;
             phone.Tap(phone.WaitForText("Check Out").Find("Check Out"));
             phone.WaitForDialog();
             phone.Answer("Yes");
-            phone.WaitUntil(_ => phone.ReadOutputSince(mark).Contains("[navigation] CheckOutPage"));
+            phone.WaitForPage<CheckOutPage>();
+            phone.Back();
 
             // The jobcard goes to the check-in of the customer's only vehicle.
-            phone.Tap(phone.ReadScreen().Find("Raise Job Card"));
+            phone.Tap(phone.WaitForText("Raise Job Card").Find("Raise Job Card"));
             phone.WaitForPage<AutomobileCheckInPage>();
             phone.WaitUntil(s => s.FindField("Vehicle Number", "entry")?.Text == "KA01AB1234");
         }
@@ -134,9 +137,8 @@ namespace SydaRel.Infopoint.Tests.Jobs
             Assert.IsType<CheckInsPage>(screen.Page);
             Assert.False(screen.Shows("Tom Hill"));
 
-            var mark = phone.ReadOutput().Length;
             phone.Tap("Maya Lee");
-            phone.WaitUntil(_ => phone.ReadOutputSince(mark).Contains("[navigation] CheckOutPage"));
+            phone.WaitForPage<CheckOutPage>();
         }
 
         /// <summary>
