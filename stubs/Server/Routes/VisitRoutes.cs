@@ -1,6 +1,7 @@
 // Stand-in for the app's backend server: the visit and jobcard routes of the check-in screens
-// (open and save a jobcard, its vehicle photos, the checked-in customers, the invoice preview),
-// with the SMS to the customer and the action hub's pushes to the business's other devices.
+// (open and save a jobcard, its vehicle photos, conflicting jobcards, the checked-in customers,
+// the invoice preview), with the SMS to the customer and the action hub's pushes to the
+// business's other devices.
 
 using System;
 using System.Collections.Generic;
@@ -47,12 +48,37 @@ namespace SydaRel.Infopoint.Server.Routes
         public void Map(IEndpointRouteBuilder routes)
         {
             _actionHub = routes.ServiceProvider.GetRequiredService<IHubContext<ActionHub>>();
+            routes.MapService(_context, "/Customer/GetConflictingJobcard", RouteAccess.Session, GetConflictingJobcard);
             routes.MapService(_context, "/Customer/InitiateVisit", RouteAccess.Session, InitiateVisit);
             routes.MapService(_context, "/Customer/GetCheckIns", RouteAccess.Session, GetCheckIns);
             routes.MapService(_context, "/Customer/UploadVehiclePhoto", RouteAccess.Session, UploadPhoto);
             routes.MapService(_context, "/Customer/UploadCustomerSignature", RouteAccess.Session, UploadPhoto);
             routes.MapService(_context, "/Payment/InvoiceBeforePayment", RouteAccess.Session, InvoiceBeforePayment);
             routes.MapGet(PhotosPath + "{name}", ServePhoto);
+        }
+
+        /// <summary>
+        /// The jobcards of the same vehicle (number compared without spaces or dashes, case
+        /// ignored) opened on the asked day (UTC) and neither closed, rejected nor voided.
+        /// </summary>
+        private ServiceReply GetConflictingJobcard(ServiceCall call)
+        {
+            var request = call.DataAs<GetJobcardRequest>() ?? new GetJobcardRequest();
+            if (!_context.MayUseBusiness(call, request.BusinessId))
+            {
+                return ServiceReply.Refuse("You do not have access to this business.");
+            }
+
+            var plate = Plate(request.VehicleNumber);
+            var day = Json.ToUtc(request.CreatedDT).Date;
+            var conflicts = _context.Figures.Documents<CustomerVisit>(request.BusinessId)
+                .Where(d => plate.Length > 0 && Plate(d.Typed.VehicleDetails?.Number) == plate
+                    && Json.ToUtc(d.Typed.CheckIn).Date == day
+                    && d.Typed.VoidedDT == default
+                    && !IsFinished(d.Typed.Status))
+                .Select(d => d.Raw);
+
+            return ServiceReply.Ok(new JArray(conflicts));
         }
 
         /// <summary>
@@ -286,9 +312,15 @@ namespace SydaRel.Infopoint.Server.Routes
             _ = argument == null ? clients.SendAsync(method) : clients.SendAsync(method, argument);
         }
 
+        private static bool IsFinished(string status)
+        {
+            return status == VisitStatuses.Closed.ToString() || status == VisitStatuses.Rejected.ToString()
+                || status == VisitStatuses.Void.ToString() || status == VisitStatuses.Cancelled.ToString();
+        }
+
         private static string Plate(string number)
         {
-            return CustomerRoutes.Plate(number).ToUpperInvariant();
+            return (number ?? string.Empty).Replace(" ", string.Empty).Replace("-", string.Empty).ToUpperInvariant();
         }
     }
 }
