@@ -93,6 +93,8 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<AutomobileCheckInPage, AutomobileCheckInPageViewModel>();
             containerRegistry.RegisterForNavigation<ProductLookupPage, ProductLookupPageViewModel>();
             containerRegistry.RegisterForNavigation<ProductDetailPage, ProductDetailPageViewModel>();
+            containerRegistry.RegisterForNavigation<CheckInsPage, CheckInsPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Customers.SelectCheckoutOptionsPage, ViewModels.Customers.SelectCheckoutOptionsPageViewModel>();
             // Reservations: the month and day calendars (one view model), a reservation, one made outside the app.
             containerRegistry.RegisterForNavigation<ReservationsMonthPage, ReservationsPageViewModel>();
             containerRegistry.RegisterForNavigation<ReservationsPage, ReservationsPageViewModel>();

@@ -5,7 +5,6 @@
 
 namespace SydaRel.Infopoint.Mobile.Views
 {
-    public partial class CheckInsPage { }
     public partial class VisitsPage { }
 }
 

@@ -1,5 +1,5 @@
 // Stand-in for the app's backend server: the visit and jobcard routes of the check-in screens
-// (open and save a jobcard, its vehicle photos, conflicting jobcards, the technicians to assign,
+// (open and save a jobcard, its vehicle photos, conflicting jobcards, the checked-in customers,
 // the invoice preview), with the SMS to the customer and the action hub's pushes to the
 // business's other devices.
 
@@ -48,35 +48,13 @@ namespace SydaRel.Infopoint.Server.Routes
         public void Map(IEndpointRouteBuilder routes)
         {
             _actionHub = routes.ServiceProvider.GetRequiredService<IHubContext<ActionHub>>();
-            routes.MapService(_context, "/Account/GetUsers", RouteAccess.Session, GetUsers);
             routes.MapService(_context, "/Customer/GetConflictingJobcard", RouteAccess.Session, GetConflictingJobcard);
             routes.MapService(_context, "/Customer/InitiateVisit", RouteAccess.Session, InitiateVisit);
+            routes.MapService(_context, "/Customer/GetCheckIns", RouteAccess.Session, GetCheckIns);
             routes.MapService(_context, "/Customer/UploadVehiclePhoto", RouteAccess.Session, UploadPhoto);
             routes.MapService(_context, "/Customer/UploadCustomerSignature", RouteAccess.Session, UploadPhoto);
             routes.MapService(_context, "/Payment/InvoiceBeforePayment", RouteAccess.Session, InvoiceBeforePayment);
             routes.MapGet(PhotosPath + "{name}", ServePhoto);
-        }
-
-        /// <summary>
-        /// The active users of the caller's business with the asked role (the service staff when
-        /// ServiceStaff is set).
-        /// </summary>
-        private ServiceReply GetUsers(ServiceCall call)
-        {
-            if (!_context.MayUseBusiness(call, call.BusinessId))
-            {
-                return ServiceReply.Refuse("You do not have access to this business.");
-            }
-
-            var request = call.DataAs<GetUserRequest>() ?? new GetUserRequest();
-            var users = _context.Store.InBusiness(nameof(UserProfile), call.BusinessId)
-                .Where(d =>
-                {
-                    var user = Json.ToTyped<UserProfile>(d);
-                    return user.Active && (request.ServiceStaff ? user.ServiceStaff : user.Role == request.Role);
-                });
-
-            return ServiceReply.Ok(new JObject { [nameof(GetUserResponse.UserProfiles)] = new JArray(users) });
         }
 
         /// <summary>
@@ -105,9 +83,10 @@ namespace SydaRel.Infopoint.Server.Routes
 
         /// <summary>
         /// Opens a jobcard for the customer (a new visit, numbered in the business, status Open,
-        /// checked in now), or saves the changes to an existing one (UpdateVisit, or a VisitId
-        /// that is stored). The customer's pass gets the vehicle; a new jobcard is told to the
-        /// customer by SMS and to the business's other devices through the action hub.
+        /// the customer checked in now at the caller's branch), or saves the changes to an
+        /// existing one (UpdateVisit, or a VisitId that is stored). The customer's pass gets the
+        /// vehicle; a new jobcard is told to the customer by SMS and to the business's other
+        /// devices through the action hub.
         /// </summary>
         private ServiceReply InitiateVisit(ServiceCall call)
         {
@@ -159,8 +138,16 @@ namespace SydaRel.Infopoint.Server.Routes
                 {
                     vehicles.Add(visit.VehicleDetails);
                     passDocument[nameof(CustomerPass.VehicleDetails)] = Json.FromTyped(vehicles);
-                    _context.Store.Upsert(nameof(CustomerPass), passDocument);
                 }
+
+                if (isNew)
+                {
+                    passDocument[nameof(CustomerPass.CheckIn)] = Json.FromTyped(visit.CheckIn);
+                    passDocument[nameof(CustomerPass.CheckInBranch)] = visit.BranchId;
+                    passDocument[nameof(CustomerPass.VisitId)] = visit.Id;
+                }
+
+                _context.Store.Upsert(nameof(CustomerPass), passDocument);
 
                 return (IsNew: isNew, Visit: visit, VisitDocument: visitDocument);
             });
@@ -183,6 +170,20 @@ namespace SydaRel.Infopoint.Server.Routes
                 [nameof(InitiateVisitResponse.CustomerVisit)] = reply.VisitDocument,
                 [nameof(InitiateVisitResponse.CustomerPass)] = passDocument
             });
+        }
+
+        /// <summary>
+        /// The customers checked in at the branch and not checked out since.
+        /// </summary>
+        private ServiceReply GetCheckIns(ServiceCall call)
+        {
+            var request = call.DataAs<CheckInsRequest>() ?? new CheckInsRequest();
+            if (!_context.MayUseBusiness(call, request.BusinessId))
+            {
+                return ServiceReply.Refuse("You do not have access to this business.");
+            }
+
+            return ServiceReply.Ok(new JObject { [nameof(CheckInsResponse.PassList)] = new JArray(_context.Figures.CheckIns(request.BusinessId, request.BranchId)) });
         }
 
         private CustomerVisit NewJobcard(ServiceCall call, InitiateVisitRequest request)

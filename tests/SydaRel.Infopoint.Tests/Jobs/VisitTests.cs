@@ -45,15 +45,18 @@ namespace SydaRel.Infopoint.Tests.Jobs
             // With the customer's request empty and no items the jobcard cannot be saved yet.
             Assert.False(screen.Find("Save", "button").IsEnabled);
 
-            // Two items found by lookup, the customer's request, a job type, the service advisor, a photo.
+            // An item found by lookup and one by its scanned barcode, the customer's request, a job type, the service advisor, a photo.
             phone.Tap(screen.Find("Products", "button"));
             phone.WaitForText("Search here...");
             phone.Type("Search here...", "e");
             phone.Enter("Search here...");
             phone.WaitForText("Brake Pads");
             phone.Tap("Brake Pads");
-            phone.Tap("Engine Oil");
             phone.Tap(phone.ReadScreen().Find("Ok", "button"));
+            screen = phone.WaitUntil(s => s.Shows("Brake Pads") && s.Page is AutomobileCheckInPage);
+            phone.Tap(screen.Find("Scan QR Code", "button"));
+            phone.WaitForPage<BarcodePage>();
+            phone.Scan("EO200");
             screen = phone.WaitUntil(s => s.Shows("Brake Pads") && s.Shows("Engine Oil") && s.Page is AutomobileCheckInPage);
             phone.Type(screen.FindField("Customers Request", "entry", "editor"), "Brakes squeal");
             phone.Tap(screen.Elements[screen.Find("A/C", "label").Number - 2]);
@@ -76,6 +79,66 @@ namespace SydaRel.Infopoint.Tests.Jobs
             Assert.Equal("user-tech", jobcard.VehicleServiceDetails.TechnicianId);
             Assert.Single(jobcard.VehicleServiceDetails.ImageUrls);
             Assert.Contains(harness.Server.Outbox, m => m.Recipient == "+919000000013" && m.Text.Contains("KA01AB1234"));
+        }
+
+        [Fact]
+        public async Task AnAutomobileCustomerIsOfferedAJobcardOrADirectCheckout()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            SeedGarage(harness);
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, "+91", OwnerMobile);
+
+            phone.WaitForText("Raise Job Card");
+            phone.Tab("Customers");
+            phone.Type("Vehicle Number or Name or Phone Number", "9000000013");
+            phone.Enter("Vehicle Number or Name or Phone Number");
+            phone.WaitForText("Arjun Rao");
+            phone.Tap("Arjun Rao");
+            phone.WaitForPage<SydaRel.Infopoint.Mobile.Views.Customers.SelectCheckoutOptionsPage>();
+
+            // A direct checkout asks whether to bill a vehicle, then goes on to the checkout page.
+            phone.Tap(phone.WaitForText("Check Out").Find("Check Out"));
+            phone.WaitForDialog();
+            phone.Answer("Yes");
+            phone.WaitForPage<CheckOutPage>();
+            phone.Back();
+
+            // The jobcard goes to the check-in of the customer's only vehicle.
+            phone.Tap(phone.WaitForText("Raise Job Card").Find("Raise Job Card"));
+            phone.WaitForPage<AutomobileCheckInPage>();
+            phone.WaitUntil(s => s.FindField("Vehicle Number", "entry")?.Text == "KA01AB1234");
+        }
+
+        [Fact]
+        public async Task TheCheckedInCustomersAreListedAndOneIsServed()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            harness.Seed(new BusinessEntity
+            {
+                Id = "biz-bloom",
+                BusinessId = "biz-bloom",
+                CompanyName = "Bloom Salon",
+                Category = BusinessCategories.Salon,
+                AuthMode = AuthModes.OTP,
+                SubscriptionEndDate = DateTime.UtcNow.Date.AddMonths(6),
+                BranchLocations = new List<BranchLocation> { new BranchLocation { BranchId = "br-main", BranchName = "Bloom Main Street", CountryCode = "+1", City = "Springfield" } },
+                Tiers = new List<Tier> { new Tier { Name = "Silver", Default = true } }
+            });
+            harness.Seed(new UserProfile { Id = "user-sam", BusinessId = "biz-bloom", BranchId = "br-main", CountryCode = "+1", MobileNumber = "5550001313", UserName = "Sam Owner", FirstName = "Sam", Active = true, Role = UserRoles.SuperDealer });
+            harness.Seed(new CustomerPass { Id = "pass-maya", BusinessId = "biz-bloom", CustomerId = "cus-maya", UserName = "Maya Lee", CountryCode = "+1", MobileNumber = "5550002001", TierName = "Silver", CheckIn = DateTime.UtcNow.AddMinutes(-10), CheckInBranch = "br-main" });
+            harness.Seed(new CustomerPass { Id = "pass-tom", BusinessId = "biz-bloom", CustomerId = "cus-tom", UserName = "Tom Hill", CountryCode = "+1", MobileNumber = "5550002002", TierName = "Silver", CheckIn = DateTime.UtcNow.AddHours(-3), CheckOut = DateTime.UtcNow.AddHours(-2), CheckInBranch = "br-main" });
+
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, "+1", "5550001313");
+
+            phone.Tap(phone.WaitForText("Checked In").Find("Checked In"));
+            var screen = phone.WaitForText("Maya Lee");
+            Assert.IsType<CheckInsPage>(screen.Page);
+            Assert.False(screen.Shows("Tom Hill"));
+
+            phone.Tap("Maya Lee");
+            phone.WaitForPage<CheckOutPage>();
         }
 
         /// <summary>
