@@ -107,6 +107,7 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.Reports.ReportsProfitandLossPage, ViewModels.Reports.ReportsProfitandLossPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Reports.ReportsInvoicePage, ViewModels.Reports.ReportsInvoicePageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Reports.ReportsJobcardPage, ViewModels.Reports.ReportsJobcardPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Reports.ReportsEmployeePage, ViewModels.Reports.ReportsEmployeePageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Admin.AdminUsersPage, ViewModels.Admin.AdminUsersPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Admin.AdminUserSetupPage, ViewModels.Admin.AdminUserSetupPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Admin.SystemConfigPage, ViewModels.Admin.SystemConfigPageViewModel>();

@@ -44,6 +44,8 @@ namespace SydaRel.Infopoint.Server.Routes
             routes.MapService(_context, "/Reports/ProfitandLossReport", RouteAccess.Session, ProfitAndLoss);
             routes.MapGet("/reports/GetJobcardReport", httpContext => Page(httpContext, period => JobcardPage(period, httpContext.Request.Query["summary"].ToString() == bool.TrueString)));
             routes.MapService(_context, "/Reports/GetJobcardReport", RouteAccess.Session, JobcardReport);
+            routes.MapGet("/reports/EmployeeReport", httpContext => Page(httpContext, period => EmployeePage(period, httpContext.Request.Query["userId"].ToString())));
+            routes.MapService(_context, "/Reports/EmployeeReport", RouteAccess.Session, EmployeeReport);
             routes.MapGet("/home/invoice", Invoice);
         }
 
@@ -252,6 +254,39 @@ namespace SydaRel.Infopoint.Server.Routes
                     new[] { total[0], total[1] + " jobcards", string.Empty, string.Empty, string.Empty, total[2] });
             }
 
+            return html.ToString();
+        }
+
+        /// <summary>
+        /// The employee report of the request's period, branch and technician (all when none), as HTML.
+        /// </summary>
+        private ServiceReply EmployeeReport(ServiceCall call)
+        {
+            var request = call.DataAs<EmployeeReportRequest>() ?? new EmployeeReportRequest();
+            if (!_context.MayUseBusiness(call, request.BusinessId))
+            {
+                return ServiceReply.Refuse("You do not have access to this business.");
+            }
+
+            var period = new ReportPeriod { BusinessId = request.BusinessId, BranchId = request.BranchId, StartUtc = Json.ToUtc(request.StartDT), EndUtc = Json.ToUtc(request.EndDT) };
+            return ServiceReply.Ok(new Newtonsoft.Json.Linq.JValue(EmployeePage(period, request.UserId)));
+        }
+
+        /// <summary>
+        /// The jobcards of the period per technician (one technician when a user id is given),
+        /// with their amounts; a jobcard with no technician counts as "Unassigned".
+        /// </summary>
+        private string EmployeePage(ReportPeriod period, string userId)
+        {
+            var jobcards = _reports.Jobcards(period)
+                .Where(j => string.IsNullOrEmpty(userId) || j.Typed.VehicleServiceDetails?.TechnicianId == userId)
+                .ToList();
+            var html = new Html(Title("Employee report", period));
+            html.Table(new[] { "Technician", "Jobcards", "Amount" },
+                jobcards.GroupBy(j => string.IsNullOrEmpty(j.Typed.VehicleServiceDetails?.TechnicianName) ? "Unassigned" : j.Typed.VehicleServiceDetails.TechnicianName)
+                    .OrderBy(g => g.Key, StringComparer.Ordinal)
+                    .Select(g => new[] { g.Key, g.Count().ToString(CultureInfo.InvariantCulture), Money(g.Sum(j => j.Typed.Spend)) }),
+                new[] { "Total", jobcards.Count.ToString(CultureInfo.InvariantCulture), Money(jobcards.Sum(j => j.Typed.Spend)) });
             return html.ToString();
         }
 

@@ -34,7 +34,6 @@ namespace SydaRel.Infopoint.Server.Routes
             routes.MapService(_context, "/Customer/Reservation", RouteAccess.Session, SaveReservation);
             routes.MapService(_context, "/Customer/CheckIn", RouteAccess.Session, CheckIn);
             routes.MapService(_context, "/Business/BlockCalendar", RouteAccess.Session, BlockCalendar);
-            routes.MapService(_context, "/Account/GetUsers", RouteAccess.Session, GetUsers);
         }
 
         /// <summary>
@@ -307,22 +306,6 @@ namespace SydaRel.Infopoint.Server.Routes
 
                 return ServiceReply.Ok(new BlockedCalendarResponse { Business = business, User = user });
             });
-        }
-
-        /// <summary>
-        /// The active users of the caller's business; with ServiceStaff only those who serve
-        /// customers.
-        /// </summary>
-        private ServiceReply GetUsers(ServiceCall call)
-        {
-            var request = call.DataAs<GetUserRequest>() ?? new GetUserRequest();
-            var caller = Json.ToTyped<UserProfile>(_context.SessionUser(call));
-            var users = _context.Store.Typed<UserProfile>(caller.BusinessId)
-                .Where(u => u.Active && (!request.ServiceStaff || u.ServiceStaff))
-                .OrderBy(u => u.UserName)
-                .ToList();
-
-            return ServiceReply.Ok(new GetUserResponse { UserProfiles = users });
         }
 
         private List<Reservation> Reservations(BusinessEntity business, string branchId, DateTime fromUtc, DateTime toUtc, bool activeOnly)

@@ -84,6 +84,34 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         [Fact]
+        public async Task TheEmployeeReportCountsLastMonthsJobcardsPerTechnician()
+        {
+            await using var harness = await StartWithSalesAsync();
+            harness.Seed(new UserProfile { Id = "tech-ravi", BusinessId = BusinessId, BranchId = "br-quay", UserName = "Ravi Tech", MobileNumber = "5550107001", Role = UserRoles.Technician, Active = true });
+            harness.Seed(new UserProfile { Id = "tech-mia", BusinessId = BusinessId, BranchId = "br-quay", UserName = "Mia Tech", MobileNumber = "5550107002", Role = UserRoles.Technician, Active = true });
+            SeedJobcard(harness, "jc-1", LastMonth.AddDays(3).AddHours(10), "Open", 200m, "tech-ravi", "Ravi Tech");
+            SeedJobcard(harness, "jc-2", LastMonth.AddDays(8).AddHours(10), "Completed", 300m, "tech-ravi", "Ravi Tech");
+            SeedJobcard(harness, "jc-3", LastMonth.AddDays(9).AddHours(10), "Completed", 40m, "tech-mia", "Mia Tech");
+            SeedJobcard(harness, "jc-4", LastMonth.AddMonths(-1).AddDays(8).AddHours(10), "Completed", 900m, "tech-ravi", "Ravi Tech");
+            var phone = harness.Phone;
+
+            OpenReport(phone, "Employee");
+            PickLastMonth(phone, phone.WaitForPage<ReportsEmployeePage>());
+            phone.Tap("Show Report");
+            var page = phone.WaitUntil(s => s.Elements.Any(e => e.Kind == "web" && e.Text.Contains("Total |"))).Elements.Single(e => e.Kind == "web").Text;
+            Assert.Contains("Mia Tech | 1 | 40.00", page);
+            Assert.Contains("Ravi Tech | 2 | 500.00", page);
+            Assert.Contains("Total | 3 | 540.00", page);
+
+            // One technician: the list holds the business's technicians from /Account/GetUsers.
+            phone.Toggle(phone.ReadScreen().Elements.First(e => e.Kind == "switch" && e.Number > phone.ReadScreen().Find("Filter by technician").Number));
+            phone.Pick(phone.WaitForText("Tech Name").Find("Tech Name"), "Mia Tech");
+            phone.Tap("Show Report");
+            page = phone.WaitUntil(s => s.Elements.Any(e => e.Kind == "web" && e.Text.Contains("Total | 1 |"))).Elements.Single(e => e.Kind == "web").Text;
+            Assert.DoesNotContain("Ravi Tech", page);
+        }
+
+        [Fact]
         public async Task TheStatementShowsLastMonthsSalesAndTheirSummary()
         {
             await using var harness = await StartWithSalesAsync();
@@ -252,7 +280,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             });
         }
 
-        private static void SeedJobcard(JobHarness harness, string id, DateTime checkedInLocal, string status, decimal spend)
+        private static void SeedJobcard(JobHarness harness, string id, DateTime checkedInLocal, string status, decimal spend, string technicianId = null, string technicianName = null)
         {
             harness.Seed(new CustomerVisit
             {
@@ -265,7 +293,8 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 CustomerName = "Customer of " + id,
                 CheckIn = checkedInLocal.ToUniversalTime(),
                 Spend = spend,
-                Status = status
+                Status = status,
+                VehicleServiceDetails = new VehicleServiceDetails { TechnicianId = technicianId, TechnicianName = technicianName }
             });
         }
 

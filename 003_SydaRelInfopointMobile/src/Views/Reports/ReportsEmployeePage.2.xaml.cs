@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using SydaRel.Infopoint.Mobile.Converters;
 using SydaRel.Infopoint.Mobile.Extensions;
 using XamForms.Controls;
@@ -8,14 +9,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views.Reports
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReportsEmployeePage : ContentPage
     {
-        public ReportsEmployeePage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Runs the translate markup extension outside XAML; it is given no service provider, so
         /// the extension must not need one.
@@ -390,8 +385,8 @@ namespace SydaRel.Infopoint.Mobile.Views.Reports
             dateSelectorFrame.Content = dateSelectorGrid;
 
             var relativeLayout = new RelativeLayout();
-            relativeLayout.Children.Add(mainGrid);
-            relativeLayout.Children.Add(dateSelectorFrame);
+            ((ICollection<View>)relativeLayout.Children).Add(mainGrid);
+            ((ICollection<View>)relativeLayout.Children).Add(dateSelectorFrame);
 
             var rootGrid = new Grid();
             rootGrid.Children.Add(relativeLayout);

@@ -1,10 +1,7 @@
 using SydaRel.Infopoint.Base;
 using SydaRel.Infopoint.Mobile.ViewModels.Reports;
-using SydaRel.Infopoint.Models;
-using SydaRel.Infopoint.Utilities;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static SydaRel.Infopoint.Base.ReportsDto;
 
 namespace SydaRel.Infopoint.Mobile.Views.Reports
 {
