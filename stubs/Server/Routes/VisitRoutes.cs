@@ -1,5 +1,5 @@
 // Stand-in for the app's backend server: the visit and jobcard routes of the check-in screens
-// (open and save a jobcard, its vehicle photos, conflicting jobcards, the checked-in customers,
+// (open and save a jobcard, its vehicle photos, conflicting jobcards, the staff to assign, the checked-in customers,
 // the invoice preview), with the SMS to the customer and the action hub's pushes to the
 // business's other devices.
 
@@ -48,6 +48,7 @@ namespace SydaRel.Infopoint.Server.Routes
         public void Map(IEndpointRouteBuilder routes)
         {
             _actionHub = routes.ServiceProvider.GetRequiredService<IHubContext<ActionHub>>();
+            routes.MapService(_context, "/Account/GetUsers", RouteAccess.Session, GetUsers);
             routes.MapService(_context, "/Customer/GetConflictingJobcard", RouteAccess.Session, GetConflictingJobcard);
             routes.MapService(_context, "/Customer/InitiateVisit", RouteAccess.Session, InitiateVisit);
             routes.MapService(_context, "/Customer/GetCheckIns", RouteAccess.Session, GetCheckIns);
@@ -55,6 +56,28 @@ namespace SydaRel.Infopoint.Server.Routes
             routes.MapService(_context, "/Customer/UploadCustomerSignature", RouteAccess.Session, UploadPhoto);
             routes.MapService(_context, "/Payment/InvoiceBeforePayment", RouteAccess.Session, InvoiceBeforePayment);
             routes.MapGet(PhotosPath + "{name}", ServePhoto);
+        }
+
+        /// <summary>
+        /// The active users of the caller's business with the asked role (the service staff when
+        /// ServiceStaff is set).
+        /// </summary>
+        private ServiceReply GetUsers(ServiceCall call)
+        {
+            if (!_context.MayUseBusiness(call, call.BusinessId))
+            {
+                return ServiceReply.Refuse("You do not have access to this business.");
+            }
+
+            var request = call.DataAs<GetUserRequest>() ?? new GetUserRequest();
+            var users = _context.Store.InBusiness(nameof(UserProfile), call.BusinessId)
+                .Where(d =>
+                {
+                    var user = Json.ToTyped<UserProfile>(d);
+                    return user.Active && (request.ServiceStaff ? user.ServiceStaff : user.Role == request.Role);
+                });
+
+            return ServiceReply.Ok(new JObject { [nameof(GetUserResponse.UserProfiles)] = new JArray(users) });
         }
 
         /// <summary>
