@@ -132,6 +132,8 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<AddCampaignPage, AddCampaignPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Campaigns.SelectProductsPage, ViewModels.Campaigns.SelectProductsPageViewModel>();
             containerRegistry.RegisterForNavigation<CreativePage, ViewModels.Campaigns.CreativePageViewModel>();
+            // Messaging: a conversation with customers.
+            containerRegistry.RegisterForNavigation<MessagingPage, MessagingPageViewModel>();
         }
     }
 }

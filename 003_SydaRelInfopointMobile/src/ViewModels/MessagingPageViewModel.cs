@@ -1,4 +1,5 @@
 using Acr.UserDialogs;
+using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.AppCenter.Crashes;
 using MediaManager;
 using SydaRel.Infopoint.Base;
@@ -1553,7 +1554,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     {
                         CompanyName = App.BusinessEntityConfiguration.CompanyName,
                         GroupId = _group,
-                        Id = LocalSettings.User.Id.GetId<MessageData>(),
+                        Id = PlatformHelper.GetId<MessageData>(LocalSettings.User.Id),
                         MediaList = _selectedMedia.ToList(),
                         Message = Message,
                         MessageUsers = users,

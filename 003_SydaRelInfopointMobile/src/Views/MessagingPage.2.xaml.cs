@@ -6,6 +6,11 @@ namespace SydaRel.Infopoint.Mobile.Views
 {
     public partial class MessagingPage : ContentPage
     {
+        private StackLayout messages;
+        private ScrollView messageScroller;
+        private MessagingEntryView messageEntry;
+        private Frame BottomSheet;
+
         /// <summary>
         /// Builds the page in code; BottomSheet spans all six rows, added last so it draws over
         /// them.

@@ -1,11 +1,6 @@
 using MediaManager;
 using MediaManager.Media;
 using MediaManager.Playback;
-using SydaRel.Infopoint.Base.Factories;
-using SydaRel.Infopoint.Base.Models;
-using SydaRel.Infopoint.Base.Repositories;
-using SydaRel.Infopoint.Mobile.Constants;
-using SydaRel.Infopoint.Mobile.External;
 using SydaRel.Infopoint.Mobile.Helpers;
 using SydaRel.Infopoint.Mobile.ViewModels;
 using Plugin.Permissions;
@@ -22,11 +17,6 @@ namespace SydaRel.Infopoint.Mobile.Views
     [XamlFilePath("Views\\Messages\\MessagingPage.xaml")]
     public partial class MessagingPage : ContentPage
     {
-        public MessagingPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Runs whenever the page gets a parent, so the scroll callback is registered again on each
         /// attach.
@@ -39,7 +29,7 @@ namespace SydaRel.Infopoint.Mobile.Views
                 var bindingContext = BindingContext as MessagingPageViewModel;
                 // The callback takes a message id; an empty or whitespace id means scroll to the
                 // newest message.
-                bindingContext.SetMessageScrolling(messageId =>
+                bindingContext.RefreshScrollDown = messageId =>
                 {
                     // With no messages there is nothing to scroll to, so no work is queued.
                     if (bindingContext.Messages.Count > 0)
@@ -64,7 +54,7 @@ namespace SydaRel.Infopoint.Mobile.Views
                             }
                         });
                     }
-                });
+                };
             }
         }
     }

@@ -1,18 +1,11 @@
 using SydaRel.Infopoint.Base.Struct;
-using SydaRel.Infopoint.Mobile.Views.Common.Base;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MessagingPage : ContentPage
     {
-        public MessagingPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds each contact card: name over mobile number, centred, inside a bordered frame. The
         /// factory runs once per realized cell, so every card gets its own labels.

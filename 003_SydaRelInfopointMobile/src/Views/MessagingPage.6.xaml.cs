@@ -4,13 +4,7 @@ using Xamarin.Forms.Xaml;
 
 
 namespace SydaRel.Infopoint.Mobile.Views {
-    [XamlFilePath("Views\\Messages\\MessagingPage.xaml")]
     public partial class MessagingPage : ContentPage {
-
-        object LoadDataTemplate() {
-            MessagingTemplate messagingTemplate = new MessagingTemplate();
-            return messagingTemplate;
-        }
 
         DataTemplate CreateMessagingTemplate() {
             // DataTemplate calls LoadDataTemplate each time the list needs a new item, so every

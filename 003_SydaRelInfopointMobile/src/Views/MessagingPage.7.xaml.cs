@@ -190,14 +190,5 @@ namespace SydaRel.Infopoint.Mobile.Views
                 return mainGrid;
             });
         }
-
-        private object FindStaticResource(string key)
-        {
-            // Resources may be null on a page that declares none, so it is checked before lookup.
-            if (Resources != null && Resources.TryGetValue(key, out object value))
-                return value;
-
-            return Application.Current.Resources[key];
-        }
     }
 }

@@ -1,7 +1,5 @@
 using Acr.UserDialogs;
 using Microsoft.AspNetCore.SignalR.Client;
-using SydaRel.Infopoint.Base.Dtos.V1_NotificationVisibilityType;
-using SydaRel.Infopoint.Base.Dtos.V1_Product;
 
 using SydaRel.Infopoint.Mobile.Services;
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
