@@ -59,7 +59,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.Tap("Close");
 
             // The label shows the barcode the server draws for the product's code.
-            list = phone.WaitForText("Oil filter");
+            list = phone.WaitUntil(s => s.Shows("Oil filter") && !s.Shows("No of Units"));
             phone.Tap(list.FindAll("PRINT").ElementAt(1));
             var popup = phone.WaitForPage<PrintProductCode>();
             phone.Type(MoneyTests.EntryTitled(popup, "Number of Copies"), "2");
