@@ -1,14 +1,12 @@
 // Stand-in for the app's backend server: the visit and jobcard routes of the check-in screens
-// (open and save a jobcard, its vehicle photos, conflicting jobcards, the staff to assign, the checked-in customers,
-// the invoice preview), with the SMS to the customer and the action hub's pushes to the
+// (open and save a jobcard, its vehicle photos, conflicting jobcards, the staff to assign, the
+// checked-in customers), with the SMS to the customer and the action hub's pushes to the
 // business's other devices.
 
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Text;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
@@ -54,7 +52,6 @@ namespace SydaRel.Infopoint.Server.Routes
             routes.MapService(_context, "/Customer/GetCheckIns", RouteAccess.Session, GetCheckIns);
             routes.MapService(_context, "/Customer/UploadVehiclePhoto", RouteAccess.Session, UploadPhoto);
             routes.MapService(_context, "/Customer/UploadCustomerSignature", RouteAccess.Session, UploadPhoto);
-            routes.MapService(_context, "/Payment/InvoiceBeforePayment", RouteAccess.Session, InvoiceBeforePayment);
             routes.MapGet(PhotosPath + "{name}", ServePhoto);
         }
 
@@ -269,34 +266,6 @@ namespace SydaRel.Infopoint.Server.Routes
 
             httpContext.Response.ContentType = "image/jpeg";
             await httpContext.Response.SendFileAsync(file);
-        }
-
-        /// <summary>
-        /// The invoice of the items before payment, as HTML: each line with its quantity, price
-        /// and tax, then the subtotal, the tax and the total.
-        /// </summary>
-        private ServiceReply InvoiceBeforePayment(ServiceCall call)
-        {
-            var request = call.DataAs<InvoiceBeforePaymentRequest>() ?? new InvoiceBeforePaymentRequest();
-            var visit = request.CustomerVisit ?? new CustomerVisit();
-            if (!_context.MayUseBusiness(call, visit.BusinessId))
-            {
-                return ServiceReply.Refuse("You do not have access to this business.");
-            }
-
-            var items = visit.ServiceItems ?? new List<ServiceItem>();
-            var html = new StringBuilder("<html><body><h3>")
-                .Append(WebUtility.HtmlEncode(_context.Business(visit.BusinessId)?.Value<string>(nameof(BusinessEntity.CompanyName)))).Append("</h3><table>");
-            foreach (var item in items)
-            {
-                html.Append($"<tr><td>{WebUtility.HtmlEncode(item.Description)}</td><td>{item.Quantity}</td><td>{item.Price:0.00}</td><td>{item.TaxAmount:0.00}</td><td>{item.TotalPrice + item.TaxAmount:0.00}</td></tr>");
-            }
-
-            var subtotal = items.Sum(i => i.TotalPrice);
-            var tax = items.Sum(i => i.TaxAmount);
-            html.Append($"</table><p>Subtotal {subtotal:0.00}</p><p>Tax {tax:0.00}</p><p>Total {subtotal + tax:0.00}</p></body></html>");
-
-            return ServiceReply.Ok(new JValue(html.ToString()));
         }
 
         /// <summary>
