@@ -153,6 +153,9 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<CreativePage, ViewModels.Campaigns.CreativePageViewModel>();
             // Messaging: a conversation with customers.
             containerRegistry.RegisterForNavigation<MessagingPage, MessagingPageViewModel>();
+            // Visits: the visit list and a visit's details.
+            containerRegistry.RegisterForNavigation<VisitsPage, VisitsPageViewModel>();
+            containerRegistry.RegisterForNavigation<VisitDetailsPage, VisitDetailsPageViewModel>();
         }
     }
 }

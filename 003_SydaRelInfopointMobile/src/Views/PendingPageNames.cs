@@ -3,11 +3,6 @@
 // page classes once those come into the build; nothing is registered for navigation here. Remove a
 // line when its page is in the build, and the file when none is left.
 
-namespace SydaRel.Infopoint.Mobile.Views
-{
-    public partial class VisitsPage { }
-}
-
 namespace SydaRel.Infopoint.Mobile.Views.AMC
 {
     public partial class AMCPlanCheckoutPage { }

@@ -5,12 +5,12 @@ using Xamarin.Forms.Xaml.Internals;
 
 namespace SydaRel.Infopoint.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class VisitDetailsPage : ContentPage
     {
         public VisitDetailsPage()
         {
             InitializeComponent();
+            ServiceItemsView.ItemTemplate = new DataTemplate(() => new ServiceItemCellTemplate(this).LoadDataTemplate());
         }
 
         private sealed class ServiceItemCellTemplate

@@ -12,7 +12,7 @@ namespace SydaRel.Infopoint.Mobile.Views
         /// the card's own binding context, except the tap commands, which resolve against the page
         /// view model.
         /// </summary>
-        private object LoadDataTemplate()
+        private object LoadVisitContextMenu()
         {
             object FindResource(string key)
             {
@@ -54,6 +54,10 @@ namespace SydaRel.Infopoint.Mobile.Views
             Frame voidFrame = CreateActionFrame("CommandVoid", Translate("StringVoid"));
             voidFrame.SetBinding(VisualElement.IsVisibleProperty, new Binding("CanVoid"));
             stackLayout.Children.Add(voidFrame);
+
+            Frame resendFrame = CreateActionFrame("CommandResend", Translate("StringResendInvoice"));
+            resendFrame.SetBinding(VisualElement.IsVisibleProperty, new Binding("ShowResend"));
+            stackLayout.Children.Add(resendFrame);
 
             Frame payLaterFrame = CreateActionFrame("CommandPayLater", Translate("StringPayLater"));
             payLaterFrame.SetBinding(VisualElement.IsVisibleProperty, new Binding("CanPayLater"));

@@ -1,4 +1,3 @@
-using SydaRel.Infopoint.Mobile.Services;
 using SydaRel.Infopoint.Mobile.Views.Base;
 using SydaRel.Infopoint.Mobile.Views.Controls;
 using Xamarin.Forms;
@@ -6,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class VisitsPage : ContentPage
     {
         /// <summary>

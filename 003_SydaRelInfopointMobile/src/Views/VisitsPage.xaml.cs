@@ -1,11 +1,9 @@
 using SydaRel.Infopoint.Mobile.Helpers;
 using SydaRel.Infopoint.Mobile.Models;
 using SydaRel.Infopoint.Mobile.ViewModels;
-using SydaRel.Infopoint.Mobile.Views.Jobcards;
 using Plugin.Media.Abstractions;
 using Prism.Navigation;
 using Prism.Navigation.TabbedPages;
-using ProgressRing.Forms.Plugin;
 using SignaturePad.Forms;
 using System.Timers;
 using Xamarin.Forms;
@@ -25,7 +23,8 @@ namespace SydaRel.Infopoint.Mobile.Views
         {
             // Named elements such as VisitsVw exist only after this call, so code that uses them
             // must come after it.
-            InitializeComponent();          
+            InitializeComponent();
+            SetItemTemplates();
         }
     }
 }
