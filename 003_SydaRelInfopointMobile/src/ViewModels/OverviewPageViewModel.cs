@@ -683,8 +683,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
         }
 
         /// <summary>
-        /// Each job card tile maps to one visit status. Opened is Created, assigned is Submitted,
-        /// in progress is Started, completed is Closed and delivered is Paid.
+        /// Each job card tile maps to the jobcard status the visit list filters by: opened is Open,
+        /// assigned is Assigned, in progress is WorkInProgress, completed is Completed and
+        /// delivered is Paid.
         /// </summary>
         private async Task JobcardNavigation(VisitStatuses visitStatus)
         {
@@ -703,22 +704,22 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
         private async void DisplayOpenedJobcards()
         {
-            await JobcardNavigation(VisitStatuses.Created);
+            await JobcardNavigation(VisitStatuses.Open);
         }
 
         private async void DisplayAssignedJobcards()
         {
-            await JobcardNavigation(VisitStatuses.Submitted);
+            await JobcardNavigation(VisitStatuses.Assigned);
         }
 
         private async void DisplayInProgressJobcards()
         {
-            await JobcardNavigation(VisitStatuses.Started);
+            await JobcardNavigation(VisitStatuses.WorkInProgress);
         }
 
         private async void DisplayCompletedJobcards()
         {
-            await JobcardNavigation(VisitStatuses.Closed);
+            await JobcardNavigation(VisitStatuses.Completed);
         }
 
         private async void DisplayDeliveredVehicles()

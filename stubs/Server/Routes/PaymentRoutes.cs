@@ -31,6 +31,7 @@ namespace SydaRel.Infopoint.Server.Routes
             routes.MapService(_context, "/Payment/Book", RouteAccess.Session, Book);
             routes.MapService(_context, "/Payment/Cancel", RouteAccess.Session, Cancel);
             routes.MapService(_context, "/Customer/SMSInvoice", RouteAccess.Session, SmsInvoice);
+            routes.MapService(_context, "/Customer/SMSReceipt", RouteAccess.Session, SmsInvoice);
             routes.MapService(_context, "/Customer/WhatsAppInvoice", RouteAccess.Session, WhatsAppInvoice);
             routes.MapService(_context, "/Customer/EmailReceipt", RouteAccess.Session, EmailReceipt);
             routes.MapService(_context, "/Customer/EmailInvoice", RouteAccess.Session, EmailReceipt);
@@ -190,7 +191,7 @@ namespace SydaRel.Infopoint.Server.Routes
         }
 
         /// <summary>
-        /// Voids an unpaid visit.
+        /// Voids an unpaid visit; the answer is empty when it is voided, else what stopped it.
         /// </summary>
         private ServiceReply Cancel(ServiceCall call)
         {
@@ -217,7 +218,7 @@ namespace SydaRel.Infopoint.Server.Routes
                 visit.VoidedDT = DateTime.UtcNow;
                 visit.VoidedUser = call.SessionUserId;
                 _context.Store.Upsert(nameof(CustomerVisit), (JObject)Json.FromTyped(visit));
-                return ServiceReply.Ok("Cancelled.");
+                return ServiceReply.Ok(string.Empty);
             });
         }
 

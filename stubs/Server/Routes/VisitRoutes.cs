@@ -221,6 +221,7 @@ namespace SydaRel.Infopoint.Server.Routes
                 VisitType = request.VisitType,
                 Status = VisitStatuses.Open.ToString(),
                 CheckIn = DateTime.UtcNow,
+                CheckOut = request.PaymentMethod == PaymentMethodTypes.Provisional ? DateTime.UtcNow : default,
                 JobcardNumber = "JC" + number.ToString("D5")
             };
         }
