@@ -1,0 +1,199 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using SydaRel.Infopoint.Base;
+using SydaRel.Infopoint.Base.Struct;
+using SydaRel.Infopoint.Mobile.Views;
+using SydaRel.Infopoint.Phone;
+using Xunit;
+
+namespace SydaRel.Infopoint.Tests.Jobs
+{
+    /// <summary>
+    /// The visit list of an automobile service centre and what is done from it, on the phone
+    /// against the server stand-in.
+    /// </summary>
+    [Collection("Phone")]
+    public class VisitListTests
+    {
+        private const string BusinessId = "biz-garage";
+
+        [Fact]
+        public async Task TheDaysVisitsAreListedFromTheDashboard()
+        {
+            await using var harness = await StartAsync();
+            var phone = harness.Phone;
+
+            phone.Tap(phone.WaitForText("Visits").Find("Visits"));
+            var screen = phone.WaitUntil(s => s.Page is VisitsPage && s.Shows("Brake Pads") && s.Shows("Engine Oil"));
+            Assert.False(screen.Shows("Clutch Plate"));
+        }
+
+        [Fact]
+        public async Task TheListIsFilteredByJobcardStatusAndByDate()
+        {
+            await using var harness = await StartAsync();
+            var phone = harness.Phone;
+
+            // The dashboard's Opened figure lists the open jobcards only.
+            phone.Tap(phone.WaitForText("Opened").Find("Opened"));
+            var screen = phone.WaitUntil(s => s.Page is VisitsPage && s.Shows("Brake Pads"));
+            Assert.False(screen.Shows("Engine Oil"));
+            phone.Back();
+
+            // The day's visits, then a range from three days back to today takes in the older jobcard.
+            phone.Tap(phone.WaitForText("Visits").Find("Visits"));
+            screen = phone.WaitUntil(s => s.Page is VisitsPage && s.Shows("Engine Oil"));
+            Assert.False(screen.Shows("Clutch Plate"));
+            var today = DateTime.Now.Date;
+            var first = today.AddDays(-3);
+            void TapButton(string text) => phone.Tap(phone.WaitUntil(s => s.Find(text, "button") != null).Find(text, "button"));
+            phone.Tap(screen.Find(" - ", "tap"));
+            if (first.Month != today.Month)
+            {
+                TapButton("<");
+            }
+            TapButton(first.Day.ToString());
+            if (first.Month != today.Month)
+            {
+                TapButton(">");
+            }
+            TapButton(today.Day.ToString());
+            phone.WaitUntil(s => s.Shows("Clutch Plate") && s.Shows("Engine Oil") && s.Shows("Brake Pads"));
+        }
+
+        [Fact]
+        public async Task AVisitsDetailsShowItsItemsAndTotals()
+        {
+            await using var harness = await StartAsync();
+            var phone = harness.Phone;
+
+            phone.Tap(phone.WaitForText("Visits").Find("Visits"));
+            phone.Tap(phone.WaitUntil(s => s.Page is VisitsPage && s.Shows("Engine Oil")).Find("Engine Oil"));
+            var screen = phone.WaitUntil(s => s.Page is VisitDetailsPage && s.Shows("Total: 708.00"));
+            Assert.True(screen.Shows("Subtotal: 600.00") && screen.Shows("Tax: 108.00") && screen.Shows("Cash"));
+        }
+
+        [Fact]
+        public async Task AnUnpaidJobcardIsVoidedAndAPaidVisitRefunded()
+        {
+            await using var harness = await StartAsync();
+            var phone = harness.Phone;
+
+            phone.Tap(phone.WaitForText("Visits").Find("Visits"));
+            phone.WaitUntil(s => s.Page is VisitsPage && s.Shows("Brake Pads"));
+            phone.Tap("Void");
+            phone.WaitForDialog();
+            phone.Answer("Yes");
+            phone.WaitUntil(s => !s.Shows("Brake Pads") && s.Shows("Engine Oil"));
+            Assert.NotEqual(default, Visit(harness, "visit-open").VoidedDT);
+
+            // The refund needs its reason.
+            phone.Tap("Refund");
+            var screen = phone.WaitForText("Refund - INV0001");
+            phone.Tap(screen.Find("Refund ₹708.00", "button"));
+            Assert.Contains("reason", phone.WaitForDialog().Text);
+            phone.Answer("Ok");
+            phone.Type("Refund Reason", "Oil leaked");
+            phone.Tap(phone.ReadScreen().Find("Refund ₹708.00", "button"));
+            phone.WaitForDialog();
+            phone.Answer("Yes");
+            phone.WaitUntil(s => s.Shows("0.00 · Engine Oil"));
+
+            var refunded = Visit(harness, "visit-paid");
+            Assert.Equal((708m, "Oil leaked"), (refunded.RefundAmount, refunded.RefundReason));
+            Assert.Equal(708m, refunded.ServiceItems.Single().RefundTotal);
+        }
+
+        [Fact]
+        public async Task AVisitsReceiptIsSentAgainBySmsAndByEmail()
+        {
+            await using var harness = await StartAsync();
+            var phone = harness.Phone;
+
+            phone.Tap(phone.WaitForText("Visits").Find("Visits"));
+            var screen = phone.WaitUntil(s => s.Page is VisitsPage && s.Shows("Engine Oil"));
+            var row = screen.Find("Engine Oil", "item");
+            var resend = screen.Elements.First(e => e.Number > row.Number && e.Text == "Resend Invoice to Mobile");
+            phone.Tap(resend);
+            phone.Tap(phone.WaitForText("9000000013").Find("SMS", "button"));
+            Assert.Contains("SMS sent", phone.WaitForDialog().Text);
+            phone.Answer("Ok");
+            phone.Tap(resend);
+            phone.Tap(phone.WaitForText("arjun@example.com").Find("Email", "button"));
+            Assert.Contains("E-mail sent", phone.WaitForDialog().Text);
+            phone.Answer("Ok");
+
+            Assert.Contains(harness.Server.Outbox, m => m.Recipient == "+919000000013" && m.Text.Contains("receipt for 708.00"));
+            Assert.Contains(harness.Server.Outbox, m => m.Recipient == "arjun@example.com" && m.Text.Contains("receipt for 708.00"));
+        }
+
+        private static CustomerVisit Visit(JobHarness harness, string id)
+        {
+            return harness.Server.Store.Typed<CustomerVisit>(BusinessId).Single(v => v.Id == id);
+        }
+
+        /// <summary>
+        /// An Indian service centre with the jobcard module, its owner logged in on the phone,
+        /// and a customer's visits: an open jobcard and a paid check-out today, a jobcard in
+        /// progress three days ago.
+        /// </summary>
+        private static async Task<JobHarness> StartAsync()
+        {
+            var harness = await JobHarness.StartServerAsync();
+            harness.Seed(new BusinessEntity
+            {
+                Id = BusinessId,
+                BusinessId = BusinessId,
+                CompanyName = "Rao Motors",
+                Category = BusinessCategories.Automobile,
+                Currency = "INR",
+                AuthMode = AuthModes.OTP,
+                SubscriptionEndDate = DateTime.UtcNow.Date.AddDays(90),
+                EnabledModules = new List<AppModule> { new AppModule { Key = "Jobcard" } },
+                BranchLocations = new List<BranchLocation> { new BranchLocation { BranchId = "br-main", BranchName = "MG Road", CountryCode = "+91", Country = "IN", VehicleType = VehicleTypes.FourWheeler } }
+            });
+            harness.Seed(new UserProfile { Id = "user-owner", BusinessId = BusinessId, BranchId = "br-main", CountryCode = "+91", MobileNumber = "9876500013", UserName = "Vikram Rao", FirstName = "Vikram", Active = true, Role = UserRoles.BranchAdmin });
+            var now = DateTime.UtcNow;
+            harness.Seed(Visit("visit-open", VisitType.Jobcard, VisitStatuses.Open, now, "Brake Pads", 1800m));
+            harness.Seed(Visit("visit-older", VisitType.Jobcard, VisitStatuses.WorkInProgress, now.AddDays(-3), "Clutch Plate", 2500m));
+            var paid = Visit("visit-paid", VisitType.Checkout, VisitStatuses.Completed, now, "Engine Oil", 600m);
+            paid.InvoiceNumber = "INV0001";
+            paid.Paid = true;
+            paid.PaidDT = now;
+            paid.PaidAmount = paid.CashPayment = paid.PaymentAmount;
+            harness.Seed(paid);
+
+            harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, "+91", "9876500013");
+            return harness;
+        }
+
+        private static CustomerVisit Visit(string id, VisitType type, VisitStatuses status, DateTime at, string item, decimal price)
+        {
+            return new CustomerVisit
+            {
+                Id = id,
+                BusinessId = BusinessId,
+                BranchId = "br-main",
+                CustomerId = "cus-arjun",
+                CustomerName = "Arjun Rao",
+                CustomerMobileNumber = "9000000013",
+                CustomerEmailId = "arjun@example.com",
+                VisitType = type,
+                Status = status.ToString(),
+                JobcardNumber = type == VisitType.Jobcard ? "JC-" + id : null,
+                CheckIn = at,
+                CheckOut = at,
+                ServiceDesc = item,
+                Spend = price,
+                Tax = price * 0.18m,
+                PaymentAmount = price * 1.18m,
+                VehicleDetails = new VehicleDetails { Number = "KA01AB1234" },
+                VehicleServiceDetails = new VehicleServiceDetails { PromisedDateTime = at.AddDays(7) },
+                ServiceItems = new List<ServiceItem> { new ServiceItem { Sequence = 1, Description = item, Quantity = 1, Price = price, TotalPrice = price, TaxPercent = 18m, TaxAmount = price * 0.18m } }
+            };
+        }
+    }
+}
