@@ -64,6 +64,21 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         [Fact]
+        public async Task AVisitOutsideThePeriodIsFoundBySearchingWithoutADateRange()
+        {
+            await using var harness = await StartAsync();
+            var phone = harness.Phone;
+
+            phone.Tap(phone.WaitForText("Visits").Find("Visits"));
+            var screen = phone.WaitUntil(s => s.Page is VisitsPage && s.Shows("Engine Oil"));
+            phone.Toggle(screen.Elements[screen.Find("Search without date range", "label").Number - 2]);
+            phone.Type("Search", "JC-visit-older");
+            phone.Enter("Search");
+            screen = phone.WaitUntil(s => s.Shows("Clutch Plate"));
+            Assert.False(screen.Shows("Engine Oil") || screen.Shows("Brake Pads"));
+        }
+
+        [Fact]
         public async Task AVisitsDetailsShowItsItemsAndTotals()
         {
             await using var harness = await StartAsync();
