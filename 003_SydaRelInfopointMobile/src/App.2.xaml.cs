@@ -123,6 +123,8 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.Reports.ReportsInvoicePage, ViewModels.Reports.ReportsInvoicePageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Reports.ReportsJobcardPage, ViewModels.Reports.ReportsJobcardPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Reports.ReportsEmployeePage, ViewModels.Reports.ReportsEmployeePageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Reports.ReportsStaffPerformancePage, ViewModels.Reports.ReportsStaffPerformancePageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Reports.AllBusinessJobcardsReportPage, ViewModels.Reports.AllBusinessJobcardsReportPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Admin.AdminUsersPage, ViewModels.Admin.AdminUsersPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Admin.AdminUserSetupPage, ViewModels.Admin.AdminUserSetupPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Admin.SystemConfigPage, ViewModels.Admin.SystemConfigPageViewModel>();
@@ -147,6 +149,8 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.Settings.UPISetupPage, ViewModels.Settings.UPISetupPageViewModel>();
             containerRegistry.RegisterForNavigation<PayoutsPage, PayoutsPageViewModel>();
             containerRegistry.RegisterForNavigation<PayoutsPageTablet, PayoutsPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.ExpenseManagementPage, ViewModels.Settings.ExpenseManagementPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.ExpenseManagementSetupPage, ViewModels.Settings.ExpenseManagementSetupPageViewModel>();
             // AMC plans and campaigns: a campaign with its products and creative.
             containerRegistry.RegisterForNavigation<AddCampaignPage, AddCampaignPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Campaigns.SelectProductsPage, ViewModels.Campaigns.SelectProductsPageViewModel>();

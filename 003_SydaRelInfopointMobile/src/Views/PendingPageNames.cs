@@ -18,7 +18,3 @@ namespace SydaRel.Infopoint.Mobile.Views.Customers
     public partial class JobcardDetailsPage { }
 }
 
-namespace SydaRel.Infopoint.Mobile.Views.Settings
-{
-    public partial class ExpenseManagementPage { }
-}

@@ -242,6 +242,15 @@ namespace SydaRel.Infopoint.Server.Data
             return visit.CheckOut != default ? visit.CheckOut : visit.CreatedDT;
         }
 
+        /// <summary>
+        /// Whether a jobcard's status is in the group a report asks for: "JobCardInProgress" (the
+        /// in-progress statuses) or "JobCardCompleted" (the completed ones, awaiting payment).
+        /// </summary>
+        public static bool InStatusGroup(string group, string status)
+        {
+            return (group == "JobCardInProgress" ? InProgressStatuses : group == "JobCardCompleted" ? CompletedStatuses : new[] { group }).Contains(status);
+        }
+
         private static JObject ToReservation(CustomerVisit visit, JObject raw, string businessId)
         {
             var reservation = new Reservation

@@ -150,6 +150,32 @@ namespace SydaRel.Infopoint.Server.Data
         }
 
         /// <summary>
+        /// The service items of the period's sales, once for each staff member who served them
+        /// (one staff member when a staff id is given), oldest first.
+        /// </summary>
+        public List<(CustomerVisit Visit, ServiceItem Item, ServiceItemStaff Staff)> StaffServices(ReportPeriod period, string staffId)
+        {
+            return Sales(period)
+                .SelectMany(v => (v.ServiceItems ?? new List<ServiceItem>())
+                    .SelectMany(i => (i.ServiceItemStaffs ?? new List<ServiceItemStaff>()).Select(s => (v, i, s))))
+                .Where(r => string.IsNullOrEmpty(staffId) || r.s.Id == staffId)
+                .ToList();
+        }
+
+        /// <summary>
+        /// The jobcards of the period in every branch of the businesses, in the status group
+        /// asked ("JobCardInProgress", "JobCardCompleted", or every status when empty).
+        /// </summary>
+        public List<StoredDocument<CustomerVisit>> EnterpriseJobcards(IEnumerable<string> businessIds, DateTime startUtc, DateTime endUtc, string status)
+        {
+            return businessIds
+                .SelectMany(id => Jobcards(new ReportPeriod { BusinessId = id, StartUtc = startUtc, EndUtc = endUtc }))
+                .Where(j => string.IsNullOrEmpty(status) || BranchFigures.InStatusGroup(status, j.Status))
+                .OrderBy(j => BranchFigures.VisitDate(j.Typed))
+                .ToList();
+        }
+
+        /// <summary>
         /// The expenses' total per category (an expense without one counts as "Other"), largest first.
         /// </summary>
         public static List<(string Category, int Count, decimal Amount)> ByCategory(IEnumerable<Expense> expenses)

@@ -47,6 +47,12 @@ namespace SydaRel.Infopoint.Server.Routes
             routes.MapGet("/reports/EmployeeReport", httpContext => Page(httpContext, period => EmployeePage(period, httpContext.Request.Query["userId"].ToString())));
             routes.MapService(_context, "/Reports/EmployeeReport", RouteAccess.Session, EmployeeReport);
             routes.MapGet("/home/invoice", Invoice);
+            routes.MapGet("/Reports/GetStaffSummaryReport", httpContext => Page(httpContext, period => StaffPage(period, httpContext.Request.Query["staffId"].ToString(), false)));
+            routes.MapGet("/Reports/GetStaffDetailedReport", httpContext => Page(httpContext, period => StaffPage(period, httpContext.Request.Query["staffId"].ToString(), true)));
+            routes.MapService(_context, "/Reports/StaffSummaryReport", RouteAccess.Session, call => StaffReport(call, false));
+            routes.MapService(_context, "/Reports/StaffDetailedReport", RouteAccess.Session, call => StaffReport(call, true));
+            routes.MapGet("/reports/AllJobcardsReport", AllJobcardsPage);
+            routes.MapService(_context, "/Reports/AllJobcardsReport", RouteAccess.Session, AllJobcardsReport);
         }
 
         /// <summary>
@@ -288,6 +294,110 @@ namespace SydaRel.Infopoint.Server.Routes
                     .Select(g => new[] { g.Key, g.Count().ToString(CultureInfo.InvariantCulture), Money(g.Sum(j => j.Typed.Spend)) }),
                 new[] { "Total", jobcards.Count.ToString(CultureInfo.InvariantCulture), Money(jobcards.Sum(j => j.Typed.Spend)) });
             return html.ToString();
+        }
+
+        /// <summary>
+        /// The staff report of the request's period, branch and staff member (all when none), as HTML.
+        /// </summary>
+        private ServiceReply StaffReport(ServiceCall call, bool detailed)
+        {
+            var request = call.DataAs<StaffReportRequest>() ?? new StaffReportRequest();
+            if (!_context.MayUseBusiness(call, request.BusinessId))
+            {
+                return ServiceReply.Refuse("You do not have access to this business.");
+            }
+
+            var period = new ReportPeriod { BusinessId = request.BusinessId, BranchId = request.BranchId, StartUtc = Json.ToUtc(request.StartDate), EndUtc = Json.ToUtc(request.EndDate) };
+            return ServiceReply.Ok(new Newtonsoft.Json.Linq.JValue(StaffPage(period, request.StaffId, detailed)));
+        }
+
+        /// <summary>
+        /// The services the staff sold in the period: per staff member (summary), or one row per
+        /// service served (detailed), with quantities and amounts.
+        /// </summary>
+        private string StaffPage(ReportPeriod period, string staffId, bool detailed)
+        {
+            var services = _reports.StaffServices(period, staffId);
+            var html = new Html(Title(detailed ? "Staff performance (detailed)" : "Staff performance (summary)", period));
+            var total = new[] { "Total", Quantity(services.Sum(s => s.Item.Quantity)), Money(services.Sum(s => ItemAmount(s.Item))) };
+            if (detailed)
+            {
+                html.Table(new[] { "Date", "Invoice", "Staff", "Service", "Quantity", "Amount" },
+                    services.Select(s => new[] { Time(ReportFigures.SaleDate(s.Visit)), s.Visit.InvoiceNumber ?? s.Visit.Id, s.Staff.Name, s.Item.Description, Quantity(s.Item.Quantity), Money(ItemAmount(s.Item)) }),
+                    new[] { total[0], string.Empty, string.Empty, string.Empty, total[1], total[2] });
+            }
+            else
+            {
+                html.Table(new[] { "Staff", "Quantity", "Amount" },
+                    services.GroupBy(s => s.Staff.Name ?? string.Empty).OrderBy(g => g.Key, StringComparer.Ordinal)
+                        .Select(g => new[] { g.Key, Quantity(g.Sum(s => s.Item.Quantity)), Money(g.Sum(s => ItemAmount(s.Item))) }),
+                    total);
+            }
+
+            return html.ToString();
+        }
+
+        /// <summary>
+        /// The all-business jobcard report of the enterprise for the request's period and status, as HTML.
+        /// </summary>
+        private ServiceReply AllJobcardsReport(ServiceCall call)
+        {
+            var request = call.DataAs<AllJobcardsReportRequest>() ?? new AllJobcardsReportRequest();
+            var user = Json.ToTyped<UserProfile>(_context.SessionUser(call));
+            if (!_context.Store.IsAdmin(call.SessionUserId) && !(user.IsEnterpriseAdmin && !string.IsNullOrEmpty(user.EnterpriseId) && user.EnterpriseId == request.EnterpriseId))
+            {
+                return ServiceReply.Refuse("You do not have access to this enterprise.");
+            }
+
+            return ServiceReply.Ok(new Newtonsoft.Json.Linq.JValue(AllJobcardsHtml(request.EnterpriseId, request.EnterpriseCode, Json.ToUtc(request.StartDT), Json.ToUtc(request.EndDT), request.Status)));
+        }
+
+        /// <summary>
+        /// The same report in the browser (enterpriseId, enterpriseCode, startDate, endDate and
+        /// visitStatus of the query), behind the token the app built in the last minutes.
+        /// </summary>
+        private async Task AllJobcardsPage(HttpContext httpContext)
+        {
+            var query = httpContext.Request.Query;
+            if (_context.Tokens.ValidatePreLoginToken(query["token"].ToString()) == null)
+            {
+                _context.Log("GET /reports/AllJobcardsReport -> 401 (report token not accepted)");
+                httpContext.Response.StatusCode = StatusCodes.Status401Unauthorized;
+                await httpContext.Response.WriteAsync("The report link has expired or is not valid.");
+                return;
+            }
+
+            _context.Log($"GET /reports/AllJobcardsReport enterprise={query["enterpriseId"]} -> ok");
+            httpContext.Response.ContentType = "text/html; charset=utf-8";
+            await httpContext.Response.WriteAsync(AllJobcardsHtml(query["enterpriseId"].ToString(), query["enterpriseCode"].ToString(),
+                ParseUtc(query["startDate"].ToString()) ?? DateTime.MinValue, ParseUtc(query["endDate"].ToString()) ?? DateTime.MaxValue, query["visitStatus"].ToString()));
+        }
+
+        /// <summary>
+        /// The jobcards of every business of the enterprise (and code, when one is given), one row
+        /// each with its business, and the total.
+        /// </summary>
+        private string AllJobcardsHtml(string enterpriseId, string enterpriseCode, DateTime startUtc, DateTime endUtc, string status)
+        {
+            var businesses = _context.Store.All(nameof(BusinessEntity)).Select(Json.ToTyped<BusinessEntity>)
+                .Where(b => !string.IsNullOrEmpty(enterpriseId) && b.EnterpriseId == enterpriseId && (string.IsNullOrEmpty(enterpriseCode) || b.EnterpriseCode == enterpriseCode))
+                .ToDictionary(b => b.Id, StringComparer.OrdinalIgnoreCase);
+            var jobcards = _reports.EnterpriseJobcards(businesses.Keys, startUtc, endUtc, status);
+            var html = new Html($"All business jobcards{(string.IsNullOrEmpty(status) ? string.Empty : " (" + status + ")")}, {Time(startUtc)} to {Time(endUtc)} (UTC)");
+            html.Table(new[] { "Business", "Date", "Jobcard", "Customer", "Status", "Amount" },
+                jobcards.Select(j => new[] { businesses[j.Typed.BusinessId].CompanyName, Time(Json.ToUtc(BranchFigures.VisitDate(j.Typed))), j.Typed.JobcardNumber ?? j.Typed.Id, j.Typed.CustomerName, j.Status, Money(j.Typed.Spend) }),
+                new[] { "Total", string.Empty, jobcards.Count + " jobcards", string.Empty, string.Empty, Money(jobcards.Sum(j => j.Typed.Spend)) });
+            return html.ToString();
+        }
+
+        private static decimal ItemAmount(ServiceItem item)
+        {
+            return item.TotalPrice != 0 ? item.TotalPrice : item.Price * item.Quantity;
+        }
+
+        private static string Quantity(decimal quantity)
+        {
+            return quantity.ToString("0.##", CultureInfo.InvariantCulture);
         }
 
         /// <summary>

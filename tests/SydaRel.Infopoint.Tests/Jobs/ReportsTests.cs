@@ -314,7 +314,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             });
         }
 
-        private static void OpenReport(StandInPhone phone, string item)
+        internal static void OpenReport(StandInPhone phone, string item)
         {
             phone.Tab("Settings");
             phone.Tap(phone.WaitForText(item).Find(item));
@@ -323,7 +323,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
         /// <summary>
         /// Opens the report's date-range calendar and picks the first and the last day of last month.
         /// </summary>
-        private static void PickLastMonth(StandInPhone phone, Screen screen)
+        internal static void PickLastMonth(StandInPhone phone, Screen screen)
         {
             phone.Tap(screen.Elements.First(e => e.Kind == "tap" && e.Text.Contains(" - ")));
             screen = phone.WaitForText(DateTime.Today.ToString("MMMM yyyy"));
@@ -339,7 +339,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
         /// <summary>
         /// Waits until the phone's output since the mark holds the text, and returns that output.
         /// </summary>
-        private static string WaitForOutput(StandInPhone phone, int mark, string text)
+        internal static string WaitForOutput(StandInPhone phone, int mark, string text)
         {
             var until = DateTime.UtcNow.AddSeconds(20);
             while (!phone.ReadOutputSince(mark).Contains(text) && DateTime.UtcNow < until)

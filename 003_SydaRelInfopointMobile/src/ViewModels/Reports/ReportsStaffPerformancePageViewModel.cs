@@ -110,6 +110,25 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
             ShowDateSelector = false;
         }
 
+        /// <summary>
+        /// Takes the range the calendar completed: from the first day's start to the last day's
+        /// end, shown as the selected range.
+        /// </summary>
+        public void DateApplied(DateTime start, DateTime end)
+        {
+            _start = start.Date;
+            _end = end.Date.AddDays(1).AddMinutes(-1);
+            SelectedDateRange = $"{_start.GetDateString()} - {_end.GetDateString()}";
+        }
+
+        /// <summary>
+        /// Forgets the day last tapped on the calendar once its range is applied.
+        /// </summary>
+        public void RemoveDay()
+        {
+            SelectedDate = default;
+        }
+
         private async void DateSelected()
         {
             CanNavigate = false;

@@ -135,9 +135,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
             {
                 Expenselist.Add(item);
             }
-            // Only open entries that passed the role filter are summed. Example: open amounts of
-            // 100 and 250 plus a non-open 400 give 350.
-            TotalExpenseAmount = Expenselist.Where(x => x.Status == ExpenseStatus.Open).Sum(x => x.Amount);
+            // Only pending (not void) entries that passed the role filter are summed. Example:
+            // pending amounts of 100 and 250 plus a void 400 give 350.
+            TotalExpenseAmount = Expenselist.Where(x => x.Status == ExpenseStatus.Pending).Sum(x => x.Amount);
             UserDialogs.Instance.HideLoading();
         }
     }

@@ -7,9 +7,5 @@ namespace SydaRel.Infopoint.Mobile.Views.Reports
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReportsStaffPerformancePage : ContentPage
     {
-        public ReportsStaffPerformancePage()
-        {
-            InitializeComponent();
-        }
     }
 }

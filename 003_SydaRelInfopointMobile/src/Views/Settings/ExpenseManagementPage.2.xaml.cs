@@ -190,7 +190,7 @@ namespace SydaRel.Infopoint.Mobile.Views.Settings {
                 HorizontalOptions = LayoutOptions.Fill
             };
             lvExpenseList.SetBinding(BindableLayout.ItemsSourceProperty, "Expenselist");
-            var dataTemplate = new DataTemplate(new ExpenseTemplateLoader { root = this }.LoadDataTemplate);
+            var dataTemplate = new DataTemplate(new ExpenseItemTemplate { root = this }.LoadDataTemplate);
             BindableLayout.SetItemTemplate(lvExpenseList, dataTemplate);
             scrollView.Content = lvExpenseList;
             grdMain.Children.Add(scrollView);

@@ -5,14 +5,8 @@ namespace SydaRel.Infopoint.Mobile.Views.Settings
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ExpenseManagementPage : ContentPage
     {
-        public ExpenseManagementPage()
-        {
-            InitializeComponent();
-        }
-
         private sealed partial class ExpenseItemTemplate
         {
             internal object LoadDataTemplate()
