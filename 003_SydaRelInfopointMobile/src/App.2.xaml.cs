@@ -153,6 +153,8 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<CreativePage, ViewModels.Campaigns.CreativePageViewModel>();
             // Messaging: a conversation with customers.
             containerRegistry.RegisterForNavigation<MessagingPage, MessagingPageViewModel>();
+            // Jobcard details (issue 13).
+            containerRegistry.RegisterForNavigation<Views.Customers.JobcardDetailsPage, ViewModels.Customers.JobcardDetailsPageViewModel>();
         }
     }
 }

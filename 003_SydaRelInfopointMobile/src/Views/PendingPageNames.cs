@@ -13,11 +13,6 @@ namespace SydaRel.Infopoint.Mobile.Views.AMC
     public partial class AMCPlanCheckoutPage { }
 }
 
-namespace SydaRel.Infopoint.Mobile.Views.Customers
-{
-    public partial class JobcardDetailsPage { }
-}
-
 namespace SydaRel.Infopoint.Mobile.Views.Settings
 {
     public partial class ExpenseManagementPage { }

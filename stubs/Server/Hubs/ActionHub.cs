@@ -1,8 +1,13 @@
 // Stand-in for the app's backend server: the action hub, which pushes check-ins, reservations,
-// payments and refreshed lists to the app. The routes push through it (VisitRoutes: jobcards).
+// payments and refreshed lists to the app. The routes push through it (VisitRoutes and
+// JobcardRoutes: jobcards; ReservationRoutes: check-ins).
 
+using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.SignalR;
+using Newtonsoft.Json.Linq;
+using SydaRel.Infopoint.Base.Struct;
+using SydaRel.Infopoint.Server.Protocol;
 
 namespace SydaRel.Infopoint.Server.Hubs
 {
@@ -23,6 +28,25 @@ namespace SydaRel.Infopoint.Server.Hubs
         {
             _context.Log($"/hubs/action connected user={Context.UserIdentifier}");
             return base.OnConnectedAsync();
+        }
+
+        /// <summary>
+        /// Sends the event to the business's users other than the caller, on each device they
+        /// have connected to the hub.
+        /// </summary>
+        public static void Push(IHubContext<ActionHub> hub, ServerContext context, ServiceCall call, string businessId, string method, object argument = null)
+        {
+            var userIds = context.Store.InBusiness(nameof(UserProfile), businessId)
+                .Select(d => d.Value<string>("Id"))
+                .Where(id => !string.IsNullOrEmpty(id) && id != call.SessionUserId)
+                .ToList();
+            if (userIds.Count == 0)
+            {
+                return;
+            }
+
+            var clients = hub.Clients.Users(userIds);
+            _ = argument == null ? clients.SendAsync(method) : clients.SendAsync(method, argument);
         }
     }
 }

@@ -5,11 +5,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.AspNetCore.Routing;
+using Microsoft.AspNetCore.SignalR;
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 using SydaRel.Infopoint.Base;
 using SydaRel.Infopoint.Base.Service;
 using SydaRel.Infopoint.Base.Struct;
 using SydaRel.Infopoint.Server.Data;
+using SydaRel.Infopoint.Server.Hubs;
 using SydaRel.Infopoint.Server.Protocol;
 
 namespace SydaRel.Infopoint.Server.Routes
@@ -21,6 +24,7 @@ namespace SydaRel.Infopoint.Server.Routes
     public sealed class ReservationRoutes
     {
         private readonly ServerContext _context;
+        private IHubContext<ActionHub> _actionHub;
 
         public ReservationRoutes(ServerContext context)
         {
@@ -29,6 +33,7 @@ namespace SydaRel.Infopoint.Server.Routes
 
         public void Map(IEndpointRouteBuilder routes)
         {
+            _actionHub = routes.ServiceProvider.GetRequiredService<IHubContext<ActionHub>>();
             routes.MapService(_context, "/Reservation/GetReservations", RouteAccess.Session, GetReservations);
             routes.MapService(_context, "/Reservation/GetActiveReservationsOnSelectedDate", RouteAccess.Session, GetActiveReservationsOnSelectedDate);
             routes.MapService(_context, "/Customer/Reservation", RouteAccess.Session, SaveReservation);
@@ -225,7 +230,7 @@ namespace SydaRel.Infopoint.Server.Routes
 
         /// <summary>
         /// Checks the customer in on the reservation: the visit gets today's check-in time and
-        /// the customer's pass points at it.
+        /// the customer's pass points at it; the business's other devices are told.
         /// </summary>
         private ServiceReply CheckIn(ServiceCall call)
         {
@@ -267,6 +272,7 @@ namespace SydaRel.Infopoint.Server.Routes
             pass.CheckIn = visit.CheckIn;
             pass.CheckInBranch = visit.BranchId;
             _context.Store.Upsert(nameof(CustomerPass), (JObject)Json.FromTyped(pass));
+            ActionHub.Push(_actionHub, _context, call, request.BusinessId, "CustomerCheckIn", pass);
 
             return ServiceReply.Ok(new CustomerCheckInResponse { CheckedIn = true, Pass = pass, Visit = visit });
         }

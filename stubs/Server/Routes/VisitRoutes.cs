@@ -176,7 +176,7 @@ namespace SydaRel.Infopoint.Server.Routes
             {
                 var company = _context.Business(request.BusinessId)?.Value<string>(nameof(BusinessEntity.CompanyName));
                 TellCustomer(passDocument, $"{company}: your vehicle {reply.Visit.VehicleDetails.Number} is checked in, jobcard {reply.Visit.JobcardNumber}.");
-                Push(call, request.BusinessId, "CustomerCheckIn");
+                Push(call, request.BusinessId, "CustomerCheckIn", Json.ToTyped<CustomerPass>(passDocument));
             }
             else
             {
@@ -291,17 +291,7 @@ namespace SydaRel.Infopoint.Server.Routes
         /// </summary>
         private void Push(ServiceCall call, string businessId, string method, object argument = null)
         {
-            var userIds = _context.Store.InBusiness(nameof(UserProfile), businessId)
-                .Select(d => d.Value<string>("Id"))
-                .Where(id => !string.IsNullOrEmpty(id) && id != call.SessionUserId)
-                .ToList();
-            if (userIds.Count == 0)
-            {
-                return;
-            }
-
-            var clients = _actionHub.Clients.Users(userIds);
-            _ = argument == null ? clients.SendAsync(method) : clients.SendAsync(method, argument);
+            ActionHub.Push(_actionHub, _context, call, businessId, method, argument);
         }
 
         private static bool IsFinished(string status)

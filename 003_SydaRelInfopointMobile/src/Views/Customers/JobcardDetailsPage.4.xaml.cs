@@ -6,14 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views.Customers
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class JobcardDetailsPage : ContentPage
     {
-        public JobcardDetailsPage()
-        {
-            InitializeComponent();
-        }
-
         private static object CreatePictureTemplate()
         {
             // Clipping to bounds makes the image follow the rounded corners, and zero padding lets

@@ -6,7 +6,6 @@ using SydaRel.Infopoint.Mobile.ViewModels.Base;
 
 namespace SydaRel.Infopoint.Mobile.Views.Customers
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class JobcardDetailsPage : ContentPage
     {
         private JobcardDetailsPageViewModel viewModel => (JobcardDetailsPageViewModel)this.BindingContext;

@@ -13,5 +13,10 @@ public partial class JobcardDetailsPage : ContentPage
     {
         // Must run first; named XAML elements stay null until it does.
         InitializeComponent();
+
+        // The details, the technicians' rows and the photos' cards are built in code.
+        DetailsView.Content = BuildJobcardDetailsLayout();
+        BindableLayout.SetItemTemplate(TechniciansView, CreateTechnicianTemplate());
+        BindableLayout.SetItemTemplate(PicturesView, new DataTemplate(CreatePictureTemplate));
     }
 }
