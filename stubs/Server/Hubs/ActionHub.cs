@@ -2,6 +2,8 @@
 // payments and refreshed lists to the app. The routes push through it (VisitRoutes and
 // JobcardRoutes: jobcards; ReservationRoutes: check-ins).
 
+using System;
+using System.Collections.Concurrent;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.SignalR;
@@ -17,6 +19,16 @@ namespace SydaRel.Infopoint.Server.Hubs
     /// </summary>
     public sealed class ActionHub : Hub
     {
+        /// <summary>
+        /// The claim that holds the session token a connection logged in with.
+        /// </summary>
+        public const string SessionClaim = "session";
+
+        /// <summary>
+        /// Each open connection's user and session token (one session per logged-in device).
+        /// </summary>
+        private static readonly ConcurrentDictionary<string, (string UserId, string Token)> Connections = new ConcurrentDictionary<string, (string UserId, string Token)>();
+
         private readonly ServerContext _context;
 
         public ActionHub(ServerContext context)
@@ -27,25 +39,36 @@ namespace SydaRel.Infopoint.Server.Hubs
         public override Task OnConnectedAsync()
         {
             _context.Log($"/hubs/action connected user={Context.UserIdentifier}");
+            Connections[Context.ConnectionId] = (Context.UserIdentifier, Context.User?.FindFirst(SessionClaim)?.Value);
             return base.OnConnectedAsync();
         }
 
+        public override Task OnDisconnectedAsync(Exception exception)
+        {
+            Connections.TryRemove(Context.ConnectionId, out _);
+            return base.OnDisconnectedAsync(exception);
+        }
+
         /// <summary>
-        /// Sends the event to the business's users other than the caller, on each device they
-        /// have connected to the hub.
+        /// Sends the event to the business's devices connected to the hub, other than the
+        /// caller's.
         /// </summary>
         public static void Push(IHubContext<ActionHub> hub, ServerContext context, ServiceCall call, string businessId, string method, object argument = null)
         {
             var userIds = context.Store.InBusiness(nameof(UserProfile), businessId)
                 .Select(d => d.Value<string>("Id"))
-                .Where(id => !string.IsNullOrEmpty(id) && id != call.SessionUserId)
+                .Where(id => !string.IsNullOrEmpty(id))
+                .ToHashSet();
+            var connectionIds = Connections
+                .Where(c => userIds.Contains(c.Value.UserId) && c.Value.Token != call.SessionToken)
+                .Select(c => c.Key)
                 .ToList();
-            if (userIds.Count == 0)
+            if (connectionIds.Count == 0)
             {
                 return;
             }
 
-            var clients = hub.Clients.Users(userIds);
+            var clients = hub.Clients.Clients(connectionIds);
             _ = argument == null ? clients.SendAsync(method) : clients.SendAsync(method, argument);
         }
     }

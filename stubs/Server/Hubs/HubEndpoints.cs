@@ -52,7 +52,7 @@ namespace SydaRel.Infopoint.Server.Hubs
                     return;
                 }
 
-                httpContext.User = new ClaimsPrincipal(new ClaimsIdentity(new[] { new Claim(ClaimTypes.NameIdentifier, userId) }, "session"));
+                httpContext.User = new ClaimsPrincipal(new ClaimsIdentity(new[] { new Claim(ClaimTypes.NameIdentifier, userId), new Claim(ActionHub.SessionClaim, token) }, "session"));
                 await next();
             });
 

@@ -15,12 +15,13 @@ namespace SydaRel.Infopoint.Server.Protocol
     /// </summary>
     public sealed class ServiceCall
     {
-        public ServiceCall(string path, JObject envelope, string sessionUserId, string preLoginSubject)
+        public ServiceCall(string path, JObject envelope, string sessionUserId, string preLoginSubject, string sessionToken = null)
         {
             Path = path;
             Envelope = envelope;
             SessionUserId = sessionUserId;
             PreLoginSubject = preLoginSubject;
+            SessionToken = sessionToken;
         }
 
         public string Path { get; }
@@ -35,6 +36,11 @@ namespace SydaRel.Infopoint.Server.Protocol
         /// pre-login token.
         /// </summary>
         public string SessionUserId { get; }
+
+        /// <summary>
+        /// The session token the call came with (one per logged-in device).
+        /// </summary>
+        public string SessionToken { get; }
 
         /// <summary>
         /// The subject of the app's pre-login token, when the call came with one.

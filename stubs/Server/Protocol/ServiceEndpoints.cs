@@ -78,7 +78,7 @@ namespace SydaRel.Infopoint.Server.Protocol
                     return;
                 }
 
-                var call = new ServiceCall(path, envelope, sessionUserId, preLoginSubject);
+                var call = new ServiceCall(path, envelope, sessionUserId, preLoginSubject, token);
                 ServiceReply reply;
                 try
                 {

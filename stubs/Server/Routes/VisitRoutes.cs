@@ -287,7 +287,7 @@ namespace SydaRel.Infopoint.Server.Routes
         }
 
         /// <summary>
-        /// Sends the event to the other users of the business connected to the action hub.
+        /// Sends the event to the business's other devices connected to the action hub.
         /// </summary>
         private void Push(ServiceCall call, string businessId, string method, object argument = null)
         {

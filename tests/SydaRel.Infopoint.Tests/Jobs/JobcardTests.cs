@@ -80,15 +80,14 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 BranchLocations = new List<BranchLocation> { new BranchLocation { BranchId = "br-main", BranchName = "Bloom Main Street", CountryCode = "+1" } }
             });
             harness.Seed(new UserProfile { Id = "user-sam", BusinessId = "biz-bloom", BranchId = "br-main", CountryCode = "+1", MobileNumber = "5550001313", FirstName = "Sam", Active = true, Role = UserRoles.SuperDealer });
-            harness.Seed(new UserProfile { Id = "user-ria", BusinessId = "biz-bloom", BranchId = "br-main", CountryCode = "+1", MobileNumber = "5550001314", FirstName = "Ria", Active = true, Role = UserRoles.Staff });
             harness.Seed(new CustomerPass { Id = "pass-maya", BusinessId = "biz-bloom", CustomerId = "cus-maya", UserName = "Maya Lee", CountryCode = "+1", MobileNumber = "5550002001" });
             harness.Seed(new CustomerVisit { Id = "visit-maya", BusinessId = "biz-bloom", BranchId = "br-main", CustomerId = "cus-maya", CustomerName = "Maya Lee", ReservationDT = DateTime.UtcNow.AddMinutes(30) });
             var phone = harness.Launch(fingerprint: true);
             SavedLogin.LogIn(harness, "+1", "5550001313");
             Assert.True(phone.WaitForText("Checked In").Shows("Checked In · 0"));
 
-            // Ria checks Maya in at the front desk's device.
-            var reply = await CallAsync(harness, "user-ria", "biz-bloom", "/Customer/CheckIn", new CustomerCheckInRequest { BusinessId = "biz-bloom", BranchId = "br-main", CustomerId = "cus-maya", VisitId = "visit-maya", PassId = "pass-maya" });
+            // Sam checks Maya in on his other device, the front desk's tablet.
+            var reply = await CallAsync(harness, "user-sam", "biz-bloom", "/Customer/CheckIn", new CustomerCheckInRequest { BusinessId = "biz-bloom", BranchId = "br-main", CustomerId = "cus-maya", VisitId = "visit-maya", PassId = "pass-maya" });
             Assert.False(reply.Value<bool>("Error"));
 
             phone.WaitUntil(s => s.Shows("Checked In · 1"));
@@ -173,8 +172,8 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         /// <summary>
-        /// Posts the data in the app's envelope with the user's session token, as another device
-        /// of the business would, and answers the reply.
+        /// Posts the data in the app's envelope with a new session token of the user, as another
+        /// device of the business would, and answers the reply.
         /// </summary>
         private static async Task<JObject> CallAsync(JobHarness harness, string userId, string businessId, string path, object data)
         {
