@@ -12,8 +12,3 @@ namespace SydaRel.Infopoint.Mobile.Views.AMC
 {
     public partial class AMCPlanCheckoutPage { }
 }
-
-namespace SydaRel.Infopoint.Mobile.Views.Settings
-{
-    public partial class ExpenseManagementPage { }
-}
