@@ -160,6 +160,8 @@ namespace SydaRel.Infopoint.Mobile
             // Visits: the visit list and a visit's details.
             containerRegistry.RegisterForNavigation<VisitsPage, VisitsPageViewModel>();
             containerRegistry.RegisterForNavigation<VisitDetailsPage, VisitDetailsPageViewModel>();
+            // Jobcard details (issue 13).
+            containerRegistry.RegisterForNavigation<Views.Customers.JobcardDetailsPage, ViewModels.Customers.JobcardDetailsPageViewModel>();
         }
     }
 }

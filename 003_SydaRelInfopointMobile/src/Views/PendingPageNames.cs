@@ -7,9 +7,3 @@ namespace SydaRel.Infopoint.Mobile.Views.AMC
 {
     public partial class AMCPlanCheckoutPage { }
 }
-
-namespace SydaRel.Infopoint.Mobile.Views.Customers
-{
-    public partial class JobcardDetailsPage { }
-}
-

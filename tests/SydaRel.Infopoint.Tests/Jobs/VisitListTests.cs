@@ -144,6 +144,28 @@ namespace SydaRel.Infopoint.Tests.Jobs
             Assert.Contains(harness.Server.Outbox, m => m.Recipient == "arjun@example.com" && m.Text.Contains("receipt for 708.00"));
         }
 
+        [Fact]
+        public async Task AJobcardsStatusIsChangedFromItsRow()
+        {
+            await using var harness = await StartAsync();
+            var assigned = Visit(harness, "visit-open");
+            assigned.Status = VisitStatuses.Assigned.ToString();
+            assigned.VehicleServiceDetails.TechnicianName = "Sunil Tech";
+            harness.Seed(assigned);
+            var phone = harness.Phone;
+
+            phone.Tap(phone.WaitForText("Visits").Find("Visits"));
+            phone.WaitUntil(s => s.Page is VisitsPage && s.Shows("Brake Pads"));
+            phone.Tap("Status");
+            var screen = phone.WaitForText("Update");
+            phone.Toggle(screen.Elements[screen.Find("Assigned", "label").Number - 2]);
+            phone.Toggle(screen.Elements[screen.Find("Work in Progress", "label").Number - 2]);
+            phone.Tap(screen.Find("Update", "button"));
+            phone.WaitUntil(s => !s.Shows("Update"));
+
+            Assert.Equal(VisitStatuses.WorkInProgress.ToString(), Visit(harness, "visit-open").Status);
+        }
+
         private static CustomerVisit Visit(JobHarness harness, string id)
         {
             return harness.Server.Store.Typed<CustomerVisit>(BusinessId).Single(v => v.Id == id);
