@@ -111,7 +111,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             Assert.Contains("reason", phone.WaitForDialog().Text);
             phone.Answer("Ok");
             phone.Type("Refund Reason", "Oil leaked");
-            phone.Tap(phone.ReadScreen().Find("Refund ₹708.00", "button"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Refund ₹708.00", "button").IsEnabled).Find("Refund ₹708.00", "button"));
             phone.WaitForDialog();
             phone.Answer("Yes");
             phone.WaitUntil(s => s.Shows("0.00 · Engine Oil"));
@@ -135,6 +135,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.Tap(phone.WaitForText("9000000013").Find("SMS", "button"));
             Assert.Contains("SMS sent", phone.WaitForDialog().Text);
             phone.Answer("Ok");
+            phone.WaitUntil(s => s.Find("SMS", "button") == null);
             phone.Tap(resend);
             phone.Tap(phone.WaitForText("arjun@example.com").Find("Email", "button"));
             Assert.Contains("E-mail sent", phone.WaitForDialog().Text);
