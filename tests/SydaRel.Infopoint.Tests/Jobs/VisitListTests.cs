@@ -128,16 +128,26 @@ namespace SydaRel.Infopoint.Tests.Jobs
             var phone = harness.Phone;
 
             phone.Tap(phone.WaitForText("Visits").Find("Visits"));
-            var screen = phone.WaitUntil(s => s.Page is VisitsPage && s.Shows("Engine Oil"));
-            var row = screen.Find("Engine Oil", "item");
-            var resend = screen.Elements.First(e => e.Number > row.Number && e.Text == "Resend Invoice to Mobile");
-            phone.Tap(resend);
-            phone.Tap(phone.WaitForText("9000000013").Find("SMS", "button"));
+            phone.WaitUntil(s => s.Page is VisitsPage && s.Shows("Engine Oil"));
+
+            // The paid visit's own Resend, found afresh each time (the list's rows are rebuilt when it reloads).
+            void Resend(string shown)
+            {
+                phone.WaitUntil(s =>
+                {
+                    var row = s.Find("Engine Oil", "item");
+                    phone.Tap(s.Elements.First(e => e.Number > row.Number && e.Text == "Resend Invoice to Mobile"));
+                    return phone.ReadScreen().Shows(shown);
+                });
+            }
+
+            Resend("9000000013");
+            phone.Tap(phone.ReadScreen().Find("SMS", "button"));
             Assert.Contains("SMS sent", phone.WaitForDialog().Text);
             phone.Answer("Ok");
             phone.WaitUntil(s => s.Find("SMS", "button") == null);
-            phone.Tap(resend);
-            phone.Tap(phone.WaitForText("arjun@example.com").Find("Email", "button"));
+            Resend("arjun@example.com");
+            phone.Tap(phone.ReadScreen().Find("Email", "button"));
             Assert.Contains("E-mail sent", phone.WaitForDialog().Text);
             phone.Answer("Ok");
 
