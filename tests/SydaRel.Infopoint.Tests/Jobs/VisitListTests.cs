@@ -25,7 +25,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             await using var harness = await StartAsync();
             var phone = harness.Phone;
 
-            phone.Tap(phone.WaitForText("Visits").Find("Visits"));
+            TapFigure(phone, "Visits");
             var screen = phone.WaitUntil(s => s.Page is VisitsPage && s.Shows("Brake Pads") && s.Shows("Engine Oil"));
             Assert.False(screen.Shows("Clutch Plate"));
         }
@@ -37,14 +37,14 @@ namespace SydaRel.Infopoint.Tests.Jobs
             var phone = harness.Phone;
 
             // The dashboard's Opened figure lists the open jobcards only.
-            phone.Tap(phone.WaitForText("Opened").Find("Opened"));
+            TapFigure(phone, "Opened");
             var screen = phone.WaitUntil(s => s.Page is VisitsPage && s.Shows("Brake Pads"));
             Assert.False(screen.Shows("Engine Oil"));
             phone.Back();
 
             // The day's visits, then a range from three days back to today takes in the older jobcard.
-            phone.Tap(phone.WaitForText("Visits").Find("Visits"));
-            screen = phone.WaitUntil(s => s.Page is VisitsPage && s.Shows("Engine Oil"));
+            TapFigure(phone, "Visits");
+            screen = phone.WaitUntil(s => s.Page is VisitsPage && s.Shows("Engine Oil") && s.Shows("Search without date range"));
             Assert.False(screen.Shows("Clutch Plate"));
             var today = DateTime.Now.Date;
             var first = today.AddDays(-3);
@@ -69,8 +69,8 @@ namespace SydaRel.Infopoint.Tests.Jobs
             await using var harness = await StartAsync();
             var phone = harness.Phone;
 
-            phone.Tap(phone.WaitForText("Visits").Find("Visits"));
-            var screen = phone.WaitUntil(s => s.Page is VisitsPage && s.Shows("Engine Oil"));
+            TapFigure(phone, "Visits");
+            var screen = phone.WaitUntil(s => s.Page is VisitsPage && s.Shows("Engine Oil") && s.Shows("Search without date range"));
             phone.Toggle(screen.Elements[screen.Find("Search without date range", "label").Number - 2]);
             phone.Type("Search", "JC-visit-older");
             phone.Enter("Search");
@@ -84,7 +84,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             await using var harness = await StartAsync();
             var phone = harness.Phone;
 
-            phone.Tap(phone.WaitForText("Visits").Find("Visits"));
+            TapFigure(phone, "Visits");
             phone.Tap(phone.WaitUntil(s => s.Page is VisitsPage && s.Shows("Engine Oil")).Find("Engine Oil"));
             var screen = phone.WaitUntil(s => s.Page is VisitDetailsPage && s.Shows("Total: 708.00"));
             Assert.True(screen.Shows("Subtotal: 600.00") && screen.Shows("Tax: 108.00") && screen.Shows("Cash"));
@@ -96,7 +96,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             await using var harness = await StartAsync();
             var phone = harness.Phone;
 
-            phone.Tap(phone.WaitForText("Visits").Find("Visits"));
+            TapFigure(phone, "Visits");
             phone.WaitUntil(s => s.Page is VisitsPage && s.Shows("Brake Pads"));
             phone.Tap("Void");
             phone.WaitForDialog();
@@ -127,7 +127,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             await using var harness = await StartAsync();
             var phone = harness.Phone;
 
-            phone.Tap(phone.WaitForText("Visits").Find("Visits"));
+            TapFigure(phone, "Visits");
             phone.WaitUntil(s => s.Page is VisitsPage && s.Shows("Engine Oil"));
 
             // The paid visit's own Resend, found afresh each time (the list's rows are rebuilt when it reloads).
@@ -165,7 +165,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             harness.Seed(assigned);
             var phone = harness.Phone;
 
-            phone.Tap(phone.WaitForText("Visits").Find("Visits"));
+            TapFigure(phone, "Visits");
             phone.WaitUntil(s => s.Page is VisitsPage && s.Shows("Brake Pads"));
             phone.Tap("Status");
             var screen = phone.WaitForText("Update");
@@ -175,6 +175,14 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.WaitUntil(s => !s.Shows("Update"));
 
             Assert.Equal(VisitStatuses.WorkInProgress.ToString(), Visit(harness, "visit-open").Status);
+        }
+
+        /// <summary>
+        /// Taps a dashboard figure once it takes taps (the dashboard refreshes its figures when it shows).
+        /// </summary>
+        private static void TapFigure(StandInPhone phone, string figure)
+        {
+            phone.Tap(phone.WaitUntil(s => s.Find(figure)?.TapTarget?.IsEnabled == true).Find(figure));
         }
 
         private static CustomerVisit Visit(JobHarness harness, string id)
