@@ -44,12 +44,14 @@ namespace SydaRel.Infopoint.Mobile.Views
 			var offersView = new CollectionView();
 			offersView.SetBinding(VisualElement.IsVisibleProperty, "ShowOffers");
 			offersView.SetBinding(ItemsView.ItemsSourceProperty, "Offers");
+			offersView.ItemTemplate = CreateOfferTemplate();
 
 			var serviceStaffHeader = new Label();
 			serviceStaffHeader.SetBinding(VisualElement.IsVisibleProperty, "ShowServiceStaffHeader");
 
 			var serviceItemsView = new CollectionView();
 			serviceItemsView.SetBinding(ItemsView.ItemsSourceProperty, "ServiceItems");
+			serviceItemsView.ItemTemplate = CreateServiceItemTemplate();
 
 			var subTotalLabel = new Label();
 			subTotalLabel.SetBinding(Label.TextProperty, "SubTotal");

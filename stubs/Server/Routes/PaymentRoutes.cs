@@ -69,7 +69,11 @@ namespace SydaRel.Infopoint.Server.Routes
             var now = DateTime.UtcNow;
             return _context.Store.Atomically(() =>
             {
-                var visit = string.IsNullOrEmpty(request.VisitId) ? null : Json.ToTyped<CustomerVisit>(_context.Store.Find(nameof(CustomerVisit), businessId, request.VisitId));
+                var pass = string.IsNullOrEmpty(request.PassId) ? null : Json.ToTyped<CustomerPass>(_context.Store.Find(nameof(CustomerPass), businessId, request.PassId));
+                // A customer checked in on a reservation of this branch pays on that visit (its deposit counts, as on the app's payment page).
+                var visitId = !string.IsNullOrEmpty(request.VisitId) ? request.VisitId
+                    : pass != null && pass.ReservationBranch == branch.BranchId && pass.CheckOut == default ? pass.VisitId : null;
+                var visit = string.IsNullOrEmpty(visitId) ? null : Json.ToTyped<CustomerVisit>(_context.Store.Find(nameof(CustomerVisit), businessId, visitId));
                 if (visit == null)
                 {
                     visit = new CustomerVisit { Id = Guid.NewGuid().ToString("N"), BusinessId = businessId, CreatedDT = now, CheckIn = now, VisitType = VisitType.Checkout };
@@ -79,7 +83,6 @@ namespace SydaRel.Infopoint.Server.Routes
                     return ServiceReply.Refuse("This visit is paid already.");
                 }
 
-                var pass = string.IsNullOrEmpty(request.PassId) ? null : Json.ToTyped<CustomerPass>(_context.Store.Find(nameof(CustomerPass), businessId, request.PassId));
                 visit.BranchId = branch.BranchId;
                 visit.CustomerId = request.CustomerId ?? pass?.CustomerId;
                 visit.CustomerName = pass?.UserName ?? visit.CustomerName;
@@ -162,31 +165,41 @@ namespace SydaRel.Infopoint.Server.Routes
             visit.BasePoints = tier == null ? 0 : Math.Floor(Math.Max(0, visit.Spend - visit.Discount) * tier.PointsEarnRatio);
         }
 
-        private static void SetPayment(CustomerVisit visit, BookPaymentRequest request, DateTime now)
+        /// <summary>
+        /// The method takes what is still due: the whole amount, or on an unpaid visit with a part
+        /// paid before (a reservation's deposit) the rest, the earlier part staying with its method.
+        /// </summary>
+        public static void SetPayment(CustomerVisit visit, BookPaymentRequest request, DateTime now)
         {
+            var paidBefore = visit.Paid ? 0 : visit.PaidAmount;
+            if (visit.Paid)
+            {
+                visit.CashPayment = visit.UpiPayment = visit.CardPayment = visit.NetBankingPayment = 0;
+            }
+
+            var due = visit.PaymentAmount - paidBefore;
             visit.Paid = true;
             visit.PaidDT = now;
             visit.PaidAmount = visit.PaymentAmount;
-            visit.CashPayment = visit.UpiPayment = visit.CardPayment = visit.NetBankingPayment = 0;
             switch (request.PaymentMethod)
             {
                 case PaymentMethodTypes.Upi:
-                    visit.UpiPayment = visit.PaymentAmount;
+                    visit.UpiPayment += due;
                     break;
                 case PaymentMethodTypes.Card:
-                    visit.CardPayment = visit.PaymentAmount;
+                    visit.CardPayment += due;
                     visit.NameOnCard = request.NameOnCard;
                     visit.CardLast4 = request.CardLast4;
                     break;
                 case PaymentMethodTypes.NetBanking:
-                    visit.NetBankingPayment = visit.PaymentAmount;
+                    visit.NetBankingPayment += due;
                     break;
                 default:
-                    visit.CashPayment = visit.PaymentAmount;
+                    visit.CashPayment += due;
                     break;
             }
 
-            visit.PaymentDesc = request.PaymentMethod.ToString();
+            visit.PaymentDesc = paidBefore > 0 ? $"{visit.PaymentDesc} {paidBefore:0.00}, {request.PaymentMethod} {due:0.00}".Trim() : request.PaymentMethod.ToString();
         }
 
         /// <summary>

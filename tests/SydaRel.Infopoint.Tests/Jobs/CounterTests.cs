@@ -165,6 +165,44 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.WaitUntil(s => s.Page is not SydaRel.Infopoint.Mobile.Views.QRCodePage && s.Shows("Bloom Main Street"));
         }
 
+        [Fact]
+        public async Task AReservationsDepositIsTakenOffAndTheRestIsPaidInCashOnTheSameVisit()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedBusiness(harness, "biz-bloom", "Bloom Salon", "br-main");
+            var now = DateTime.UtcNow;
+            harness.Seed(new CustomerVisit
+            {
+                Id = "v-maya", BusinessId = "biz-bloom", BranchId = "br-main", CustomerId = "cus-maya", ReservationDT = now, CheckIn = now.AddMinutes(-10),
+                PaidAmount = 10m, CardPayment = 10m, PaymentDesc = "Card",
+                ServiceItems = new System.Collections.Generic.List<ServiceItem> { new ServiceItem { ProductId = "p-haircut", Description = "Haircut", Quantity = 1, Price = 30m, TotalPrice = 30m, Service = true } }
+            });
+            harness.Seed(new CustomerPass
+            {
+                Id = "pass-maya", BusinessId = "biz-bloom", CustomerId = "cus-maya", UserName = "Maya Lee", CountryCode = CountryCode, MobileNumber = "5550002001", TierName = "Member", TierLevel = "1",
+                CheckIn = now.AddMinutes(-10), CheckInBranch = "br-main", Reservation = now, ReservationBranch = "br-main", ReservationPayment = 10m, VisitId = "v-maya"
+            });
+
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, CountryCode, owner);
+            phone.Tap(phone.WaitForText("Checked In").Find("Checked In"));
+            phone.Tap(phone.WaitForText("Maya Lee").Find("Maya Lee"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
+
+            var screen = phone.WaitForText("Amount due 20.00");
+            Assert.True(screen.Shows("Haircut"));
+            phone.Tap(screen.Find("Book", "button"));
+            phone.Tap(phone.WaitForText("Cash").Find("Cash", "button"));
+
+            phone.WaitForText("Receipt");
+            var visit = harness.Server.Store.All(nameof(CustomerVisit)).Select(v => v.ToObject<CustomerVisit>()).Single();
+            Assert.Equal("v-maya", visit.Id);
+            Assert.True(visit.Paid);
+            Assert.Equal(30m, visit.PaidAmount);
+            Assert.Equal(10m, visit.CardPayment);
+            Assert.Equal(20m, visit.CashPayment);
+        }
+
         private static Xamarin.Forms.Image FindImage(Xamarin.Forms.Element element)
         {
             if (element is Xamarin.Forms.Image image)
