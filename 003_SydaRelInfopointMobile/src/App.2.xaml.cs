@@ -153,6 +153,15 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<CreativePage, ViewModels.Campaigns.CreativePageViewModel>();
             // Messaging: a conversation with customers.
             containerRegistry.RegisterForNavigation<MessagingPage, MessagingPageViewModel>();
+            // The counter, the rest: the customer display and the checkout stand under their phone names on a tablet; receipt and invoice pages (nothing opens them).
+            containerRegistry.RegisterForNavigation<SidecarPage, SidecarPageViewModel>();
+            containerRegistry.RegisterForNavigation<ReceiptPage, ReceiptPageViewModel>();
+            containerRegistry.RegisterForNavigation<InvoicePage, InvoicePageViewModel>();
+            if (Xamarin.Essentials.DeviceInfo.Idiom == Xamarin.Essentials.DeviceIdiom.Tablet)
+            {
+                containerRegistry.RegisterForNavigation<SidecarPageTablet, SidecarPageViewModel>(nameof(SidecarPage));
+                containerRegistry.RegisterForNavigation<CheckOutPageTablet, CheckOutPageViewModel>(nameof(CheckOutPage));
+            }
         }
     }
 }

@@ -99,6 +99,7 @@ namespace SydaRel.Infopoint.Server
             new PaymentRoutes(context).Map(application);
             new CatalogueRoutes(context).Map(application);
             new CampaignRoutes(context).Map(application);
+            new SidecarRoutes(context).Map(application);
             application.MapFallback(async httpContext =>
             {
                 context.Log($"{httpContext.Request.Method} {httpContext.Request.Path} -> 404 (no such route in the stand-in)");

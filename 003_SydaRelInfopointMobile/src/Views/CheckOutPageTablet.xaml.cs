@@ -12,6 +12,8 @@ namespace SydaRel.Infopoint.Mobile.Views
         public CheckOutPageTablet()
         {
             InitializeComponent();
+            ProductsView.ItemTemplate = new DataTemplate(() => new bi { parentValues = new object[] { this } }.LoadDataTemplate());
+            ServiceItemsView.ItemTemplate = new DataTemplate(() => new bg { parentValues = new object[] { this } }.LoadDataTemplate());
         }
 
         protected override void OnAppearing()

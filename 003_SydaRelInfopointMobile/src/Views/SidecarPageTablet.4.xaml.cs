@@ -9,15 +9,6 @@ namespace SydaRel.Infopoint.Mobile.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SidecarPageTablet : ContentPage
     {
-        public SidecarPageTablet()
-        {
-            InitializeComponent();
-            // Stored after InitializeComponent so it replaces any XAML entry with the same key;
-            // XAML that looks this template up with StaticResource while loading would not find it
-            // yet.
-            Resources["ServiceItemTemplate"] = CreateServiceItemTemplate();
-        }
-
         private static DataTemplate CreateServiceItemTemplate()
         {
             return new DataTemplate(() =>

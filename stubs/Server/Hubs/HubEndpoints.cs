@@ -1,6 +1,6 @@
 // Stand-in for the app's backend server: the two SignalR hubs the app opens after login
 // ({server}/hubs/messaging and {server}/hubs/action), with the login's session token as their
-// access token.
+// access token (a sidecar: the token it builds from its pairing).
 
 using System.Security.Claims;
 using System.Threading.Tasks;
@@ -45,12 +45,21 @@ namespace SydaRel.Infopoint.Server.Hubs
                 }
 
                 var userId = context.Tokens.ValidateSessionToken(token);
-                if (userId == null || context.Store.FindUser(userId) == null)
+                if (userId != null && context.Store.FindUser(userId) == null)
+                {
+                    userId = null;
+                }
+
+                // A sidecar connects with the token it builds from its pairing (business, branch and sidecar id).
+                var sidecarSubject = userId == null ? context.Tokens.ValidatePreLoginToken(token) : null;
+                if (userId == null && sidecarSubject == null)
                 {
                     context.Log($"{httpContext.Request.Path} -> 401 (hub connection without a valid session token)");
                     httpContext.Response.StatusCode = StatusCodes.Status401Unauthorized;
                     return;
                 }
+
+                userId ??= "sidecar:" + sidecarSubject;
 
                 httpContext.User = new ClaimsPrincipal(new ClaimsIdentity(new[] { new Claim(ClaimTypes.NameIdentifier, userId) }, "session"));
                 await next();

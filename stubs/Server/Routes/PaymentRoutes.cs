@@ -1,15 +1,18 @@
 // Stand-in for the app's backend server: the counter's routes (/Payment/Book, /Payment/Cancel, the
-// walk-in saved as a customer, and the receipts by SMS, WhatsApp and e-mail, which print a line).
+// walk-in saved as a customer, the sidecar told of the booking, and the receipts by SMS, WhatsApp and e-mail, which print a line).
 
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.AspNetCore.Routing;
+using Microsoft.AspNetCore.SignalR;
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 using SydaRel.Infopoint.Base;
 using SydaRel.Infopoint.Base.Service;
 using SydaRel.Infopoint.Base.Struct;
 using SydaRel.Infopoint.Server.Data;
+using SydaRel.Infopoint.Server.Hubs;
 using SydaRel.Infopoint.Server.Protocol;
 
 namespace SydaRel.Infopoint.Server.Routes
@@ -20,6 +23,7 @@ namespace SydaRel.Infopoint.Server.Routes
     public sealed class PaymentRoutes
     {
         private readonly ServerContext _context;
+        private IHubContext<ActionHub> _actionHub;
 
         public PaymentRoutes(ServerContext context)
         {
@@ -28,6 +32,7 @@ namespace SydaRel.Infopoint.Server.Routes
 
         public void Map(IEndpointRouteBuilder routes)
         {
+            _actionHub = routes.ServiceProvider.GetRequiredService<IHubContext<ActionHub>>();
             routes.MapService(_context, "/Payment/Book", RouteAccess.Session, Book);
             routes.MapService(_context, "/Payment/Cancel", RouteAccess.Session, Cancel);
             routes.MapService(_context, "/Customer/SMSInvoice", RouteAccess.Session, SmsInvoice);
@@ -112,6 +117,10 @@ namespace SydaRel.Infopoint.Server.Routes
                 }
 
                 _context.Store.Upsert(nameof(CustomerVisit), (JObject)Json.FromTyped(visit));
+                if (!string.IsNullOrEmpty(request.ConfirmationMessageId) && !string.IsNullOrEmpty(call.SidecarId))
+                {
+                    _ = _actionHub.Clients.User(SidecarRoutes.SidecarUser(businessId, branch.BranchId, call.SidecarId)).SendAsync("BookingComplete", visit);
+                }
 
                 if (pass != null)
                 {

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using SydaRel.Infopoint.Base;
+using SydaRel.Infopoint.Base.Service;
 using SydaRel.Infopoint.Base.Struct;
 using Prism.Ioc;
 using StarIoWrapper;
@@ -201,6 +202,73 @@ namespace SydaRel.Infopoint.Tests.Jobs
             Assert.Equal(30m, visit.PaidAmount);
             Assert.Equal(10m, visit.CardPayment);
             Assert.Equal(20m, visit.CashPayment);
+        }
+
+        [Fact]
+        public async Task TheTabletsCheckoutSellsAProductForCash()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedBusiness(harness, "biz-bloom", "Bloom Salon", "br-main");
+            SeedProduct(harness, "biz-bloom", "p-comb", "Comb", 4m, service: false);
+
+            var phone = harness.Launch(tablet: true, fingerprint: true);
+            SavedLogin.LogIn(harness, CountryCode, owner);
+            phone.Tap(phone.WaitUntil(s => s.Find("Check Out", "button") != null).Find("Check Out", "button"));
+            var screen = phone.WaitForPage<SydaRel.Infopoint.Mobile.Views.CheckOutPageTablet>();
+            phone.Tap(phone.WaitForText("Comb").Find("Comb"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
+            phone.Tap(phone.WaitForText("Amount due 4.00").Find("Book", "button"));
+            phone.Tap(phone.WaitForText("Cash").Find("Cash", "button"));
+
+            phone.WaitForText("Receipt");
+            Assert.Equal(4m, harness.Server.Store.All(nameof(CustomerVisit)).Single().ToObject<CustomerVisit>().CashPayment);
+        }
+
+        [Fact]
+        public async Task TheCustomerDisplayShowsTheCountersCartAndTheCustomersConfirmation()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            SeedBusiness(harness, "biz-bloom", "Bloom Salon", "br-main");
+            var phone = harness.Launch();
+            phone.Run(() => { Preferences.Set("SidecarEnabled", true); Preferences.Set("SidecarId", "side-1"); Preferences.Set("LoggedInWith", "Pos"); });
+            var paired = phone.Run(() => new SydaRel.Infopoint.Mobile.Core.StorageClient(new SydaRel.Infopoint.Mobile.Core.ServiceClient()).SaveLocalGenericAsync("POSData",
+                new SydaRel.Infopoint.Mobile.Models.POSData { BusinessId = "biz-bloom", BranchId = "br-main", CompanyName = "Bloom Salon", CountryCode = CountryCode, SidecarId = "side-1" }));
+            await paired.WaitAsync(TimeSpan.FromSeconds(10));
+
+            // After a terminal's login the login page opens the paired display by itself.
+            phone.Run(() => harness.App.Container.Resolve<Prism.Navigation.INavigationService>().NavigateAsync("/LaunchPage"));
+            phone.WaitForPage<SydaRel.Infopoint.Mobile.Views.SidecarPage>();
+            phone.WaitUntil(_ => phone.Run(() => SydaRel.Infopoint.Mobile.Core.LocalSettings.IsActionHubConnected));
+
+            // The counter (its SidecarId set to the display's) sends its cart.
+            var item = new ServiceItem { ProductId = "p-haircut", Description = "Haircut", Quantity = 1, Price = 30m, TotalPrice = 30m, Service = true };
+            var sent = await CounterCallAsync(harness, "/Customer/ConfirmVisitRequest", new WalletPayRequest { BusinessId = "biz-bloom", BranchId = "br-main", BookingRef = "ref-1", ServiceItems = new System.Collections.Generic.List<ServiceItem> { item }, FeeMethod = new FeeMethod() });
+            Assert.False(sent.Value<bool>("Error"));
+            var screen = phone.WaitForText("Haircut");
+            Assert.True(screen.Shows("Total 30.00"));
+
+            phone.Tap(screen.Find("15%", "button"));
+            phone.Tap(phone.WaitForText("Total 34.50").Find("Confirm", "button"));
+            phone.WaitUntil(_ => harness.Server.Store.All(nameof(CustomerVisit)).Single().ToObject<CustomerVisit>().Tip == 4.50m);
+
+            var visitId = sent["Data"].Value<string>("Id");
+            var booked = await CounterCallAsync(harness, "/Payment/Book", new BookPaymentRequest { BusinessId = "biz-bloom", BranchId = "br-main", VisitId = visitId, ServiceItems = new System.Collections.Generic.List<ServiceItem> { item }, Tip = 4.50m, Paid = true, PaymentMethod = PaymentMethodTypes.Cash, ConfirmationMessageId = "biz-bloombr-main" });
+            Assert.Equal(34.50m, booked["Data"]["Visit"].Value<decimal>("CashPayment"));
+            phone.WaitForText("Receipt");
+        }
+
+        /// <summary>
+        /// A call of the counter's app (the owner, paired with sidecar "side-1") to the server.
+        /// </summary>
+        private static async Task<Newtonsoft.Json.Linq.JObject> CounterCallAsync(JobHarness harness, string path, object data)
+        {
+            using var client = new System.Net.Http.HttpClient();
+            client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", harness.Server.Context.Tokens.IssueSessionToken("user-biz-bloom"));
+            var envelope = new Newtonsoft.Json.Linq.JObject { ["BusinessId"] = "biz-bloom", ["BranchId"] = "br-main", ["SidecarId"] = "side-1", ["Data"] = Newtonsoft.Json.Linq.JToken.FromObject(data) };
+            var response = await client.PostAsync(harness.Server.Url + path, new System.Net.Http.StringContent(envelope.ToString(), System.Text.Encoding.UTF8, "application/json"));
+
+            return Newtonsoft.Json.Linq.JObject.Parse(await response.Content.ReadAsStringAsync());
         }
 
         private static Xamarin.Forms.Image FindImage(Xamarin.Forms.Element element)

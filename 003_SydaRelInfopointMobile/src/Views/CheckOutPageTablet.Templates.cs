@@ -1,0 +1,21 @@
+namespace SydaRel.Infopoint.Mobile.Views
+{
+    public partial class CheckOutPageTablet
+    {
+        /// <summary>
+        /// The cart row's loader takes the page as the parent its resource lookups start from.
+        /// </summary>
+        private sealed partial class bg
+        {
+            internal object[] parentValues;
+        }
+
+        /// <summary>
+        /// The product tile's loader, likewise.
+        /// </summary>
+        private sealed partial class bi
+        {
+            internal object[] parentValues;
+        }
+    }
+}
