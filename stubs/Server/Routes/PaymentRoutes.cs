@@ -1,9 +1,14 @@
 // Stand-in for the app's backend server: the counter's routes (/Payment/Book, /Payment/Cancel, the
-// walk-in saved as a customer, the sidecar told of the booking, and the receipts by SMS, WhatsApp and e-mail, which print a line).
+// walk-in saved as a customer, the sidecar told of the booking, the pay-later page, and the receipts by SMS, WhatsApp and e-mail, which print a line).
 
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
 using Microsoft.AspNetCore.SignalR;
 using Microsoft.Extensions.DependencyInjection;
@@ -40,6 +45,7 @@ namespace SydaRel.Infopoint.Server.Routes
             routes.MapService(_context, "/Customer/EmailReceipt", RouteAccess.Session, EmailReceipt);
             routes.MapService(_context, "/Customer/EmailInvoice", RouteAccess.Session, EmailReceipt);
             routes.MapService(_context, "/Customer/SaveAnonymousCustomer", RouteAccess.Session, SaveAnonymousCustomer);
+            routes.MapGet("/home/paylater", PayLater);
         }
 
         /// <summary>
@@ -209,6 +215,63 @@ namespace SydaRel.Infopoint.Server.Routes
             }
 
             visit.PaymentDesc = paidBefore > 0 ? $"{visit.PaymentDesc} {paidBefore:0.00}, {request.PaymentMethod} {due:0.00}".Trim() : request.PaymentMethod.ToString();
+        }
+
+        /// <summary>
+        /// The page the customer opens from the counter's pay-later code (data: the sale as the app
+        /// compresses it): the sale is kept once per booking as an unpaid visit to be paid later, and
+        /// the page shows what is owed.
+        /// </summary>
+        private async Task PayLater(HttpContext httpContext)
+        {
+            WalletPayRequest request;
+            try
+            {
+                using var input = new GZipStream(new MemoryStream(Convert.FromBase64String(httpContext.Request.Query["data"].ToString())), CompressionMode.Decompress);
+                using var reader = new StreamReader(input);
+                request = Json.ToTyped<WalletPayRequest>(Json.Parse(await reader.ReadToEndAsync()));
+            }
+            catch (Exception exception) when (exception is FormatException || exception is InvalidDataException || exception is Newtonsoft.Json.JsonException)
+            {
+                request = null;
+            }
+
+            var business = request == null ? null : Json.ToTyped<BusinessEntity>(_context.Business(request.BusinessId));
+            if (business?.GetBranch(request.BranchId) == null || request.ServiceItems == null || request.ServiceItems.Count == 0)
+            {
+                _context.Log("GET /home/paylater -> 404 (no sale in the code)");
+                httpContext.Response.StatusCode = StatusCodes.Status404NotFound;
+                await httpContext.Response.WriteAsync("No such sale.");
+                return;
+            }
+
+            var visit = _context.Store.Atomically(() =>
+            {
+                var now = DateTime.UtcNow;
+                var kept = _context.Store.InBusiness(nameof(CustomerVisit), business.Id).Select(Json.ToTyped<CustomerVisit>)
+                    .FirstOrDefault(v => !string.IsNullOrEmpty(request.BookingRef) && v.BookingRef == request.BookingRef);
+                if (kept != null)
+                {
+                    return kept;
+                }
+
+                var sale = new CustomerVisit { Id = Guid.NewGuid().ToString("N"), BusinessId = business.Id, BranchId = request.BranchId, CreatedDT = now, CheckIn = now, CheckOut = now, VisitType = VisitType.Checkout };
+                sale.CustomerId = request.CustomerId;
+                sale.BookingRef = request.BookingRef;
+                sale.Comments = request.Comments;
+                sale.ServiceItems = request.ServiceItems;
+                sale.Offers = request.Offers ?? new List<Discount>();
+                sale.FeeMethod = request.FeeMethod;
+                sale.CheckOutUser = request.UserId;
+                SetTotals(sale, new BookPaymentRequest { ServiceItems = request.ServiceItems, Comps = request.Comps, PointsRedemption = request.PointsRedemption, TaxFree = request.TaxFree, Tip = request.Tip }, null, business);
+                sale.PaymentDesc = PaymentMethodTypes.PayLater.ToString();
+                _context.Store.Upsert(nameof(CustomerVisit), (JObject)Json.FromTyped(sale));
+                return sale;
+            });
+
+            _context.Log($"GET /home/paylater business={business.Id} visit={visit.Id} -> {visit.PaymentAmount:0.00} to pay later");
+            httpContext.Response.ContentType = "text/html; charset=utf-8";
+            await httpContext.Response.WriteAsync($"<html><body><h1>{System.Net.WebUtility.HtmlEncode(business.CompanyName)}</h1><p>To pay later: {visit.PaymentAmount:0.00} {System.Net.WebUtility.HtmlEncode(request.Currency)}</p></body></html>");
         }
 
         /// <summary>

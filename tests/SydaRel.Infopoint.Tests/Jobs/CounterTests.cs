@@ -258,6 +258,62 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.WaitForText("Receipt");
         }
 
+        [Fact]
+        public async Task APayLaterSaleIsKeptUnpaidWhenTheCustomerOpensItsCode()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedBusiness(harness, "biz-bloom", "Bloom Salon", "br-main", payLater: true);
+            SeedProduct(harness, "biz-bloom", "p-haircut", "Haircut", 30m, service: true);
+
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, CountryCode, owner);
+            phone.Tap(phone.WaitForText("Bloom Main Street").Find("Check Out", "button"));
+            phone.Tap(phone.WaitForText("Haircut").Find("Haircut"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
+            phone.Tap(phone.WaitForText("Amount due 30.00").Find("Book", "button"));
+            phone.Tap(phone.WaitForText("Pay later").Find("Pay later", "button"));
+
+            var screen = phone.WaitForText("Scan the code to pay later");
+            var code = phone.Run(() => ((SydaRel.Infopoint.Mobile.ViewModels.PaymentPageViewModel)screen.Page.BindingContext).PayLaterQRCode.BarcodeValue);
+            using (var customersPhone = new System.Net.Http.HttpClient())
+            {
+                Assert.Contains("To pay later: 30.00", await customersPhone.GetStringAsync(code));
+            }
+
+            var visit = harness.Server.Store.All(nameof(CustomerVisit)).Select(v => v.ToObject<CustomerVisit>()).Single();
+            Assert.False(visit.Paid);
+            Assert.Equal((30m, "PayLater"), (visit.PaymentAmount, visit.PaymentDesc));
+            phone.Tap(screen.Find("Done", "button"));
+            phone.WaitForDialog();
+            phone.Answer("OK");
+            phone.WaitUntil(s => s.Page is not SydaRel.Infopoint.Mobile.Views.PaymentPage && s.Shows("Bloom Main Street"));
+        }
+
+        [Fact]
+        public async Task AnIndianSaleIsPaidByUpiAfterTheCodeIsShown()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedBusiness(harness, "biz-bloom", "Bloom Salon", "br-main", "+91", "IN");
+            SeedProduct(harness, "biz-bloom", "p-haircut", "Haircut", 300m, service: true);
+
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, "+91", owner);
+            phone.Tap(phone.WaitForText("Bloom Main Street").Find("Check Out", "button"));
+            phone.Tap(phone.WaitForText("Haircut").Find("Haircut"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
+            phone.Tap(phone.WaitForText("Book").Find("Book", "button"));
+            phone.Tap(phone.WaitForText("UPI").Find("UPI", "button"));
+            Assert.True(phone.WaitForText("Payment received").Shows("Bloom Salon"));
+            phone.Tap(phone.ReadScreen().Find("Payment received", "button"));
+
+            phone.WaitForText("Receipt");
+            var visit = harness.Server.Store.All(nameof(CustomerVisit)).Select(v => v.ToObject<CustomerVisit>()).Single();
+            Assert.True(visit.Paid);
+            Assert.Equal((visit.PaymentAmount, "Upi"), (visit.UpiPayment, visit.PaymentDesc));
+        }
+
         /// <summary>
         /// A call of the counter's app (the owner, paired with sidecar "side-1") to the server.
         /// </summary>
@@ -286,7 +342,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
         /// label the payment page totals under), and its owner
         /// (a super dealer) whose mobile number is returned.
         /// </summary>
-        private static string SeedBusiness(JobHarness harness, string businessId, string companyName, string branchId)
+        private static string SeedBusiness(JobHarness harness, string businessId, string companyName, string branchId, string countryCode = CountryCode, string country = "US", bool payLater = false)
         {
             harness.Seed(new BusinessEntity
             {
@@ -296,10 +352,13 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 Category = BusinessCategories.Salon,
                 AuthMode = AuthModes.OTP,
                 SubscriptionEndDate = DateTime.UtcNow.Date.AddMonths(6),
+                Currency = country == "IN" ? "INR" : "USD",
+                FeeMethods = payLater ? new System.Collections.Generic.List<FeeMethod> { new FeeMethod { PaymentMethod = PaymentMethodTypes.Card }, new FeeMethod { PaymentMethod = PaymentMethodTypes.PayLater } } : new System.Collections.Generic.List<FeeMethod>(),
                 Tiers = new System.Collections.Generic.List<Tier> { new Tier { Name = "Member", Level = "1", PointsEarnRatio = 1, Default = true } },
                 BranchLocations = new System.Collections.Generic.List<BranchLocation>
                 {
-                    new BranchLocation { BranchId = branchId, BranchName = "Bloom Main Street", CountryCode = CountryCode, Country = "US", City = "Springfield",
+                    new BranchLocation { BranchId = branchId, BranchName = "Bloom Main Street", CountryCode = countryCode, Country = country, City = "Springfield",
+                        UPI = new UPI { UPIId = "bloom@okbank", UPIPayeeName = "Bloom Salon" },
                         QRCodeUrl = "http://127.0.0.1/qrcodes/br-main.png",
                         InvoiceLabels = new System.Collections.Generic.List<InvoiceLabel> { new InvoiceLabel { Description = "Invoice", Active = true, TaxIncluded = true } } }
                 }
@@ -313,7 +372,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 BranchId = branchId,
                 FirstName = "Sam",
                 UserName = "Sam Owner",
-                CountryCode = CountryCode,
+                CountryCode = countryCode,
                 MobileNumber = mobileNumber,
                 Role = UserRoles.SuperDealer,
                 Active = true

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using SydaRel.Infopoint.Base;
 using SydaRel.Infopoint.Base.Service;
 using SydaRel.Infopoint.Base.Struct;
 using SydaRel.Infopoint.Server.Routes;
@@ -43,6 +44,18 @@ namespace SydaRel.Infopoint.Tests.Server
             Assert.Equal(0m, visit.Tax);
             Assert.Equal(100m - 18m + 4m, visit.PaymentAmount);
             Assert.Equal(0m, visit.BasePoints);
+        }
+
+        [Fact]
+        public void APartPaidBeforeStaysWithItsMethodAndTheMethodTakesTheRestUnlessTheVisitWasPaid()
+        {
+            var deposit = new CustomerVisit { PaymentAmount = 30m, PaidAmount = 10m, CardPayment = 10m, PaymentDesc = "Card" };
+            PaymentRoutes.SetPayment(deposit, new BookPaymentRequest { PaymentMethod = PaymentMethodTypes.Cash }, System.DateTime.UtcNow);
+            Assert.Equal((true, 30m, 10m, 20m, "Card 10.00, Cash 20.00"), (deposit.Paid, deposit.PaidAmount, deposit.CardPayment, deposit.CashPayment, deposit.PaymentDesc));
+
+            var edited = new CustomerVisit { Paid = true, PaymentAmount = 40m, PaidAmount = 30m, CardPayment = 10m, CashPayment = 20m };
+            PaymentRoutes.SetPayment(edited, new BookPaymentRequest { PaymentMethod = PaymentMethodTypes.Upi }, System.DateTime.UtcNow);
+            Assert.Equal((40m, 0m, 0m, 40m), (edited.PaidAmount, edited.CardPayment, edited.CashPayment, edited.UpiPayment));
         }
 
         private static BookPaymentRequest Request(bool taxFree)
