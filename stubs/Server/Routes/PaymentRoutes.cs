@@ -40,9 +40,10 @@ namespace SydaRel.Infopoint.Server.Routes
             _actionHub = routes.ServiceProvider.GetRequiredService<IHubContext<ActionHub>>();
             routes.MapService(_context, "/Payment/Book", RouteAccess.Session, Book);
             routes.MapService(_context, "/Payment/Cancel", RouteAccess.Session, Cancel);
-            routes.MapService(_context, "/Customer/SMSInvoice", RouteAccess.Session, SmsInvoice);
+            // The customer display sends its receipts with the token of its pairing.
+            routes.MapService(_context, "/Customer/SMSInvoice", RouteAccess.SessionOrApp, SmsInvoice);
             routes.MapService(_context, "/Customer/WhatsAppInvoice", RouteAccess.Session, WhatsAppInvoice);
-            routes.MapService(_context, "/Customer/EmailReceipt", RouteAccess.Session, EmailReceipt);
+            routes.MapService(_context, "/Customer/EmailReceipt", RouteAccess.SessionOrApp, EmailReceipt);
             routes.MapService(_context, "/Customer/EmailInvoice", RouteAccess.Session, EmailReceipt);
             routes.MapService(_context, "/Customer/SaveAnonymousCustomer", RouteAccess.Session, SaveAnonymousCustomer);
             routes.MapGet("/home/paylater", PayLater);

@@ -255,7 +255,10 @@ namespace SydaRel.Infopoint.Tests.Jobs
             var visitId = sent["Data"].Value<string>("Id");
             var booked = await CounterCallAsync(harness, "/Payment/Book", new BookPaymentRequest { BusinessId = "biz-bloom", BranchId = "br-main", VisitId = visitId, ServiceItems = new System.Collections.Generic.List<ServiceItem> { item }, Tip = 4.50m, Paid = true, PaymentMethod = PaymentMethodTypes.Cash, ConfirmationMessageId = "biz-bloombr-main" });
             Assert.Equal(34.50m, booked["Data"]["Visit"].Value<decimal>("CashPayment"));
-            phone.WaitForText("Receipt");
+            phone.Type(phone.WaitForText("Receipt").FindField("Mobile number", "entry"), "5550002001");
+            phone.Tap(phone.ReadScreen().Find("Done", "button"));
+            phone.WaitForDialog();
+            Assert.Contains(harness.Server.Outbox, m => m.Channel == "sms" && m.Text.Contains("34.50"));
         }
 
         [Fact]
