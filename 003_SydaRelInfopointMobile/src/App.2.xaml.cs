@@ -157,6 +157,8 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<CreativePage, ViewModels.Campaigns.CreativePageViewModel>();
             // Messaging: a conversation with customers.
             containerRegistry.RegisterForNavigation<MessagingPage, MessagingPageViewModel>();
+            // Jobcard details (issue 13).
+            containerRegistry.RegisterForNavigation<Views.Customers.JobcardDetailsPage, ViewModels.Customers.JobcardDetailsPageViewModel>();
             // The counter, the rest: the customer display and the checkout stand under their phone names on a tablet; receipt and invoice pages (nothing opens them).
             containerRegistry.RegisterForNavigation<SidecarPage, SidecarPageViewModel>();
             containerRegistry.RegisterForNavigation<ReceiptPage, ReceiptPageViewModel>();

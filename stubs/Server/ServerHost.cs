@@ -100,6 +100,7 @@ namespace SydaRel.Infopoint.Server
             new CatalogueRoutes(context).Map(application);
             new CampaignRoutes(context).Map(application);
             new ExpenseRoutes(context).Map(application);
+            new JobcardRoutes(context).Map(application);
             new SidecarRoutes(context).Map(application);
             application.MapFallback(async httpContext =>
             {

@@ -61,7 +61,7 @@ namespace SydaRel.Infopoint.Server.Hubs
 
                 userId ??= "sidecar:" + sidecarSubject;
 
-                httpContext.User = new ClaimsPrincipal(new ClaimsIdentity(new[] { new Claim(ClaimTypes.NameIdentifier, userId) }, "session"));
+                httpContext.User = new ClaimsPrincipal(new ClaimsIdentity(new[] { new Claim(ClaimTypes.NameIdentifier, userId), new Claim(ActionHub.SessionClaim, token) }, "session"));
                 await next();
             });
 
