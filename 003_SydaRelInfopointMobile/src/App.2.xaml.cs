@@ -74,7 +74,6 @@ namespace SydaRel.Infopoint.Mobile
             // The last step of a USA sign-up (and the staff user page).
             containerRegistry.RegisterForNavigation<Views.Settings.UserSetupPage, ViewModels.Settings.UserSetupPageViewModel>();
 
-            // The counter: check-out, payment, the card reader, the business QR code and the barcode scanner.
             // The business's subscription.
             containerRegistry.RegisterForNavigation<Views.Subscription.SubscriptionsPage, ViewModels.Subscription.SubscriptionsPageViewModel>();
 
@@ -131,7 +130,7 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.Admin.SystemSettingsPage, ViewModels.Admin.SystemSettingsPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Admin.SystemLogsPage, ViewModels.Admin.SystemLogsPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Admin.SystemLogPage, ViewModels.Admin.SystemLogPageViewModel>();
-            // The counter: check-out, payment, the business QR code and the barcode scanner.
+            // The counter: check-out, payment, the card reader, the business QR code and the barcode scanner.
             containerRegistry.RegisterForNavigation<CheckOutPage, CheckOutPageViewModel>();
             containerRegistry.RegisterForNavigation<PaymentPage, PaymentPageViewModel>();
             containerRegistry.RegisterForNavigation<PaymentTerminalsPage, PaymentTerminalsPageViewModel>();

@@ -250,7 +250,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
 
             phone.Tap(screen.Find("15%", "button"));
             phone.Tap(phone.WaitForText("Total 34.50").Find("Confirm", "button"));
-            phone.WaitUntil(_ => harness.Server.Store.All(nameof(CustomerVisit)).Single().ToObject<CustomerVisit>().Tip == 4.50m);
+            phone.WaitUntil(_ => harness.Server.Store.All(nameof(CustomerVisit)).Single().ToObject<CustomerVisit>() is { Tip: 4.50m, PaymentAmount: 34.50m });
 
             var visitId = sent["Data"].Value<string>("Id");
             var booked = await CounterCallAsync(harness, "/Payment/Book", new BookPaymentRequest { BusinessId = "biz-bloom", BranchId = "br-main", VisitId = visitId, ServiceItems = new System.Collections.Generic.List<ServiceItem> { item }, Tip = 4.50m, Paid = true, PaymentMethod = PaymentMethodTypes.Cash, ConfirmationMessageId = "biz-bloombr-main" });
