@@ -153,6 +153,7 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<CreativePage, ViewModels.Campaigns.CreativePageViewModel>();
             // Messaging: a conversation with customers.
             containerRegistry.RegisterForNavigation<MessagingPage, MessagingPageViewModel>();
+            containerRegistry.RegisterForNavigation<SelectUserPage, SelectUserPageViewModel>();
         }
     }
 }

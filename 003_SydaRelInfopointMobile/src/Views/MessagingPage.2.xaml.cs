@@ -1,4 +1,5 @@
 using SydaRel.Infopoint.Mobile.Controls;
+using SydaRel.Infopoint.Mobile.Resx;
 using SydaRel.Infopoint.Mobile.ViewModels;
 using Xamarin.Forms;
 
@@ -22,16 +23,19 @@ namespace SydaRel.Infopoint.Mobile.Views
             var recipients = new FlexLayout { Wrap = FlexWrap.Wrap };
             recipients.SetBinding(IsVisibleProperty, nameof(MessagingPageViewModel.EnableAdd));
             recipients.SetBinding(BindableLayout.ItemsSourceProperty, nameof(MessagingPageViewModel.ToUserListFinal));
+            BindableLayout.SetItemTemplate(recipients, CreateMessageUserTemplate());
 
             var userSelection = new StackLayout();
             userSelection.SetBinding(IsVisibleProperty, nameof(MessagingPageViewModel.EnableAdd));
             userSelection.SetBinding(BindableLayout.ItemsSourceProperty, nameof(MessagingPageViewModel.ToUserList));
+            BindableLayout.SetItemTemplate(userSelection, CreateMessageUserTemplate());
             var selectUserTap = new TapGestureRecognizer();
             selectUserTap.SetBinding(TapGestureRecognizer.CommandProperty, nameof(MessagingPageViewModel.CommandSelectUser));
             userSelection.GestureRecognizers.Add(selectUserTap);
 
             messages = new StackLayout();
             messages.SetBinding(BindableLayout.ItemsSourceProperty, nameof(MessagingPageViewModel.Messages));
+            BindableLayout.SetItemTemplate(messages, new DataTemplate(typeof(MessagingTemplate)));
             messageScroller = new ScrollView { Content = messages };
 
             var actionButton = new Button { Text = "+" };
@@ -42,6 +46,12 @@ namespace SydaRel.Infopoint.Mobile.Views
                 Setters = { new Setter { Property = IsVisibleProperty, Value = false } }
             });
             actionButton.SetBinding(Button.CommandProperty, nameof(MessagingPageViewModel.CommandActionSheet));
+
+            // The photos, video or document chosen for the next message, each with its remove icon.
+            var selectedMedia = new StackLayout { Orientation = StackOrientation.Horizontal };
+            selectedMedia.SetBinding(IsVisibleProperty, nameof(MessagingPageViewModel.IsMedia));
+            selectedMedia.SetBinding(BindableLayout.ItemsSourceProperty, nameof(MessagingPageViewModel.SelectedMediaList));
+            BindableLayout.SetItemTemplate(selectedMedia, LoadDataTemplate());
 
             var replyName = new Label { FontAttributes = FontAttributes.Bold };
             replyName.SetBinding(Label.TextProperty, nameof(MessagingPageViewModel.ReplyName));
@@ -101,6 +111,22 @@ namespace SydaRel.Infopoint.Mobile.Views
             messageEntry.SetBinding(MessagingEntryView.MessageProperty, nameof(MessagingPageViewModel.Message));
 
             BottomSheet = new Frame { IsVisible = false, VerticalOptions = LayoutOptions.End };
+            // The action button's sheet: where the next message's photos, video or document come from.
+            BottomSheet.SetBinding(IsVisibleProperty, nameof(MessagingPageViewModel.ShowActionSheet));
+            var sheetButtons = new StackLayout();
+            foreach (var (text, command) in new[]
+            {
+                (AppResources.StringPhoto, nameof(MessagingPageViewModel.CommandSelectImage)),
+                (AppResources.StringTakePhoto, nameof(MessagingPageViewModel.CommandCaptureImage)),
+                (AppResources.StringVideo, nameof(MessagingPageViewModel.CommandSelectVideo)),
+                (AppResources.StringDocument, nameof(MessagingPageViewModel.CommandSelectDocument))
+            })
+            {
+                var sheetButton = new Button { Text = text };
+                sheetButton.SetBinding(Button.CommandProperty, command);
+                sheetButtons.Children.Add(sheetButton);
+            }
+            BottomSheet.Content = sheetButtons;
 
             var layout = new Grid
             {
@@ -117,7 +143,7 @@ namespace SydaRel.Infopoint.Mobile.Views
             layout.Children.Add(recipients, 0, 0);
             layout.Children.Add(userSelection, 0, 1);
             layout.Children.Add(messageScroller, 0, 2);
-            layout.Children.Add(actionButton, 0, 3);
+            layout.Children.Add(new StackLayout { Orientation = StackOrientation.Horizontal, Children = { actionButton, selectedMedia } }, 0, 3);
             layout.Children.Add(replyPanel, 0, 4);
             layout.Children.Add(messageEntry, 0, 5);
             layout.Children.Add(BottomSheet, 0, 0);

@@ -28,8 +28,11 @@ namespace SydaRel.Infopoint.Mobile.Views
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     System.Diagnostics.Debug.WriteLine($"[MessagingPage] {message}");
-                    Label lastChild = (Label)messages.Children.Last();
-                    await messageScroller.ScrollToAsync(lastChild, ScrollToPosition.Start, false);
+                    View lastChild = messages.Children.LastOrDefault();
+                    if (lastChild != null)
+                    {
+                        await messageScroller.ScrollToAsync(lastChild, ScrollToPosition.Start, false);
+                    }
                 });
             };
         }

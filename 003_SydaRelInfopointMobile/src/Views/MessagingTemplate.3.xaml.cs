@@ -94,7 +94,7 @@ namespace SydaRel.Infopoint.Mobile.Views
 
 				var playFrame = new Frame();
 				playFrame.SetValue(View.MarginProperty, new Thickness(0));
-				playFrame.SetValue(Layout.PaddingProperty, new Thickness(5));
+				playFrame.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(5));
 				playFrame.SetValue(VisualElement.BackgroundColorProperty, Color.LightGray);
 				playFrame.SetValue(Frame.CornerRadiusProperty, 10f);
 				playFrame.SetValue(Frame.HasShadowProperty, false);
@@ -148,7 +148,7 @@ namespace SydaRel.Infopoint.Mobile.Views
 
 				var documentFrame = new Frame();
 				documentFrame.SetValue(View.MarginProperty, new Thickness(0));
-				documentFrame.SetValue(Layout.PaddingProperty, new Thickness(0));
+				documentFrame.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(0));
 				documentFrame.SetBinding(LongPressedEffect.CommandProperty, new Binding("CommandMessageMenu",
 					source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(MessagingPageViewModel))));
 				documentFrame.SetBinding(LongPressedEffect.CommandClickProperty, new Binding("CommandMessageSelect",

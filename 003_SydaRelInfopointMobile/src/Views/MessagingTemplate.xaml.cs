@@ -10,6 +10,7 @@ namespace SydaRel.Infopoint.Mobile.Views
         public MessagingTemplate()
         {
             InitializeComponent();
+            BindableLayout.SetItemTemplate(media, new DataTemplate(new MediaMessageTemplate().LoadDataTemplate));
         }
     }
 }

@@ -135,7 +135,7 @@ namespace SydaRel.Infopoint.Mobile.Views
                 RowHeight = 65,
                 SelectionMode = ListViewSelectionMode.None,
                 SeparatorColor = Color.Gray,
-                ItemTemplate = new DataTemplate(new UserItemTemplate { root = this }.LoadDataTemplate)
+                ItemTemplate = new DataTemplate(() => new ViewCell { View = new SelectUserTemplate() })
             };
             Grid.SetRow(usersList, 1);
             usersList.SetBinding(ListView.ItemsSourceProperty, "Users");
@@ -173,7 +173,7 @@ namespace SydaRel.Infopoint.Mobile.Views
                 Spacing = 5
             };
             selectedUsersStack.SetBinding(BindableLayout.ItemsSourceProperty, "SelectedUsers");
-            BindableLayout.SetItemTemplate(selectedUsersStack, new DataTemplate(new SelectedUserItemTemplate { root = this }.LoadDataTemplate));
+            BindableLayout.SetItemTemplate(selectedUsersStack, new DataTemplate(LoadUserTemplate));
 
             var selectedUsersScroll = new ScrollView
             {
@@ -241,7 +241,7 @@ namespace SydaRel.Infopoint.Mobile.Views
                 Spacing = 5
             };
             forwardUsersStack.SetBinding(BindableLayout.ItemsSourceProperty, "SelectedUsers");
-            BindableLayout.SetItemTemplate(forwardUsersStack, new DataTemplate(new ForwardUserItemTemplate { root = this }.LoadDataTemplate));
+            BindableLayout.SetItemTemplate(forwardUsersStack, new DataTemplate(LoadUserItemTemplate));
 
             var forwardUsersScroll = new ScrollView
             {
@@ -303,7 +303,7 @@ namespace SydaRel.Infopoint.Mobile.Views
                 Spacing = 3
             };
             mediaStack.SetBinding(BindableLayout.ItemsSourceProperty, "SelectedMedia");
-            BindableLayout.SetItemTemplate(mediaStack, new DataTemplate(new MediaItemTemplate { root = this }.LoadDataTemplate));
+            BindableLayout.SetItemTemplate(mediaStack, new DataTemplate(LoadMediaTemplate));
 
             var mediaScroll = new ScrollView
             {

@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SydaRel.Infopoint.Base;
 using SydaRel.Infopoint.Mobile.Helpers;
-using SydaRel.Infopoint.Mobile.Services.ApiService;
 using SydaRel.Infopoint.Mobile.ViewModels;
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
 using SydaRel.Infopoint.Mobile.Views.Base;
@@ -11,7 +10,6 @@ using Rg.Plugins.Popup.Services;
 
 namespace SydaRel.Infopoint.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SelectUserPage : PopupPage
     {
         // Item layout for a message attachment (image, video or document), bound to a MessageMediaViewModel.

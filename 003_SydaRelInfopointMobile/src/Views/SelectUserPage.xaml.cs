@@ -1,10 +1,7 @@
-using SydaRel.Infopoint.Mobile.ViewModels.Messages;
-using SydaRel.Infopoint.Mobile.ViewModels.General;
 using Xamarin.CommunityToolkit.UI.Views.Options;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Pages;
-using SydaRel.Infopoint.ModelsPlatform;
 
 namespace SydaRel.Infopoint.Mobile.Views
 {

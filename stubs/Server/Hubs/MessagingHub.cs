@@ -1,12 +1,15 @@
 // Stand-in for the app's backend server: the messaging hub. The app sends a message with
 // SendMessage(MessageData) and gets the stored message back; the other people in the message
-// receive it as "MessageData".
+// receive it as "MessageData". Media sent with the message (base64) are kept as files beside the
+// data file and served at /photos/<name>.
 
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.SignalR;
 using Newtonsoft.Json.Linq;
+using SydaRel.Infopoint.Base;
 using SydaRel.Infopoint.Base.Struct;
 using SydaRel.Infopoint.Server.Protocol;
 
@@ -58,6 +61,7 @@ namespace SydaRel.Infopoint.Server.Hubs
                 throw new HubException("You do not have access to this business.");
             }
 
+            KeepMedia(message);
             var now = DateTime.UtcNow;
             _context.Store.Atomically(() =>
             {
@@ -94,6 +98,45 @@ namespace SydaRel.Infopoint.Server.Hubs
             }
 
             return message;
+        }
+
+        /// <summary>
+        /// Writes each medium the app sent as base64 to a file of its own in the photos folder beside
+        /// the data file, and points the medium at its address there; a forwarded medium already has
+        /// one and stays as it is.
+        /// </summary>
+        private void KeepMedia(MessageData message)
+        {
+            foreach (var media in message.MediaList ?? new System.Collections.Generic.List<MessageMedia>())
+            {
+                if (string.IsNullOrEmpty(media.MediaUrl) || media.MediaUrl.StartsWith("http", StringComparison.OrdinalIgnoreCase))
+                {
+                    continue;
+                }
+
+                byte[] bytes;
+                try
+                {
+                    bytes = Convert.FromBase64String(media.MediaUrl);
+                }
+                catch (FormatException)
+                {
+                    throw new HubException("A file of the message could not be read.");
+                }
+
+                var extension = media.MediaType switch
+                {
+                    MediaTypes.Image => ".jpg",
+                    MediaTypes.Video => ".mp4",
+                    MediaTypes.Audio => ".m4a",
+                    _ => Path.GetExtension(media.MediaInfo ?? string.Empty)
+                };
+                var folder = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(_context.Store.FilePath)), "photos");
+                Directory.CreateDirectory(folder);
+                var name = Guid.NewGuid().ToString("N") + extension;
+                File.WriteAllBytes(Path.Combine(folder, name), bytes);
+                media.MediaUrl = _context.Url + "/photos/" + name;
+            }
         }
     }
 }

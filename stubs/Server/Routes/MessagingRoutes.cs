@@ -1,6 +1,6 @@
-// Stand-in for the app's backend server: the Messaging route the Messages tab calls
-// (/Messaging/MessagingData: delete or mute a conversation, mark it seen, delete one message,
-// and the catch-up call after a reconnect).
+// Stand-in for the app's backend server: the Messaging routes the Messages tab and the conversation
+// call (/Messaging/MessagingData: delete or mute a conversation, mark it seen, delete one message,
+// and the catch-up call after a reconnect; /Messaging/GetCustomers: the customers to write to).
 
 using System;
 using System.Collections.Generic;
@@ -29,10 +29,42 @@ namespace SydaRel.Infopoint.Server.Routes
         public void Map(IEndpointRouteBuilder routes)
         {
             routes.MapService(_context, "/Messaging/MessagingData", RouteAccess.Session, MessagingData);
+            routes.MapService(_context, "/Messaging/GetCustomers", RouteAccess.Session, GetCustomers);
         }
 
         /// <summary>
-        /// By Operation: DELETE removes the conversation GroupId for the caller; PATCH (Mute)
+        /// The customers of the business (the request's Data is its id) as people to write to,
+        /// by name: a customer is known by its customer id.
+        /// </summary>
+        private ServiceReply GetCustomers(ServiceCall call)
+        {
+            var businessId = call.DataAs<string>();
+            if (!_context.MayUseBusiness(call, businessId))
+            {
+                return ServiceReply.Refuse("You do not have access to this business.");
+            }
+
+            var customers = _context.Store.Typed<CustomerPass>(businessId)
+                .Where(pass => !pass.Deleted)
+                .Select(pass => new MessageUser
+                {
+                    UserId = string.IsNullOrEmpty(pass.CustomerId) ? pass.Id : pass.CustomerId,
+                    Name = pass.UserName ?? string.Empty,
+                    FirstName = (pass.UserName ?? string.Empty).Split(' ')[0],
+                    CountryCode = pass.CountryCode ?? string.Empty,
+                    MobileNumber = pass.MobileNumber ?? string.Empty,
+                    Locality = pass.Locality ?? string.Empty,
+                    ImageUrl = pass.PictureURL,
+                    Customer = true
+                })
+                .OrderBy(user => user.Name)
+                .ToList();
+
+            return ServiceReply.Ok(customers);
+        }
+
+        /// <summary>
+        /// By Operation: Delete with no MessageId removes the conversation GroupId for the caller; PATCH (Mute)
         /// mutes or unmutes it for the caller; Update (SeenAt) marks its messages seen by the
         /// caller; Delete removes the one message MessageId, for everybody when the caller sent
         /// it; Task asks for what the caller missed, which the reply's Messages carries. The
@@ -59,9 +91,7 @@ namespace SydaRel.Infopoint.Server.Routes
             var userId = call.SessionUserId;
             switch (call.Operation)
             {
-                case "DELETE":
-                    ChangeConversation(userId, request.GroupId, member => member.Deleted = true);
-                    break;
+
                 case "PATCH":
                     ChangeConversation(userId, request.GroupId, member => member.Muted = request.Muted);
                     break;
@@ -74,6 +104,9 @@ namespace SydaRel.Infopoint.Server.Routes
                             member.SeenAt = seenAt;
                         }
                     });
+                    break;
+                case "Delete" when string.IsNullOrEmpty(request.MessageId):
+                    ChangeConversation(userId, request.GroupId, member => member.Deleted = true);
                     break;
                 case "Delete":
                     if (!DeleteMessage(userId, request.MessageId))
