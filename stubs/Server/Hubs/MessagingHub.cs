@@ -1,7 +1,7 @@
 // Stand-in for the app's backend server: the messaging hub. The app sends a message with
 // SendMessage(MessageData) and gets the stored message back; the other people in the message
 // receive it as "MessageData". Media sent with the message (base64) are kept as files beside the
-// data file and served at /photos/<name>.
+// data file and served at /messaging/media/<name>.
 
 using System;
 using System.IO;
@@ -12,6 +12,7 @@ using Newtonsoft.Json.Linq;
 using SydaRel.Infopoint.Base;
 using SydaRel.Infopoint.Base.Struct;
 using SydaRel.Infopoint.Server.Protocol;
+using SydaRel.Infopoint.Server.Routes;
 
 namespace SydaRel.Infopoint.Server.Hubs
 {
@@ -101,7 +102,7 @@ namespace SydaRel.Infopoint.Server.Hubs
         }
 
         /// <summary>
-        /// Writes each medium the app sent as base64 to a file of its own in the photos folder beside
+        /// Writes each medium the app sent as base64 to a file of its own in the messaging folder beside
         /// the data file, and points the medium at its address there; a forwarded medium already has
         /// one and stays as it is.
         /// </summary>
@@ -131,11 +132,11 @@ namespace SydaRel.Infopoint.Server.Hubs
                     MediaTypes.Audio => ".m4a",
                     _ => Path.GetExtension(media.MediaInfo ?? string.Empty)
                 };
-                var folder = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(_context.Store.FilePath)), "photos");
+                var folder = MessagingRoutes.MediaFolder(_context);
                 Directory.CreateDirectory(folder);
                 var name = Guid.NewGuid().ToString("N") + extension;
                 File.WriteAllBytes(Path.Combine(folder, name), bytes);
-                media.MediaUrl = _context.Url + "/photos/" + name;
+                media.MediaUrl = _context.Url + MessagingRoutes.MediaPath + name;
             }
         }
     }

@@ -1,10 +1,15 @@
 // Stand-in for the app's backend server: the Messaging routes the Messages tab and the conversation
 // call (/Messaging/MessagingData: delete or mute a conversation, mark it seen, delete one message,
-// and the catch-up call after a reconnect; /Messaging/GetCustomers: the customers to write to).
+// and the catch-up call after a reconnect; /Messaging/GetCustomers: the customers to write to), and
+// the media of messages at /messaging/media/<name>.
 
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
 using Newtonsoft.Json.Linq;
 using SydaRel.Infopoint.Base.Struct;
@@ -19,6 +24,11 @@ namespace SydaRel.Infopoint.Server.Routes
     /// </summary>
     public sealed class MessagingRoutes
     {
+        /// <summary>
+        /// Where the media of messages are served.
+        /// </summary>
+        public const string MediaPath = "/messaging/media/";
+
         private readonly ServerContext _context;
 
         public MessagingRoutes(ServerContext context)
@@ -30,6 +40,33 @@ namespace SydaRel.Infopoint.Server.Routes
         {
             routes.MapService(_context, "/Messaging/MessagingData", RouteAccess.Session, MessagingData);
             routes.MapService(_context, "/Messaging/GetCustomers", RouteAccess.Session, GetCustomers);
+            routes.MapGet(MediaPath + "{name}", ServeMedia);
+        }
+
+        /// <summary>
+        /// The folder beside the data file where the media of messages are kept.
+        /// </summary>
+        public static string MediaFolder(ServerContext context)
+        {
+            return Path.Combine(Path.GetDirectoryName(Path.GetFullPath(context.Store.FilePath)), "messaging");
+        }
+
+        /// <summary>
+        /// A medium of a message, with its length (the app reads a download by it).
+        /// </summary>
+        private async Task ServeMedia(HttpContext httpContext)
+        {
+            var name = Path.GetFileName(httpContext.Request.RouteValues["name"]?.ToString() ?? string.Empty);
+            var file = new FileInfo(Path.Combine(MediaFolder(_context), name));
+            if (name.Length == 0 || !file.Exists)
+            {
+                httpContext.Response.StatusCode = StatusCodes.Status404NotFound;
+                return;
+            }
+
+            httpContext.Response.ContentType = "application/octet-stream";
+            httpContext.Response.ContentLength = file.Length;
+            await httpContext.Response.SendFileAsync(file.FullName);
         }
 
         /// <summary>

@@ -21,6 +21,11 @@ namespace SydaRel.Infopoint.Tests.Jobs
     {
         private const string OwnerMobile = "9876500011";
 
+        /// <summary>
+        /// A photo of two by two pixels (PNG).
+        /// </summary>
+        private static readonly byte[] Photo = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAIAAAACCAIAAAD91JpzAAAAEElEQVR4nGNQaDgARAwQCgAkDgWBfAdHdAAAAABJRU5ErkJggg==");
+
         [Fact]
         public async Task AMessageWrittenInAConversationIsStoredAndAnEmptyOneIsNotSent()
         {
@@ -88,7 +93,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 GroupId = "user-asha,user-ravi",
                 Message = "Thanks, she likes a short trim.",
                 MessageDT = DateTime.UtcNow,
-                MediaList = new List<MessageMedia>(),
+                MediaList = new List<MessageMedia> { new MessageMedia { MediaId = 1, MediaType = MediaTypes.Image, MediaUrl = Convert.ToBase64String(Photo), Width = 2, Height = 2 } },
                 MessageUsers = new List<MessageUser>
                 {
                     new MessageUser { UserId = "user-asha", Name = "Asha Menon", FirstName = "Asha", Sender = true },
@@ -96,7 +101,8 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 }
             });
 
-            var screen = phone.WaitForText("Thanks, she likes a short trim.");
+            // Her photo is fetched from the server and shown.
+            var screen = phone.WaitUntil(now => now.Shows("Thanks, she likes a short trim.") && now.Find("Photo", "label") != null && !now.Elements.Any(element => element.Kind == "progress"));
             Assert.True(screen.Shows("Can you cover my 5pm client?"));
             Assert.IsType<MessagingPage>(screen.Page);
         }
@@ -108,8 +114,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             SeedSalon(harness);
             var camera = System.IO.Path.Combine(harness.Folder, "phone", "camera");
             System.IO.Directory.CreateDirectory(camera);
-            var photo = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAIAAAACCAIAAAD91JpzAAAAEElEQVR4nGNQaDgARAwQCgAkDgWBfAdHdAAAAABJRU5ErkJggg==");
-            System.IO.File.WriteAllBytes(System.IO.Path.Combine(camera, "style.png"), photo);
+            System.IO.File.WriteAllBytes(System.IO.Path.Combine(camera, "style.png"), Photo);
             var phone = OpenMessages(harness);
             phone.Tap(phone.WaitForText("Is Saturday 4pm free?").Find("Is Saturday 4pm free?", "tap"));
             phone.WaitForPage<MessagingPage>();
@@ -122,9 +127,9 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.WaitUntil(now => now.Find("Photo", "label") != null && !now.Elements.Any(element => element.Kind == "image"));
             var sent = harness.Server.Store.Typed<MessageData>("biz-salon").Single(message => message.MediaList?.Count == 1);
             var address = sent.MediaList[0].MediaUrl;
-            Assert.StartsWith(harness.Server.Url + "/photos/", address);
+            Assert.StartsWith(harness.Server.Url + "/messaging/media/", address);
             using var client = new System.Net.Http.HttpClient();
-            Assert.Equal(photo, await client.GetByteArrayAsync(address));
+            Assert.Equal(Photo, await client.GetByteArrayAsync(address));
         }
 
         [Fact]
