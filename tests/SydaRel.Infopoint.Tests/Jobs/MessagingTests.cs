@@ -133,6 +133,29 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         [Fact]
+        public async Task ADocumentFromThePhoneIsKeptByTheServerUnderItsKindAndShownByItsName()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            SeedSalon(harness);
+            var files = System.IO.Path.Combine(harness.Folder, "phone", "files");
+            System.IO.Directory.CreateDirectory(files);
+            System.IO.File.WriteAllText(System.IO.Path.Combine(files, "price-list.pdf"), "%PDF-1.4 prices");
+            var phone = OpenMessages(harness);
+            phone.Tap(phone.WaitForText("Is Saturday 4pm free?").Find("Is Saturday 4pm free?", "tap"));
+            phone.WaitForPage<MessagingPage>();
+
+            phone.Tap("+");
+            phone.Tap("Document");
+            phone.WaitUntil(now => now.Elements.Any(element => element.Kind == "image"));
+            phone.Tap("Send");
+
+            var screen = phone.WaitUntil(now => now.Find("price-list.pdf", "label") != null && !now.Elements.Any(element => element.Kind == "image"));
+            Assert.Null(screen.Find("Photo", "label"));
+            var sent = harness.Server.Store.Typed<MessageData>("biz-salon").Single(message => message.MediaList?.Count == 1);
+            Assert.EndsWith(".pdf", sent.MediaList[0].MediaUrl);
+        }
+
+        [Fact]
         public async Task AMessageForwardedToAnotherCustomerStartsTheirConversation()
         {
             await using var harness = await JobHarness.StartServerAsync();

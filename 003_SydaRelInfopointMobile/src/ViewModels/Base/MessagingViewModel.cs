@@ -91,7 +91,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Base
             // Takes MediaInfo from the first media item whatever its type, so it is only a
             // duration when that item is the audio one.
             AudioMessageTimer = messageData.MediaList?.FirstOrDefault()?.MediaInfo ?? string.Empty;
-            IsDocument = messageData.MediaList?.Any(c => c.MediaType == MediaTypes.File) ?? false;
+            IsDocument = messageData.MediaList?.Any(c => c.MediaType == MediaTypes.Document) ?? false;
 
             IsReply = !string.IsNullOrWhiteSpace(messageData.ReplyMessageId);
             if (!IsReply)
@@ -104,7 +104,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Base
                 // LocalSettings.Messages, but the reply time and image below are still set.
                 if (!string.IsNullOrWhiteSpace(messageData.ReplyMessageId) && LocalSettings.Messages.ContainsKey(messageData.ReplyMessageId))
                 {
-                    IsReplyDocument = LocalSettings.Messages[messageData.ReplyMessageId].MediaList?.Any(c => c.MediaType == MediaTypes.File) ?? false;
+                    IsReplyDocument = LocalSettings.Messages[messageData.ReplyMessageId].MediaList?.Any(c => c.MediaType == MediaTypes.Document) ?? false;
                     IsReplyVideo = LocalSettings.Messages[messageData.ReplyMessageId].MediaList?.Any(c => c.MediaType == MediaTypes.Video) ?? false;
                     IsReplyAudio = LocalSettings.Messages[messageData.ReplyMessageId].MediaList?.Any(c => c.MediaType == MediaTypes.Audio) ?? false;
                     ReplyAudioDuration = LocalSettings.Messages[messageData.ReplyMessageId].MediaList?.FirstOrDefault()?.MediaInfo ?? string.Empty;
