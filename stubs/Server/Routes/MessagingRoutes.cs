@@ -11,9 +11,12 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
+using Microsoft.AspNetCore.SignalR;
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 using SydaRel.Infopoint.Base.Struct;
 using SydaRel.Infopoint.Server.Data;
+using SydaRel.Infopoint.Server.Hubs;
 using SydaRel.Infopoint.Server.Protocol;
 
 namespace SydaRel.Infopoint.Server.Routes
@@ -30,6 +33,7 @@ namespace SydaRel.Infopoint.Server.Routes
         public const string MediaPath = "/messaging/media/";
 
         private readonly ServerContext _context;
+        private IHubContext<MessagingHub> _messagingHub;
 
         public MessagingRoutes(ServerContext context)
         {
@@ -38,6 +42,7 @@ namespace SydaRel.Infopoint.Server.Routes
 
         public void Map(IEndpointRouteBuilder routes)
         {
+            _messagingHub = routes.ServiceProvider.GetRequiredService<IHubContext<MessagingHub>>();
             routes.MapService(_context, "/Messaging/MessagingData", RouteAccess.Session, MessagingData);
             routes.MapService(_context, "/Messaging/GetCustomers", RouteAccess.Session, GetCustomers);
             routes.MapGet(MediaPath + "{name}", ServeMedia);
@@ -103,8 +108,8 @@ namespace SydaRel.Infopoint.Server.Routes
         /// <summary>
         /// By Operation: Delete with no MessageId removes the conversation GroupId for the caller; PATCH (Mute)
         /// mutes or unmutes it for the caller; Update (SeenAt) marks its messages seen by the
-        /// caller; Delete removes the one message MessageId, for everybody when the caller sent
-        /// it; Task asks for what the caller missed, which the reply's Messages carries. The
+        /// caller, and the others in it are told (SeenAtData); Delete removes the one message
+        /// MessageId, for everybody when the caller sent it; Task asks for what the caller missed, which the reply's Messages carries. The
         /// answer is true.
         /// </summary>
         private ServiceReply MessagingData(ServiceCall call)
@@ -117,7 +122,15 @@ namespace SydaRel.Infopoint.Server.Routes
 
             // Each change reads the messages and writes them back in one step, so two changes at
             // once (mute and seen) cannot undo each other.
-            return _context.Store.Atomically(() => Change(call, request));
+            var reply = _context.Store.Atomically(() => Change(call, request));
+            if (call.Operation == "Update" && !reply.Error)
+            {
+                // The others in the conversation (its id is their ids) see that the caller read it.
+                var others = (request.GroupId ?? string.Empty).Split(',').Where(id => id.Length > 0 && id != call.SessionUserId).ToList();
+                _ = _messagingHub.Clients.Users(others).SendAsync("SeenAtData", request.GroupId);
+            }
+
+            return reply;
         }
 
         /// <summary>

@@ -108,6 +108,28 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         [Fact]
+        public async Task WhenTheOtherUserReadsTheConversationTheSendersTicksTurnGreen()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            SeedSalon(harness);
+            var phone = OpenMessages(harness);
+            phone.Tap(phone.WaitForText("Can you cover my 5pm client?").Find("Can you cover my 5pm client?", "tap"));
+            phone.WaitForPage<MessagingPage>();
+            phone.Type("Message", "Yes, I will.");
+            phone.Tap("Send");
+            var ticks = phone.WaitUntil(now => now.Shows("Yes, I will.") && now.Find("Message", "entry").Text == "").Find("\u2713\u2713", "label");
+            Assert.Equal(Xamarin.Forms.Color.Silver, phone.Run(() => ((Xamarin.Forms.Label)ticks.Target).TextColor));
+
+            // Asha opens the conversation on her phone: her app marks it seen.
+            using var client = new System.Net.Http.HttpClient();
+            client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", harness.Server.Context.Tokens.IssueSessionToken("user-asha"));
+            var seen = new Newtonsoft.Json.Linq.JObject { ["Operation"] = "Update", ["OperationType"] = "SeenAt", ["Data"] = Newtonsoft.Json.Linq.JObject.FromObject(new MessagingRequest { GroupId = "user-asha,user-ravi", UserId = "user-asha", SeenAt = DateTime.UtcNow }) };
+            (await client.PostAsync(harness.Server.Url + "/Messaging/MessagingData", new System.Net.Http.StringContent(seen.ToString(), System.Text.Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
+
+            phone.WaitUntil(_ => phone.Run(() => ((Xamarin.Forms.Label)ticks.Target).TextColor) == Xamarin.Forms.Color.LimeGreen);
+        }
+
+        [Fact]
         public async Task APhotoFromThePhoneIsKeptByTheServerAndShownInTheConversation()
         {
             await using var harness = await JobHarness.StartServerAsync();
