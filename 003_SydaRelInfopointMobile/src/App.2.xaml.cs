@@ -158,6 +158,8 @@ namespace SydaRel.Infopoint.Mobile
             // Messaging: a conversation with customers.
             containerRegistry.RegisterForNavigation<MessagingPage, MessagingPageViewModel>();
             containerRegistry.RegisterForNavigation<SelectUserPage, SelectUserPageViewModel>();
+            // Jobcard details (issue 13).
+            containerRegistry.RegisterForNavigation<Views.Customers.JobcardDetailsPage, ViewModels.Customers.JobcardDetailsPageViewModel>();
         }
     }
 }
