@@ -156,6 +156,7 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<CreativePage, ViewModels.Campaigns.CreativePageViewModel>();
             // Messaging: a conversation with customers.
             containerRegistry.RegisterForNavigation<MessagingPage, MessagingPageViewModel>();
+            containerRegistry.RegisterForNavigation<SelectUserPage, SelectUserPageViewModel>();
             // Jobcard details (issue 13).
             containerRegistry.RegisterForNavigation<Views.Customers.JobcardDetailsPage, ViewModels.Customers.JobcardDetailsPageViewModel>();
             // The counter, the rest: the customer display and the checkout stand under their phone names on a tablet; receipt and invoice pages (nothing opens them).
