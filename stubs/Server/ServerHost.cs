@@ -102,6 +102,7 @@ namespace SydaRel.Infopoint.Server
             new VisitListRoutes(context).Map(application);
             new ExpenseRoutes(context).Map(application);
             new JobcardRoutes(context).Map(application);
+            new SidecarRoutes(context).Map(application);
             application.MapFallback(async httpContext =>
             {
                 context.Log($"{httpContext.Request.Method} {httpContext.Request.Path} -> 404 (no such route in the stand-in)");
