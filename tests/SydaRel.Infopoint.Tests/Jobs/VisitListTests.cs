@@ -85,7 +85,8 @@ namespace SydaRel.Infopoint.Tests.Jobs
             var phone = harness.Phone;
 
             TapFigure(phone, "Visits");
-            phone.Tap(phone.WaitUntil(s => s.Page is VisitsPage && s.Shows("Engine Oil")).Find("Engine Oil"));
+            phone.WaitUntil(s => s.Page is VisitsPage && s.Shows("Engine Oil"));
+            TapRowUntil(phone, "Engine Oil", "Engine Oil", s => s.Page is VisitDetailsPage);
             var screen = phone.WaitUntil(s => s.Page is VisitDetailsPage && s.Shows("Total: 708.00"));
             Assert.True(screen.Shows("Subtotal: 600.00") && screen.Shows("Tax: 108.00") && screen.Shows("Cash"));
         }
@@ -98,14 +99,13 @@ namespace SydaRel.Infopoint.Tests.Jobs
 
             TapFigure(phone, "Visits");
             phone.WaitUntil(s => s.Page is VisitsPage && s.Shows("Brake Pads"));
-            phone.Tap("Void");
-            phone.WaitForDialog();
+            TapRowUntil(phone, "Brake Pads", "Void", s => s.Dialog != null);
             phone.Answer("Yes");
             phone.WaitUntil(s => !s.Shows("Brake Pads") && s.Shows("Engine Oil"));
             Assert.NotEqual(default, Visit(harness, "visit-open").VoidedDT);
 
             // The refund needs its reason.
-            phone.Tap("Refund");
+            TapRowUntil(phone, "Engine Oil", "Refund", s => s.Shows("Refund - INV0001"));
             var screen = phone.WaitForText("Refund - INV0001");
             phone.Tap(screen.Find("Refund ₹708.00", "button"));
             Assert.Contains("reason", phone.WaitForDialog().Text);
@@ -130,23 +130,12 @@ namespace SydaRel.Infopoint.Tests.Jobs
             TapFigure(phone, "Visits");
             phone.WaitUntil(s => s.Page is VisitsPage && s.Shows("Engine Oil"));
 
-            // The paid visit's own Resend, found afresh each time (the list's rows are rebuilt when it reloads).
-            void Resend(string shown)
-            {
-                phone.WaitUntil(s =>
-                {
-                    var row = s.Find("Engine Oil", "item");
-                    phone.Tap(s.Elements.First(e => e.Number > row.Number && e.Text == "Resend Invoice to Mobile"));
-                    return phone.ReadScreen().Shows(shown);
-                });
-            }
-
-            Resend("9000000013");
+            TapRowUntil(phone, "Engine Oil", "Resend Invoice to Mobile", s => s.Shows("9000000013"));
             phone.Tap(phone.ReadScreen().Find("SMS", "button"));
             Assert.Contains("SMS sent", phone.WaitForDialog().Text);
             phone.Answer("Ok");
             phone.WaitUntil(s => s.Find("SMS", "button") == null);
-            Resend("arjun@example.com");
+            TapRowUntil(phone, "Engine Oil", "Resend Invoice to Mobile", s => s.Shows("arjun@example.com"));
             phone.Tap(phone.ReadScreen().Find("Email", "button"));
             Assert.Contains("E-mail sent", phone.WaitForDialog().Text);
             phone.Answer("Ok");
@@ -167,7 +156,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
 
             TapFigure(phone, "Visits");
             phone.WaitUntil(s => s.Page is VisitsPage && s.Shows("Brake Pads"));
-            phone.Tap("Status");
+            TapRowUntil(phone, "Brake Pads", "Status", s => s.Shows("Update"));
             var screen = phone.WaitForText("Update");
             phone.Toggle(screen.Elements[screen.Find("Assigned", "label").Number - 2]);
             phone.Toggle(screen.Elements[screen.Find("Work in Progress", "label").Number - 2]);
@@ -183,6 +172,31 @@ namespace SydaRel.Infopoint.Tests.Jobs
         private static void TapFigure(StandInPhone phone, string figure)
         {
             phone.Tap(phone.WaitUntil(s => s.Find(figure)?.TapTarget?.IsEnabled == true).Find(figure));
+        }
+
+        /// <summary>
+        /// Taps the action of the row that shows the item, found afresh, until the screen shows its
+        /// result: the list builds its rows again when its visits arrive, and a row just built
+        /// takes taps only once its bindings have found the page.
+        /// </summary>
+        private static void TapRowUntil(StandInPhone phone, string item, string action, Func<Screen, bool> done)
+        {
+            phone.WaitUntil(s =>
+            {
+                if (done(s))
+                {
+                    return true;
+                }
+
+                var row = s.Find(item, "item");
+                if (row == null)
+                {
+                    return false;
+                }
+
+                phone.Tap(s.Elements.First(e => e.Number > row.Number && e.Text.StartsWith(action)));
+                return done(phone.ReadScreen());
+            });
         }
 
         private static CustomerVisit Visit(JobHarness harness, string id)
