@@ -95,10 +95,10 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<ProductDetailPage, ProductDetailPageViewModel>();
             containerRegistry.RegisterForNavigation<CheckInsPage, CheckInsPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Customers.SelectCheckoutOptionsPage, ViewModels.Customers.SelectCheckoutOptionsPageViewModel>();
-            // Reservations: the month and day calendars (one view model), a reservation, one made outside the app.
+            // Reservations: the month and day calendars (one view model), a reservation (its own page on a tablet), one made outside the app.
             containerRegistry.RegisterForNavigation<ReservationsMonthPage, ReservationsPageViewModel>();
             containerRegistry.RegisterForNavigation<ReservationsPage, ReservationsPageViewModel>();
-            containerRegistry.RegisterForNavigation<ReservationPage, ReservationPageViewModel>();
+            containerRegistry.RegisterForNavigationOnIdiom<ReservationPage, ReservationPageViewModel>(tabletView: typeof(ReservationPageTablet));
             containerRegistry.RegisterForNavigation<Views.Reservations.ExternalReservationDetailsPage, ViewModels.Reservations.ExternalReservationDetailsPageViewModel>();
             // Settings: the business, its branches, its staff and its customer programme.
             containerRegistry.RegisterForNavigation<Views.Settings.BranchesPage, ViewModels.Settings.BranchesPageViewModel>();

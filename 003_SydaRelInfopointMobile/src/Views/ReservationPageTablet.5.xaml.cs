@@ -1,8 +1,6 @@
 using SydaRel.Infopoint.Mobile.Controls;
-using SydaRel.Infopoint.Mobile.Controls.Renderers;
 using SydaRel.Infopoint.Mobile.Helpers;
 using SydaRel.Infopoint.Mobile.Models;
-using SydaRel.Infopoint.Mobile.Models.Csv;
 using SydaRel.Infopoint.Mobile.Services;
 using SydaRel.Infopoint.Mobile.ViewModels;
 using SydaRel.Infopoint.Mobile.ViewModels.Admin;
@@ -13,7 +11,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReservationPageTablet : ContentPage
     {
         private static DataTemplate CreateProductTemplate()

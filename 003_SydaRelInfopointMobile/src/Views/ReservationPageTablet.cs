@@ -8,11 +8,13 @@ using Xamarin.Forms.Xaml.Internals;
 
 namespace SydaRel.Infopoint.Mobile.Views
 {
-    [XamlFilePath("Views\\Reservations\\ReservationPageTablet.xaml")]
     public partial class ReservationPageTablet : global::Xamarin.Forms.ContentPage
     {
         private sealed partial class ProductCellTemplate
         {
+            // Elements whose resources are searched before the application's; none here.
+            internal object[] parentValues;
+
             internal object LoadDataTemplate()
             {
                 var cell = new ViewCell();

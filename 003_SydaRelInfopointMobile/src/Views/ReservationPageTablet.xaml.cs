@@ -15,5 +15,7 @@ public partial class ReservationPageTablet : ContentPage
         // Builds the page's controls from its XAML markup; named elements are null until this
         // runs.
         this.InitializeComponent();
+        TimesView.ItemTemplate = CreateReservationTimeTemplate();
+        ProductsView.ItemTemplate = new DataTemplate(new ProductCellTemplate().LoadDataTemplate);
     }
 }

@@ -1,7 +1,8 @@
-// Stand-in for Prism's generic registration and resolution helpers, RegisterForNavigation and RegisterDialog.
+// Stand-in for Prism's generic registration and resolution helpers, RegisterForNavigation (also by idiom) and RegisterDialog.
 using System;
 using Prism.Mvvm;
 using Prism.Navigation;
+using Xamarin.Forms;
 
 namespace Prism.Ioc
 {
@@ -50,6 +51,19 @@ namespace Prism.Ioc
         {
             RegisterForNavigation(containerRegistry, typeof(TView), name);
             ViewModelLocationProvider.Register(typeof(TView).ToString(), typeof(TViewModel));
+        }
+
+        /// <summary>
+        /// As <see cref="RegisterForNavigation{TView, TViewModel}"/>, but on a desktop or a tablet the name opens
+        /// <paramref name="desktopView"/> or <paramref name="tabletView"/> when one is given.
+        /// </summary>
+        public static void RegisterForNavigationOnIdiom<TView, TViewModel>(this IContainerRegistry containerRegistry, string name = null, Type desktopView = null, Type tabletView = null)
+        {
+            var viewType = Device.Idiom == TargetIdiom.Desktop && desktopView != null ? desktopView
+                : Device.Idiom == TargetIdiom.Tablet && tabletView != null ? tabletView
+                : typeof(TView);
+            RegisterForNavigation(containerRegistry, viewType, string.IsNullOrEmpty(name) ? typeof(TView).Name : name);
+            ViewModelLocationProvider.Register(viewType.ToString(), typeof(TViewModel));
         }
 
         public static void RegisterForNavigation(this IContainerRegistry containerRegistry, Type viewType, string name)

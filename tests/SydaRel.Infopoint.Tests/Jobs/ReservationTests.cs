@@ -205,9 +205,66 @@ namespace SydaRel.Infopoint.Tests.Jobs
             Assert.True(screen.Shows("Pick-up") && screen.Shows("From the office at 9"), screen.Text);
         }
 
-        private static StandInPhone OpenDay(JobHarness harness, string owner, DateTime day, string reservation)
+        [Fact]
+        public async Task OnATabletBookingOffersTheFreeTimesOfTheDayTappedOnTheCalendar()
         {
-            var phone = OpenCalendar(harness, owner);
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedBusiness(harness);
+            var day = DateTime.Today.AddDays(1);
+            SeedReservation(harness, "v-ben", "c-ben", "Ben Stone", day.AddHours(10));
+            SeedReservation(harness, "v-old", "c-ana", "Ana Lopez", DateTime.Today.AddDays(-3).AddHours(10));
+            var phone = OpenDay(harness, owner, day, "10:00-11:00 Ben Stone", tablet: true);
+
+            phone.Tap(phone.ReadScreen().Elements.Where(e => e.Kind == "tap").ElementAt(2));
+            phone.Type(phone.WaitForText("Search here...").FindField("Search here...", "entry"), "Ana");
+            phone.Enter("Search here...");
+            phone.Tap(phone.WaitForText("Ana Lopez").Find("Ana Lopez"));
+
+            // The tablet's page loads the day's times when a day is tapped on its calendar.
+            var screen = phone.WaitUntil(s => s.Page?.GetType().Name == "ReservationPageTablet" && s.Elements.Any(e => e.Kind == "picker"));
+            phone.Settle();
+            Assert.False(phone.ReadScreen().Shows("11:00 AM"));
+            phone.Tap(phone.ReadScreen().Find(day.Day.ToString(), "button"));
+            phone.WaitUntil(s => s.Shows("11:00 AM"));
+            phone.Settle();
+            screen = phone.ReadScreen();
+            Assert.Null(screen.Find("10:00 AM", "tap"));
+            phone.Tap(screen.Find("11:00 AM", "tap"));
+            phone.Tap(phone.ReadScreen().Find("Confirm", "button"));
+            Assert.Contains("Save this reservation?", phone.WaitForDialog().Message);
+            phone.Answer("OK");
+
+            phone.WaitUntil(s => s.Elements.Any(e => e.Text.StartsWith("11:00-12:00 Ana Lopez")));
+            var visit = Json<CustomerVisit>(harness.Server.Store.InBusiness(nameof(CustomerVisit), BusinessId).Single(v => v.Value<string>("CustomerId") == "c-ana" && v.Value<string>("Id") != "v-old"));
+            Assert.Equal(day.AddHours(11).ToUniversalTime(), visit.ReservationDT.ToUniversalTime());
+        }
+
+        [Fact]
+        public async Task OnATabletMovingAReservationTakesTheDayTappedAndItsTime()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedBusiness(harness);
+            var day = DateTime.Today.AddDays(1);
+            SeedReservation(harness, "v-ana", "c-ana", "Ana Lopez", day.AddHours(10));
+            var phone = OpenReservation(harness, owner, day, "10:00-11:00 Ana Lopez", tablet: true);
+
+            Assert.False(phone.ReadScreen().Shows("02:00 PM"));
+            phone.Tap(phone.ReadScreen().Find(day.Day.ToString(), "button"));
+            phone.WaitUntil(s => s.Shows("02:00 PM"));
+            phone.Settle();
+            phone.Tap(phone.ReadScreen().Find("02:00 PM", "tap"));
+            phone.Tap(phone.ReadScreen().Find("Change", "button"));
+            Assert.Contains("Save this reservation?", phone.WaitForDialog().Message);
+            phone.Answer("OK");
+
+            phone.WaitUntil(s => s.Elements.Any(e => e.Text.StartsWith("14:00-15:00 Ana Lopez")));
+            var visit = harness.Server.Store.Find(nameof(CustomerVisit), BusinessId, "v-ana");
+            Assert.Equal(day.AddHours(14).ToUniversalTime(), visit.Value<DateTime>("ReservationDT").ToUniversalTime());
+        }
+
+        private static StandInPhone OpenDay(JobHarness harness, string owner, DateTime day, string reservation, bool tablet = false)
+        {
+            var phone = OpenCalendar(harness, owner, tablet);
             var screen = phone.WaitUntil(s => s.Find(day.ToString("ddd dd"), "label") != null && (reservation == null || s.Elements.Any(e => e.Text.Trim().StartsWith(reservation.Substring(0, 5) + reservation.Substring(11)))));
             phone.Tap(screen.Find(day.ToString("ddd dd"), "label"));
             phone.WaitUntil(s => s.Page?.GetType().Name == "ReservationsPage" && (reservation == null || s.Elements.Any(e => e.Text.StartsWith(reservation))));
@@ -218,11 +275,11 @@ namespace SydaRel.Infopoint.Tests.Jobs
         /// Opens the reservation whose row on the day starts with this text, and waits until its
         /// times are loaded.
         /// </summary>
-        private static StandInPhone OpenReservation(JobHarness harness, string owner, DateTime day, string reservation)
+        private static StandInPhone OpenReservation(JobHarness harness, string owner, DateTime day, string reservation, bool tablet = false)
         {
-            var phone = OpenDay(harness, owner, day, reservation);
+            var phone = OpenDay(harness, owner, day, reservation, tablet);
             phone.Tap(phone.ReadScreen().Elements.First(e => e.Text.StartsWith(reservation)));
-            phone.WaitUntil(s => s.Page?.GetType().Name == "ReservationPage" && s.Elements.Any(e => e.Kind == "picker"));
+            phone.WaitUntil(s => s.Page?.GetType().Name == (tablet ? "ReservationPageTablet" : "ReservationPage") && s.Elements.Any(e => e.Kind == "picker"));
             phone.Settle();
             return phone;
         }
@@ -235,9 +292,9 @@ namespace SydaRel.Infopoint.Tests.Jobs
         /// <summary>
         /// Logs the owner in and opens the calendar from the dashboard's reservations figure.
         /// </summary>
-        private static StandInPhone OpenCalendar(JobHarness harness, string owner)
+        private static StandInPhone OpenCalendar(JobHarness harness, string owner, bool tablet = false)
         {
-            var phone = harness.Launch(fingerprint: true);
+            var phone = harness.Launch(tablet, fingerprint: true);
             SavedLogin.LogIn(harness, CountryCode, owner);
             var screen = phone.WaitForText("Bloom Main Street");
             phone.Tap(screen.Elements.First(e => e.Kind == "tap" && e.Text.StartsWith("RESERVATION")));
