@@ -1,6 +1,7 @@
 // Stand-in for the app's backend server: the outside services it would call (SMS, e-mail,
-// WhatsApp, push notifications). Nothing leaves the machine: each message prints one line and is
-// kept in memory so tests can read it.
+// WhatsApp, push notifications, the card processor). Nothing leaves the machine: each message prints
+// one line and is kept in memory so tests can read it; a card charge is declined unless a test's
+// own call approves card charges.
 
 using System;
 using System.Collections.Generic;
@@ -63,6 +64,20 @@ namespace SydaRel.Infopoint.Server.Outside
 
         public void SendWhatsApp(string mobileNumber, string text) => Send("whatsapp", mobileNumber, text);
         public void SendPush(string customerId, string text) => Send("push", customerId, text);
+
+        /// <summary>
+        /// Whether the card processor approves a charge; false (declined) unless a test sets it.
+        /// </summary>
+        public bool ApproveCardCharges { get; set; }
+
+        /// <summary>
+        /// Charges a card (amount in minor units) and prints a [card] line; true when approved.
+        /// </summary>
+        public bool ChargeCard(string nameOnCard, long amount, string currency)
+        {
+            Console.WriteLine($"[card] {amount / 100m:0.00} {currency} from {nameOnCard}: {(ApproveCardCharges ? "approved" : "declined")}");
+            return ApproveCardCharges;
+        }
 
         private void Send(string channel, string recipient, string text)
         {

@@ -1,5 +1,5 @@
 // Stand-in for the app's backend server: the routes of the reservation screens (the calendar,
-// blocked times, booking, changing, cancelling and checking in a reservation).
+// blocked times, booking, changing, cancelling and checking in a reservation, a reservation's deposit).
 
 using System;
 using System.Collections.Generic;
@@ -34,6 +34,66 @@ namespace SydaRel.Infopoint.Server.Routes
             routes.MapService(_context, "/Customer/Reservation", RouteAccess.Session, SaveReservation);
             routes.MapService(_context, "/Customer/CheckIn", RouteAccess.Session, CheckIn);
             routes.MapService(_context, "/Business/BlockCalendar", RouteAccess.Session, BlockCalendar);
+            routes.MapService(_context, "/Payment/ChargeVisits", RouteAccess.Session, ChargeVisits);
+        }
+
+        /// <summary>
+        /// A reservation's deposit, paid by card on the reservation page: once the card is
+        /// charged, the reservation visit is booked (or moved) with the deposit paid, and the
+        /// customer's pass keeps the deposit for the check-out. A time that cannot be booked is
+        /// refused before the card is charged.
+        /// </summary>
+        private ServiceReply ChargeVisits(ServiceCall call)
+        {
+            var request = call.DataAs<PaymentChargeRequest>() ?? new PaymentChargeRequest();
+            if (!_context.MayUseBusiness(call, request.BusinessId))
+            {
+                return ServiceReply.Refuse("You do not have access to this business.");
+            }
+
+            var visit = request.ReservationVisit;
+            var business = Json.ToTyped<BusinessEntity>(_context.Business(request.BusinessId));
+            var branch = business?.BranchLocations?.FirstOrDefault(b => b.BranchId == request.BranchId);
+            if (visit == null || branch == null || request.Amount <= 0)
+            {
+                return ServiceReply.Refuse("There is no deposit to charge.");
+            }
+
+            return _context.Store.Atomically(() =>
+            {
+                var existing = Json.ToTyped<CustomerVisit>(_context.Store.Find(nameof(CustomerVisit), request.BusinessId, visit.Id));
+                var start = visit.ReservationDT.ToUniversalTime();
+                var end = start.AddMinutes((double)(visit.ServiceTime > 0 ? visit.ServiceTime : 60));
+                var refusal = BlockedOrFull(branch, null, ReservationVisits(request.BusinessId, request.BranchId).Where(v => v.Id != visit.Id && IsActive(v)).ToList(), start, end);
+                if (refusal != null)
+                {
+                    return ServiceReply.Refuse(refusal);
+                }
+
+                if (!_context.Outside.ChargeCard(request.PaymentMethod?.Name, request.Amount, request.Currency))
+                {
+                    return ServiceReply.Refuse("The card was declined.");
+                }
+
+                var user = Json.ToTyped<UserProfile>(_context.SessionUser(call));
+                visit.ReservationCode = existing?.ReservationCode ?? new Random().Next(100000, 1000000).ToString();
+                visit.ReservationByUserId = existing?.ReservationByUserId ?? user?.Id;
+                visit.ReservationByUsername = existing?.ReservationByUsername ?? user?.UserName;
+                visit.PaidAmount = (existing?.PaidAmount ?? 0) + request.Amount / 100m;
+                visit.CardPayment = visit.PaidAmount;
+                _context.Store.Upsert(nameof(CustomerVisit), (JObject)Json.FromTyped(visit));
+
+                var pass = Pass(request.BusinessId, visit.CustomerId);
+                if (pass != null)
+                {
+                    pass.ReservationPayment = visit.PaidAmount;
+                    pass.ReservationBranch = visit.BranchId;
+                    pass.Reservation = visit.ReservationDT;
+                    _context.Store.Upsert(nameof(CustomerPass), (JObject)Json.FromTyped(pass));
+                }
+
+                return ServiceReply.Ok(new PaymentChargeResponse { Pass = pass, Visits = new List<CustomerVisit> { visit } });
+            });
         }
 
         /// <summary>

@@ -262,6 +262,35 @@ namespace SydaRel.Infopoint.Tests.Jobs
             Assert.Equal(day.AddHours(14).ToUniversalTime(), visit.Value<DateTime>("ReservationDT").ToUniversalTime());
         }
 
+        [Fact]
+        public async Task ADepositPaidByCardIsRecordedWithTheReservationOnceTheCardIsApproved()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedBusiness(harness, depositPercent: 20);
+            harness.Seed(new Product { Id = "p-cut", BusinessId = BusinessId, ShortDesc = "Haircut", Service = true, Active = true, Price = 50, ServiceTime = 60 });
+            harness.Seed(new Customer { Id = "c-ana", BusinessId = BusinessId, FirstName = "Ana", LastName = "Lopez" });
+            var day = DateTime.Today.AddDays(1);
+            SeedReservation(harness, "v-ana", "c-ana", "Ana Lopez", day.AddHours(10));
+            var phone = OpenReservation(harness, owner, day, "10:00-11:00 Ana Lopez");
+
+            phone.Toggle(phone.ReadScreen().Elements.First(e => e.Kind == "check"));
+            phone.Tap(phone.ReadScreen().Find("Change", "button"));
+            var card = phone.WaitUntil(s => s.Elements.Any(e => e.Kind == "web" && e.Text.StartsWith("stripecardpay.html")));
+            Assert.Contains("$10.00", card.Elements.First(e => e.Kind == "web").Text);
+            phone.Post("{\"Name\":\"Ana Lopez\"}");
+            Assert.Contains("The card was declined.", phone.WaitForDialog().Message);
+            phone.Answer("OK");
+            Assert.Equal(0, harness.Server.Store.Find(nameof(CustomerVisit), BusinessId, "v-ana").Value<decimal>("PaidAmount"));
+
+            harness.Server.Context.Outside.ApproveCardCharges = true;
+            phone.Post("{\"Name\":\"Ana Lopez\"}");
+            phone.WaitUntil(s => s.Page?.GetType().Name == "ReservationsPage");
+            var visit = Json<CustomerVisit>(harness.Server.Store.Find(nameof(CustomerVisit), BusinessId, "v-ana"));
+            Assert.Equal(10m, visit.PaidAmount);
+            Assert.Equal("Haircut", visit.ServiceDesc);
+            Assert.Equal(10m, harness.Server.Store.Find(nameof(CustomerPass), BusinessId, BusinessId + "c-ana").Value<decimal>("ReservationPayment"));
+        }
+
         private static StandInPhone OpenDay(JobHarness harness, string owner, DateTime day, string reservation, bool tablet = false)
         {
             var phone = OpenCalendar(harness, owner, tablet);
@@ -307,7 +336,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
         /// reservations every 30 minutes, one per slot, 30 days ahead; its owner (who serves
         /// customers) and two customers. The owner's mobile number is returned.
         /// </summary>
-        private static string SeedBusiness(JobHarness harness)
+        private static string SeedBusiness(JobHarness harness, int depositPercent = 0)
         {
             harness.Seed(new BusinessEntity
             {
@@ -329,7 +358,10 @@ namespace SydaRel.Infopoint.Tests.Jobs
                         ServiceEndTime = DateTime.Today.AddHours(17).ToUniversalTime(),
                         ReservationTimeInterval = 30,
                         ReservationCountPerSlot = 1,
-                        ReservationMaxDays = 30
+                        ReservationMaxDays = 30,
+                        ReservationPaymentRequired = depositPercent > 0,
+                        ReservationPaymentPercent = depositPercent,
+                        ReserveProducts = depositPercent > 0
                     }
                 }
             });
