@@ -91,6 +91,7 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<ImageViewerPage, ImageViewerPageViewModel>();
             containerRegistry.RegisterForNavigation<VideoViewerPage, VideoViewerPageViewModel>();
             containerRegistry.RegisterForNavigation<AutomobileCheckInPage, AutomobileCheckInPageViewModel>();
+            containerRegistry.RegisterForNavigation<AutomobileCheckInPageTab, AutomobileCheckInPageViewModel>();
             containerRegistry.RegisterForNavigation<ProductLookupPage, ProductLookupPageViewModel>();
             containerRegistry.RegisterForNavigation<ProductDetailPage, ProductDetailPageViewModel>();
             containerRegistry.RegisterForNavigation<CheckInsPage, CheckInsPageViewModel>();

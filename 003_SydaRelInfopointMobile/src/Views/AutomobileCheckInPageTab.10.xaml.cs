@@ -1,16 +1,15 @@
-using SydaRel.Infopoint.Mobile.Services.Interfaces;
 using SydaRel.Infopoint.Mobile.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class AutomobileCheckInPageTab : ContentPage
 	{
 		public AutomobileCheckInPageTab()
 		{
 			InitializeComponent();
+			SetItemTemplates();
 		}
 
 		private static ControlTemplate CreateCheckableFrameTemplate()

@@ -134,7 +134,7 @@ namespace SydaRel.Infopoint.Mobile.Views {
             private object GetStaticResource(string key) {
                 if (parentValues != null) {
                     foreach (var parent in parentValues) {
-                        if (parent is IResourcesProvider provider && provider.IsResourcesCreated && provider.Resources.TryGetValue(key, out var value))
+                        if (parent is VisualElement provider && provider.Resources.TryGetValue(key, out var value))
                             return value;
                     }
                 }

@@ -5,13 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class AutomobileCheckInPageTab : ContentPage
 	{
-		public AutomobileCheckInPageTab()
-		{
-		}
-
 		/// <summary>
 		/// Builds the row template for a check-select item: checkbox and description side by side,
 		/// wrapped in a tappable frame.

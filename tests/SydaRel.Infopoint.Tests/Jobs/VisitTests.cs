@@ -141,6 +141,40 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.WaitForPage<CheckOutPage>();
         }
 
+        [Fact]
+        public async Task OnATabletAJobcardIsOpenedWithTwoItemsOnTheTabletsCheckInPage()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            SeedGarage(harness);
+            var phone = harness.Launch(tablet: true, fingerprint: true);
+            SavedLogin.LogIn(harness, "+91", OwnerMobile);
+
+            phone.Tap(phone.WaitForText("Raise Job Card").Find("Raise Job Card", "button"));
+            phone.Type(phone.WaitForText("Vehicle Number or Name or Phone Number").FindField("Vehicle Number or Name or Phone Number", "entry"), "arjun");
+            phone.Enter("Vehicle Number or Name or Phone Number");
+            phone.Tap(phone.WaitForText("Arjun Rao").Find("Arjun Rao"));
+            var screen = phone.WaitUntil(s => s.Page is AutomobileCheckInPageTab && s.FindField("Vehicle Number", "entry")?.Text == "KA01AB1234");
+
+            foreach (var product in new[] { "Brake Pads", "Engine Oil" })
+            {
+                phone.Tap(screen.Find("Products", "button"));
+                phone.Type(phone.WaitForText("Search here...").FindField("Search here...", "entry"), "e");
+                phone.Enter("Search here...");
+                phone.Tap(phone.WaitForText(product).Find(product));
+                phone.Tap(phone.ReadScreen().Find("Ok", "button"));
+                screen = phone.WaitUntil(s => s.Shows(product) && s.Page is AutomobileCheckInPageTab);
+            }
+            phone.Type(screen.FindField("Customers Request", "entry", "editor"), "Brakes squeal");
+            phone.Tap(phone.ReadScreen().Find("Save", "button"));
+            Assert.Contains("saved", phone.WaitForDialog().Text, StringComparison.OrdinalIgnoreCase);
+            phone.Answer("Ok");
+
+            var jobcard = harness.Server.Store.Typed<CustomerVisit>(BusinessId).Single();
+            Assert.Equal("KA01AB1234", jobcard.VehicleDetails.Number);
+            Assert.Equal(new[] { "Brake Pads", "Engine Oil" }, jobcard.ServiceItems.Select(i => i.Description).OrderBy(d => d));
+            Assert.Equal(1800m + 1800m * 0.18m + 600m + 600m * 0.18m, jobcard.PaymentAmount);
+        }
+
         /// <summary>
         /// An automobile service centre in India with the jobcard module and a paid-up
         /// subscription, its owner, a technician, two parts and a customer with one car.
