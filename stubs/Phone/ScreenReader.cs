@@ -88,7 +88,7 @@ namespace SydaRel.Infopoint.Phone
             }
             foreach (var flyoutPage in chain.OfType<FlyoutPage>())
             {
-                Add(new ScreenElement { Kind = "menu", Text = flyoutPage.IsPresented ? "close the menu" : "open the menu", Target = flyoutPage, IsTappable = true }, null);
+                Add(new ScreenElement { Kind = "menu", Text = ShownPages.ShowsFlyout(flyoutPage) ? "close the menu" : "open the menu", Target = flyoutPage, IsTappable = true }, null);
             }
             foreach (var page in chain)
             {

@@ -1,6 +1,7 @@
 // Stand-in for the phone: which page a person sees. One rule for the phone's screen and for the Acr.UserDialogs
 // stand-in (which shows its dialogs on that page); this file is compiled into both.
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using Xamarin.Forms;
 
 namespace SydaRel.Infopoint.Phone
@@ -30,7 +31,7 @@ namespace SydaRel.Infopoint.Phone
 
         /// <summary>
         /// The pages a container page shows, from the outside in: a navigation page's current page, a flyout page's
-        /// flyout while it is open (else its detail), the current page of a tabbed or carousel page.
+        /// flyout while it is shown (else its detail), the current page of a tabbed or carousel page.
         /// </summary>
         public static List<Page> ShownChain(Page page)
         {
@@ -44,7 +45,7 @@ namespace SydaRel.Infopoint.Phone
                         page = navigationPage.CurrentPage;
                         break;
                     case FlyoutPage flyoutPage:
-                        page = flyoutPage.IsPresented ? flyoutPage.Flyout : flyoutPage.Detail;
+                        page = ShowsFlyout(flyoutPage) ? flyoutPage.Flyout : flyoutPage.Detail;
                         break;
                     case MultiPage<Page> multiPage:
                         page = multiPage.CurrentPage;
@@ -59,6 +60,32 @@ namespace SydaRel.Infopoint.Phone
             }
             return chain;
         }
+
+        /// <summary>
+        /// Whether the screen shows the flyout page's menu: while it is open, or, for a split page (a tablet's menu
+        /// always beside its detail), until the person turns to the detail.
+        /// </summary>
+        public static bool ShowsFlyout(FlyoutPage flyoutPage)
+        {
+            return flyoutPage.FlyoutLayoutBehavior == FlyoutLayoutBehavior.Split ? !splitDetailsShown.TryGetValue(flyoutPage, out _) : flyoutPage.IsPresented;
+        }
+
+        /// <summary>
+        /// Opens or closes the menu; on a split page, turns the screen to the other pane.
+        /// </summary>
+        public static void ToggleFlyout(FlyoutPage flyoutPage)
+        {
+            if (flyoutPage.FlyoutLayoutBehavior != FlyoutLayoutBehavior.Split)
+            {
+                flyoutPage.IsPresented = !flyoutPage.IsPresented;
+            }
+            else if (!splitDetailsShown.Remove(flyoutPage))
+            {
+                splitDetailsShown.Add(flyoutPage, null);
+            }
+        }
+
+        private static readonly ConditionalWeakTable<FlyoutPage, object> splitDetailsShown = new ConditionalWeakTable<FlyoutPage, object>();
 
         /// <summary>
         /// The page a person sees: the innermost page shown inside the top page; null with no app.

@@ -432,7 +432,7 @@ namespace SydaRel.Infopoint.Phone
                     ((IMenuItemController)menuItem).Activate();
                     break;
                 case FlyoutPage flyoutPage:
-                    flyoutPage.IsPresented = !flyoutPage.IsPresented;
+                    ShownPages.ToggleFlyout(flyoutPage);
                     break;
                 case Cell cell when target.ItemsView is ListView listView:
                     var list = (IListViewController)listView;

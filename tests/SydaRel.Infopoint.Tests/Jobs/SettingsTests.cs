@@ -59,6 +59,25 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         [Fact]
+        public async Task OnATabletBranchSetupOpensTheCurrentBranchBesideTheMenu()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            SeedSalon(harness, maximumBranches: 2);
+            var phone = harness.Launch(tablet: true, fingerprint: true);
+            SavedLogin.LogIn(harness, "+91", OwnerMobile);
+            phone.WaitUntil(_ => phone.Run(() => Xamarin.Forms.Application.Current.MainPage) is MainPageTablet);
+            phone.Tab("Settings");
+
+            OpenMenuItem(phone, "Branch Setup");
+            // The menu stays beside the page it opens: the screen turns to that page.
+            phone.Tap(phone.ReadScreen().Elements.First(element => element.Kind == "menu"));
+            phone.WaitUntil(screen => screen.Page is BranchSetupPage && screen.FindField("Branch name", "entry")?.Text == "Main Road");
+            phone.Type("Contact name", "Anita Rao");
+            SaveAndConfirm(phone, "Save");
+            phone.WaitUntil(_ => StoredBusiness(harness).BranchLocations.Single(b => b.BranchId == "001").ContactName == "Anita Rao");
+        }
+
+        [Fact]
         public async Task APlatformAdminDeletesABranch()
         {
             await using var harness = await JobHarness.StartServerAsync(AdminMobile);
