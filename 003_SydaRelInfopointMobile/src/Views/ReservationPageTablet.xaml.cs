@@ -16,6 +16,6 @@ public partial class ReservationPageTablet : ContentPage
         // runs.
         this.InitializeComponent();
         TimesView.ItemTemplate = CreateReservationTimeTemplate();
-        ProductsView.ItemTemplate = new DataTemplate(new ProductCellTemplate().LoadDataTemplate);
+        ProductsView.ItemTemplate = new DataTemplate(new ProductCellTemplate { parentValues = new object[] { this } }.LoadDataTemplate);
     }
 }

@@ -263,7 +263,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         [Fact]
-        public async Task ADepositPaidByCardIsRecordedWithTheReservationOnceTheCardIsApproved()
+        public async Task OnATabletADepositPaidByCardIsRecordedWithTheReservationOnceTheCardIsApproved()
         {
             await using var harness = await JobHarness.StartServerAsync();
             var owner = SeedBusiness(harness, depositPercent: 20);
@@ -271,9 +271,10 @@ namespace SydaRel.Infopoint.Tests.Jobs
             harness.Seed(new Customer { Id = "c-ana", BusinessId = BusinessId, FirstName = "Ana", LastName = "Lopez" });
             var day = DateTime.Today.AddDays(1);
             SeedReservation(harness, "v-ana", "c-ana", "Ana Lopez", day.AddHours(10));
-            var phone = OpenReservation(harness, owner, day, "10:00-11:00 Ana Lopez");
+            var phone = OpenReservation(harness, owner, day, "10:00-11:00 Ana Lopez", tablet: true);
 
-            phone.Toggle(phone.ReadScreen().Elements.First(e => e.Kind == "check"));
+            phone.Tap(phone.ReadScreen().Find(day.Day.ToString(), "button"));
+            phone.Toggle(phone.WaitUntil(s => s.Shows("Haircut")).Elements.First(e => e.Kind == "check"));
             phone.Tap(phone.ReadScreen().Find("Change", "button"));
             var card = phone.WaitUntil(s => s.Elements.Any(e => e.Kind == "web" && e.Text.StartsWith("stripecardpay.html")));
             Assert.Contains("$10.00", card.Elements.First(e => e.Kind == "web").Text);
