@@ -74,7 +74,6 @@ namespace SydaRel.Infopoint.Mobile
             // The last step of a USA sign-up (and the staff user page).
             containerRegistry.RegisterForNavigation<Views.Settings.UserSetupPage, ViewModels.Settings.UserSetupPageViewModel>();
 
-            // The counter: check-out, payment, the card reader, the business QR code and the barcode scanner.
             // The business's subscription.
             containerRegistry.RegisterForNavigation<Views.Subscription.SubscriptionsPage, ViewModels.Subscription.SubscriptionsPageViewModel>();
 
@@ -124,13 +123,15 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.Reports.ReportsInvoicePage, ViewModels.Reports.ReportsInvoicePageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Reports.ReportsJobcardPage, ViewModels.Reports.ReportsJobcardPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Reports.ReportsEmployeePage, ViewModels.Reports.ReportsEmployeePageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Reports.ReportsStaffPerformancePage, ViewModels.Reports.ReportsStaffPerformancePageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Reports.AllBusinessJobcardsReportPage, ViewModels.Reports.AllBusinessJobcardsReportPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Admin.AdminUsersPage, ViewModels.Admin.AdminUsersPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Admin.AdminUserSetupPage, ViewModels.Admin.AdminUserSetupPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Admin.SystemConfigPage, ViewModels.Admin.SystemConfigPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Admin.SystemSettingsPage, ViewModels.Admin.SystemSettingsPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Admin.SystemLogsPage, ViewModels.Admin.SystemLogsPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Admin.SystemLogPage, ViewModels.Admin.SystemLogPageViewModel>();
-            // The counter: check-out, payment, the business QR code and the barcode scanner.
+            // The counter: check-out, payment, the card reader, the business QR code and the barcode scanner.
             containerRegistry.RegisterForNavigation<CheckOutPage, CheckOutPageViewModel>();
             containerRegistry.RegisterForNavigation<PaymentPage, PaymentPageViewModel>();
             containerRegistry.RegisterForNavigation<PaymentTerminalsPage, PaymentTerminalsPageViewModel>();
@@ -148,12 +149,26 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.Settings.UPISetupPage, ViewModels.Settings.UPISetupPageViewModel>();
             containerRegistry.RegisterForNavigation<PayoutsPage, PayoutsPageViewModel>();
             containerRegistry.RegisterForNavigation<PayoutsPageTablet, PayoutsPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.ExpenseManagementPage, ViewModels.Settings.ExpenseManagementPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.Settings.ExpenseManagementSetupPage, ViewModels.Settings.ExpenseManagementSetupPageViewModel>();
             // AMC plans and campaigns: a campaign with its products and creative.
             containerRegistry.RegisterForNavigation<AddCampaignPage, AddCampaignPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Campaigns.SelectProductsPage, ViewModels.Campaigns.SelectProductsPageViewModel>();
             containerRegistry.RegisterForNavigation<CreativePage, ViewModels.Campaigns.CreativePageViewModel>();
             // Messaging: a conversation with customers.
             containerRegistry.RegisterForNavigation<MessagingPage, MessagingPageViewModel>();
+            containerRegistry.RegisterForNavigation<SelectUserPage, SelectUserPageViewModel>();
+            // Jobcard details (issue 13).
+            containerRegistry.RegisterForNavigation<Views.Customers.JobcardDetailsPage, ViewModels.Customers.JobcardDetailsPageViewModel>();
+            // The counter, the rest: the customer display and the checkout stand under their phone names on a tablet; receipt and invoice pages (nothing opens them).
+            containerRegistry.RegisterForNavigation<SidecarPage, SidecarPageViewModel>();
+            containerRegistry.RegisterForNavigation<ReceiptPage, ReceiptPageViewModel>();
+            containerRegistry.RegisterForNavigation<InvoicePage, InvoicePageViewModel>();
+            if (Xamarin.Essentials.DeviceInfo.Idiom == Xamarin.Essentials.DeviceIdiom.Tablet)
+            {
+                containerRegistry.RegisterForNavigation<SidecarPageTablet, SidecarPageViewModel>(nameof(SidecarPage));
+                containerRegistry.RegisterForNavigation<CheckOutPageTablet, CheckOutPageViewModel>(nameof(CheckOutPage));
+            }
         }
     }
 }
