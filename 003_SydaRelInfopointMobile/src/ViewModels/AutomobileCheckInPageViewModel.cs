@@ -754,7 +754,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 // The new visit id is made from the customer id with a default date, so it is only
                 // set once a vehicle is chosen.
                 _visitId = PlatformHelper.GetId<CustomerVisit>( _customerViewModel?.Id, default(DateTime));
-                _visitType = VisitType.Service;
+                _visitType = VisitType.Jobcard;
                 IsJobCompleted = false;
                 DisplaySignature = false;
                 // Spaces are removed from the plate number and it is cut to 10 characters; for

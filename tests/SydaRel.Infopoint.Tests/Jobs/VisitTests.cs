@@ -71,6 +71,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             var jobcard = harness.Server.Store.Typed<CustomerVisit>(BusinessId).Single();
             Assert.Equal("cus-arjun", jobcard.CustomerId);
             Assert.Equal(VisitStatuses.Open.ToString(), jobcard.Status);
+            Assert.Equal(VisitType.Jobcard, jobcard.VisitType);
             Assert.Equal("KA01AB1234", jobcard.VehicleDetails.Number);
             Assert.Equal(new[] { "Brake Pads", "Engine Oil" }, jobcard.ServiceItems.Select(i => i.Description).OrderBy(d => d));
             Assert.Equal(1800m + 1800m * 0.18m + 600m + 600m * 0.18m, jobcard.PaymentAmount);
