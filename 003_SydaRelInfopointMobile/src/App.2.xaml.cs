@@ -153,6 +153,14 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<CreativePage, ViewModels.Campaigns.CreativePageViewModel>();
             // Messaging: a conversation with customers.
             containerRegistry.RegisterForNavigation<MessagingPage, MessagingPageViewModel>();
+            // AMC plans: setup, a customer's plans and benefits, selling a plan.
+            containerRegistry.RegisterForNavigation<Views.AMC.AMCPlansPage, ViewModels.AMC.AMCPlansPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.AMC.AMCPlanSetupPage, ViewModels.AMC.AMCPlanSetupPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.AMC.AMCBenefitSetupPage, ViewModels.AMC.AMCBenefitSetupPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.AMC.AMCItemsLookupPage, ViewModels.AMC.AMCItemsLookupPageViewModel>(AppPages.AMCItemsLookupPage.ToString());
+            containerRegistry.RegisterForNavigation<Views.AMC.CustomerAMCPlansPage, ViewModels.AMC.CustomerAMCPlansPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.AMC.CustomerBenefitsPage, ViewModels.AMC.CustomerBenefitsPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.AMC.AMCPlanCheckoutPage, ViewModels.AMC.AMCPlanCheckoutPageViewModel>();
         }
     }
 }

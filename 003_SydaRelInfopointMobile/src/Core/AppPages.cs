@@ -5,6 +5,7 @@ namespace SydaRel.Infopoint.Mobile.Core
     /// </summary>
     public enum AppPages
     {
-        TierSetupPage
+        TierSetupPage,
+        AMCItemsLookupPage
     }
 }

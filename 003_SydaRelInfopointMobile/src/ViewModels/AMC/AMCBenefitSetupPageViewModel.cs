@@ -51,14 +51,14 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
 
         public override void Initialize(INavigationParameters parameters)
         {
-            ReadOnly = parameters.GetValue<bool>(AppParameters.ReadOnly);
+            ReadOnly = parameters.GetValue<bool>(AppNavigationParameters.ReadOnly);
 
             AMCItems.Clear();
             // Setting SelectedAMCBenefitType and SelectedClassificationType below triggers change
             // handlers. These reset _benefit to 0, may force ByItem, and clear AMCItems. So
             // _benefit is assigned and the items are added only after each matching setter has
             // run.
-            _amcPlanBenefit = parameters.GetValue<AMCPlanBenefit>(AppParameters.AMCPlanBenefit);
+            _amcPlanBenefit = parameters.GetValue<AMCPlanBenefit>(AppNavigationParameters.AMCPlanBenefit);
 
             if (_amcPlanBenefit != null)
             {
@@ -88,7 +88,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
 
                 switch (SelectedAMCServiceItemType)
                 {
-                    case ServiceItemType.Item:
+                    case ServiceItemType.Spare:
                         SpareSelected = true;
                         break;
                     case ServiceItemType.Service:
@@ -106,10 +106,10 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
 
                 switch (SelectedClassificationType)
                 {
-                    case ClassificationType.Category:
+                    case ClassificationType.ByClass:
                         ClassSelected = true;
                         break;
-                    case ClassificationType.Department:
+                    case ClassificationType.ByDepartment:
                         DepartmentSelected = true;
                         break;
                     case ClassificationType.ByItem:
@@ -143,7 +143,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
         {
             // A missing product list becomes empty, so PopulateAMCItems leaves the current items
             // untouched.
-            _selectedProductList = parameters.GetValue<List<object>>(AppParameters.ProductList) ?? new List<object>();
+            _selectedProductList = parameters.GetValue<List<object>>(AppNavigationParameters.ProductList) ?? new List<object>();
 
             PopulateAMCItems();
 
@@ -177,7 +177,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
                                     Code = product.Code
                                 });
                             break;
-                        case ClassificationType.Category:
+                        case ClassificationType.ByClass:
                             var category = (AMCItemsViewModel)item;
                             if (!AMCItems.Any(a => a.ItemId == category.Name))
                                 AMCItems.Add(new AMCServiceItem
@@ -186,7 +186,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
                                     Name = category.Name
                                 });
                             break;
-                        case ClassificationType.Department:
+                        case ClassificationType.ByDepartment:
                             var department = (AMCItemsViewModel)item;
                             if (!AMCItems.Any(a => a.ItemId == department.Name))
                                 AMCItems.Add(new AMCServiceItem
@@ -204,8 +204,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
 
         /// <summary>
         /// Runs only after the user confirms. The new benefit is handed back through GoBackAsync,
-        /// so the previous screen must read AppParameters.AMCPlanBenefit and
-        /// AppParameters.NewBenefit.
+        /// so the previous screen must read AppNavigationParameters.AMCPlanBenefit and
+        /// AppNavigationParameters.NewBenefit.
         /// </summary>
         async void Save()
         {
@@ -234,8 +234,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
 
             NavigationParameters param = new NavigationParameters
             {
-                { AppParameters.AMCPlanBenefit, amcPlanBenefit },
-                { AppParameters.NewBenefit, _amcPlanBenefit == null }
+                { AppNavigationParameters.AMCPlanBenefit, amcPlanBenefit },
+                { AppNavigationParameters.NewBenefit, _amcPlanBenefit == null }
             };
 
             await NavigationService.GoBackAsync(param);
@@ -253,10 +253,10 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
             {
                 NavigationParameters param = new NavigationParameters
                 {
-                    { AppParameters.AMCServiceItemType, SelectedAMCServiceItemType },
-                    { AppParameters.ClassificationType, SelectedClassificationType }
+                    { AppNavigationParameters.AMCServiceItemType, SelectedAMCServiceItemType },
+                    { AppNavigationParameters.ClassificationType, SelectedClassificationType }
                 };
-                await NavigationService.NavigateAsync(PageName.AMCItemsLookupPage, param);
+                await NavigationService.NavigateAsync(AppPages.AMCItemsLookupPage.ToString(), param);
             }
 
             CanNavigate = true;

@@ -204,7 +204,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
             // Commands observe CanNavigate, so clearing it stops repeated taps from opening the
             // page twice.
             CanNavigate = false;
-            await NavigationService.NavigateAsync(nameof(Pages.AMCBenefitSetupPage));
+            await NavigationService.NavigateAsync(nameof(Views.AMC.AMCBenefitSetupPage));
             CanNavigate = true;
         }
 
@@ -349,7 +349,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
         private async void ViewAMCPlanBenefit(AMCBenefitViewModel benefitViewModel)
         {
             CanNavigate = false;
-            await NavigationService.NavigateAsync(nameof(Pages.AMCBenefitSetupPage), new NavigationParameters()
+            await NavigationService.NavigateAsync(nameof(Views.AMC.AMCBenefitSetupPage), new NavigationParameters()
             {
                 { "AMCPlanBenefit", benefitViewModel },
                 { "ReadOnly", ReadOnly }

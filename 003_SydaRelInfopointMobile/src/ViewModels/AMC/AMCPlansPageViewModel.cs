@@ -4,6 +4,7 @@ using SydaRel.Infopoint.Base.Struct;
 using SydaRel.Infopoint.Mobile.Core;
 using SydaRel.Infopoint.Mobile.Resx;
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
+using SydaRel.Infopoint.Mobile.Views.AMC;
 using Prism.Commands;
 using Prism.Navigation;
 using System;

@@ -5,6 +5,8 @@ using SydaRel.Infopoint.Base.Struct;
 using SydaRel.Infopoint.Mobile.Core;
 using SydaRel.Infopoint.Mobile.Resx;
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
+using SydaRel.Infopoint.Mobile.Views;
+using SydaRel.Infopoint.Mobile.Views.Customers;
 using Prism.Commands;
 using Prism.Navigation;
 using System;

@@ -1,8 +1,3 @@
-using SydaRel.Infopoint.Base.Models.AMC;
-using SydaRel.Infopoint.Base.Models.Common;
-using SydaRel.Infopoint.Base.Services.Login;
-using SydaRel.Infopoint.Base.Services.Queries.AMC;
-using SydaRel.Infopoint.Mobile.Views.PopUps.AMC;
 using Prism.Plugin.Popups;
 using Prism.Events;
 using Xamarin.CommunityToolkit.Extensions;

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views.AMC
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AMCPlanCheckoutPage : ContentPage
     {
         /// <summary>

@@ -5,14 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views.AMC
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AMCPlanCheckoutPage : ContentPage
     {
-        public AMCPlanCheckoutPage()
-        {
-            InitializeComponent();
-        }
-
         private sealed class PlanCellTemplate
         {
             internal object LoadDataTemplate()

@@ -1,9 +1,6 @@
-using SydaRel.Infopoint.Mobile.Models.Enums;
-using SydaRel.Infopoint.Mobile.Models.Shared;
 using SydaRel.Infopoint.Mobile.ViewModels.AMC;
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
 using SydaRel.Infopoint.Mobile.Views.Base;
-using SydaRel.Infopoint.Shared.Models;
 using Prism.Commands;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.CommunityToolkit.Extensions;

@@ -6,7 +6,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views.AMC {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class AMCPlansPage : ContentPage {
 		/// <summary>
 		/// Builds the page in code; template resources must exist before the list view reads them

@@ -3,24 +3,13 @@ using Xamarin.Forms.Shapes;
 using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Extensions;
 using SydaRel.Infopoint.Mobile.Extensions;
-using SydaRel.Infopoint.Mobile.Models.Content;
 using SydaRel.Infopoint.Mobile.ViewModels.AMC;
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
 
 namespace SydaRel.Infopoint.Mobile.Views.AMC
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AMCPlansPage : ContentPage
     {
-        public AMCPlansPage()
-        {
-            InitializeComponent();
-
-            // The page creates its own view model. The relative bindings in the cells depend on
-            // this context being of type AMCPlansPageViewModel.
-            BindingContext = new AMCPlansPageViewModel();
-        }
-
         private sealed partial class AMCPlanCellTemplate
         {
             /// <summary>

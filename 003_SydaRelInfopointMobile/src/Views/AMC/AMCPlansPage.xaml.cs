@@ -1,6 +1,4 @@
 using SydaRel.Infopoint.Base.Core;
-using SydaRel.Infopoint.Base.Enums;
-using SydaRel.Infopoint.Base.Services.ServiceContracts;
 using SydaRel.Infopoint.Mobile.Extensions;
 using SydaRel.Infopoint.Mobile.ViewModels.AMC;
 using Prism.Navigation;

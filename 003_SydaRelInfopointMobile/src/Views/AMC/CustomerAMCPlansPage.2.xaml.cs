@@ -5,18 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views.AMC
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CustomerAMCPlansPage : ContentPage
     {
-        /// <summary>
-        /// Builds the page in code rather than XAML, so the XAML-generated initializer is replaced
-        /// here.
-        /// </summary>
-        public CustomerAMCPlansPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Phones get the mobile template with 90-unit rows; tablet and desktop share the tablet
         /// template.

@@ -4,8 +4,6 @@ using Xamarin.Forms;
 namespace SydaRel.Infopoint.Mobile.Views.AMC {
     /// <summary>   A customer benefits page.  </summary>
     public partial class CustomerBenefitsPage : ContentPage {
-        /// <summary>   Initializes a new instance of the SydaRel.Infopoint.Mobile.Views.AMC.CustomerBenefitsPage class. </summary>
-        public CustomerBenefitsPage() => InitializeComponent();
 
         /// <summary>   Creates the template that shows a single customer benefit. </summary>
         private DataTemplate CreateBenefitTemplate() {
