@@ -123,6 +123,7 @@ namespace SydaRel.Infopoint.Server.Routes
                 }
 
                 _context.Log($"visit {visit.Id} of {business.Id}: {visit.PaymentAmount} {(visit.Paid ? "paid by " + request.PaymentMethod : "not paid")}");
+                AmcRoutes.SellPlans(_context, visit, request, pass);
 
                 var (start, end) = BranchFigures.Today();
                 var reply = new JObject
