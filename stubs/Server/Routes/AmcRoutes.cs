@@ -209,7 +209,7 @@ namespace SydaRel.Infopoint.Server.Routes
         /// The plans a paid visit sells (its items whose product is one of the business's plans):
         /// each becomes the customer's plan for the visit's vehicle, from the start the payment
         /// page chose (today when it activates the plan now) for the plan's duration, with every
-        /// benefit's redemptions still to use.
+        /// benefit's redemptions still to use; the customer's pass points at the newest.
         /// </summary>
         public static void SellPlans(ServerContext context, CustomerVisit visit, BookPaymentRequest request, CustomerPass pass)
         {
@@ -250,6 +250,8 @@ namespace SydaRel.Infopoint.Server.Routes
                     }).ToList()
                 };
                 context.Store.Upsert(nameof(CustomerAMCPlan), (JObject)Json.FromTyped(WithStatus(customerPlan, visit.CheckOut.Date)));
+                pass.RecentCustomerAMCPlanId = customerPlan.Id;
+                context.Store.Upsert(nameof(CustomerPass), (JObject)Json.FromTyped(pass));
                 context.Log($"AMC plan {plan.Name} sold to {pass.Id} for {customerPlan.VehicleNumber}: {customerPlan.StartDT:yyyy-MM-dd} to {customerPlan.EndDT:yyyy-MM-dd}");
             }
         }
