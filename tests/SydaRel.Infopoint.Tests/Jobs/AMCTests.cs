@@ -13,7 +13,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
 {
     /// <summary>
     /// The AMC plans' jobs: setting up plans with their benefits and items (a business of category
-    /// All), selling one for a customer's vehicle and taking the cash, and seeing a customer's plans
+    /// All) and approving one, selling one for a customer's vehicle and taking the cash, and seeing a customer's plans
     /// and the visits that redeemed a benefit (an automobile business).
     /// </summary>
     [Collection("Phone")]
@@ -131,6 +131,35 @@ namespace SydaRel.Infopoint.Tests.Jobs
 
             phone.Tap(benefits.Find("Engine oil discount"));
             phone.WaitForText("405");
+        }
+
+        [Fact]
+        public async Task APlatformAdminApprovesAPlan()
+        {
+            await using var harness = await JobHarness.StartServerAsync("+15550001111");
+            SeedGarage(harness, BusinessCategories.All);
+            var plan = Plan();
+            plan.Status = AMCPlanStatus.NotApproved;
+            harness.Seed(plan);
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, CountryCode, "5550001111");
+            phone.Tap(phone.WaitForText("Speed Motors").Find("Anna Nagar"));
+            phone.WaitUntil(_ => phone.Run(() => Xamarin.Forms.Application.Current.MainPage) is MainPage);
+            phone.Tab("Settings");
+            phone.Tap(phone.WaitForText("AMC Plan Setup").Find("AMC Plan Setup"));
+
+            // The plan's first option is Approve, its second Edit.
+            var row = phone.WaitForText("NotApproved");
+            phone.Tap(row.Elements.Where(e => e.Kind == "tap").Reverse().Skip(1).First());
+            phone.Tap(phone.WaitForPage<AMCPlanSetupPage>().Find("Approve", "button"));
+            Assert.Contains("Approve this AMC plan?", phone.WaitForDialog().Text);
+            phone.Answer("Ok");
+            Assert.Contains("The AMC plan Gold Care has been approved.", phone.WaitForDialog().Text);
+            phone.Answer("Ok");
+
+            phone.WaitForPage<AMCPlansPage>();
+            phone.WaitForText("Approved");
+            Assert.Equal(AMCPlanStatus.Approved, harness.Server.Store.Typed<AMCPlan>("biz-garage").Single().Status);
         }
 
         private static void NewPlan(StandInPhone phone, string name, string price)
