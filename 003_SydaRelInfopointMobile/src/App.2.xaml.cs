@@ -165,6 +165,8 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.AMC.CustomerAMCPlansPage, ViewModels.AMC.CustomerAMCPlansPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.AMC.CustomerBenefitsPage, ViewModels.AMC.CustomerBenefitsPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.AMC.AMCPlanCheckoutPage, ViewModels.AMC.AMCPlanCheckoutPageViewModel>();
+            // Jobcard details (issue 13).
+            containerRegistry.RegisterForNavigation<Views.Customers.JobcardDetailsPage, ViewModels.Customers.JobcardDetailsPageViewModel>();
         }
     }
 }

@@ -8,9 +8,3 @@ namespace SydaRel.Infopoint.Mobile.Views
     public partial class VisitsPage { }
     public partial class VisitDetailsPage { }
 }
-
-namespace SydaRel.Infopoint.Mobile.Views.Customers
-{
-    public partial class JobcardDetailsPage { }
-}
-
