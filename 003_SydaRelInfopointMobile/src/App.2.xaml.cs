@@ -74,7 +74,6 @@ namespace SydaRel.Infopoint.Mobile
             // The last step of a USA sign-up (and the staff user page).
             containerRegistry.RegisterForNavigation<Views.Settings.UserSetupPage, ViewModels.Settings.UserSetupPageViewModel>();
 
-            // The counter: check-out, payment, the card reader, the business QR code and the barcode scanner.
             // The business's subscription.
             containerRegistry.RegisterForNavigation<Views.Subscription.SubscriptionsPage, ViewModels.Subscription.SubscriptionsPageViewModel>();
 
@@ -131,7 +130,7 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.Admin.SystemSettingsPage, ViewModels.Admin.SystemSettingsPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Admin.SystemLogsPage, ViewModels.Admin.SystemLogsPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.Admin.SystemLogPage, ViewModels.Admin.SystemLogPageViewModel>();
-            // The counter: check-out, payment, the business QR code and the barcode scanner.
+            // The counter: check-out, payment, the card reader, the business QR code and the barcode scanner.
             containerRegistry.RegisterForNavigation<CheckOutPage, CheckOutPageViewModel>();
             containerRegistry.RegisterForNavigation<PaymentPage, PaymentPageViewModel>();
             containerRegistry.RegisterForNavigation<PaymentTerminalsPage, PaymentTerminalsPageViewModel>();
@@ -157,6 +156,7 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<CreativePage, ViewModels.Campaigns.CreativePageViewModel>();
             // Messaging: a conversation with customers.
             containerRegistry.RegisterForNavigation<MessagingPage, MessagingPageViewModel>();
+            containerRegistry.RegisterForNavigation<SelectUserPage, SelectUserPageViewModel>();
             // AMC plans: setup, a customer's plans and benefits, selling a plan.
             containerRegistry.RegisterForNavigation<Views.AMC.AMCPlansPage, ViewModels.AMC.AMCPlansPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.AMC.AMCPlanSetupPage, ViewModels.AMC.AMCPlanSetupPageViewModel>();
@@ -167,6 +167,15 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.AMC.AMCPlanCheckoutPage, ViewModels.AMC.AMCPlanCheckoutPageViewModel>();
             // Jobcard details (issue 13).
             containerRegistry.RegisterForNavigation<Views.Customers.JobcardDetailsPage, ViewModels.Customers.JobcardDetailsPageViewModel>();
+            // The counter, the rest: the customer display and the checkout stand under their phone names on a tablet; receipt and invoice pages (nothing opens them).
+            containerRegistry.RegisterForNavigation<SidecarPage, SidecarPageViewModel>();
+            containerRegistry.RegisterForNavigation<ReceiptPage, ReceiptPageViewModel>();
+            containerRegistry.RegisterForNavigation<InvoicePage, InvoicePageViewModel>();
+            if (Xamarin.Essentials.DeviceInfo.Idiom == Xamarin.Essentials.DeviceIdiom.Tablet)
+            {
+                containerRegistry.RegisterForNavigation<SidecarPageTablet, SidecarPageViewModel>(nameof(SidecarPage));
+                containerRegistry.RegisterForNavigation<CheckOutPageTablet, CheckOutPageViewModel>(nameof(CheckOutPage));
+            }
         }
     }
 }

@@ -1,14 +1,22 @@
-// Stand-in for the app's backend server: the Messaging route the Messages tab calls
-// (/Messaging/MessagingData: delete or mute a conversation, mark it seen, delete one message,
-// and the catch-up call after a reconnect).
+// Stand-in for the app's backend server: the Messaging routes the Messages tab and the conversation
+// call (/Messaging/MessagingData: delete or mute a conversation, mark it seen, delete one message,
+// and the catch-up call after a reconnect; /Messaging/GetCustomers: the customers to write to), and
+// the media of messages at /messaging/media/<name>.
 
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
+using Microsoft.AspNetCore.SignalR;
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 using SydaRel.Infopoint.Base.Struct;
 using SydaRel.Infopoint.Server.Data;
+using SydaRel.Infopoint.Server.Hubs;
 using SydaRel.Infopoint.Server.Protocol;
 
 namespace SydaRel.Infopoint.Server.Routes
@@ -19,7 +27,13 @@ namespace SydaRel.Infopoint.Server.Routes
     /// </summary>
     public sealed class MessagingRoutes
     {
+        /// <summary>
+        /// Where the media of messages are served.
+        /// </summary>
+        public const string MediaPath = "/messaging/media/";
+
         private readonly ServerContext _context;
+        private IHubContext<MessagingHub> _messagingHub;
 
         public MessagingRoutes(ServerContext context)
         {
@@ -28,14 +42,74 @@ namespace SydaRel.Infopoint.Server.Routes
 
         public void Map(IEndpointRouteBuilder routes)
         {
+            _messagingHub = routes.ServiceProvider.GetRequiredService<IHubContext<MessagingHub>>();
             routes.MapService(_context, "/Messaging/MessagingData", RouteAccess.Session, MessagingData);
+            routes.MapService(_context, "/Messaging/GetCustomers", RouteAccess.Session, GetCustomers);
+            routes.MapGet(MediaPath + "{name}", ServeMedia);
         }
 
         /// <summary>
-        /// By Operation: DELETE removes the conversation GroupId for the caller; PATCH (Mute)
+        /// The folder beside the data file where the media of messages are kept.
+        /// </summary>
+        public static string MediaFolder(ServerContext context)
+        {
+            return Path.Combine(Path.GetDirectoryName(Path.GetFullPath(context.Store.FilePath)), "messaging");
+        }
+
+        /// <summary>
+        /// A medium of a message, with its length (the app reads a download by it).
+        /// </summary>
+        private async Task ServeMedia(HttpContext httpContext)
+        {
+            var name = Path.GetFileName(httpContext.Request.RouteValues["name"]?.ToString() ?? string.Empty);
+            var file = new FileInfo(Path.Combine(MediaFolder(_context), name));
+            if (name.Length == 0 || !file.Exists)
+            {
+                httpContext.Response.StatusCode = StatusCodes.Status404NotFound;
+                return;
+            }
+
+            httpContext.Response.ContentType = "application/octet-stream";
+            httpContext.Response.ContentLength = file.Length;
+            await httpContext.Response.SendFileAsync(file.FullName);
+        }
+
+        /// <summary>
+        /// The customers of the business (the request's Data is its id) as people to write to,
+        /// by name: a customer is known by its customer id.
+        /// </summary>
+        private ServiceReply GetCustomers(ServiceCall call)
+        {
+            var businessId = call.DataAs<string>();
+            if (!_context.MayUseBusiness(call, businessId))
+            {
+                return ServiceReply.Refuse("You do not have access to this business.");
+            }
+
+            var customers = _context.Store.Typed<CustomerPass>(businessId)
+                .Where(pass => !pass.Deleted)
+                .Select(pass => new MessageUser
+                {
+                    UserId = string.IsNullOrEmpty(pass.CustomerId) ? pass.Id : pass.CustomerId,
+                    Name = pass.UserName ?? string.Empty,
+                    FirstName = (pass.UserName ?? string.Empty).Split(' ')[0],
+                    CountryCode = pass.CountryCode ?? string.Empty,
+                    MobileNumber = pass.MobileNumber ?? string.Empty,
+                    Locality = pass.Locality ?? string.Empty,
+                    ImageUrl = pass.PictureURL,
+                    Customer = true
+                })
+                .OrderBy(user => user.Name)
+                .ToList();
+
+            return ServiceReply.Ok(customers);
+        }
+
+        /// <summary>
+        /// By Operation: Delete with no MessageId removes the conversation GroupId for the caller; PATCH (Mute)
         /// mutes or unmutes it for the caller; Update (SeenAt) marks its messages seen by the
-        /// caller; Delete removes the one message MessageId, for everybody when the caller sent
-        /// it; Task asks for what the caller missed, which the reply's Messages carries. The
+        /// caller, and the others in it are told (SeenAtData); Delete removes the one message
+        /// MessageId, for everybody when the caller sent it; Task asks for what the caller missed, which the reply's Messages carries. The
         /// answer is true.
         /// </summary>
         private ServiceReply MessagingData(ServiceCall call)
@@ -48,7 +122,15 @@ namespace SydaRel.Infopoint.Server.Routes
 
             // Each change reads the messages and writes them back in one step, so two changes at
             // once (mute and seen) cannot undo each other.
-            return _context.Store.Atomically(() => Change(call, request));
+            var reply = _context.Store.Atomically(() => Change(call, request));
+            if (call.Operation == "Update" && !reply.Error)
+            {
+                // The others in the conversation (its id is their ids) see that the caller read it.
+                var others = (request.GroupId ?? string.Empty).Split(',').Where(id => id.Length > 0 && id != call.SessionUserId).ToList();
+                _ = _messagingHub.Clients.Users(others).SendAsync("SeenAtData", request.GroupId);
+            }
+
+            return reply;
         }
 
         /// <summary>
@@ -59,9 +141,7 @@ namespace SydaRel.Infopoint.Server.Routes
             var userId = call.SessionUserId;
             switch (call.Operation)
             {
-                case "DELETE":
-                    ChangeConversation(userId, request.GroupId, member => member.Deleted = true);
-                    break;
+
                 case "PATCH":
                     ChangeConversation(userId, request.GroupId, member => member.Muted = request.Muted);
                     break;
@@ -74,6 +154,9 @@ namespace SydaRel.Infopoint.Server.Routes
                             member.SeenAt = seenAt;
                         }
                     });
+                    break;
+                case "Delete" when string.IsNullOrEmpty(request.MessageId):
+                    ChangeConversation(userId, request.GroupId, member => member.Deleted = true);
                     break;
                 case "Delete":
                     if (!DeleteMessage(userId, request.MessageId))

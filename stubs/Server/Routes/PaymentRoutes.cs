@@ -1,15 +1,23 @@
 // Stand-in for the app's backend server: the counter's routes (/Payment/Book, /Payment/Cancel, the
-// walk-in saved as a customer, and the receipts by SMS, WhatsApp and e-mail, which print a line).
+// walk-in saved as a customer, the sidecar told of the booking, the pay-later page, and the receipts by SMS, WhatsApp and e-mail, which print a line).
 
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
+using Microsoft.AspNetCore.SignalR;
+using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 using SydaRel.Infopoint.Base;
 using SydaRel.Infopoint.Base.Service;
 using SydaRel.Infopoint.Base.Struct;
 using SydaRel.Infopoint.Server.Data;
+using SydaRel.Infopoint.Server.Hubs;
 using SydaRel.Infopoint.Server.Protocol;
 
 namespace SydaRel.Infopoint.Server.Routes
@@ -20,6 +28,7 @@ namespace SydaRel.Infopoint.Server.Routes
     public sealed class PaymentRoutes
     {
         private readonly ServerContext _context;
+        private IHubContext<ActionHub> _actionHub;
 
         public PaymentRoutes(ServerContext context)
         {
@@ -28,13 +37,16 @@ namespace SydaRel.Infopoint.Server.Routes
 
         public void Map(IEndpointRouteBuilder routes)
         {
+            _actionHub = routes.ServiceProvider.GetRequiredService<IHubContext<ActionHub>>();
             routes.MapService(_context, "/Payment/Book", RouteAccess.Session, Book);
             routes.MapService(_context, "/Payment/Cancel", RouteAccess.Session, Cancel);
-            routes.MapService(_context, "/Customer/SMSInvoice", RouteAccess.Session, SmsInvoice);
+            // The customer display sends its receipts with the token of its pairing.
+            routes.MapService(_context, "/Customer/SMSInvoice", RouteAccess.SessionOrApp, SmsInvoice);
             routes.MapService(_context, "/Customer/WhatsAppInvoice", RouteAccess.Session, WhatsAppInvoice);
-            routes.MapService(_context, "/Customer/EmailReceipt", RouteAccess.Session, EmailReceipt);
+            routes.MapService(_context, "/Customer/EmailReceipt", RouteAccess.SessionOrApp, EmailReceipt);
             routes.MapService(_context, "/Customer/EmailInvoice", RouteAccess.Session, EmailReceipt);
             routes.MapService(_context, "/Customer/SaveAnonymousCustomer", RouteAccess.Session, SaveAnonymousCustomer);
+            routes.MapGet("/home/paylater", PayLater);
         }
 
         /// <summary>
@@ -69,7 +81,11 @@ namespace SydaRel.Infopoint.Server.Routes
             var now = DateTime.UtcNow;
             return _context.Store.Atomically(() =>
             {
-                var visit = string.IsNullOrEmpty(request.VisitId) ? null : Json.ToTyped<CustomerVisit>(_context.Store.Find(nameof(CustomerVisit), businessId, request.VisitId));
+                var pass = string.IsNullOrEmpty(request.PassId) ? null : Json.ToTyped<CustomerPass>(_context.Store.Find(nameof(CustomerPass), businessId, request.PassId));
+                // A customer checked in on a reservation of this branch pays on that visit (its deposit counts, as on the app's payment page).
+                var visitId = !string.IsNullOrEmpty(request.VisitId) ? request.VisitId
+                    : pass != null && pass.ReservationBranch == branch.BranchId && pass.CheckOut == default ? pass.VisitId : null;
+                var visit = string.IsNullOrEmpty(visitId) ? null : Json.ToTyped<CustomerVisit>(_context.Store.Find(nameof(CustomerVisit), businessId, visitId));
                 if (visit == null)
                 {
                     visit = new CustomerVisit { Id = Guid.NewGuid().ToString("N"), BusinessId = businessId, CreatedDT = now, CheckIn = now, VisitType = VisitType.Checkout };
@@ -79,7 +95,6 @@ namespace SydaRel.Infopoint.Server.Routes
                     return ServiceReply.Refuse("This visit is paid already.");
                 }
 
-                var pass = string.IsNullOrEmpty(request.PassId) ? null : Json.ToTyped<CustomerPass>(_context.Store.Find(nameof(CustomerPass), businessId, request.PassId));
                 visit.BranchId = branch.BranchId;
                 visit.CustomerId = request.CustomerId ?? pass?.CustomerId;
                 visit.CustomerName = pass?.UserName ?? visit.CustomerName;
@@ -109,6 +124,10 @@ namespace SydaRel.Infopoint.Server.Routes
                 }
 
                 _context.Store.Upsert(nameof(CustomerVisit), (JObject)Json.FromTyped(visit));
+                if (!string.IsNullOrEmpty(request.ConfirmationMessageId) && !string.IsNullOrEmpty(call.SidecarId))
+                {
+                    _ = _actionHub.Clients.User(SidecarRoutes.SidecarUser(businessId, branch.BranchId, call.SidecarId)).SendAsync("BookingComplete", visit);
+                }
 
                 if (pass != null)
                 {
@@ -163,31 +182,98 @@ namespace SydaRel.Infopoint.Server.Routes
             visit.BasePoints = tier == null ? 0 : Math.Floor(Math.Max(0, visit.Spend - visit.Discount) * tier.PointsEarnRatio);
         }
 
-        private static void SetPayment(CustomerVisit visit, BookPaymentRequest request, DateTime now)
+        /// <summary>
+        /// The method takes what is still due: the whole amount, or on an unpaid visit with a part
+        /// paid before (a reservation's deposit) the rest, the earlier part staying with its method.
+        /// </summary>
+        public static void SetPayment(CustomerVisit visit, BookPaymentRequest request, DateTime now)
         {
+            var paidBefore = visit.Paid ? 0 : visit.PaidAmount;
+            if (visit.Paid)
+            {
+                visit.CashPayment = visit.UpiPayment = visit.CardPayment = visit.NetBankingPayment = 0;
+            }
+
+            var due = visit.PaymentAmount - paidBefore;
             visit.Paid = true;
             visit.PaidDT = now;
             visit.PaidAmount = visit.PaymentAmount;
-            visit.CashPayment = visit.UpiPayment = visit.CardPayment = visit.NetBankingPayment = 0;
             switch (request.PaymentMethod)
             {
                 case PaymentMethodTypes.Upi:
-                    visit.UpiPayment = visit.PaymentAmount;
+                    visit.UpiPayment += due;
                     break;
                 case PaymentMethodTypes.Card:
-                    visit.CardPayment = visit.PaymentAmount;
+                    visit.CardPayment += due;
                     visit.NameOnCard = request.NameOnCard;
                     visit.CardLast4 = request.CardLast4;
                     break;
                 case PaymentMethodTypes.NetBanking:
-                    visit.NetBankingPayment = visit.PaymentAmount;
+                    visit.NetBankingPayment += due;
                     break;
                 default:
-                    visit.CashPayment = visit.PaymentAmount;
+                    visit.CashPayment += due;
                     break;
             }
 
-            visit.PaymentDesc = request.PaymentMethod.ToString();
+            visit.PaymentDesc = paidBefore > 0 ? $"{visit.PaymentDesc} {paidBefore:0.00}, {request.PaymentMethod} {due:0.00}".Trim() : request.PaymentMethod.ToString();
+        }
+
+        /// <summary>
+        /// The page the customer opens from the counter's pay-later code (data: the sale as the app
+        /// compresses it): the sale is kept once per booking as an unpaid visit to be paid later, and
+        /// the page shows what is owed.
+        /// </summary>
+        private async Task PayLater(HttpContext httpContext)
+        {
+            WalletPayRequest request;
+            try
+            {
+                using var input = new GZipStream(new MemoryStream(Convert.FromBase64String(httpContext.Request.Query["data"].ToString())), CompressionMode.Decompress);
+                using var reader = new StreamReader(input);
+                request = Json.ToTyped<WalletPayRequest>(Json.Parse(await reader.ReadToEndAsync()));
+            }
+            catch (Exception exception) when (exception is FormatException || exception is InvalidDataException || exception is Newtonsoft.Json.JsonException)
+            {
+                request = null;
+            }
+
+            var business = request == null ? null : Json.ToTyped<BusinessEntity>(_context.Business(request.BusinessId));
+            if (business?.GetBranch(request.BranchId) == null || request.ServiceItems == null || request.ServiceItems.Count == 0)
+            {
+                _context.Log("GET /home/paylater -> 404 (no sale in the code)");
+                httpContext.Response.StatusCode = StatusCodes.Status404NotFound;
+                await httpContext.Response.WriteAsync("No such sale.");
+                return;
+            }
+
+            var visit = _context.Store.Atomically(() =>
+            {
+                var now = DateTime.UtcNow;
+                var kept = _context.Store.InBusiness(nameof(CustomerVisit), business.Id).Select(Json.ToTyped<CustomerVisit>)
+                    .FirstOrDefault(v => !string.IsNullOrEmpty(request.BookingRef) && v.BookingRef == request.BookingRef);
+                if (kept != null)
+                {
+                    return kept;
+                }
+
+                var sale = new CustomerVisit { Id = Guid.NewGuid().ToString("N"), BusinessId = business.Id, BranchId = request.BranchId, CreatedDT = now, CheckIn = now, CheckOut = now, VisitType = VisitType.Checkout };
+                sale.CustomerId = request.CustomerId;
+                sale.BookingRef = request.BookingRef;
+                sale.Comments = request.Comments;
+                sale.ServiceItems = request.ServiceItems;
+                sale.Offers = request.Offers ?? new List<Discount>();
+                sale.FeeMethod = request.FeeMethod;
+                sale.CheckOutUser = request.UserId;
+                SetTotals(sale, new BookPaymentRequest { ServiceItems = request.ServiceItems, Comps = request.Comps, PointsRedemption = request.PointsRedemption, TaxFree = request.TaxFree, Tip = request.Tip }, null, business);
+                sale.PaymentDesc = PaymentMethodTypes.PayLater.ToString();
+                _context.Store.Upsert(nameof(CustomerVisit), (JObject)Json.FromTyped(sale));
+                return sale;
+            });
+
+            _context.Log($"GET /home/paylater business={business.Id} visit={visit.Id} -> {visit.PaymentAmount:0.00} to pay later");
+            httpContext.Response.ContentType = "text/html; charset=utf-8";
+            await httpContext.Response.WriteAsync($"<html><body><h1>{System.Net.WebUtility.HtmlEncode(business.CompanyName)}</h1><p>To pay later: {visit.PaymentAmount:0.00} {System.Net.WebUtility.HtmlEncode(request.Currency)}</p></body></html>");
         }
 
         /// <summary>
