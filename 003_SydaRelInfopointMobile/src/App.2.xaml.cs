@@ -161,6 +161,14 @@ namespace SydaRel.Infopoint.Mobile
             // Visits: the visit list and a visit's details.
             containerRegistry.RegisterForNavigation<VisitsPage, VisitsPageViewModel>();
             containerRegistry.RegisterForNavigation<VisitDetailsPage, VisitDetailsPageViewModel>();
+            // AMC plans: setup, a customer's plans and benefits, selling a plan.
+            containerRegistry.RegisterForNavigation<Views.AMC.AMCPlansPage, ViewModels.AMC.AMCPlansPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.AMC.AMCPlanSetupPage, ViewModels.AMC.AMCPlanSetupPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.AMC.AMCBenefitSetupPage, ViewModels.AMC.AMCBenefitSetupPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.AMC.AMCItemsLookupPage, ViewModels.AMC.AMCItemsLookupPageViewModel>(AppPages.AMCItemsLookupPage.ToString());
+            containerRegistry.RegisterForNavigation<Views.AMC.CustomerAMCPlansPage, ViewModels.AMC.CustomerAMCPlansPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.AMC.CustomerBenefitsPage, ViewModels.AMC.CustomerBenefitsPageViewModel>();
+            containerRegistry.RegisterForNavigation<Views.AMC.AMCPlanCheckoutPage, ViewModels.AMC.AMCPlanCheckoutPageViewModel>();
             // Jobcard details (issue 13).
             containerRegistry.RegisterForNavigation<Views.Customers.JobcardDetailsPage, ViewModels.Customers.JobcardDetailsPageViewModel>();
             // The counter, the rest: the customer display and the checkout stand under their phone names on a tablet; receipt and invoice pages (nothing opens them).
