@@ -3,7 +3,6 @@ using Prism.Services;
 using Xamarin.Forms;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
-using SydaRel.Infopoint.Mobile.Controls.PinView;
 using Xamarin.Forms.Xaml;
 
 namespace SydaRel.Infopoint.Mobile.Views

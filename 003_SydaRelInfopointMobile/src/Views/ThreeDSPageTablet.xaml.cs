@@ -1,7 +1,6 @@
 using Prism.Ioc;
 using Prism.Services;
 using Plugin.Permissions.Abstractions;
-using SydaRel.Infopoint.Mobile.Controls.PinView;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
