@@ -15,7 +15,6 @@ using Plugin.AudioRecorder;
 
 namespace SydaRel.Infopoint.Mobile.Views.Reports
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReportsJobcardPage : ContentPage
     {
         /// <summary>
