@@ -6,6 +6,7 @@ using SydaRel.Infopoint.Base;
 using SydaRel.Infopoint.Base.Struct;
 using SydaRel.Infopoint.Mobile.Views;
 using SydaRel.Infopoint.Mobile.Views.Settings;
+using ServicesPage = SydaRel.Infopoint.Mobile.Views.Settings.ServicesPage;
 using SydaRel.Infopoint.Phone;
 using Xunit;
 
