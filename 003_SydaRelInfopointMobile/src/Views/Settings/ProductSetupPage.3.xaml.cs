@@ -1,21 +1,13 @@
 using Prism.Navigation;
 using Xamarin.CommunityToolkit.Helpers;
-using SydaRel.Infopoint.Mobile.ViewModels.ErrorLogPopUps;
 using SydaRel.Infopoint.Mobile.ViewModels.Settings;
 using System;
 using Xamarin.Forms;
 using Acr.UserDialogs;
 using SydaRel.Infopoint.Mobile.Helpers;
-using SydaRel.Infopoint.Mobile.Views.ErrorLogPopUp;
 using SydaRel.Infopoint.Shared.Extensions;
 using Prism.Ioc;
 using Prism.Events;
-using SydaRel.Infopoint.Mobile.Infrastructure.Events.Customer;
-using SydaRel.Infopoint.Mobile.ViewModels.CustomerDetails;
-using SydaRel.Infopoint.Mobile.Infrastructure.Events.Product;
-using SydaRel.Infopoint.Mobile.Infrastructure.Events.Order;
-using SydaRel.Infopoint.Mobile.Infrastructure.Events.Hops;
-using SydaRel.Infopoint.Mobile.Infrastructure.Events.DataSynchronization;
 using Prism.Services.Dialogs;
 
 namespace SydaRel.Infopoint.Mobile.Views.Settings
