@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using SydaRel.Infopoint.Base;
+using SydaRel.Infopoint.Base.Service;
 using SydaRel.Infopoint.Base.Struct;
 using Prism.Ioc;
 using StarIoWrapper;
@@ -165,6 +166,170 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.WaitUntil(s => s.Page is not SydaRel.Infopoint.Mobile.Views.QRCodePage && s.Shows("Bloom Main Street"));
         }
 
+        [Fact]
+        public async Task AReservationsDepositIsTakenOffAndTheRestIsPaidInCashOnTheSameVisit()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedBusiness(harness, "biz-bloom", "Bloom Salon", "br-main");
+            var now = DateTime.UtcNow;
+            harness.Seed(new CustomerVisit
+            {
+                Id = "v-maya", BusinessId = "biz-bloom", BranchId = "br-main", CustomerId = "cus-maya", ReservationDT = now, CheckIn = now.AddMinutes(-10),
+                PaidAmount = 10m, CardPayment = 10m, PaymentDesc = "Card",
+                ServiceItems = new System.Collections.Generic.List<ServiceItem> { new ServiceItem { ProductId = "p-haircut", Description = "Haircut", Quantity = 1, Price = 30m, TotalPrice = 30m, Service = true } }
+            });
+            harness.Seed(new CustomerPass
+            {
+                Id = "pass-maya", BusinessId = "biz-bloom", CustomerId = "cus-maya", UserName = "Maya Lee", CountryCode = CountryCode, MobileNumber = "5550002001", TierName = "Member", TierLevel = "1",
+                CheckIn = now.AddMinutes(-10), CheckInBranch = "br-main", Reservation = now, ReservationBranch = "br-main", ReservationPayment = 10m, VisitId = "v-maya"
+            });
+
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, CountryCode, owner);
+            phone.Tap(phone.WaitForText("Checked In").Find("Checked In"));
+            phone.Tap(phone.WaitForText("Maya Lee").Find("Maya Lee"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
+
+            var screen = phone.WaitForText("Amount due 20.00");
+            Assert.True(screen.Shows("Haircut"));
+            phone.Tap(screen.Find("Book", "button"));
+            phone.Tap(phone.WaitForText("Cash").Find("Cash", "button"));
+
+            phone.WaitForText("Receipt");
+            var visit = harness.Server.Store.All(nameof(CustomerVisit)).Select(v => v.ToObject<CustomerVisit>()).Single();
+            Assert.Equal("v-maya", visit.Id);
+            Assert.True(visit.Paid);
+            Assert.Equal(30m, visit.PaidAmount);
+            Assert.Equal(10m, visit.CardPayment);
+            Assert.Equal(20m, visit.CashPayment);
+        }
+
+        [Fact]
+        public async Task TheTabletsCheckoutSellsAProductForCash()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedBusiness(harness, "biz-bloom", "Bloom Salon", "br-main");
+            SeedProduct(harness, "biz-bloom", "p-comb", "Comb", 4m, service: false);
+
+            var phone = harness.Launch(tablet: true, fingerprint: true);
+            SavedLogin.LogIn(harness, CountryCode, owner);
+            phone.Tap(phone.WaitUntil(s => s.Find("Check Out", "button") != null).Find("Check Out", "button"));
+            var screen = phone.WaitForPage<SydaRel.Infopoint.Mobile.Views.CheckOutPageTablet>();
+            phone.Tap(phone.WaitForText("Comb").Find("Comb"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
+            phone.Tap(phone.WaitForText("Amount due 4.00").Find("Book", "button"));
+            phone.Tap(phone.WaitForText("Cash").Find("Cash", "button"));
+
+            phone.WaitForText("Receipt");
+            Assert.Equal(4m, harness.Server.Store.All(nameof(CustomerVisit)).Single().ToObject<CustomerVisit>().CashPayment);
+        }
+
+        [Fact]
+        public async Task TheCustomerDisplayShowsTheCountersCartAndTheCustomersConfirmation()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            SeedBusiness(harness, "biz-bloom", "Bloom Salon", "br-main");
+            var phone = harness.Launch();
+            phone.Run(() => { Preferences.Set("SidecarEnabled", true); Preferences.Set("SidecarId", "side-1"); Preferences.Set("LoggedInWith", "Pos"); });
+            var paired = phone.Run(() => new SydaRel.Infopoint.Mobile.Core.StorageClient(new SydaRel.Infopoint.Mobile.Core.ServiceClient()).SaveLocalGenericAsync("POSData",
+                new SydaRel.Infopoint.Mobile.Models.POSData { BusinessId = "biz-bloom", BranchId = "br-main", CompanyName = "Bloom Salon", CountryCode = CountryCode, SidecarId = "side-1" }));
+            await paired.WaitAsync(TimeSpan.FromSeconds(10));
+
+            // After a terminal's login the login page opens the paired display by itself.
+            phone.Run(() => harness.App.Container.Resolve<Prism.Navigation.INavigationService>().NavigateAsync("/LaunchPage"));
+            phone.WaitForPage<SydaRel.Infopoint.Mobile.Views.SidecarPage>();
+            phone.WaitUntil(_ => phone.Run(() => SydaRel.Infopoint.Mobile.Core.LocalSettings.IsActionHubConnected));
+
+            // The counter (its SidecarId set to the display's) sends its cart.
+            var item = new ServiceItem { ProductId = "p-haircut", Description = "Haircut", Quantity = 1, Price = 30m, TotalPrice = 30m, Service = true };
+            var sent = await CounterCallAsync(harness, "/Customer/ConfirmVisitRequest", new WalletPayRequest { BusinessId = "biz-bloom", BranchId = "br-main", BookingRef = "ref-1", ServiceItems = new System.Collections.Generic.List<ServiceItem> { item }, FeeMethod = new FeeMethod() });
+            Assert.False(sent.Value<bool>("Error"));
+            var screen = phone.WaitForText("Haircut");
+            Assert.True(screen.Shows("Total 30.00"));
+
+            phone.Tap(screen.Find("15%", "button"));
+            phone.Tap(phone.WaitForText("Total 34.50").Find("Confirm", "button"));
+            phone.WaitUntil(_ => harness.Server.Store.All(nameof(CustomerVisit)).Single().ToObject<CustomerVisit>() is { Tip: 4.50m, PaymentAmount: 34.50m });
+
+            var visitId = sent["Data"].Value<string>("Id");
+            var booked = await CounterCallAsync(harness, "/Payment/Book", new BookPaymentRequest { BusinessId = "biz-bloom", BranchId = "br-main", VisitId = visitId, ServiceItems = new System.Collections.Generic.List<ServiceItem> { item }, Tip = 4.50m, Paid = true, PaymentMethod = PaymentMethodTypes.Cash, ConfirmationMessageId = "biz-bloombr-main" });
+            Assert.Equal(34.50m, booked["Data"]["Visit"].Value<decimal>("CashPayment"));
+            phone.Type(phone.WaitForText("Receipt").FindField("Mobile number", "entry"), "5550002001");
+            phone.Tap(phone.ReadScreen().Find("Done", "button"));
+            phone.WaitForDialog();
+            Assert.Contains(harness.Server.Outbox, m => m.Channel == "sms" && m.Text.Contains("34.50"));
+        }
+
+        [Fact]
+        public async Task APayLaterSaleIsKeptUnpaidWhenTheCustomerOpensItsCode()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedBusiness(harness, "biz-bloom", "Bloom Salon", "br-main", payLater: true);
+            SeedProduct(harness, "biz-bloom", "p-haircut", "Haircut", 30m, service: true);
+
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, CountryCode, owner);
+            phone.Tap(phone.WaitForText("Bloom Main Street").Find("Check Out", "button"));
+            phone.Tap(phone.WaitForText("Haircut").Find("Haircut"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
+            phone.Tap(phone.WaitForText("Amount due 30.00").Find("Book", "button"));
+            phone.Tap(phone.WaitForText("Pay later").Find("Pay later", "button"));
+
+            var screen = phone.WaitForText("Scan the code to pay later");
+            var code = phone.Run(() => ((SydaRel.Infopoint.Mobile.ViewModels.PaymentPageViewModel)screen.Page.BindingContext).PayLaterQRCode.BarcodeValue);
+            using (var customersPhone = new System.Net.Http.HttpClient())
+            {
+                Assert.Contains("To pay later: 30.00", await customersPhone.GetStringAsync(code));
+            }
+
+            var visit = harness.Server.Store.All(nameof(CustomerVisit)).Select(v => v.ToObject<CustomerVisit>()).Single();
+            Assert.False(visit.Paid);
+            Assert.Equal((30m, "PayLater"), (visit.PaymentAmount, visit.PaymentDesc));
+            phone.Tap(screen.Find("Done", "button"));
+            phone.WaitForDialog();
+            phone.Answer("OK");
+            phone.WaitUntil(s => s.Page is not SydaRel.Infopoint.Mobile.Views.PaymentPage && s.Shows("Bloom Main Street"));
+        }
+
+        [Fact]
+        public async Task AnIndianSaleIsPaidByUpiAfterTheCodeIsShown()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedBusiness(harness, "biz-bloom", "Bloom Salon", "br-main", "+91", "IN");
+            SeedProduct(harness, "biz-bloom", "p-haircut", "Haircut", 300m, service: true);
+
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, "+91", owner);
+            phone.Tap(phone.WaitForText("Bloom Main Street").Find("Check Out", "button"));
+            phone.Tap(phone.WaitForText("Haircut").Find("Haircut"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
+            phone.Tap(phone.WaitForText("Book").Find("Book", "button"));
+            phone.Tap(phone.WaitForText("UPI").Find("UPI", "button"));
+            Assert.True(phone.WaitForText("Payment received").Shows("Bloom Salon"));
+            phone.Tap(phone.ReadScreen().Find("Payment received", "button"));
+
+            phone.WaitForText("Receipt");
+            var visit = harness.Server.Store.All(nameof(CustomerVisit)).Select(v => v.ToObject<CustomerVisit>()).Single();
+            Assert.True(visit.Paid);
+            Assert.Equal((visit.PaymentAmount, "Upi"), (visit.UpiPayment, visit.PaymentDesc));
+        }
+
+        /// <summary>
+        /// A call of the counter's app (the owner, paired with sidecar "side-1") to the server.
+        /// </summary>
+        private static async Task<Newtonsoft.Json.Linq.JObject> CounterCallAsync(JobHarness harness, string path, object data)
+        {
+            using var client = new System.Net.Http.HttpClient();
+            client.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", harness.Server.Context.Tokens.IssueSessionToken("user-biz-bloom"));
+            var envelope = new Newtonsoft.Json.Linq.JObject { ["BusinessId"] = "biz-bloom", ["BranchId"] = "br-main", ["SidecarId"] = "side-1", ["Data"] = Newtonsoft.Json.Linq.JToken.FromObject(data) };
+            var response = await client.PostAsync(harness.Server.Url + path, new System.Net.Http.StringContent(envelope.ToString(), System.Text.Encoding.UTF8, "application/json"));
+
+            return Newtonsoft.Json.Linq.JObject.Parse(await response.Content.ReadAsStringAsync());
+        }
+
         private static Xamarin.Forms.Image FindImage(Xamarin.Forms.Element element)
         {
             if (element is Xamarin.Forms.Image image)
@@ -180,7 +345,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
         /// label the payment page totals under), and its owner
         /// (a super dealer) whose mobile number is returned.
         /// </summary>
-        private static string SeedBusiness(JobHarness harness, string businessId, string companyName, string branchId)
+        private static string SeedBusiness(JobHarness harness, string businessId, string companyName, string branchId, string countryCode = CountryCode, string country = "US", bool payLater = false)
         {
             harness.Seed(new BusinessEntity
             {
@@ -190,10 +355,13 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 Category = BusinessCategories.Salon,
                 AuthMode = AuthModes.OTP,
                 SubscriptionEndDate = DateTime.UtcNow.Date.AddMonths(6),
+                Currency = country == "IN" ? "INR" : "USD",
+                FeeMethods = payLater ? new System.Collections.Generic.List<FeeMethod> { new FeeMethod { PaymentMethod = PaymentMethodTypes.Card }, new FeeMethod { PaymentMethod = PaymentMethodTypes.PayLater } } : new System.Collections.Generic.List<FeeMethod>(),
                 Tiers = new System.Collections.Generic.List<Tier> { new Tier { Name = "Member", Level = "1", PointsEarnRatio = 1, Default = true } },
                 BranchLocations = new System.Collections.Generic.List<BranchLocation>
                 {
-                    new BranchLocation { BranchId = branchId, BranchName = "Bloom Main Street", CountryCode = CountryCode, Country = "US", City = "Springfield",
+                    new BranchLocation { BranchId = branchId, BranchName = "Bloom Main Street", CountryCode = countryCode, Country = country, City = "Springfield",
+                        UPI = new UPI { UPIId = "bloom@okbank", UPIPayeeName = "Bloom Salon" },
                         QRCodeUrl = "http://127.0.0.1/qrcodes/br-main.png",
                         InvoiceLabels = new System.Collections.Generic.List<InvoiceLabel> { new InvoiceLabel { Description = "Invoice", Active = true, TaxIncluded = true } } }
                 }
@@ -207,7 +375,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 BranchId = branchId,
                 FirstName = "Sam",
                 UserName = "Sam Owner",
-                CountryCode = CountryCode,
+                CountryCode = countryCode,
                 MobileNumber = mobileNumber,
                 Role = UserRoles.SuperDealer,
                 Active = true
