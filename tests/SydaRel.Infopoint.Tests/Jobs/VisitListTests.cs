@@ -145,7 +145,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         [Fact]
-        public async Task AJobcardsStatusIsChangedFromItsRow()
+        public async Task AJobcardIsMovedThroughInProgressAndCompletedFromItsRow()
         {
             await using var harness = await StartAsync();
             var assigned = Visit(harness, "visit-open");
@@ -164,6 +164,21 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.WaitUntil(s => !s.Shows("Update"));
 
             Assert.Equal(VisitStatuses.WorkInProgress.ToString(), Visit(harness, "visit-open").Status);
+
+            TapRowUntil(phone, "Brake Pads", "Status", s => s.Shows("Update"));
+            screen = phone.WaitForText("Update");
+            foreach (var (status, wanted) in new[] { ("Assigned", "[ ]"), ("Work in Progress", "[ ]"), ("Completed", "[x]") })
+            {
+                var box = screen.Elements[screen.Find(status, "label").Number - 2];
+                if (box.Text != wanted)
+                {
+                    phone.Toggle(box);
+                }
+            }
+            phone.Tap(screen.Find("Update", "button"));
+            phone.WaitUntil(s => !s.Shows("Update"));
+
+            Assert.Equal(VisitStatuses.Completed.ToString(), Visit(harness, "visit-open").Status);
         }
 
         /// <summary>
