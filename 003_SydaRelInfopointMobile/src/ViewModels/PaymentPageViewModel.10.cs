@@ -563,10 +563,10 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
         private async Task<CustomerAMCPlan> GetOngoingCustomerAMCPlans()
         {
-            // AMC plans apply only to Services businesses with a non-business pass and known
+            // AMC plans apply only to Automobile businesses with a non-business pass and known
             // vehicle details. In every other case the method returns null, which means no
             // conflict.
-            if (App.BusinessEntityConfiguration.Category != BusinessCategories.Services
+            if (App.BusinessEntityConfiguration.Category != BusinessCategories.Automobile
                 || Pass == null || Pass.IsBusiness || _vehicleDetails == null)
             {
                 return null;

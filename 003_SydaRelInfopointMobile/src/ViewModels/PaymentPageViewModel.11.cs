@@ -79,13 +79,13 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 // Calculating Offers Discount 
                 var rewardOffers = new List<RedemptionDictionary>();
 
-                foreach (var amcOffer in Offers.Where(c => c.OffersClassificationType == OffersClassificationType.Rewards && c.Selected))
+                foreach (var amcOffer in Offers.Where(c => c.OffersClassificationType == OffersClassificationType.AMC && c.Selected))
                 {
                     // This totals every reward discount across all service items that matches this
                     // offer's campaign and benefit. For example, two items carrying discounts of
                     // 50 and 30 for the same benefit give 80.
-                    var spendDiscount = _serviceItemList.Where(c => c.Discounts.Any(d => d.OffersClassificationType == OffersClassificationType.Rewards))
-                        .SelectMany(s => s.Discounts).Where(d => d.CampaignId == amcOffer.CampaignId && d.BenefitId == amcOffer.BenefitId && d.OffersClassificationType == OffersClassificationType.Rewards).Sum(d => d.DiscountTotal);
+                    var spendDiscount = _serviceItemList.Where(c => c.Discounts.Any(d => d.OffersClassificationType == OffersClassificationType.AMC))
+                        .SelectMany(s => s.Discounts).Where(d => d.CampaignId == amcOffer.CampaignId && d.BenefitId == amcOffer.BenefitId && d.OffersClassificationType == OffersClassificationType.AMC).Sum(d => d.DiscountTotal);
                     // A selected offer that produced no discount on any item is left out of the
                     // redemptions.
                     if (spendDiscount > 0)
@@ -96,7 +96,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                             Redemption = new Redemption()
                             {
                                 RedemptionDT = DateTime.Now,
-                                TotalPrice = _serviceItemList.Where(c => c.Discounts.Any(d => d.OffersClassificationType == OffersClassificationType.Rewards && d.CampaignId == amcOffer.CampaignId && d.BenefitId == amcOffer.BenefitId)).Sum(c => c.TotalPrice),
+                                TotalPrice = _serviceItemList.Where(c => c.Discounts.Any(d => d.OffersClassificationType == OffersClassificationType.AMC && d.CampaignId == amcOffer.CampaignId && d.BenefitId == amcOffer.BenefitId)).Sum(c => c.TotalPrice),
                                 DiscountPrice = spendDiscount
                             }
                         });
@@ -147,7 +147,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                         PlanStartDT = _activateNow ? Utils.GetStartDate() : _planStartDT,
                         VehicleDetails = _vehicleDetails,
                         ConflictingPlansFound = _conflictingPlansFound,
-                        SelectedPlanId = Offers.FirstOrDefault(c => c.OffersClassificationType == OffersClassificationType.Rewards && c.Selected)?.CampaignId,
+                        SelectedPlanId = Offers.FirstOrDefault(c => c.OffersClassificationType == OffersClassificationType.AMC && c.Selected)?.CampaignId,
                         Redemptions = rewardOffers,
                         UpdateVisit = _isVisitEdit
                     },

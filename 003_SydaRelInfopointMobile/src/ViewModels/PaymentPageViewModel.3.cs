@@ -382,13 +382,13 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
 						switch (benefit.BenefitType)
 						{
-							case AMCBenefitType.CashBack:
+							case AMCBenefitType.FlatDiscount:
 								offer.Type = $"{AppResources.StringCashback} {benefit.BenefitValue:C2}";
 								break;
 							case AMCBenefitType.Price:
 								offer.Type = AppResources.Free;
 								break;
-							case AMCBenefitType.Discount:
+							case AMCBenefitType.DiscountPercentage:
 								offer.Type = $"{AppResources.StringDiscount} {benefit.BenefitValue}%";
 								break;
 							default:

@@ -131,20 +131,20 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 			var result = new List<ServiceItem>();
 			switch (classificationType)
 			{
-				case ClassificationType.Class:
+				case ClassificationType.ByClass:
 					foreach (var item in amcServiceItems)
 					{
 						// A line matching more than one AMC entry is added once for each match.
 						result.AddRange(serviceItems.Where(c => c.ProductClass == item.Name));
 					}
 					break;
-				case ClassificationType.Department:
+				case ClassificationType.ByDepartment:
 					foreach (var item in amcServiceItems)
 					{
 						result.AddRange(serviceItems.Where(c => c.ProductDepartment == item.Name));
 					}
 					break;
-				case ClassificationType.Item:
+				case ClassificationType.ByItem:
 					foreach (var item in amcServiceItems)
 					{
 						result.AddRange(serviceItems.Where(c => c.ProductId == item.ItemId));

@@ -123,14 +123,14 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                         case OffersClassificationType.AMC:
                             {
 
-                                if (discount.BenefitType == AMCBenefitType.Discount)
+                                if (discount.BenefitType == AMCBenefitType.DiscountPercentage)
                                 {
                                     // For Amc, Discount is a percentage of the item price while
                                     // CashBack is a fixed amount, the reverse of how the values
                                     // are named in the Custom branch.
                                     discount.DiscountTotal = serviceItem.TotalPrice * deal.OfferValue / 100;
                                 }
-                                else if (discount.BenefitType == AMCBenefitType.CashBack)
+                                else if (discount.BenefitType == AMCBenefitType.FlatDiscount)
                                 {
                                     discount.DiscountTotal = Math.Round(deal.OfferValue, 2);
                                 }
@@ -168,7 +168,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
                     switch (offer.AMCBenefitType)
                     {
-                        case AMCBenefitType.Discount:
+                        case AMCBenefitType.DiscountPercentage:
                             {
                                 foreach (var applicableItem in applicableItems)
                                 {
@@ -206,7 +206,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
                                 break;
                             }
-                        case AMCBenefitType.CashBack:
+                        case AMCBenefitType.FlatDiscount:
                             {
                                 foreach (var applicableItem in applicableItems)
                                 {

@@ -1,5 +1,5 @@
 // Stand-in for the app's backend server: the AMC routes (/AMC/GetList, /AMC/Save, /AMC/Approve, a
-// customer's plans, the visits that redeemed a benefit) and the plan a paid visit sells.
+// customer's plans, the visits that redeemed a benefit), the plan a paid visit sells and the benefits it redeems.
 
 using System;
 using System.Collections.Generic;
@@ -254,6 +254,44 @@ namespace SydaRel.Infopoint.Server.Routes
                 context.Store.Upsert(nameof(CustomerPass), (JObject)Json.FromTyped(pass));
                 context.Log($"AMC plan {plan.Name} sold to {pass.Id} for {customerPlan.VehicleNumber}: {customerPlan.StartDT:yyyy-MM-dd} to {customerPlan.EndDT:yyyy-MM-dd}");
             }
+        }
+
+        /// <summary>
+        /// The benefits a paid visit redeems (the Book request's Redemptions on the plan SelectedPlanId
+        /// names): each benefit has one redemption less to use and keeps the visit with its prices.
+        /// Refused, with nothing stored, when the plan is not the customer's active plan or a benefit
+        /// has none left; null when stored.
+        /// </summary>
+        public static string RedeemBenefits(ServerContext context, CustomerVisit visit, BookPaymentRequest request, CustomerPass pass)
+        {
+            if (request.Redemptions == null || request.Redemptions.Count == 0)
+            {
+                return null;
+            }
+
+            var stored = context.Store.Find(nameof(CustomerAMCPlan), visit.BusinessId, request.SelectedPlanId);
+            var plan = stored == null ? null : WithStatus(Json.ToTyped<CustomerAMCPlan>(stored), DateTime.UtcNow.Date);
+            if (plan == null || plan.CustomerPassId != pass?.Id || plan.Status != CustomerAMCPlanStatus.Active)
+            {
+                return "The customer has no active plan with these benefits.";
+            }
+
+            foreach (var redeemed in request.Redemptions)
+            {
+                var benefit = plan.Benefits.FirstOrDefault(b => b.BenefitId == redeemed.BenefitId);
+                if (benefit == null || benefit.RemainingRedemptions < 1)
+                {
+                    return "The plan's benefit has no redemptions left.";
+                }
+
+                benefit.RemainingRedemptions -= 1;
+                redeemed.Redemption.VisitId = visit.Id;
+                benefit.Redemptions.Add(redeemed.Redemption);
+            }
+
+            context.Store.Upsert(nameof(CustomerAMCPlan), (JObject)Json.FromTyped(plan));
+            context.Log($"AMC plan {plan.PlanName} of {pass.Id}: {request.Redemptions.Count} benefit(s) redeemed on visit {visit.Id}");
+            return null;
         }
 
         /// <summary>

@@ -54,7 +54,7 @@ namespace SydaRel.Infopoint.Server.Routes
         /// Saves the visit (a new one, or the one VisitId names) with the items as the app sends
         /// them, its totals (spend, discounts, tax unless tax free, tip), the payment by method
         /// when Paid, and on the customer's pass the visit, the spend and the points earned and
-        /// redeemed. Answers the visit, the business, the branch's figures for today, its
+        /// redeemed, and on the customer's AMC plan the benefits a paid visit redeems. Answers the visit, the business, the branch's figures for today, its
         /// check-ins and reservations, and the pass.
         /// </summary>
         private ServiceReply Book(ServiceCall call)
@@ -122,6 +122,12 @@ namespace SydaRel.Infopoint.Server.Routes
                 if (request.Paid)
                 {
                     SetPayment(visit, request, now);
+                }
+
+                var refusal = visit.Paid ? AmcRoutes.RedeemBenefits(_context, visit, request, pass) : null;
+                if (refusal != null)
+                {
+                    return ServiceReply.Refuse(refusal);
                 }
 
                 _context.Store.Upsert(nameof(CustomerVisit), (JObject)Json.FromTyped(visit));

@@ -96,41 +96,54 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         [Fact]
-        public async Task ACustomersPlansShowTheirBenefitsAndTheVisitThatRedeemedOne()
+        public async Task AVisitPaidWithAPlansBenefitShowsOnTheCustomersBenefits()
         {
             await using var harness = await JobHarness.StartServerAsync();
             SeedGarage(harness, BusinessCategories.Automobile, recentPlanId: "cap-kavya");
-            harness.Seed(new CustomerVisit
-            {
-                Id = "visit-oil", BusinessId = "biz-garage", BranchId = "br-main", CustomerId = "cus-kavya", CustomerName = "Kavya Raman",
-                VisitType = VisitType.Checkout, CheckIn = DateTime.UtcNow.AddDays(-3), CheckOut = DateTime.UtcNow.AddDays(-3), Paid = true, PaymentAmount = 405
-            });
-            var customerPlan = new CustomerAMCPlan
-            {
-                Id = "cap-kavya", BusinessId = "biz-garage", CustomerId = "cus-kavya", CustomerPassId = "pass-kavya", PlanId = "plan-gold",
-                PlanName = "Gold Care", VehicleNumber = "TN01AB1234", StartDT = DateTime.UtcNow.Date.AddDays(-10), EndDT = DateTime.UtcNow.Date.AddDays(355),
-                Benefits = Plan().Benefits.Select(b => new CustomerBenefit { BenefitId = b.BenefitId, Description = b.Description, BenefitType = b.BenefitType, MaximumNoOfRedemptions = b.MaximumNoOfRedemptions, RemainingRedemptions = b.MaximumNoOfRedemptions, IsActive = true }).ToList()
-            };
-            customerPlan.Benefits[0].RemainingRedemptions = 1;
-            customerPlan.Benefits[0].Redemptions.Add(new Redemption { VisitId = "visit-oil", TotalPrice = 450, DiscountPrice = 45, RedemptionDT = DateTime.UtcNow.AddDays(-3) });
-            harness.Seed(customerPlan);
+            harness.Seed(CustomerPlan(DateTime.UtcNow.Date.AddDays(355)));
             var phone = harness.Launch(fingerprint: true);
             SavedLogin.LogIn(harness, CountryCode, OwnerMobile);
 
+            // The customer's row checks out; the one car of the branch's type is taken.
             phone.Tab("Customers");
             var search = phone.WaitForPage<CustomersPage>().Find("Vehicle Number or Name or Phone Number", "entry");
             phone.Type(search, "Kavya");
             phone.Tap(search.Number + 1);
-            var row = phone.WaitForText("Kavya Raman");
+            phone.Tap(phone.WaitForText("Kavya Raman").Find("Kavya Raman"));
+            phone.Tap(phone.WaitForText("Check Out").Find("Check Out"));
+            phone.WaitForDialog();
+            phone.Answer("Yes");
+            phone.Tap(phone.WaitForText("Engine Oil").Find("Engine Oil"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
+            phone.Tap(phone.WaitUntil(s => s.Shows("450.00")).Find("Payment", "button"));
+
+            // The plan's 10% on engine oil is applied as the page opens.
+            var screen = phone.WaitForText("Amount due 405.00");
+            Assert.True(screen.Shows("Gold Care - Engine oil discount"));
+            phone.Tap(screen.Find("Book", "button"));
+            phone.Tap(phone.WaitForText("Cash").Find("Cash", "button"));
+            phone.WaitForText("Receipt");
+
+            var visit = harness.Server.Store.Typed<CustomerVisit>("biz-garage").Single();
+            var oil = harness.Server.Store.Typed<CustomerAMCPlan>("biz-garage").Single().Benefits[0];
+            Assert.Equal(1, oil.RemainingRedemptions);
+            Assert.Equal((visit.Id, 450m, 45m), (oil.Redemptions.Single().VisitId, oil.Redemptions.Single().TotalPrice, oil.Redemptions.Single().DiscountPrice));
+
+            var phoneAgain = harness.Launch(fingerprint: true);
+            phoneAgain.Tab("Customers");
+            search = phoneAgain.WaitForPage<CustomersPage>().Find("Vehicle Number or Name or Phone Number", "entry");
+            phoneAgain.Type(search, "Kavya");
+            phoneAgain.Tap(search.Number + 1);
+            var row = phoneAgain.WaitForText("Kavya Raman");
             // The row's last action is its AMC plans.
-            phone.Tap(row.Elements.Last(e => e.Kind == "tap"));
-            phone.WaitForPage<CustomerAMCPlansPage>();
-            phone.Tap(phone.WaitForText("Gold Care").Find("Gold Care"));
-            var benefits = phone.WaitForPage<CustomerBenefitsPage>();
+            phoneAgain.Tap(row.Elements.Last(e => e.Kind == "tap"));
+            phoneAgain.WaitForPage<CustomerAMCPlansPage>();
+            phoneAgain.Tap(phoneAgain.WaitForText("Gold Care").Find("Gold Care"));
+            var benefits = phoneAgain.WaitForPage<CustomerBenefitsPage>();
             Assert.True(benefits.Shows("TN01AB1234") && benefits.Shows("Free car wash"));
 
-            phone.Tap(benefits.Find("Engine oil discount"));
-            phone.WaitForText("405");
+            phoneAgain.Tap(benefits.Find("Engine oil discount"));
+            phoneAgain.WaitForText("405");
         }
 
         [Fact]
@@ -250,6 +263,21 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         /// <summary>
+        /// Kavya's Gold Care for her car, from ten days ago to the given end, every benefit unused.
+        /// </summary>
+        private static CustomerAMCPlan CustomerPlan(DateTime end)
+        {
+            return new CustomerAMCPlan
+            {
+                Id = "cap-kavya", BusinessId = "biz-garage", CustomerId = "cus-kavya", CustomerPassId = "pass-kavya", PlanId = "plan-gold",
+                PlanName = "Gold Care", VehicleNumber = "TN01AB1234", StartDT = DateTime.UtcNow.Date.AddDays(-10), EndDT = end,
+                Benefits = Plan().Benefits.Select(b => new CustomerBenefit { BenefitId = b.BenefitId, Description = b.Description, BenefitType = b.BenefitType, BenefitValue = b.BenefitValue,
+                    BenefitApplicableFor = b.BenefitApplicableFor, ApplicableBenefitClassificationType = b.ApplicableBenefitClassificationType, Items = b.Items,
+                    MaximumNoOfRedemptions = b.MaximumNoOfRedemptions, RemainingRedemptions = b.MaximumNoOfRedemptions, IsActive = true }).ToList()
+            };
+        }
+
+        /// <summary>
         /// A USA garage with one branch, its owner, two spares and a service, and a customer with a car.
         /// </summary>
         private static void SeedGarage(JobHarness harness, BusinessCategories category, string recentPlanId = null)
@@ -260,7 +288,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 TrialEndDate = DateTime.UtcNow.AddDays(30),
                 BranchLocations = new List<BranchLocation> { new BranchLocation
                 {
-                    BranchId = "br-main", BranchName = "Anna Nagar", CountryCode = CountryCode, Country = "US",
+                    BranchId = "br-main", BranchName = "Anna Nagar", CountryCode = CountryCode, Country = "US", VehicleType = VehicleTypes.FourWheeler,
                     InvoiceLabels = new List<InvoiceLabel> { new InvoiceLabel { Description = "Invoice", Active = true } }
                 } }
             });
@@ -269,7 +297,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 Id = "user-arun", BusinessId = "biz-garage", BranchId = "br-main", CountryCode = CountryCode, MobileNumber = OwnerMobile,
                 UserName = "Arun Prakash", FirstName = "Arun", Active = true, Role = UserRoles.BranchAdmin
             });
-            harness.Seed(new Product { Id = "prd-oil", BusinessId = "biz-garage", Code = "EO1", ShortDesc = "Engine Oil", Description = "Engine Oil 1L", Price = 450 });
+            harness.Seed(new Product { Id = "prd-oil", BusinessId = "biz-garage", Code = "EO1", ShortDesc = "Engine Oil", Description = "Engine Oil 1L", Price = 450, Default = true });
             harness.Seed(new Product { Id = "prd-filter", BusinessId = "biz-garage", Code = "OF1", ShortDesc = "Oil Filter", Description = "Oil Filter", Price = 200 });
             harness.Seed(new Product { Id = "prd-wash", BusinessId = "biz-garage", Code = "WS1", ShortDesc = "Car Wash", Description = "Car Wash", Price = 300, Service = true });
             harness.Seed(new CustomerPass
