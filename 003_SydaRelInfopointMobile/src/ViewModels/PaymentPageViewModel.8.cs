@@ -125,8 +125,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
                                 if (discount.BenefitType == AMCBenefitType.DiscountPercentage)
                                 {
-                                    // For Amc, Discount is a percentage of the item price while
-                                    // CashBack is a fixed amount, the reverse of how the values
+                                    // For Amc, DiscountPercentage is a percentage of the item price while
+                                    // FlatDiscount is a fixed amount, the reverse of how the values
                                     // are named in the Custom branch.
                                     discount.DiscountTotal = serviceItem.TotalPrice * deal.OfferValue / 100;
                                 }
