@@ -68,9 +68,8 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.Type(MoneyTests.EntryTitled(popup, "Height"), "60");
             var mark = phone.OutputMark;
             phone.Tap(phone.ReadScreen().FindAll("PRINT").Last());
-            phone.Settle();
-            var printed = phone.ReadOutputSince(mark);
             var label = $"[image {harness.Server.Url}/images/barcode/OF-02]{Environment.NewLine}OF-02 Oil filter";
+            var printed = ReportsTests.WaitForOutput(phone, mark, label);
             Assert.Equal(2, printed.Split(label).Length - 1);
         }
 
