@@ -131,15 +131,8 @@ namespace SydaRel.Infopoint.Tests.Jobs
             }
             phone.Tap(screen.Find(day.Day.ToString(), "button"));
             phone.Settle();
-            screen = phone.WaitForText("02:00 PM");
-            phone.Tap(screen.Find("02:00 PM", "tap"));
-            phone.Tap(phone.ReadScreen().Find("Change", "button"));
-            Assert.Contains("Save this reservation?", phone.WaitForDialog().Message);
-            phone.Answer("OK");
-
-            phone.WaitUntil(s => s.Elements.Any(e => e.Text.StartsWith("14:00-15:00 Ana Lopez")));
-            var visit = harness.Server.Store.Find(nameof(CustomerVisit), BusinessId, "v-ana");
-            Assert.Equal(day.AddHours(14).ToUniversalTime(), visit.Value<DateTime>("ReservationDT").ToUniversalTime());
+            phone.Tap(phone.WaitForText("02:00 PM").Find("02:00 PM", "tap"));
+            ConfirmTheMoveToTwoPm(harness, phone, day);
         }
 
         [Fact]
@@ -253,13 +246,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.WaitUntil(s => s.Shows("02:00 PM"));
             phone.Settle();
             phone.Tap(phone.ReadScreen().Find("02:00 PM", "tap"));
-            phone.Tap(phone.ReadScreen().Find("Change", "button"));
-            Assert.Contains("Save this reservation?", phone.WaitForDialog().Message);
-            phone.Answer("OK");
-
-            phone.WaitUntil(s => s.Elements.Any(e => e.Text.StartsWith("14:00-15:00 Ana Lopez")));
-            var visit = harness.Server.Store.Find(nameof(CustomerVisit), BusinessId, "v-ana");
-            Assert.Equal(day.AddHours(14).ToUniversalTime(), visit.Value<DateTime>("ReservationDT").ToUniversalTime());
+            ConfirmTheMoveToTwoPm(harness, phone, day);
         }
 
         [Fact]
@@ -409,6 +396,21 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 ExternalReservation = external != null,
                 VehicleServiceDetails = external ?? new VehicleServiceDetails()
             });
+        }
+
+        /// <summary>
+        /// Confirms the change of Ana Lopez's reservation to 2 PM on the day, once the time is picked,
+        /// and checks the day view and the stored reservation time.
+        /// </summary>
+        private static void ConfirmTheMoveToTwoPm(JobHarness harness, StandInPhone phone, DateTime day)
+        {
+            phone.Tap(phone.ReadScreen().Find("Change", "button"));
+            Assert.Contains("Save this reservation?", phone.WaitForDialog().Message);
+            phone.Answer("OK");
+
+            phone.WaitUntil(s => s.Elements.Any(e => e.Text.StartsWith("14:00-15:00 Ana Lopez")));
+            var visit = harness.Server.Store.Find(nameof(CustomerVisit), BusinessId, "v-ana");
+            Assert.Equal(day.AddHours(14).ToUniversalTime(), visit.Value<DateTime>("ReservationDT").ToUniversalTime());
         }
     }
 }
