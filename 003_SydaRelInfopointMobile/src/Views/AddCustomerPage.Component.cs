@@ -74,7 +74,16 @@ namespace SydaRel.Infopoint.Mobile.Views
 
             var scanLicence = CreateButton(AppResources.StringScanDL, nameof(AddCustomerPageViewModel.CommandScanDL), nameof(AddCustomerPageViewModel.IsUsBusiness));
             var save = new Button { Text = AppResources.StringSave };
-            save.SetBinding(Button.CommandProperty, nameof(AddCustomerPageViewModel.CommandSave));
+            // Save runs from Clicked rather than as the button's command, whose CanExecute would
+            // set IsEnabled and overwrite the IsDetailsFilled binding.
+            save.Clicked += (sender, e) =>
+            {
+                var command = ((AddCustomerPageViewModel)BindingContext).CommandSave;
+                if (command.CanExecute())
+                {
+                    command.Execute();
+                }
+            };
             save.SetBinding(IsEnabledProperty, nameof(AddCustomerPageViewModel.IsDetailsFilled));
 
             Content = new ScrollView

@@ -78,8 +78,9 @@ namespace SydaRel.Infopoint.Server.Routes
         }
 
         /// <summary>
-        /// The jobcards of the same vehicle (number compared without spaces or dashes, case
-        /// ignored) opened on the asked day (UTC) and neither closed, rejected nor voided.
+        /// The jobcards (visits of type Jobcard) of the same vehicle (number compared without
+        /// spaces or dashes, case ignored) opened on the asked day (UTC) and neither closed,
+        /// rejected nor voided.
         /// </summary>
         private ServiceReply GetConflictingJobcard(ServiceCall call)
         {
@@ -92,7 +93,7 @@ namespace SydaRel.Infopoint.Server.Routes
             var plate = Plate(request.VehicleNumber);
             var day = Json.ToUtc(request.CreatedDT).Date;
             var conflicts = _context.Figures.Documents<CustomerVisit>(request.BusinessId)
-                .Where(d => plate.Length > 0 && Plate(d.Typed.VehicleDetails?.Number) == plate
+                .Where(d => d.Typed.VisitType == VisitType.Jobcard && plate.Length > 0 && Plate(d.Typed.VehicleDetails?.Number) == plate
                     && Json.ToUtc(d.Typed.CheckIn).Date == day
                     && d.Typed.VoidedDT == default
                     && !IsFinished(d.Typed.Status))
@@ -104,9 +105,11 @@ namespace SydaRel.Infopoint.Server.Routes
         /// <summary>
         /// Opens a jobcard for the customer (a new visit, numbered in the business, status Open,
         /// the customer checked in now at the caller's branch), or saves the changes to an
-        /// existing one (UpdateVisit, or a VisitId that is stored). The customer's pass gets the
-        /// vehicle; a new jobcard is told to the customer by SMS and to the business's other
-        /// devices through the action hub.
+        /// existing one (UpdateVisit, or a VisitId that is stored). An open jobcard saved with a
+        /// technician chosen (the service advisor) becomes Assigned. The totals, tax included,
+        /// and the list's description (the first item and the count of the others) come from the
+        /// items. The customer's pass gets the vehicle; a new jobcard is told to the customer by
+        /// SMS and to the business's other devices through the action hub.
         /// </summary>
         private ServiceReply InitiateVisit(ServiceCall call)
         {
@@ -147,8 +150,15 @@ namespace SydaRel.Infopoint.Server.Routes
                     .Except(request.DeletedImages ?? new List<string>()).ToList();
                 visit.ServiceLocations = new[] { additional.ServiceStartLocation, additional.ServiceEndLocation }.Where(l => l != null).ToList();
                 visit.ServiceItems = request.ServiceItems ?? new List<ServiceItem>();
+                visit.ServiceDesc = visit.ServiceItems.Any() ? visit.ServiceItems.First().Description + (visit.ServiceItems.Count > 1 ? $" +{visit.ServiceItems.Count - 1}" : string.Empty) : null;
                 visit.Spend = visit.ServiceItems.Sum(i => i.TotalPrice);
+                visit.Tax = visit.ServiceItems.Sum(i => i.TaxAmount);
                 visit.PaymentAmount = visit.ServiceItems.Sum(i => i.TotalPrice + i.TaxAmount);
+
+                if (visit.Status == VisitStatuses.Open.ToString() && !string.IsNullOrWhiteSpace(visit.VehicleServiceDetails.TechnicianName))
+                {
+                    visit.Status = VisitStatuses.Assigned.ToString();
+                }
 
                 var visitDocument = (JObject)Json.FromTyped(visit);
                 _context.Store.Upsert(nameof(CustomerVisit), visitDocument);
@@ -220,6 +230,7 @@ namespace SydaRel.Infopoint.Server.Routes
                 BookingRef = request.BookingRef,
                 VisitType = request.VisitType,
                 Status = VisitStatuses.Open.ToString(),
+                CreatedDT = DateTime.UtcNow,
                 CheckIn = DateTime.UtcNow,
                 CheckOut = request.PaymentMethod == PaymentMethodTypes.Provisional ? DateTime.UtcNow : default,
                 JobcardNumber = "JC" + number.ToString("D5")

@@ -29,17 +29,23 @@ namespace SydaRel.Infopoint.Tests.Jobs
             SavedLogin.LogIn(harness, "+1", owner);
             var screen = OpenNewCustomer(phone);
 
-            // The form is empty: the code asks for its mandatory details before a vehicle.
+            // The form is empty: the code asks for its mandatory details before a vehicle, and
+            // Save stays disabled until they are in (in the USA a last name too).
             phone.Tap("Add Vehicle");
             Assert.Contains("mandatory details", phone.WaitForDialog().Text);
             phone.Answer("OK");
+            phone.Settle();
+            Assert.False(phone.ReadScreen().Find("Save", "button").IsEnabled);
 
             phone.Type("First Name", "Dana");
-            phone.Type("Last Name", "Brooks");
             phone.Tap("Female");
             phone.SetDate(ElementAfter(screen, "Date of Birth", "date"), new DateTime(1985, 3, 14));
             phone.Type("Mobile Number", "5551234567");
             phone.Type("Address", "12 Elm Street, Springfield, Illinois, 62701, US");
+            phone.Settle();
+            Assert.False(phone.ReadScreen().Find("Save", "button").IsEnabled);
+            phone.Type("Last Name", "Brooks");
+            phone.WaitUntil(s => s.Find("Save", "button").IsEnabled);
             AddVehicle(phone, "IL4821", "Honda", "Civic");
             AddVehicle(phone, "IL7730", "Ford", "Focus");
             SaveCustomer(phone);
@@ -83,7 +89,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             await using var harness = await JobHarness.StartServerAsync();
             var owner = SeedGarage(harness, "+91", jobcards: true);
             SeedCustomer(harness, "c-meena", "Meena", "Iyer", "9876511111", new DateTime(1988, 6, 20), Vehicle(1, "TN01AB1234", "White", default), Vehicle(2, "TN02CD5678", "Grey", default));
-            harness.Seed(new CustomerVisit { Id = "v-open", BusinessId = BusinessId, BranchId = "br-main", CustomerId = "c-meena", CheckIn = DateTime.UtcNow, VehicleDetails = new VehicleDetails { Number = "TN 02 CD 5678" } });
+            harness.Seed(new CustomerVisit { Id = "v-open", BusinessId = BusinessId, BranchId = "br-main", CustomerId = "c-meena", VisitType = VisitType.Jobcard, CheckIn = DateTime.UtcNow, VehicleDetails = new VehicleDetails { Number = "TN 02 CD 5678" } });
             var phone = harness.Launch(fingerprint: true);
             SavedLogin.LogIn(harness, "+91", owner);
 

@@ -94,13 +94,13 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         /// <summary>
-        /// Dashboard, Servicing Reminder for the coming week, then the jobcard's row.
+        /// Dashboard, Servicing Reminder for the coming days (a week unless told), then the jobcard's row.
         /// </summary>
-        private static Screen OpenDetails(StandInPhone phone)
+        internal static Screen OpenDetails(StandInPhone phone, int days = 7)
         {
             phone.Tap(phone.WaitForText("Servicing Reminder").Find("Servicing Reminder", "button"));
             var screen = phone.WaitForText("Submit");
-            phone.SetDate(screen.Elements.Last(e => e.Kind == "date"), DateTime.Today.AddDays(7));
+            phone.SetDate(screen.Elements.Last(e => e.Kind == "date"), DateTime.Today.AddDays(days));
             phone.Tap("Submit");
             screen = phone.WaitForText("KA01AB1234");
             phone.Tap(screen.Elements.Last(e => e.Kind == "tap" && e.Number < screen.Find("KA01AB1234").Number));

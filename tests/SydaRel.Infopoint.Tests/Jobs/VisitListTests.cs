@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using SydaRel.Infopoint.Base;
 using SydaRel.Infopoint.Base.Struct;
 using SydaRel.Infopoint.Mobile.Views;
+using SydaRel.Infopoint.Mobile.Views.Customers;
 using SydaRel.Infopoint.Phone;
 using Xunit;
 
@@ -145,25 +146,49 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         [Fact]
-        public async Task AJobcardIsMovedThroughInProgressAndCompletedFromItsRow()
+        public async Task AJobcardOpenedInTheAppIsListedAndMovedThroughInProgressAndCompletedFromItsRow()
         {
-            await using var harness = await StartAsync();
-            var assigned = Visit(harness, "visit-open");
-            assigned.Status = VisitStatuses.Assigned.ToString();
-            assigned.VehicleServiceDetails.TechnicianName = "Sunil Tech";
-            harness.Seed(assigned);
-            var phone = harness.Phone;
+            await using var harness = await JobHarness.StartServerAsync();
+            VisitTests.SeedGarage(harness);
+            // The car's paid check-out earlier today is no jobcard, so raising one asks nothing.
+            harness.Seed(new CustomerVisit { Id = "visit-paid", BusinessId = BusinessId, BranchId = "br-main", CustomerId = "cus-arjun", VisitType = VisitType.Checkout, Status = VisitStatuses.Completed.ToString(), Paid = true, CheckIn = DateTime.UtcNow, CheckOut = DateTime.UtcNow, VehicleDetails = new VehicleDetails { Number = "KA01AB1234" } });
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, "+91", "9876500013");
 
+            // The customer's Raise Job Card, the brake pads, the request and the service advisor, then Save.
+            phone.WaitForText("Raise Job Card");
+            phone.Tab("Customers");
+            phone.Type("Vehicle Number or Name or Phone Number", "9000000013");
+            phone.Enter("Vehicle Number or Name or Phone Number");
+            phone.Tap(phone.WaitForText("Arjun Rao").Find("Arjun Rao"));
+            phone.Tap(phone.WaitForText("Raise Job Card").Find("Raise Job Card"));
+            var screen = phone.WaitUntil(s => s.Page is AutomobileCheckInPage && s.Shows("Sunil"));
+            phone.Tap(screen.Find("Products", "button"));
+            phone.Type(phone.WaitForText("Search here...").FindField("Search here...", "entry"), "e");
+            phone.Enter("Search here...");
+            phone.Tap(phone.WaitForText("Brake Pads").Find("Brake Pads"));
+            phone.Tap(phone.ReadScreen().Find("Ok", "button"));
+            screen = phone.WaitUntil(s => s.Shows("Brake Pads") && s.Page is AutomobileCheckInPage);
+            phone.Type(screen.FindField("Customers Request", "entry", "editor"), "Brakes squeal");
+            phone.Pick("Service Advisor", "Sunil");
+            phone.Tap(phone.ReadScreen().Find("Save", "button"));
+            phone.WaitForDialog();
+            phone.Answer("Ok");
+            phone.WaitForPage<SelectCheckoutOptionsPage>();
+            phone.Tab("Overview");
+
+            // Its row shows the day it was opened and its item; a service advisor chosen, its status moves on.
             TapFigure(phone, "Visits");
-            phone.WaitUntil(s => s.Page is VisitsPage && s.Shows("Brake Pads"));
+            screen = phone.WaitUntil(s => s.Page is VisitsPage && s.Shows("Brake Pads"));
+            Assert.Contains(DateTime.Now.ToString("dd/MM/yyyy"), screen.Find("Brake Pads", "item").Text);
             TapRowUntil(phone, "Brake Pads", "Status", s => s.Shows("Update"));
-            var screen = phone.WaitForText("Update");
+            screen = phone.WaitForText("Update");
             phone.Toggle(screen.Elements[screen.Find("Assigned", "label").Number - 2]);
             phone.Toggle(screen.Elements[screen.Find("Work in Progress", "label").Number - 2]);
             phone.Tap(screen.Find("Update", "button"));
             phone.WaitUntil(s => !s.Shows("Update"));
 
-            Assert.Equal(VisitStatuses.WorkInProgress.ToString(), Visit(harness, "visit-open").Status);
+            Assert.Equal(VisitStatuses.WorkInProgress.ToString(), Jobcard(harness).Status);
 
             TapRowUntil(phone, "Brake Pads", "Status", s => s.Shows("Update"));
             screen = phone.WaitForText("Update");
@@ -178,7 +203,12 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.Tap(screen.Find("Update", "button"));
             phone.WaitUntil(s => !s.Shows("Update"));
 
-            Assert.Equal(VisitStatuses.Completed.ToString(), Visit(harness, "visit-open").Status);
+            Assert.Equal(VisitStatuses.Completed.ToString(), Jobcard(harness).Status);
+
+            // Its details, from its next service sixty days on, add the item's tax.
+            phone.Back();
+            screen = JobcardTests.OpenDetails(phone, 61);
+            Assert.True(screen.Shows("Subtotal ₹1,800.00") && screen.Shows("Tax ₹324.00") && screen.Shows("Total ₹2,124.00"));
         }
 
         /// <summary>
@@ -217,6 +247,11 @@ namespace SydaRel.Infopoint.Tests.Jobs
         private static CustomerVisit Visit(JobHarness harness, string id)
         {
             return harness.Server.Store.Typed<CustomerVisit>(BusinessId).Single(v => v.Id == id);
+        }
+
+        private static CustomerVisit Jobcard(JobHarness harness)
+        {
+            return harness.Server.Store.Typed<CustomerVisit>(BusinessId).Single(v => v.VisitType == VisitType.Jobcard);
         }
 
         /// <summary>

@@ -70,7 +70,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
 
             var jobcard = harness.Server.Store.Typed<CustomerVisit>(BusinessId).Single();
             Assert.Equal("cus-arjun", jobcard.CustomerId);
-            Assert.Equal(VisitStatuses.Open.ToString(), jobcard.Status);
+            Assert.Equal(VisitStatuses.Assigned.ToString(), jobcard.Status);
             Assert.Equal(VisitType.Jobcard, jobcard.VisitType);
             Assert.Equal("KA01AB1234", jobcard.VehicleDetails.Number);
             Assert.Equal(new[] { "Brake Pads", "Engine Oil" }, jobcard.ServiceItems.Select(i => i.Description).OrderBy(d => d));
@@ -180,7 +180,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
         /// An automobile service centre in India with the jobcard module and a paid-up
         /// subscription, its owner, a technician, two parts and a customer with one car.
         /// </summary>
-        private static void SeedGarage(JobHarness harness)
+        internal static void SeedGarage(JobHarness harness)
         {
             harness.Seed(new BusinessEntity
             {
