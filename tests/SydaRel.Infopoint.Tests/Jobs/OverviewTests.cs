@@ -67,8 +67,8 @@ namespace SydaRel.Infopoint.Tests.Jobs
             await using var harness = await JobHarness.StartServerAsync("+15550001111");
             SeedBusiness(harness, "biz-bloom", "Bloom Salon", ("br-main", "Bloom Main Street"));
             SeedBusiness(harness, "biz-crest", "Crest Cycles", ("br-dock", "Crest Dockside"), ("br-hill", "Crest Hilltop"));
-            SeedVisit(harness, "biz-crest", "br-hill", "v-hill", DateTime.Today.AddHours(12), ("Tune-up", 80m));
-            SeedVisit(harness, "biz-crest", "br-dock", "v-dock", DateTime.Today.AddHours(12), ("Tyre", 30m));
+            SeedVisit(harness, "biz-crest", "br-hill", "v-hill", DateTime.Today, ("Tune-up", 80m));
+            SeedVisit(harness, "biz-crest", "br-dock", "v-dock", DateTime.Today, ("Tyre", 30m));
 
             var phone = harness.Launch(fingerprint: true);
             SavedLogin.LogIn(harness, CountryCode, "5550001111");
@@ -87,9 +87,9 @@ namespace SydaRel.Infopoint.Tests.Jobs
         {
             await using var harness = await JobHarness.StartServerAsync();
             var owner = SeedBusiness(harness, "biz-crest", "Crest Cycles", ("br-dock", "Crest Dockside"), ("br-hill", "Crest Hilltop"));
-            SeedVisit(harness, "biz-crest", "br-dock", "v-dock", DateTime.Today.AddHours(12), ("Tyre", 30m));
-            SeedVisit(harness, "biz-crest", "br-hill", "v-hill-1", DateTime.Today.AddHours(12), ("Tune-up", 80m));
-            SeedVisit(harness, "biz-crest", "br-hill", "v-hill-2", DateTime.Today.AddHours(12), ("Chain", 15m));
+            SeedVisit(harness, "biz-crest", "br-dock", "v-dock", DateTime.Today, ("Tyre", 30m));
+            SeedVisit(harness, "biz-crest", "br-hill", "v-hill-1", DateTime.Today, ("Tune-up", 80m));
+            SeedVisit(harness, "biz-crest", "br-hill", "v-hill-2", DateTime.Today, ("Chain", 15m));
 
             var phone = harness.Launch(fingerprint: true);
             SavedLogin.LogIn(harness, CountryCode, owner);
