@@ -38,13 +38,15 @@ namespace Xamarin.Essentials
         }
 
         /// <summary>
-        /// The text of the html: one line per heading, paragraph, line break and table row, cells separated by " | ", an image as [image address].
+        /// The text of the html: one line per heading, paragraph, line break and table row, cells separated by " | ", an image as [image address],
+        /// a form field as its value.
         /// </summary>
         public static string FromHtml(string html)
         {
             var text = Regex.Replace(html ?? "", "<(script|style|title)[^>]*>.*?</\\1>", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);
             text = Regex.Replace(text, "</t[dh]>\\s*(?=<t[dh])", " | ", RegexOptions.IgnoreCase);
             text = Regex.Replace(text, "<img[^>]*src=\"([^\"]*)\"[^>]*>", "[image $1]", RegexOptions.IgnoreCase);
+            text = Regex.Replace(text, "<input[^>]*value=\"([^\"]*)\"[^>]*>", "$1", RegexOptions.IgnoreCase);
             text = Regex.Replace(text, "<br\\s*/?>|</(p|div|tr|h\\d|li|table)>", "\n", RegexOptions.IgnoreCase);
             text = WebUtility.HtmlDecode(Regex.Replace(text, "<[^>]+>", ""));
             return string.Join(Environment.NewLine, text.Split('\n').Select(line => line.Trim()).Where(line => line.Length > 0));

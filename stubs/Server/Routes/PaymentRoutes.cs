@@ -1,5 +1,5 @@
 // Stand-in for the app's backend server: the counter's routes (/Payment/Book, /Payment/Cancel, the
-// walk-in saved as a customer, the sidecar told of the booking, the pay-later page, and the receipts by SMS, WhatsApp and e-mail, which print a line).
+// card reader's payment intent, the walk-in saved as a customer, the sidecar told of the booking, the pay-later page, and the receipts by SMS, WhatsApp and e-mail, which print a line).
 
 using System;
 using System.Collections.Generic;
@@ -40,6 +40,7 @@ namespace SydaRel.Infopoint.Server.Routes
             _actionHub = routes.ServiceProvider.GetRequiredService<IHubContext<ActionHub>>();
             routes.MapService(_context, "/Payment/Book", RouteAccess.Session, Book);
             routes.MapService(_context, "/Payment/Cancel", RouteAccess.Session, Cancel);
+            routes.MapService(_context, "/Payment/GetManualPaymentIntent", RouteAccess.Session, GetManualPaymentIntent);
             // The customer display sends its receipts with the token of its pairing.
             routes.MapService(_context, "/Customer/SMSInvoice", RouteAccess.SessionOrApp, SmsInvoice);
             routes.MapService(_context, "/Customer/SMSReceipt", RouteAccess.Session, SmsInvoice);
@@ -54,7 +55,9 @@ namespace SydaRel.Infopoint.Server.Routes
         /// Saves the visit (a new one, or the one VisitId names) with the items as the app sends
         /// them, its totals (spend, discounts, tax unless tax free, tip), the payment by method
         /// when Paid, and on the customer's pass the visit, the spend and the points earned and
-        /// redeemed, and on the customer's AMC plan the benefits a paid visit redeems. Answers the visit, the business, the branch's figures for today, its
+        /// redeemed, and on the customer's AMC plan the benefits a paid visit redeems. A card taken for
+        /// a payment intent pays the visit: the reader has charged it, the card form's card is charged
+        /// here. A visit gets its invoice number when first booked. Answers the visit, the business, the branch's figures for today, its
         /// check-ins and reservations, and the pass.
         /// </summary>
         private ServiceReply Book(ServiceCall call)
@@ -119,6 +122,17 @@ namespace SydaRel.Infopoint.Server.Routes
                 visit.CheckOut = now;
                 visit.CheckOutUser = call.SessionUserId;
                 visit.LastModifiedDT = now;
+                if (!string.IsNullOrEmpty(request.PaymentIntentId))
+                {
+                    var due = visit.PaymentAmount - (visit.Paid ? 0 : visit.PaidAmount);
+                    if (request.CardPay && !_context.Outside.ChargeCard(visit.CustomerName, (long)Math.Round(due * 100), business.Currency))
+                    {
+                        return ServiceReply.Refuse("The card was declined.");
+                    }
+
+                    request.Paid = true;
+                }
+
                 if (request.Paid)
                 {
                     SetPayment(visit, request, now);
@@ -128,6 +142,13 @@ namespace SydaRel.Infopoint.Server.Routes
                 if (refusal != null)
                 {
                     return ServiceReply.Refuse(refusal);
+                }
+
+                if (string.IsNullOrEmpty(visit.InvoiceNumber))
+                {
+                    var counters = Json.ToTyped<BusinessEntity>(_context.Business(businessId));
+                    NumberInvoice(visit, counters, counters.GetBranch(branch.BranchId));
+                    _context.Store.Upsert(nameof(BusinessEntity), (JObject)Json.FromTyped(counters));
                 }
 
                 _context.Store.Upsert(nameof(CustomerVisit), (JObject)Json.FromTyped(visit));
@@ -163,6 +184,37 @@ namespace SydaRel.Infopoint.Server.Routes
                 };
                 return ServiceReply.Ok(reply);
             });
+        }
+
+        /// <summary>
+        /// The visit's invoice number is the next of its invoice label's counter on the branch, or of
+        /// the business's own counter where the branch has no such label; the counter keeps it.
+        /// </summary>
+        public static void NumberInvoice(CustomerVisit visit, BusinessEntity business, BranchLocation branch)
+        {
+            var label = branch.InvoiceLabels?.FirstOrDefault(l => l.Description == visit.InvoiceLabelDescription);
+            visit.InvoiceNumber = (label != null ? ++label.InvoiceNumber : ++business.InvoiceNumber).ToString();
+        }
+
+        /// <summary>
+        /// A payment intent for the card reader, of the amount and currency asked: its secret names
+        /// them, and the card the reader takes for it is booked with the visit.
+        /// </summary>
+        private ServiceReply GetManualPaymentIntent(ServiceCall call)
+        {
+            var request = call.DataAs<PaymentIntentRequest>() ?? new PaymentIntentRequest();
+            if (!_context.MayUseBusiness(call, request.BusinessId))
+            {
+                return ServiceReply.Refuse("You do not have access to this business.");
+            }
+
+            if (request.Amount <= 0 || string.IsNullOrWhiteSpace(request.Currency))
+            {
+                return ServiceReply.Refuse("There is no amount to charge.");
+            }
+
+            var amount = (long)Math.Round(request.Amount * 100);
+            return ServiceReply.Ok(new PaymentIntentResponse { Secret = $"pi_{Guid.NewGuid():N}_secret_{amount}_{request.Currency}" });
         }
 
         /// <summary>

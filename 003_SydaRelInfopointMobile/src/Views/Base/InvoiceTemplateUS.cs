@@ -312,28 +312,28 @@ namespace SydaRel.Infopoint.Mobile.Views.Base
             WriteLiteral(@"                                        <td colspan=""2""><p><span class=""blue-text"">To :</span> <br> <textarea name="""" class=""address-box"">");
             
             #line 276 "Views/Base/InvoiceTemplateUS.cshtml"
-                                                                                                                                                                       Write(Model.Customer);
+                                                                                                                                                                       Write(Model.Customer?.UserName);
 
             
             #line default
             #line hidden
-            WriteLiteral("?.UserName &#10; ");
+            WriteLiteral(" &#10; ");
             
             #line 276 "Views/Base/InvoiceTemplateUS.cshtml"
-                                                                                                                                                                                                                Write(Model.Customer);
+                                                                                                                                                                                                                Write(Model.Customer?.Locality);
 
             
             #line default
             #line hidden
-            WriteLiteral("?.Locality &#10; ");
+            WriteLiteral(" &#10; ");
             
             #line 276 "Views/Base/InvoiceTemplateUS.cshtml"
-                                                                                                                                                                                                                                                        Write(Model.Customer);
+                                                                                                                                                                                                                                                        Write(Model.Customer?.MobileNumber);
 
             
             #line default
             #line hidden
-            WriteLiteral("?.MobileNumber</textarea> </p></td>\r\n");
+            WriteLiteral("</textarea> </p></td>\r\n");
             
             #line 277 "Views/Base/InvoiceTemplateUS.cshtml"
                                     }
@@ -358,12 +358,12 @@ namespace SydaRel.Infopoint.Mobile.Views.Base
             WriteLiteral(@"                                        <td><p style=""margin: 6px 0;""><span class=""blue-text"">Customer Id :</span> <input type=""text"" name="""" style=""width: 60%; float: right;"" value=""");
             
             #line 285 "Views/Base/InvoiceTemplateUS.cshtml"
-                                                                                                                                                              Write(Model.Customer);
+                                                                                                                                                              Write(Model.Customer?.CustomerId);
 
             
             #line default
             #line hidden
-            WriteLiteral("?.CustomerId\"> </p></td>\r\n");
+            WriteLiteral("\"> </p></td>\r\n");
             
             #line 286 "Views/Base/InvoiceTemplateUS.cshtml"
                                     }
