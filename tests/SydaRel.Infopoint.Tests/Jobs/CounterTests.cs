@@ -73,10 +73,16 @@ namespace SydaRel.Infopoint.Tests.Jobs
             var customer = harness.Server.Store.All(nameof(CustomerPass)).Select(p => p.ToObject<CustomerPass>()).Single();
             Assert.Equal("ana@example.com", customer.EmailId);
             Assert.Equal(customer.CustomerId, harness.Server.Store.All(nameof(CustomerVisit)).Single().Value<string>("CustomerId"));
+
+            // The visit is numbered from the branch's invoice label, whose counter keeps the number.
+            Assert.Equal("1", visit.InvoiceNumber);
+            Assert.Equal(1, harness.Server.Store.All(nameof(BusinessEntity)).Single().ToObject<BusinessEntity>().BranchLocations[0].InvoiceLabels[0].InvoiceNumber);
+            phone.Tap(phone.WaitUntil(s => s.Find("Visits")?.TapTarget?.IsEnabled == true).Find("Visits"));
+            phone.WaitUntil(s => s.Page is SydaRel.Infopoint.Mobile.Views.VisitsPage && s.Shows("Invoice-1"));
         }
 
         [Fact]
-        public async Task ACardPaymentWithNoReaderAsksToPairOneAndTheReaderInReachIsPaired()
+        public async Task ACardPaymentWithNoReaderAsksToPairOneAndThePairedReadersChargeIsDeclinedUntilApproved()
         {
             await using var harness = await JobHarness.StartServerAsync();
             var owner = SeedBusiness(harness, "biz-bloom", "Bloom Salon", "br-main");
@@ -104,7 +110,48 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.WaitUntil(s => s.Shows("Amount due 30.00") && !s.Shows("Select Payment Terminal"));
             var terminal = phone.Run(() => harness.App.Container.Resolve<IStripeTerminalService>());
             Assert.True(terminal.IsTerminalConnected);
+
+            phone.Tap(phone.ReadScreen().Find("Card reader", "button"));
+            Assert.Contains("The card was declined.", phone.WaitForDialog().Message);
+            phone.Answer("Ok");
             Assert.Empty(harness.Server.Store.All(nameof(CustomerVisit)));
+
+            StripeTerminalService.ApproveCharges = true;
+            phone.Tap(phone.ReadScreen().Find("Card reader", "button"));
+            phone.WaitForText("Receipt");
+            var visit = harness.Server.Store.All(nameof(CustomerVisit)).Single().ToObject<CustomerVisit>();
+            Assert.Equal((true, 30m, "Card"), (visit.Paid, visit.CardPayment, visit.PaymentDesc));
+        }
+
+        [Fact]
+        public async Task ACardPostedOnThePaymentPagesCardFormIsDeclinedUntilTheProcessorApprovesIt()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedBusiness(harness, "biz-bloom", "Bloom Salon", "br-main");
+            SeedProduct(harness, "biz-bloom", "p-haircut", "Haircut", 30m, service: true);
+
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, CountryCode, owner);
+            phone.Tap(phone.WaitForText("Bloom Main Street").Find("Check Out", "button"));
+            phone.Tap(phone.WaitForText("Haircut").Find("Haircut"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
+            phone.Tap(phone.WaitForText("Amount due 30.00").Find("Book", "button"));
+            phone.Tap(phone.WaitForText("Card").Find("Card", "button"));
+
+            var form = phone.WaitUntil(s => s.Elements.Any(e => e.Kind == "web")).Elements.First(e => e.Kind == "web");
+            Assert.StartsWith("stripecardpay.html", form.Text);
+            Assert.Contains("$30.00", form.Text);
+            phone.Post("{\"Name\":\"Ana Lopez\",\"MethodId\":\"pm_card\"}");
+            Assert.Contains("The card was declined.", phone.WaitForDialog().Message);
+            phone.Answer("OK");
+            Assert.Empty(harness.Server.Store.All(nameof(CustomerVisit)));
+
+            harness.Server.Context.Outside.ApproveCardCharges = true;
+            phone.Post("{\"Name\":\"Ana Lopez\",\"MethodId\":\"pm_card\"}");
+            phone.WaitForText("Receipt");
+            var visit = harness.Server.Store.All(nameof(CustomerVisit)).Single().ToObject<CustomerVisit>();
+            Assert.Equal((true, 30m, "Card"), (visit.Paid, visit.CardPayment, visit.PaymentDesc));
         }
 
         [Fact]
@@ -167,7 +214,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         [Fact]
-        public async Task AReservationsDepositIsTakenOffAndTheRestIsPaidInCashOnTheSameVisit()
+        public async Task AReservationsDepositIsTakenOffTheRestIsPaidInCashOnTheSameVisitAndItsInvoiceNamesTheCustomer()
         {
             await using var harness = await JobHarness.StartServerAsync();
             var owner = SeedBusiness(harness, "biz-bloom", "Bloom Salon", "br-main");
@@ -202,6 +249,14 @@ namespace SydaRel.Infopoint.Tests.Jobs
             Assert.Equal(30m, visit.PaidAmount);
             Assert.Equal(10m, visit.CardPayment);
             Assert.Equal(20m, visit.CashPayment);
+
+            var mark = phone.OutputMark;
+            phone.Tap(phone.ReadScreen().Find("Print", "button"));
+            phone.WaitUntil(s => phone.ReadOutputSince(mark).Contains("[print]"));
+            var printed = phone.ReadOutputSince(mark);
+            Assert.Contains("Maya Lee", printed);
+            Assert.Contains("Customer Id : cus-maya", printed);
+            Assert.Contains("Invoice No : 1", printed);
         }
 
         [Fact]
@@ -308,7 +363,11 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
             phone.Tap(phone.WaitForText("Book").Find("Book", "button"));
             phone.Tap(phone.WaitForText("UPI").Find("UPI", "button"));
-            Assert.True(phone.WaitForText("Payment received").Shows("Bloom Salon"));
+            var screen = phone.WaitForText("Payment received");
+            Assert.True(screen.Shows("Bloom Salon"));
+            var code = phone.Run(() => ((SydaRel.Infopoint.Mobile.ViewModels.PaymentPageViewModel)screen.Page.BindingContext).UpiQRCode);
+            Assert.StartsWith("upi://pay?pa=bloom@okbank", code.BarcodeValue);
+            Assert.True(phone.Run(() => IsShownOn(screen.Page, code)));
             phone.Tap(phone.ReadScreen().Find("Payment received", "button"));
 
             phone.WaitForText("Receipt");
@@ -328,6 +387,20 @@ namespace SydaRel.Infopoint.Tests.Jobs
             var response = await client.PostAsync(harness.Server.Url + path, new System.Net.Http.StringContent(envelope.ToString(), System.Text.Encoding.UTF8, "application/json"));
 
             return Newtonsoft.Json.Linq.JObject.Parse(await response.Content.ReadAsStringAsync());
+        }
+
+        /// <summary>
+        /// Whether the view is on the page with it and every element holding it visible.
+        /// </summary>
+        private static bool IsShownOn(Xamarin.Forms.Page page, Xamarin.Forms.VisualElement view)
+        {
+            Xamarin.Forms.Element element = view;
+            while (element != null && element != page && (element is not Xamarin.Forms.VisualElement visual || visual.IsVisible))
+            {
+                element = element.Parent;
+            }
+
+            return element == page;
         }
 
         private static Xamarin.Forms.Image FindImage(Xamarin.Forms.Element element)

@@ -51,6 +51,7 @@ namespace SydaRel.Infopoint.Tests.Mobile
                 var html = ProvisionalInvoiceHelper.InvoiceHtml(new InvoiceViewModel(business, new CustomerPass { UserName = "Ana Lima" }, visit));
 
                 Assert.Contains("Haircut", html);
+                Assert.Contains("Ana Lima", html);
                 Assert.Contains("46.50", html);
                 Assert.Equal(amountInWords != null, html.Contains("Rupees"));
                 if (amountInWords != null)

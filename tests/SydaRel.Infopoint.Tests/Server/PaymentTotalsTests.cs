@@ -58,6 +58,21 @@ namespace SydaRel.Infopoint.Tests.Server
             Assert.Equal((40m, 0m, 0m, 40m), (edited.PaidAmount, edited.CardPayment, edited.CashPayment, edited.UpiPayment));
         }
 
+        [Fact]
+        public void AVisitIsNumberedFromItsInvoiceLabelsCounterOrTheBusinesssWhereTheBranchHasNoSuchLabel()
+        {
+            var business = new BusinessEntity { InvoiceNumber = 7 };
+            var branch = new BranchLocation { InvoiceLabels = new List<InvoiceLabel> { new InvoiceLabel { Description = "Invoice", InvoiceNumber = 41 } } };
+
+            var labelled = new CustomerVisit { InvoiceLabelDescription = "Invoice" };
+            PaymentRoutes.NumberInvoice(labelled, business, branch);
+            var unlabelled = new CustomerVisit();
+            PaymentRoutes.NumberInvoice(unlabelled, business, branch);
+
+            Assert.Equal(("42", 42L), (labelled.InvoiceNumber, branch.InvoiceLabels[0].InvoiceNumber));
+            Assert.Equal(("8", 8L), (unlabelled.InvoiceNumber, business.InvoiceNumber));
+        }
+
         private static BookPaymentRequest Request(bool taxFree)
         {
             return new BookPaymentRequest
