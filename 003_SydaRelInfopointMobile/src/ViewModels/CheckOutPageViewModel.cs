@@ -571,12 +571,12 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                         ServiceTime = item.ServiceTime,
                         Sequence = ServiceItems.Count + 1,
                         TaxPercent = App.Branch.IsBusinessCountryUSA() ? App.Branch.TaxPercent : item.TaxPercent,
-                        TaxAmount = (item.Price * item.Quantity) * (App.Branch.IsBusinessCountryUSA() ? App.Branch.TaxPercent : (item.TaxPercent / 100)),
                         IsAnonymous = item.IsAnonymous,
                     };
 
                     // Rounded to two places. For example, 3 × 33.333 = 99.999 becomes 100.00.
                     si.TotalPrice = decimal.Round(si.Price * si.Quantity, 2);
+                    si.TaxAmount = si.Price * si.Quantity * (App.Branch.IsBusinessCountryUSA() ? App.Branch.TaxPercent : (si.TaxPercent / 100));
 
                     ServiceItems.Add(si);
                 }

@@ -298,14 +298,17 @@ namespace SydaRel.Infopoint.Tests.Jobs
         {
             await using var harness = await JobHarness.StartServerAsync();
             var owner = SeedBusiness(harness, "biz-bloom", "Bloom Salon", "br-main", "+91", "IN");
-            SeedProduct(harness, "biz-bloom", "p-haircut", "Haircut", 300m, service: true);
+            SeedProduct(harness, "biz-bloom", "p-haircut", "Haircut", 300m, service: true, taxPercent: 18m);
 
             var phone = harness.Launch(fingerprint: true);
             SavedLogin.LogIn(harness, "+91", owner);
             phone.Tap(phone.WaitForText("Bloom Main Street").Find("Check Out", "button"));
             phone.Tap(phone.WaitForText("Haircut").Find("Haircut"));
+            phone.Tap(phone.WaitUntil(s => s.Find("+", "button") != null).Find("+", "button"));
             phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
-            phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
+            // Two haircuts with 18% tax: the cart and the payment page both ask 708.00.
+            phone.Tap(phone.WaitUntil(s => s.Shows("708.00") && s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
+            phone.WaitForText("Amount due 708.00");
             phone.Tap(phone.WaitForText("Book").Find("Book", "button"));
             phone.Tap(phone.WaitForText("UPI").Find("UPI", "button"));
             Assert.True(phone.WaitForText("Payment received").Shows("Bloom Salon"));
@@ -384,7 +387,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             return mobileNumber;
         }
 
-        private static void SeedProduct(JobHarness harness, string businessId, string productId, string name, decimal price, bool service)
+        private static void SeedProduct(JobHarness harness, string businessId, string productId, string name, decimal price, bool service, decimal taxPercent = 0)
         {
             harness.Seed(new Product
             {
@@ -396,6 +399,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 Class = service ? "SERVICES" : "RETAIL",
                 ClassDescription = service ? "Services" : "Retail",
                 Price = price,
+                TaxPercent = taxPercent,
                 Service = service,
                 Default = true
             });
