@@ -225,9 +225,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 			if (_currentOngoingCustomerAMCPlan is null || !_currentOngoingCustomerAMCPlan.Benefits.Any())
 				return;
 
-			// A benefit qualifies when its value is positive, it is active and any visit limit is
-			// not yet reached; a limit of 3 with 3 visits used excludes it.
-			var benefitsFiltered = _currentOngoingCustomerAMCPlan.Benefits.Where(b => b.BenefitValue > 0 && b.IsActive && (!b.VisitLimit.HasValue || b.CurrentVisitForBenefit < b.VisitLimit.Value));
+			// A benefit qualifies when its value is positive (a Free one is stored with none), it is
+			// active and any visit limit is not yet reached; a limit of 3 with 3 visits used excludes it.
+			var benefitsFiltered = _currentOngoingCustomerAMCPlan.Benefits.Where(b => (b.BenefitValue > 0 || b.BenefitType == AMCBenefitType.Free) && b.IsActive && (!b.VisitLimit.HasValue || b.CurrentVisitForBenefit < b.VisitLimit.Value));
 
 			if (benefitsFiltered is not null && benefitsFiltered.Any())
 			{
@@ -373,7 +373,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 							BenefitId = benefit.BenefitId,
 							ServiceItemType = benefit.BenefitApplicableFor,
 							AMCBenefitType = benefit.BenefitType,
-							OfferValue = benefit.BenefitType == AMCBenefitType.Price ? decimal.One : benefit.BenefitValue,
+							OfferValue = benefit.BenefitType == AMCBenefitType.Price || benefit.BenefitType == AMCBenefitType.Free ? decimal.One : benefit.BenefitValue,
 							ClassificationType = benefit.ApplicableBenefitClassificationType,
 							AMCItems = benefit.Items,
 							CanRedeem = true,

@@ -113,11 +113,18 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.Tap(phone.WaitForText("Check Out").Find("Check Out"));
             phone.WaitForDialog();
             phone.Answer("Yes");
-            phone.Tap(phone.WaitForText("Engine Oil").Find("Engine Oil"));
-            phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
-            phone.Tap(phone.WaitUntil(s => s.Shows("450.00")).Find("Payment", "button"));
+            foreach (var item in new[] { "Engine Oil", "Car Wash" })
+            {
+                phone.Tap(phone.WaitForText(item).Find(item));
+                phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
+                phone.WaitUntil(s => s.Find("Add", "button") == null);
+            }
 
-            // The plan's 10% on engine oil is applied as the page opens.
+            phone.Tap(phone.WaitUntil(s => s.Shows("750.00")).Find("Payment", "button"));
+
+            // The plan's 10% on engine oil and its free car wash are applied as the page opens.
+            Assert.Contains("Add the free items", phone.WaitForDialog().Message);
+            phone.Answer("Yes");
             var screen = phone.WaitForText("Amount due 405.00");
             Assert.True(screen.Shows("Gold Care - Engine oil discount"));
             phone.Tap(screen.Find("Book", "button"));
@@ -128,6 +135,8 @@ namespace SydaRel.Infopoint.Tests.Jobs
             var oil = harness.Server.Store.Typed<CustomerAMCPlan>("biz-garage").Single().Benefits[0];
             Assert.Equal(1, oil.RemainingRedemptions);
             Assert.Equal((visit.Id, 450m, 45m), (oil.Redemptions.Single().VisitId, oil.Redemptions.Single().TotalPrice, oil.Redemptions.Single().DiscountPrice));
+            var wash = harness.Server.Store.Typed<CustomerAMCPlan>("biz-garage").Single().Benefits[1];
+            Assert.Equal((3, 300m), (wash.RemainingRedemptions, wash.Redemptions.Single().DiscountPrice));
 
             var phoneAgain = harness.Launch(fingerprint: true);
             phoneAgain.Tab("Customers");
@@ -299,7 +308,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             });
             harness.Seed(new Product { Id = "prd-oil", BusinessId = "biz-garage", Code = "EO1", ShortDesc = "Engine Oil", Description = "Engine Oil 1L", Price = 450, Default = true });
             harness.Seed(new Product { Id = "prd-filter", BusinessId = "biz-garage", Code = "OF1", ShortDesc = "Oil Filter", Description = "Oil Filter", Price = 200 });
-            harness.Seed(new Product { Id = "prd-wash", BusinessId = "biz-garage", Code = "WS1", ShortDesc = "Car Wash", Description = "Car Wash", Price = 300, Service = true });
+            harness.Seed(new Product { Id = "prd-wash", BusinessId = "biz-garage", Code = "WS1", ShortDesc = "Car Wash", Description = "Car Wash", Price = 300, Service = true, Default = true });
             harness.Seed(new CustomerPass
             {
                 Id = "pass-kavya", BusinessId = "biz-garage", CustomerId = "cus-kavya", UserName = "Kavya Raman", CountryCode = CountryCode,
