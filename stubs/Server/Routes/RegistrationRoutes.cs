@@ -170,9 +170,12 @@ namespace SydaRel.Infopoint.Server.Routes
             user.LastModifiedDT = now;
             user.LastModifiedUser = user.Id;
             // Whoever signs up owns the business; a platform or enterprise role is never given this way.
+            // The owner holds the product rights, as the app's own sign-up page gives its first user
+            // (UserSetupPageViewModel: a business admin, whose role carries them).
             if (user.Role == UserRoles.GlobalAdmin)
             {
                 user.Role = UserRoles.Owner;
+                user.CanAddProduct = user.CanEditProduct = user.CanDeleteProduct = true;
             }
 
             user.IsEnterpriseAdmin = false;

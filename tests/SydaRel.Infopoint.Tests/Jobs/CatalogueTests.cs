@@ -112,7 +112,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             Assert.True(stored.Single(p => p.Code == "EO-1").IsMaterial);
         }
 
-        private static void SaveConfirmed(StandInPhone phone)
+        internal static void SaveConfirmed(StandInPhone phone)
         {
             phone.Tap("Save");
             Assert.Contains("Save the changes?", phone.WaitForDialog().Text);
@@ -124,7 +124,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
         /// <summary>
         /// From the products list: Add, the form's fields, Save, confirmed, back on the list.
         /// </summary>
-        private static void AddProduct(StandInPhone phone, string name, string code, string cost, string price)
+        internal static void AddProduct(StandInPhone phone, string name, string code, string cost, string price)
         {
             phone.Tap(phone.WaitForText("Add").Find("Add", "button"));
             phone.WaitForPage<ProductSetupPage>();

@@ -116,6 +116,18 @@ namespace SydaRel.Infopoint.Tests.Jobs
             Assert.NotNull(dashboard.Find(qrCode, "image"));
             using var http = new System.Net.Http.HttpClient();
             Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, (await http.GetByteArrayAsync(qrCode)).Take(4));
+
+            // The owner holds the product rights: adds a product and opens it again to edit it.
+            phone.Tab("Settings");
+            phone.Tap(phone.WaitForText("Product Setup").Find("Product Setup"));
+            phone.WaitForPage<ProductsPage>();
+            CatalogueTests.AddProduct(phone, "Brake pad", "BP-01", "120", "180");
+            phone.Tap(phone.ReadScreen().Find("Brake pad"));
+            phone.WaitForPage<ProductSetupPage>();
+            phone.Type("Price", "190");
+            CatalogueTests.SaveConfirmed(phone);
+            phone.WaitForPage<ProductsPage>();
+            Assert.Equal(190m, harness.Server.Store.InBusiness(nameof(Product), business.Id).Single().ToObject<Product>().Price);
         }
 
         /// <summary>

@@ -35,10 +35,15 @@ namespace SydaRel.Infopoint.Mobile.Views.Settings
                 ItemTemplate = new DataTemplate(() =>
                 {
                     var cell = (ViewCell)rowTemplate.CreateContent();
+                    // The row leaves the cell before it goes under the print button's layout:
+                    // replacing a cell's view detaches the old one, and its bindings to the
+                    // page's view model would then find no page.
+                    var row = cell.View;
+                    cell.View = null;
                     var print = new Button { Text = AppResources.StringPrint };
                     print.SetBinding(Button.CommandProperty, new Binding(nameof(ProductsPageViewModel.CommandPrint), source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(ProductsPageViewModel))));
                     print.SetBinding(Button.CommandParameterProperty, new Binding("."));
-                    cell.View = new StackLayout { Children = { cell.View, print } };
+                    cell.View = new StackLayout { Children = { row, print } };
 
                     return cell;
                 })
