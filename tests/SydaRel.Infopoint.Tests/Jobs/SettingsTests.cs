@@ -56,6 +56,19 @@ namespace SydaRel.Infopoint.Tests.Jobs
             // The plan allows two branches: a third is not offered.
             phone.Tap(list.Elements.First(element => element.Kind == "tap"));
             Assert.Contains("number of branches your plan allows", phone.WaitForDialog().Message);
+            phone.Answer("OK");
+
+            // User Setup names both branches; the owner's user is given the new one.
+            phone.Back();
+            OpenMenuItem(phone, "User Setup");
+            phone.Tap(phone.WaitForText("Ravi Kumar").Find("Ravi Kumar"));
+            var user = phone.WaitUntil(screen => screen.Page is UserSetupPage && screen.Shows("Lake View"));
+            Assert.True(user.Shows("Main Road"));
+            phone.Toggle(user.Find("Lake View", "label").Number - 1);
+            SaveAndConfirm(phone, "SAVE");
+            ConfirmChangesSaved(phone);
+            phone.WaitForPage<UsersPage>();
+            Assert.Equal("002", harness.Server.Store.Typed<UserProfile>(BusinessId).Single().BranchId);
         }
 
         [Fact]
