@@ -9,11 +9,6 @@ namespace SydaRel.Infopoint.Base
         ExtendTrial,
         UpdateSubscription,
         UpdateModules,
-        UpdateBranchSetupLimit,
-        ModuleUpdate,
-        SubscriptionExtended,
-        TrialExtended,
-        FeeUpdate,
-        BranchSetupLimit
+        UpdateBranchSetupLimit
     }
 }

@@ -17,7 +17,6 @@ namespace SydaRel.Infopoint.Base
         Services,
         Retail,
         Venue,
-        HairSalon,
         Store,
         BeautySpa,
         Garage,

@@ -13,11 +13,6 @@ namespace SydaRel.Infopoint.Base
         Department,
         Fineline,
         Item,
-        Product,
-        Category,
-        ProductClass,
-        ProductFineline,
-        ProductDepartment,
-        ProductCode
+        Product
     }
 }

@@ -11,6 +11,5 @@ namespace SydaRel.Infopoint.Base
     {
         Tier,
         Location,
-        Locality,
     }
 }

@@ -18,7 +18,6 @@ namespace SydaRel.Infopoint.Base
         Ended,
         Deleted,
         Scheduled,
-        Live,
         Unknown,
         Hidden,
         Inactive,

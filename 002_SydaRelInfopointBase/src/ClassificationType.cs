@@ -12,10 +12,6 @@ namespace SydaRel.Infopoint.Base
         Class,
         Department,
         Item,
-        All,
-        Category,
-        ByItem,
-        ByClass,
-        ByDepartment
+        All
     }
 }

@@ -12,7 +12,6 @@ namespace SydaRel.Infopoint.Base
         Active,
         InQueue,
         Ended,
-        Expired,
-        Queued
+        Expired
     }
 }

@@ -11,8 +11,6 @@ namespace SydaRel.Infopoint.Base
     public enum ExpenseStatus
     {
         Active,
-        Void,
-        Open,
-        Pending
+        Void
     }
 }

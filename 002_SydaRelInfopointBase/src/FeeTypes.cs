@@ -12,8 +12,6 @@ namespace SydaRel.Infopoint.Base
         Fixed,
         Free,
         Percent,
-        Amount,
-        Mixed,
-        Flat
+        Mixed
     }
 }

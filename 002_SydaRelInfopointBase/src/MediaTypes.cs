@@ -12,7 +12,6 @@ namespace SydaRel.Infopoint.Base
         Audio,
         Document,
         Image,
-        Video,
-        File
+        Video
     }
 }

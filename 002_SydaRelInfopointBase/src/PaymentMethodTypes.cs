@@ -22,7 +22,6 @@ namespace SydaRel.Infopoint.Base
         ClearDues,
         PayLater,
         Invoice,
-        CreditCard,
         Reservation
     }
 }

@@ -16,9 +16,6 @@ namespace SydaRel.Infopoint.Base
         Closed,
         Created,
         Paused,
-        Pending,
-        Open,
-        Confirmed,
-        SELECTED
+        Pending
     }
 }

@@ -14,8 +14,6 @@ namespace SydaRel.Infopoint.Base
         Consumable,
         Labour,
         Plan,
-        Item,
-        Product,
-        Material
+        Item
     }
 }

@@ -7,10 +7,6 @@ namespace SydaRel.Infopoint.Base
     public enum ServiceLocationTypes
     {
         ServiceStartLocation,
-        ServiceEndLocation,
-        Start,
-        End,
-        StartLocation,
-        EndLocation
+        ServiceEndLocation
     }
 }

@@ -12,13 +12,7 @@ namespace SydaRel.Infopoint.Base
         None,
         TwoWheeler,
         FourWheeler,
-        Automobile,
-        Motorcycle,
         Both,
-        Bike,
-        Car,
-        Unknown,
-        BikeScooter,
         Commercial,
         Cycles
     }

@@ -20,12 +20,6 @@ namespace SydaRel.Infopoint.Base
         Rejected,
         Closed,
         Cancelled,
-        Waiting,
-        Started,
-        Created,
-        Submitted,
-        Paid,
-        JobCardInProgress,
-        JobCardCompleted
+        Waiting
     }
 }

@@ -179,7 +179,7 @@ namespace SydaRel.Infopoint.Base.Struct
         /// Checks run in a fixed order, and the first match decides: canceled, then no reservation,
         /// then closed (checked out or reservation day already past in local time), then checked in
         /// on the reservation day, then pending (confirmation requested but not given), else
-        /// confirmed (the status the reservation page reads for a booking it may change).
+        /// active.
         /// </summary>
         public ReservationStatuses GetReservationStatus()
         {
@@ -195,7 +195,7 @@ namespace SydaRel.Infopoint.Base.Struct
                             ? ReservationStatuses.CheckedIn
                             : ReservationConfirmationRequestDT != DateTime.MinValue && ReservationConfirmationDT == DateTime.MinValue
                                 ? ReservationStatuses.Pending
-                                : ReservationStatuses.Confirmed;
+                                : ReservationStatuses.Active;
         }
 
         public bool IsTaxIncluded { get; set; }

@@ -21,7 +21,7 @@ namespace SydaRel.Infopoint.Mobile.Helpers
         {
             // A branch with no vehicle type is treated as Automobile, so the lists are never
             // filtered on None.
-            var vehicleType = App.Branch.VehicleType == VehicleTypes.None ? VehicleTypes.Automobile : App.Branch.VehicleType;
+            var vehicleType = App.Branch.VehicleType == VehicleTypes.None ? VehicleTypes.FourWheeler : App.Branch.VehicleType;
             // Distinct keeps each make once even when several entries share it.
             var enums = LocalSettings.MakeAndModels?.MakeModel?.Where(m => m.Type.Equals(vehicleType)).Select(c => c.Make).Distinct();
             var items = new ObservableCollection<string>();
@@ -39,7 +39,7 @@ namespace SydaRel.Infopoint.Mobile.Helpers
 
         public static ObservableCollection<string> GetModels(string make)
         {
-            var vehicleType = App.Branch.VehicleType == VehicleTypes.None ? VehicleTypes.Automobile : App.Branch.VehicleType;
+            var vehicleType = App.Branch.VehicleType == VehicleTypes.None ? VehicleTypes.FourWheeler : App.Branch.VehicleType;
 
             var enums = LocalSettings.MakeAndModels?.MakeModel?.Where(c => c.Make == make && c.Type == vehicleType)
                                                                                                              .SelectMany(c => c.Model);
@@ -64,9 +64,9 @@ namespace SydaRel.Infopoint.Mobile.Helpers
         /// </summary>
         public static async void CheckCustomerVehicles(CustomerViewModel customerViewModel, INavigationService navigationService, bool fromSelectCheckout, IServiceClient serviceClient)
         {
-            var vehicles = App.Branch.VehicleType != VehicleTypes.Motorcycle ? // NOTE: This applies to Automobile even if the VehicleType for the branch is Both.
-                               customerViewModel.VehicleDetails.Where(v => v.VehicleType != VehicleTypes.Motorcycle)
-                               : customerViewModel.VehicleDetails.Where(v => v.VehicleType == VehicleTypes.Motorcycle);
+            var vehicles = App.Branch.VehicleType != VehicleTypes.TwoWheeler ? // NOTE: This applies to Automobile even if the VehicleType for the branch is Both.
+                               customerViewModel.VehicleDetails.Where(v => v.VehicleType != VehicleTypes.TwoWheeler)
+                               : customerViewModel.VehicleDetails.Where(v => v.VehicleType == VehicleTypes.TwoWheeler);
 
             if (!vehicles.Any())
             {

@@ -406,7 +406,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     }
                 }
 
-                foreach (var segment in _campaign.Segments.Where(c => c.Type == CampaignSegmentTypes.Locality))
+                foreach (var segment in _campaign.Segments.Where(c => c.Type == CampaignSegmentTypes.Location))
                 {
                     if (Locations.Any(c => c.Value == segment.Value))
                     {
@@ -976,7 +976,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 {
                     items.AddRange(LocalSettings.Products.Where(c => c.Department == product.Value).Select(c => c.Id));
                 }
-                else if (product.Category == CampaignProductCategories.Category)
+                else if (product.Category == CampaignProductCategories.Fineline)
                 {
                     items.AddRange(LocalSettings.Products.Where(c => c.Fineline == product.Value).Select(c => c.Id));
                 }
@@ -1010,7 +1010,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 {
                     items.AddRange(LocalSettings.Products.Where(c => c.Department == product.Value).Select(c => c.Id));
                 }
-                else if (product.Category == CampaignProductCategories.Category)
+                else if (product.Category == CampaignProductCategories.Fineline)
                 {
                     items.AddRange(LocalSettings.Products.Where(c => c.Fineline == product.Value).Select(c => c.Id));
                 }
@@ -1244,7 +1244,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 {
                     segments.Add(new CampaignSegment
                     {
-                        Type = CampaignSegmentTypes.Locality,
+                        Type = CampaignSegmentTypes.Location,
                         Value = loc.Value
                     });
                 }

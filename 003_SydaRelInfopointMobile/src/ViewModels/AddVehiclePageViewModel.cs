@@ -105,7 +105,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             CommandCloseImage = new DelegateCommand(CloseImage).ObservesCanExecute(() => CanNavigate);
             CommandPictureOpenExternal = new DelegateCommand(OpenPictureExternal).ObservesCanExecute(() => CanNavigate);
             // The fuel types offered depend on whether the branch services bikes.
-            FuelTypes = AutomobileHelper.GetFuelTypes(App.Branch.VehicleType != VehicleTypes.Bike);
+            FuelTypes = AutomobileHelper.GetFuelTypes(App.Branch.VehicleType != VehicleTypes.TwoWheeler);
             VehicleModel = string.Empty;
             IsCustomMakeModel = false;
         }
@@ -569,7 +569,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 Number = VehicleNumber?.Trim() ?? string.Empty,
                 Make = (IsCustomMakeModel ? CustomVehicleMake?.Trim() : VehicleMake?.Trim()) ?? string.Empty,
                 Model = (IsCustomMakeModel ? CustomVehicleModel?.Trim() : VehicleModel?.Trim()) ?? string.Empty,
-                VehicleType = App.Branch.VehicleType != VehicleTypes.Both ? App.Branch.VehicleType : VehicleTypes.Car,
+                VehicleType = App.Branch.VehicleType != VehicleTypes.Both ? App.Branch.VehicleType : VehicleTypes.FourWheeler,
                 Year = vehicleYear,
                 Color = VehicleColor?.Trim() ?? string.Empty,
                 FuelType = FuelType?.Trim() ?? string.Empty,

@@ -876,8 +876,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 item.AdditionalInfo = customerVisit.VehicleServiceDetails.InventoryData.Where(x => x.Name == item.Description).Select(x => x.AdditionalData).FirstOrDefault();
             }
 
-            _serviceStartLocation = customerVisit.ServiceLocations?.FirstOrDefault(s => s.ServiceLocationType == ServiceLocationTypes.Start);
-            _serviceEndLocation = customerVisit.ServiceLocations?.FirstOrDefault(s => s.ServiceLocationType == ServiceLocationTypes.End);
+            _serviceStartLocation = customerVisit.ServiceLocations?.FirstOrDefault(s => s.ServiceLocationType == ServiceLocationTypes.ServiceStartLocation);
+            _serviceEndLocation = customerVisit.ServiceLocations?.FirstOrDefault(s => s.ServiceLocationType == ServiceLocationTypes.ServiceEndLocation);
 
             CheckDetailsFilled();
         }
@@ -1059,7 +1059,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             if (_visit == null)
             {
                 // The start location is captured only on the first save of a new visit.
-                _serviceStartLocation = await FetchLocation(ServiceLocationTypes.Start);
+                _serviceStartLocation = await FetchLocation(ServiceLocationTypes.ServiceStartLocation);
             }
             
             // Year and odometer text that is blank or not a number is saved as 0.
@@ -1091,7 +1091,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     VehicleDetails = new VehicleDetails
                     {
                         Number = VehicleNumber,
-                        VehicleType = (App.Branch.VehicleType == VehicleTypes.Unknown) ? VehicleTypes.FourWheeler : App.Branch.VehicleType,
+                        VehicleType = (App.Branch.VehicleType == VehicleTypes.None) ? VehicleTypes.FourWheeler : App.Branch.VehicleType,
                         Make = VehicleBrand ?? string.Empty,
                         Model = VehicleModel ?? string.Empty,
                         Color = VehicleColor ?? string.Empty,
@@ -1348,7 +1348,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 {
                     // The end location is captured only for an existing visit, before the final
                     // save.
-                    _serviceEndLocation = await FetchLocation(ServiceLocationTypes.End);
+                    _serviceEndLocation = await FetchLocation(ServiceLocationTypes.ServiceEndLocation);
                 }
 
                 await SaveVisitDetails();

@@ -79,7 +79,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                                 // One row is added per matching vehicle, so a customer with two
                                 // expiring vehicles appears twice. Every type other than
                                 // MotorCycle counts as four-wheeled.
-                                this.Vehicles.Add(new InsuranceDetailViewModel(pass) { VehicleDetails = vehicle, IsFourWheeler = vehicle.VehicleType != VehicleTypes.Motorcycle });
+                                this.Vehicles.Add(new InsuranceDetailViewModel(pass) { VehicleDetails = vehicle, IsFourWheeler = vehicle.VehicleType != VehicleTypes.TwoWheeler });
                             }
                         }
                     }

@@ -306,7 +306,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             MessagingCenter.Subscribe<object>(this, "CustomerReservation", (vm) =>
             {
                 // Only reservations with status Open are counted.
-                this.Reservations = LocalSettings.Reservations.Count(c => c.Status == ReservationStatuses.Open);
+                this.Reservations = LocalSettings.Reservations.Count(c => c.Status == ReservationStatuses.Active);
             });
             if (App.BusinessEntityConfiguration.Category == BusinessCategories.Salon)
                 ShowBilling = true;
@@ -454,7 +454,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             this.BranchName = App.Branch.BranchName;
 
             this.CheckedIn = LocalSettings.CheckIns.Count;
-            this.Reservations = LocalSettings.Reservations.Count(c => c.Status == ReservationStatuses.Open);
+            this.Reservations = LocalSettings.Reservations.Count(c => c.Status == ReservationStatuses.Active);
             this.Visits = LocalSettings.Stats.Visits;
             this.Spend = LocalSettings.Stats.Revenue;
             this.Points = LocalSettings.Stats.PointsAccrued;
@@ -724,7 +724,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
         private async void DisplayDeliveredVehicles()
         {
-            await JobcardNavigation(VisitStatuses.Paid);
+            await JobcardNavigation(VisitStatuses.Delivered);
         }
 
         private void DisplayDateSelector()

@@ -234,7 +234,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             SelectedCompType = OfferTypes.Individual;
             // The argument is true for every vehicle type except Car, so the fuel list depends on
             // the branch's vehicle type.
-            FuelTypes = SydaRel.Infopoint.Base.Struct.AutomobileHelper.GetFuelTypes(App.Branch.VehicleType != VehicleTypes.Car);
+            FuelTypes = SydaRel.Infopoint.Base.Struct.AutomobileHelper.GetFuelTypes(App.Branch.VehicleType != VehicleTypes.FourWheeler);
             // First() throws if the helper returns an empty list.
             FuelType = FuelTypes.First();
             VehicleModel = string.Empty;

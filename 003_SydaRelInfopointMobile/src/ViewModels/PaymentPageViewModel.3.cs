@@ -53,7 +53,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 SelectedInvoiceLabel = InvoiceLabels.FirstOrDefault();
             }
 
-			if (App.BusinessEntityConfiguration.Category == Infopoint.Base.BusinessCategories.HairSalon)
+			if (App.BusinessEntityConfiguration.Category == Infopoint.Base.BusinessCategories.Salon)
 			{
 				ShowServiceStaffHeader = true;
 				ServiceStaffs.Clear();
@@ -88,7 +88,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 				{
 					UserDialogs.Instance.ShowLoading();
 
-					FeesIncluded = App.BusinessEntityConfiguration.FeeMethods.FirstOrDefault(c => c.PaymentMethod == Infopoint.Base.PaymentMethodTypes.CreditCard)?.PaidByCustomer ?? false;
+					FeesIncluded = App.BusinessEntityConfiguration.FeeMethods.FirstOrDefault(c => c.PaymentMethod == Infopoint.Base.PaymentMethodTypes.Card)?.PaidByCustomer ?? false;
 
 					TipAmount = "0.00";
 					NameOnCard = string.Empty;

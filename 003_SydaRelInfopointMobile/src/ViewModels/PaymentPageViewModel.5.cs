@@ -55,13 +55,13 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 									case CampaignProductCategories.Product:
 										sourceProducts.AddRange(_serviceItemList.Where(c => c.ProductId == product.Value || c.ProductCode == product.Value));
 										break;
-									case CampaignProductCategories.ProductClass:
+									case CampaignProductCategories.Class:
 										sourceProducts.AddRange(_serviceItemList.Where(c => c.ProductClass == product.Value));
 										break;
-									case CampaignProductCategories.ProductFineline:
+									case CampaignProductCategories.Fineline:
 										sourceProducts.AddRange(_serviceItemList.Where(c => c.ProductFineline == product.Value));
 										break;
-									case CampaignProductCategories.ProductDepartment:
+									case CampaignProductCategories.Department:
 										sourceProducts.AddRange(_serviceItemList.Where(c => c.ProductDepartment == product.Value));
 										break;
 								}

@@ -131,20 +131,20 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 			var result = new List<ServiceItem>();
 			switch (classificationType)
 			{
-				case ClassificationType.ByClass:
+				case ClassificationType.Class:
 					foreach (var item in amcServiceItems)
 					{
 						// A line matching more than one AMC entry is added once for each match.
 						result.AddRange(serviceItems.Where(c => c.ProductClass == item.Name));
 					}
 					break;
-				case ClassificationType.ByDepartment:
+				case ClassificationType.Department:
 					foreach (var item in amcServiceItems)
 					{
 						result.AddRange(serviceItems.Where(c => c.ProductDepartment == item.Name));
 					}
 					break;
-				case ClassificationType.ByItem:
+				case ClassificationType.Item:
 					foreach (var item in amcServiceItems)
 					{
 						result.AddRange(serviceItems.Where(c => c.ProductId == item.ItemId));

@@ -265,7 +265,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     case CampaignProductCategories.Class: return serviceItem.ProductClass == p.Value;
                     case CampaignProductCategories.Department: return serviceItem.ProductDepartment == p.Value;
                     case CampaignProductCategories.Fineline: return serviceItem.ProductFineline == p.Value;
-                    case CampaignProductCategories.ProductCode: return serviceItem.ProductId == p.Value || serviceItem.ProductCode == p.Value;
+                    case CampaignProductCategories.Product: return serviceItem.ProductId == p.Value || serviceItem.ProductCode == p.Value;
                     default: return false;
                 }
             });
@@ -288,7 +288,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
             switch (feeMethod.Type)
             {
-                case FeeTypes.Amount:
+                case FeeTypes.Fixed:
                     return feeMethod.Value;
 
                 case FeeTypes.Percent:

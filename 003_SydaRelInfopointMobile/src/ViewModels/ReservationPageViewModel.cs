@@ -174,7 +174,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     {
                         // An existing confirmed booking for the customer is reused before a new
                         // one is created, so the customer is not booked twice.
-                        Reservation = LocalSettings.Reservations.FirstOrDefault(c => c.CustomerId == pass.CustomerId && c.Status == ReservationStatuses.Confirmed);
+                        Reservation = LocalSettings.Reservations.FirstOrDefault(c => c.CustomerId == pass.CustomerId && c.Status == ReservationStatuses.Active);
 
                         if (Reservation == null)
                             Reservation = new Reservation(App.BusinessEntityConfiguration, pass);
@@ -191,7 +191,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     // Pending and confirmed bookings can be changed or cancelled. Check-in is
                     // offered only when the booking is for the current start date.
                     if (Reservation.Status == ReservationStatuses.Pending ||
-                        Reservation.Status == ReservationStatuses.Confirmed)
+                        Reservation.Status == ReservationStatuses.Active)
                     {
                         CanCancel = true;
                         CanCheckIn = Reservation.ReservationDT.Date == SydaRel.Infopoint.Mobile.Helpers.Utils.GetStartDate();
@@ -199,13 +199,13 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                         SelectedTime = Reservation.ReservationDT.ToLocalTime();
                         SelectedDate = Reservation.ReservationDT.ToLocalTime().Date;
                     }
-                    else if (Reservation.Status != ReservationStatuses.Confirmed && 
+                    else if (Reservation.Status != ReservationStatuses.Active && 
                         Reservation.Status != ReservationStatuses.CheckedIn &&
                         Reservation.Status != ReservationStatuses.Pending &&
                         Reservation.Status != ReservationStatuses.Created)
                     {
                         ViewOnly = true;
-                        CanCheckIn = CanCancel = Reservation.Status == ReservationStatuses.Confirmed;
+                        CanCheckIn = CanCancel = Reservation.Status == ReservationStatuses.Active;
                         SelectedDate = Reservation.ReservationDT.ToLocalTime().Date;
                         SelectedTime = Reservation.ReservationDT.ToLocalTime();
                         Times.Clear();
@@ -569,7 +569,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
                 // A confirmed booking with the same UTC time, no change in amount due and the same
                 // staff member counts as unchanged, so no request is sent.
-                if (Reservation.Status == ReservationStatuses.Confirmed &&
+                if (Reservation.Status == ReservationStatuses.Active &&
                     Reservation.ReservationDT == reservation.ToUniversalTime() &&
                     Amount == 0 &&
                     Reservation?.ReservationForUserId == SelectedStaff?.Id)

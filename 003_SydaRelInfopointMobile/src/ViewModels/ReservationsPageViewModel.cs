@@ -213,7 +213,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 Reservations.Add(new ReservationViewModel
                 {
                     CustomerId = reservation.CustomerId,
-                    CustomerName = UseStaffName ? (string.IsNullOrWhiteSpace(reservation.ReservationForUserId) ? "Not Assigned" : reservation.ReservationForUsername ?? "") : reservation.CustomerName + " " + reservation.MobileNumber + (reservation.Status == ReservationStatuses.SELECTED ? " (pending)" : string.Empty),
+                    CustomerName = UseStaffName ? (string.IsNullOrWhiteSpace(reservation.ReservationForUserId) ? "Not Assigned" : reservation.ReservationForUsername ?? "") : reservation.CustomerName + " " + reservation.MobileNumber + (reservation.Status == ReservationStatuses.Pending ? " (pending)" : string.Empty),
                     Description = reservation.ServiceDesc,
                     EndTime = reservation.ReservationDT.ToLocalTime().AddMinutes((double)totalDuration),
                     Id = id,

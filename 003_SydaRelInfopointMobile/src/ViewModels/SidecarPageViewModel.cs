@@ -434,7 +434,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             {
                 return 0.1M;
             }
-            else if (_walletPayRequest.FeeMethod.Type == FeeTypes.Flat)
+            else if (_walletPayRequest.FeeMethod.Type == FeeTypes.Fixed)
             {
                 return _walletPayRequest.FeeMethod.Value;
             }

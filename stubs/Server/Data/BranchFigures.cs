@@ -18,11 +18,11 @@ namespace SydaRel.Infopoint.Server.Data
     /// </summary>
     public sealed class BranchFigures
     {
-        private static readonly string[] OpenedStatuses = { "Open", "Created" };
-        private static readonly string[] AssignedStatuses = { "Assigned", "Submitted" };
-        private static readonly string[] InProgressStatuses = { "WorkInProgress", "Started", "JobCardInProgress" };
-        private static readonly string[] CompletedStatuses = { "Completed", "Closed", "JobCardCompleted" };
-        private static readonly string[] DeliveredStatuses = { "Delivered", "Paid" };
+        private static readonly string[] OpenedStatuses = { "Open" };
+        private static readonly string[] AssignedStatuses = { "Assigned" };
+        private static readonly string[] InProgressStatuses = { "WorkInProgress" };
+        private static readonly string[] CompletedStatuses = { "Completed", "Closed" };
+        private static readonly string[] DeliveredStatuses = { "Delivered" };
         private static readonly string[] FinishedCampaignStatuses = { "Ended", "Deleted", "Expired" };
 
         private readonly DataStore _store;
@@ -243,12 +243,12 @@ namespace SydaRel.Infopoint.Server.Data
         }
 
         /// <summary>
-        /// Whether a jobcard's status is in the group a report asks for: "JobCardInProgress" (the
-        /// in-progress statuses) or "JobCardCompleted" (the completed ones, awaiting payment).
+        /// Whether a jobcard's status is in the group a report asks for: "WorkInProgress" or
+        /// "Completed" (the completed ones, awaiting payment).
         /// </summary>
         public static bool InStatusGroup(string group, string status)
         {
-            return (group == "JobCardInProgress" ? InProgressStatuses : group == "JobCardCompleted" ? CompletedStatuses : new[] { group }).Contains(status);
+            return (group == "Completed" ? CompletedStatuses : new[] { group }).Contains(status);
         }
 
         private static JObject ToReservation(CustomerVisit visit, JObject raw, string businessId)

@@ -164,7 +164,7 @@ namespace SydaRel.Infopoint.Server.Data
 
         /// <summary>
         /// The jobcards of the period in every branch of the businesses, in the status group
-        /// asked ("JobCardInProgress", "JobCardCompleted", or every status when empty).
+        /// asked ("WorkInProgress", "Completed", or every status when empty).
         /// </summary>
         public List<StoredDocument<CustomerVisit>> EnterpriseJobcards(IEnumerable<string> businessIds, DateTime startUtc, DateTime endUtc, string status)
         {

@@ -86,7 +86,6 @@ namespace SydaRel.Infopoint.Server.Routes
             var business = Json.ToTyped<BusinessEntity>(document);
             switch (request.AppAdminUpdateType)
             {
-                case AppAdminUpdateTypes.TrialExtended:
                 case AppAdminUpdateTypes.ExtendTrial:
                     if (request.TrialEndDate == default || Json.ToUtc(request.TrialEndDate) < business.CreatedDT)
                     {
@@ -96,7 +95,6 @@ namespace SydaRel.Infopoint.Server.Routes
                     document["TrialEndDate"] = Json.FromTyped(Json.ToUtc(request.TrialEndDate));
                     break;
 
-                case AppAdminUpdateTypes.SubscriptionExtended:
                 case AppAdminUpdateTypes.UpdateSubscription:
                     if (Json.ToUtc(request.SubscriptionEndDate) <= Json.ToUtc(request.SubscriptionStartDate))
                     {
@@ -107,7 +105,6 @@ namespace SydaRel.Infopoint.Server.Routes
                     document["SubscriptionEndDate"] = Json.FromTyped(Json.ToUtc(request.SubscriptionEndDate));
                     break;
 
-                case AppAdminUpdateTypes.ModuleUpdate:
                 case AppAdminUpdateTypes.UpdateModules:
                     var catalogue = Modules();
                     var keys = (request.AppModules ?? new List<AppModule>()).Select(m => m.Key).Distinct().ToList();
@@ -120,10 +117,9 @@ namespace SydaRel.Infopoint.Server.Routes
                     document["EnabledModules"] = Json.FromTyped(catalogue.Where(m => keys.Contains(m.Key)).ToList());
                     break;
 
-                case AppAdminUpdateTypes.FeeUpdate:
                 case AppAdminUpdateTypes.UpdatePaymentMethod:
                     var fees = request.Fees ?? new List<FeeMethod>();
-                    if (fees.Any(f => f.Value < 0 || f.Constant < 0 || (f.Type == FeeTypes.Percent || f.Type == FeeTypes.Percent) && f.Value > 100))
+                    if (fees.Any(f => f.Value < 0 || f.Constant < 0 || (f.Type == FeeTypes.Percent || f.Type == FeeTypes.Mixed) && f.Value > 100))
                     {
                         return ServiceReply.Refuse("A fee cannot be negative, nor a percentage above 100.");
                     }
@@ -134,7 +130,6 @@ namespace SydaRel.Infopoint.Server.Routes
                     document["Loyalty"] = request.Loyalty;
                     break;
 
-                case AppAdminUpdateTypes.BranchSetupLimit:
                 case AppAdminUpdateTypes.UpdateBranchSetupLimit:
                     var branchCount = business.BranchLocations?.Count ?? 0;
                     if (request.MaximumBranchesAllowed < Math.Max(1, branchCount))

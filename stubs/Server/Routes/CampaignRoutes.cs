@@ -71,7 +71,7 @@ namespace SydaRel.Infopoint.Server.Routes
             if (approving)
             {
                 var now = DateTime.UtcNow;
-                campaign.Status = Json.ToUtc(campaign.Start) <= now ? CampaignStatus.Live : CampaignStatus.Approved;
+                campaign.Status = Json.ToUtc(campaign.Start) <= now ? CampaignStatus.Active : CampaignStatus.Approved;
                 campaign.Invited = Send(campaign);
             }
             else
@@ -102,7 +102,7 @@ namespace SydaRel.Infopoint.Server.Routes
             }
 
             var campaign = Json.ToTyped<Campaign>(stored);
-            if (campaign.Status != CampaignStatus.Live && campaign.Status != CampaignStatus.Paused)
+            if (campaign.Status != CampaignStatus.Active && campaign.Status != CampaignStatus.Paused)
             {
                 return ServiceReply.Refuse("Only a live or paused campaign can be ended.");
             }
@@ -122,7 +122,7 @@ namespace SydaRel.Infopoint.Server.Routes
         {
             var segments = campaign.Segments ?? new List<CampaignSegment>();
             var tiers = segments.Where(s => s.Type == CampaignSegmentTypes.Tier).Select(s => s.Value).ToList();
-            var localities = segments.Where(s => s.Type == CampaignSegmentTypes.Locality).Select(s => s.Value).ToList();
+            var localities = segments.Where(s => s.Type == CampaignSegmentTypes.Location).Select(s => s.Value).ToList();
             var channels = (campaign.Channels ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
             var text = string.Join(" ", new[] { campaign.Name, campaign.CreativeLine1, campaign.CreativeLine2, campaign.CreativeLine3, campaign.CreativeLine4 }
                 .Where(line => !string.IsNullOrWhiteSpace(line)));

@@ -255,9 +255,9 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 Benefits = new List<AMCPlanBenefit>
                 {
                     new AMCPlanBenefit { BenefitId = "ben-oil", Description = "Engine oil discount", BenefitType = AMCBenefitType.DiscountPercentage, BenefitValue = 10, MaximumNoOfRedemptions = 2,
-                        BenefitApplicableFor = ServiceItemType.Spare, ApplicableBenefitClassificationType = ClassificationType.ByItem, Items = new List<AMCServiceItem> { new AMCServiceItem { ItemId = "prd-oil", Name = "Engine Oil" } } },
+                        BenefitApplicableFor = ServiceItemType.Spare, ApplicableBenefitClassificationType = ClassificationType.Item, Items = new List<AMCServiceItem> { new AMCServiceItem { ItemId = "prd-oil", Name = "Engine Oil" } } },
                     new AMCPlanBenefit { BenefitId = "ben-wash", Description = "Free car wash", BenefitType = AMCBenefitType.Free, MaximumNoOfRedemptions = 4,
-                        BenefitApplicableFor = ServiceItemType.Service, ApplicableBenefitClassificationType = ClassificationType.ByItem, Items = new List<AMCServiceItem> { new AMCServiceItem { ItemId = "prd-wash", Name = "Car Wash" } } }
+                        BenefitApplicableFor = ServiceItemType.Service, ApplicableBenefitClassificationType = ClassificationType.Item, Items = new List<AMCServiceItem> { new AMCServiceItem { ItemId = "prd-wash", Name = "Car Wash" } } }
                 }
             };
         }

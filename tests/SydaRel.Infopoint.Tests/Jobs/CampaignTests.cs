@@ -183,7 +183,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             harness.Seed(new Product { Id = "prd-shampoo", BusinessId = "biz-salon", Code = "SH1", ShortDesc = "Herbal Shampoo", Description = "Herbal Shampoo", Price = 250 });
             harness.Seed(new Product { Id = "prd-oil", BusinessId = "biz-salon", Code = "OI1", ShortDesc = "Hair Oil", Description = "Hair Oil", Price = 180 });
             harness.Seed(new Product { Id = "prd-comb", BusinessId = "biz-salon", Code = "CB1", ShortDesc = "Wooden Comb", Description = "Wooden Comb", Price = 90 });
-            harness.Seed(new Campaign { Id = "camp-diwali", BusinessId = "biz-salon", BranchId = "br-main", Name = "Diwali Glow", Start = DateTime.UtcNow.AddDays(-2), End = DateTime.UtcNow.AddDays(10), Status = CampaignStatus.Live, Segments = new List<CampaignSegment>() });
+            harness.Seed(new Campaign { Id = "camp-diwali", BusinessId = "biz-salon", BranchId = "br-main", Name = "Diwali Glow", Start = DateTime.UtcNow.AddDays(-2), End = DateTime.UtcNow.AddDays(10), Status = CampaignStatus.Active, Segments = new List<CampaignSegment>() });
         }
     }
 }

@@ -317,7 +317,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 AuthMode = AuthModes.OTP,
                 TrialEndDate = DateTime.UtcNow.AddDays(-30),
                 SubscriptionEndDate = DateTime.UtcNow.Date.AddMonths(6),
-                BranchLocations = new List<BranchLocation> { new BranchLocation { BranchId = "br-main", BranchName = "Pit Stop Main", CountryCode = countryCode, City = "Springfield", VehicleType = VehicleTypes.Car } },
+                BranchLocations = new List<BranchLocation> { new BranchLocation { BranchId = "br-main", BranchName = "Pit Stop Main", CountryCode = countryCode, City = "Springfield", VehicleType = VehicleTypes.FourWheeler } },
                 Tiers = new List<Tier> { new Tier { Name = "Silver", Level = "1", Default = true, PointsEarnRatio = 1, PointsRedemptionRatio = 1 } },
                 EnabledModules = jobcards ? new List<AppModule> { new AppModule { Key = "Jobcard", IsAvailableOnTrial = true } } : new List<AppModule>()
             });
@@ -354,7 +354,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 Make = "Honda",
                 Model = "Civic",
                 Color = color,
-                VehicleType = VehicleTypes.Car,
+                VehicleType = VehicleTypes.FourWheeler,
                 VehicleInsuranceDetails = new VehicleInsuranceDetails { PolicyNumber = "POL-" + number, ExpiryDate = insuranceExpiry }
             };
         }

@@ -58,7 +58,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             list = phone.WaitUntil(s => s.Page is ExpenseManagementPage && s.Shows("Receipt paper"));
             Assert.True(list.Shows("$290.00"), list.Text);
             var expenses = harness.Server.Store.Typed<Expense>(BusinessId).OrderByDescending(e => e.Amount).ToList();
-            Assert.Equal((250, "Supplies", "JC00007", ExpenseStatus.Pending), (expenses[0].Amount, expenses[0].Category, expenses[0].JobCardId, expenses[0].Status));
+            Assert.Equal((250, "Supplies", "JC00007", ExpenseStatus.Active), (expenses[0].Amount, expenses[0].Category, expenses[0].JobCardId, expenses[0].Status));
             Assert.Equal((40, "Supplies", "Receipt paper"), (expenses[1].Amount, expenses[1].Category, expenses[1].Description));
             Assert.True(File.Exists(Path.Combine(harness.Folder, "photos", Path.GetFileName(expenses[1].ExpenseImageData))));
             Assert.Equal(new[] { "Supplies" }, harness.Server.Store.Typed<BusinessEntity>(BusinessId).Single().ExpenseCategories);
@@ -113,7 +113,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
 
         private static void SeedExpense(JobHarness harness, string id, string description, int amount)
         {
-            harness.Seed(new Expense { Id = id, BusinessId = BusinessId, BranchId = "br-lake", ExpenseDateUtc = DateTime.Today.AddHours(9).ToUniversalTime(), Category = "Shop", Description = description, Amount = amount, UserName = "Lee Owner", Status = ExpenseStatus.Pending });
+            harness.Seed(new Expense { Id = id, BusinessId = BusinessId, BranchId = "br-lake", ExpenseDateUtc = DateTime.Today.AddHours(9).ToUniversalTime(), Category = "Shop", Description = description, Amount = amount, UserName = "Lee Owner", Status = ExpenseStatus.Active });
         }
 
         private static Screen OpenExpenses(StandInPhone phone)

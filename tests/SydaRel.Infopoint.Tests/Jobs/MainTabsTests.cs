@@ -133,7 +133,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             });
             harness.Seed(new CustomerPass { Id = "pass-meena", BusinessId = "biz-salon", CustomerId = "cus-meena", UserName = "Meena Iyer", CountryCode = "+91", MobileNumber = "9000000001", TierName = "Silver" });
             harness.Seed(new CustomerPass { Id = "pass-suresh", BusinessId = "biz-salon", CustomerId = "cus-suresh", UserName = "Suresh Nair", CountryCode = "+91", MobileNumber = "9000000002", TierName = "Silver" });
-            harness.Seed(new Campaign { Id = "camp-diwali", BusinessId = "biz-salon", BranchId = "br-main", Name = "Diwali Glow", Start = DateTime.UtcNow.AddDays(-2), End = DateTime.UtcNow.AddDays(10), Status = CampaignStatus.Live, Segments = new List<CampaignSegment>() });
+            harness.Seed(new Campaign { Id = "camp-diwali", BusinessId = "biz-salon", BranchId = "br-main", Name = "Diwali Glow", Start = DateTime.UtcNow.AddDays(-2), End = DateTime.UtcNow.AddDays(10), Status = CampaignStatus.Active, Segments = new List<CampaignSegment>() });
             harness.Seed(new Campaign { Id = "camp-other", BusinessId = "biz-other", BranchId = "br-other", Name = "Old Summer Offer", Start = DateTime.UtcNow.AddDays(-90), End = DateTime.UtcNow.AddDays(-60), Status = CampaignStatus.Ended, Segments = new List<CampaignSegment>() });
             harness.Seed(new MessageData
             {

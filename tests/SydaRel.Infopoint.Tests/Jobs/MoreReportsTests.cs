@@ -51,7 +51,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             Seed(harness, "biz-north", BusinessCategories.Automobile, "5550119002", enterpriseAdmin: true);
             Seed(harness, "biz-south", BusinessCategories.Automobile, "5550119003", enterpriseAdmin: false);
             Seed(harness, "biz-other", BusinessCategories.Automobile, "5550119004", enterpriseAdmin: false, enterpriseId: "ENT-OTHER");
-            SeedJobcard(harness, "biz-north", "jc-n1", LastMonth.AddDays(2), "JobCardInProgress", 200m);
+            SeedJobcard(harness, "biz-north", "jc-n1", LastMonth.AddDays(2), "WorkInProgress", 200m);
             SeedJobcard(harness, "biz-south", "jc-s1", LastMonth.AddDays(5), "Completed", 300m);
             SeedJobcard(harness, "biz-south", "jc-s2", LastMonth.AddMonths(-1).AddDays(5), "Completed", 50m);
             SeedJobcard(harness, "biz-other", "jc-o1", LastMonth.AddDays(5), "Completed", 999m);

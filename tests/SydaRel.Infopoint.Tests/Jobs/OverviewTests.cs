@@ -186,7 +186,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 CashPayment = total,
                 PaidAmount = total,
                 Paid = true,
-                Status = "Paid",
+                Status = "Delivered",
                 ServiceItems = lines.Select(line => new ServiceItem
                 {
                     ProductId = "product-" + line.Description.ToLowerInvariant(),

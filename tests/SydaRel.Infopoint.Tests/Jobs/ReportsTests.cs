@@ -275,7 +275,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 PaidAmount = cash + card,
                 PaymentAmount = cash + card,
                 Paid = true,
-                Status = "Paid",
+                Status = "Delivered",
                 ServiceItems = new[] { new ServiceItem { ProductId = "p-service", Description = "Service", Quantity = 1, Price = spend, TotalPrice = spend, Service = true } }.ToList()
             });
         }

@@ -30,7 +30,7 @@ namespace SydaRel.Infopoint.Tests.Server
             var end = new DateTime(2026, 3, 7, 23, 59, 59, DateTimeKind.Utc);
             foreach (var (id, business, date) in new[] { ("e-first", "biz-a", start), ("e-last", "biz-a", end), ("e-after", "biz-a", end.AddSeconds(1)), ("e-other", "biz-b", start) })
             {
-                harness.Seed(new Expense { Id = id, BusinessId = business, BranchId = "br-" + business, ExpenseDateUtc = date, Amount = 10, Status = ExpenseStatus.Pending });
+                harness.Seed(new Expense { Id = id, BusinessId = business, BranchId = "br-" + business, ExpenseDateUtc = date, Amount = 10, Status = ExpenseStatus.Active });
             }
 
             using var client = Client(harness, "user-biz-a");
@@ -39,7 +39,7 @@ namespace SydaRel.Infopoint.Tests.Server
 
             var voided = await PostAsync(client, harness, "biz-a", "/Expense/SaveExpense", new ExpenseRequest { ExpenseId = "e-other", Status = ExpenseStatus.Void });
             Assert.False(voided["Data"].Value<bool>("IsResponseSaved"));
-            Assert.Equal(ExpenseStatus.Pending, harness.Server.Store.Typed<Expense>("biz-b").Single().Status);
+            Assert.Equal(ExpenseStatus.Active, harness.Server.Store.Typed<Expense>("biz-b").Single().Status);
         }
 
         [Fact]
@@ -50,12 +50,12 @@ namespace SydaRel.Infopoint.Tests.Server
             SeedBusiness(harness, "biz-b", "ENT-1", enterpriseAdmin: false);
             SeedBusiness(harness, "biz-c", "ENT-2", enterpriseAdmin: true);
             var day = new DateTime(2026, 3, 5, 10, 0, 0, DateTimeKind.Utc);
-            foreach (var (id, business, status) in new[] { ("jc-1", "biz-a", "Completed"), ("jc-2", "biz-b", "Closed"), ("jc-3", "biz-b", "JobCardCompleted"), ("jc-4", "biz-a", "WorkInProgress"), ("jc-5", "biz-c", "Completed") })
+            foreach (var (id, business, status) in new[] { ("jc-1", "biz-a", "Completed"), ("jc-2", "biz-b", "Closed"), ("jc-3", "biz-b", "Completed"), ("jc-4", "biz-a", "WorkInProgress"), ("jc-5", "biz-c", "Completed") })
             {
                 harness.Seed(new CustomerVisit { Id = id, BusinessId = business, BranchId = "br-" + business, VisitType = VisitType.Jobcard, JobcardNumber = "JC-" + id, CheckIn = day, Spend = 100, Status = status });
             }
 
-            var request = new AllJobcardsReportRequest { EnterpriseId = "ENT-1", Status = "JobCardCompleted", StartDT = day.Date, EndDT = day.Date.AddDays(1) };
+            var request = new AllJobcardsReportRequest { EnterpriseId = "ENT-1", Status = "Completed", StartDT = day.Date, EndDT = day.Date.AddDays(1) };
             using var admin = Client(harness, "user-biz-a");
             var report = (await PostAsync(admin, harness, "biz-a", "/Reports/AllJobcardsReport", request)).Value<string>("Data");
             Assert.Contains("<th>3 jobcards</th>", report);

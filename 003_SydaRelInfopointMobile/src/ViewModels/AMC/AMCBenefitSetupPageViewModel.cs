@@ -106,13 +106,13 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
 
                 switch (SelectedClassificationType)
                 {
-                    case ClassificationType.ByClass:
+                    case ClassificationType.Class:
                         ClassSelected = true;
                         break;
-                    case ClassificationType.ByDepartment:
+                    case ClassificationType.Department:
                         DepartmentSelected = true;
                         break;
-                    case ClassificationType.ByItem:
+                    case ClassificationType.Item:
                         ByItemSelected = true;
                         break;
                     case ClassificationType.All:
@@ -163,7 +163,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
                 {
                     switch (SelectedClassificationType)
                     {
-                        case ClassificationType.ByItem:
+                        case ClassificationType.Item:
                             var product = (Product)item;
                             // Entries are de-duplicated by ItemId. Categories and departments use
                             // their Name as ItemId, so two entries with the same name collapse
@@ -177,7 +177,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
                                     Code = product.Code
                                 });
                             break;
-                        case ClassificationType.ByClass:
+                        case ClassificationType.Class:
                             var category = (AMCItemsViewModel)item;
                             if (!AMCItems.Any(a => a.ItemId == category.Name))
                                 AMCItems.Add(new AMCServiceItem
@@ -186,7 +186,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
                                     Name = category.Name
                                 });
                             break;
-                        case ClassificationType.ByDepartment:
+                        case ClassificationType.Department:
                             var department = (AMCItemsViewModel)item;
                             if (!AMCItems.Any(a => a.ItemId == department.Name))
                                 AMCItems.Add(new AMCServiceItem
@@ -298,7 +298,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
             if (SelectedAMCBenefitType == AMCBenefitType.Free || FreeSelected)
             {
                 FreeSelected = true;
-                SelectedClassificationType = ClassificationType.ByItem;
+                SelectedClassificationType = ClassificationType.Item;
                 ByItemSelected = true;
             }
 

@@ -170,15 +170,15 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
             // its three lists to these flags. An unknown value leaves all three false.
             switch (_classificationType)
             {
-                case ClassificationType.ByItem:
+                case ClassificationType.Item:
                     ByItem = true;
                     ByClass = ByDepartment = false;
                     break;
-                case ClassificationType.ByClass:
+                case ClassificationType.Class:
                     ByClass = true;
                     ByDepartment = ByItem = false;
                     break;
-                case ClassificationType.ByDepartment:
+                case ClassificationType.Department:
                     ByDepartment = true;
                     ByClass = ByItem = false;
                     break;
@@ -226,7 +226,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
         {
             switch (_classificationType)
             {
-                case ClassificationType.ByItem:
+                case ClassificationType.Item:
                 {
                     var product = (ProductViewModel) selectedValue;
                     product.Selected = !product.Selected;
@@ -260,7 +260,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
                     break;
                 }
 
-                case ClassificationType.ByClass:
+                case ClassificationType.Class:
                 {
                     var productClassViewModel = (AMCItemsViewModel) selectedValue;
                     productClassViewModel.Selected = !productClassViewModel.Selected;
@@ -290,7 +290,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
                     break;
                 }
 
-                case ClassificationType.ByDepartment:
+                case ClassificationType.Department:
                 {
                     var productDepartmentViewModel = (AMCItemsViewModel) selectedValue;
                     productDepartmentViewModel.Selected = !productDepartmentViewModel.Selected;
@@ -344,19 +344,19 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
 
             switch (_classificationType)
             {
-                case ClassificationType.ByItem:
+                case ClassificationType.Item:
                     // The members read here are resolved at run time through dynamic; ByItem
                     // entries must expose ShortDesc, and a missing member throws a
                     // RuntimeBinderException instead of failing to compile.
                     msg = string.Join(Environment.NewLine, SelectedProductList.Select(p => ((dynamic) p).ShortDesc));
                     break;
-                case ClassificationType.ByClass:
+                case ClassificationType.Class:
                     // ByClass entries are AMCItemsViewModel objects built with only Name set, so
                     // ClassName must exist on that type or the dynamic call throws when the list
                     // is shown.
                     msg = string.Join(Environment.NewLine, SelectedProductList.Select(p => ((dynamic) p).ClassName));
                     break;
-                case ClassificationType.ByDepartment:
+                case ClassificationType.Department:
                     // Same run-time binding as above, but for DepartmentName on the department
                     // entries.
                     msg = string.Join(Environment.NewLine, SelectedProductList.Select(p => ((dynamic) p).DepartmentName));
@@ -399,7 +399,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
         {
             CanNavigate = false;
 
-            if (_classificationType == ClassificationType.ByItem)
+            if (_classificationType == ClassificationType.Item)
             {
                 if (product != null)
                     await NavigationService.NavigateAsync("ProductDetailPage",
@@ -435,7 +435,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
 
             switch (_classificationType)
             {
-                case ClassificationType.ByItem:
+                case ClassificationType.Item:
                     // In ByItem mode any matching field among Code, descriptions, class,
                     // department, fineline, SKU, UPC, manufacturer or vendor includes the product.
                     // Results are sorted by ShortDesc.
@@ -462,7 +462,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
                                 Products.Add(new ProductViewModel(CommandProductDetails, product));
 
                     break;
-                case ClassificationType.ByClass:
+                case ClassificationType.Class:
                     Categories.Clear();
 
                     // Classes are distinct by exact string, so "Pumps" and "PUMPS" become two
@@ -492,7 +492,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
                     }
 
                     break;
-                case ClassificationType.ByDepartment:
+                case ClassificationType.Department:
                     Departments.Clear();
 
                     // Departments are grouped the same way as classes above: exact-string

@@ -129,7 +129,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Admin
 			try
 			{
 				CanNavigate = false;
-				Save(AppAdminUpdateTypes.ModuleUpdate);
+				Save(AppAdminUpdateTypes.UpdateModules);
 			}
 			finally
 			{
@@ -157,7 +157,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Admin
 					await UserDialogs.Instance.AlertAsync(AppMessages.ErrorSubscriptionStartAndEnd, AppResources.StringError, AppResources.StringOK);
 					return;
 				}
-				Save(AppAdminUpdateTypes.SubscriptionExtended);
+				Save(AppAdminUpdateTypes.UpdateSubscription);
 			}
 			finally
 			{
@@ -169,7 +169,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Admin
 			try
 			{
 				CanNavigate = false;
-				Save(AppAdminUpdateTypes.TrialExtended);
+				Save(AppAdminUpdateTypes.ExtendTrial);
 			}
 			finally
 			{
@@ -223,7 +223,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Admin
 				}
 				// Saves even when no fee method matches the selection, so the other fields are
 				// still posted.
-				Save(AppAdminUpdateTypes.FeeUpdate);
+				Save(AppAdminUpdateTypes.UpdatePaymentMethod);
 			}
 			finally
 			{
@@ -235,7 +235,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Admin
 			try
 			{
 				CanNavigate = false;
-				Save(AppAdminUpdateTypes.BranchSetupLimit);
+				Save(AppAdminUpdateTypes.UpdateBranchSetupLimit);
 			}
 			finally
 			{
@@ -258,7 +258,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Admin
 				var entity = await this.ServiceClient.PostAsync<UpdateBusinessConfigRequest, BusinessEntity>(MethodOperations.API, "Post", "{0}/Business/UpdateBusinessConfigByAdmin", new UpdateBusinessConfigRequest
 				{
 					BusinessId = App.BusinessEntityConfiguration.Id,
-					TrialEndDate = updateType.Equals(AppAdminUpdateTypes.TrialExtended) ? TrialEnd.Date.AddDays(1).AddMinutes(-1).ToUniversalTime() : DateTime.UtcNow,
+					TrialEndDate = updateType.Equals(AppAdminUpdateTypes.ExtendTrial) ? TrialEnd.Date.AddDays(1).AddMinutes(-1).ToUniversalTime() : DateTime.UtcNow,
 					SubscriptionStartDate = SubscriptionStart.Date.AddMinutes(1).ToUniversalTime(),
 					SubscriptionEndDate = SubscriptionEnd.Date.AddDays(1).AddMinutes(-1).ToUniversalTime(),
 					AppAdminUpdateType = updateType,
@@ -277,19 +277,19 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Admin
 					App.BusinessEntityConfiguration = entity;
 					switch (updateType)
 					{
-						case AppAdminUpdateTypes.FeeUpdate:
+						case AppAdminUpdateTypes.UpdatePaymentMethod:
 							await UserDialogs.Instance.AlertAsync(AppMessages.BusinessUpdated);
 							break;
-						case AppAdminUpdateTypes.TrialExtended:
-						case AppAdminUpdateTypes.SubscriptionExtended:
-							await UserDialogs.Instance.AlertAsync(updateType == AppAdminUpdateTypes.TrialExtended ? AppMessages.TrialPeriodExtended : AppMessages.SubscriptionUpdate, AppResources.StringInfo, AppResources.StringOK);
+						case AppAdminUpdateTypes.ExtendTrial:
+						case AppAdminUpdateTypes.UpdateSubscription:
+							await UserDialogs.Instance.AlertAsync(updateType == AppAdminUpdateTypes.ExtendTrial ? AppMessages.TrialPeriodExtended : AppMessages.SubscriptionUpdate, AppResources.StringInfo, AppResources.StringOK);
 							// The date fields are reloaded from the server's reply so that the
 							// screen shows the saved values.
 							TrialEnd = App.BusinessEntityConfiguration.TrialEndDate;
 							SubscriptionStart = App.BusinessEntityConfiguration.SubscriptionDate;
 							SubscriptionEnd = App.BusinessEntityConfiguration.SubscriptionEndDate;
 							break;
-						case AppAdminUpdateTypes.ModuleUpdate:
+						case AppAdminUpdateTypes.UpdateModules:
 							await UserDialogs.Instance.AlertAsync(AppMessages.AppModulesUpdated);
 							break;
 					}

@@ -92,7 +92,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Base
             string classification = string.Empty;
             switch (serviceItemBy)
             {
-                case ClassificationType.Category:
+                case ClassificationType.Class:
                     classification = _includedItems > 1 ? AppResources.StringCategories : AppResources.StringCategory;
                     return $"{GetItemType(serviceItemType)} {AppResources.StringFree.ToLower()} from {_includedItems} {classification?.ToLower()}";
                 case ClassificationType.Department:
@@ -118,11 +118,11 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Base
         {
             switch (serviceItemType)
             {
-                case ServiceItemType.Product:
+                case ServiceItemType.Spare:
                     return plural ? AppResources.StringSpares : AppResources.StringSpare;
                 case ServiceItemType.Service:
                     return plural ? AppResources.TitleServices : AppResources.StringService;
-                case ServiceItemType.Material:
+                case ServiceItemType.Consumable:
                     return plural ? AppResources.StringConsumables : AppResources.StringConsumable;
                 case ServiceItemType.Labour:
                     return plural ? AppResources.StringLabours : AppResources.StringLabour;
@@ -139,7 +139,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Base
 
             switch (aMCServiceItemBy)
             {
-                case ClassificationType.Category:
+                case ClassificationType.Class:
                     return _includedItems > 1 ? $"{GetItemType(serviceItemType)?.ToLower()} from {_includedItems} {AppResources.StringCategories.ToLower()}" : $"{GetItemType(serviceItemType)?.ToLower()} from {_includedItems} {AppResources.StringCategory.ToLower()}";
 
                 case ClassificationType.Department:

@@ -47,11 +47,11 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Base
             // creative lines.
             Utils.Copy(campaign, this);
 
-            CanEnd = campaign.Status == CampaignStatus.Live || campaign.Status == CampaignStatus.Paused;
+            CanEnd = campaign.Status == CampaignStatus.Active || campaign.Status == CampaignStatus.Paused;
             // Admins may always edit; everyone else is blocked while the campaign is live,
             // approved, paused or of unknown status.
-            CanEdit = App.Admin || !(campaign.Status == CampaignStatus.Live || campaign.Status == CampaignStatus.Approved || campaign.Status == CampaignStatus.Paused || campaign.Status == CampaignStatus.Unknown);
-            CanDelete = App.Admin || !(campaign.Status == CampaignStatus.Live || campaign.Status == CampaignStatus.Approved || campaign.Status == CampaignStatus.Paused || campaign.Status == CampaignStatus.Unknown);
+            CanEdit = App.Admin || !(campaign.Status == CampaignStatus.Active || campaign.Status == CampaignStatus.Approved || campaign.Status == CampaignStatus.Paused || campaign.Status == CampaignStatus.Unknown);
+            CanDelete = App.Admin || !(campaign.Status == CampaignStatus.Active || campaign.Status == CampaignStatus.Approved || campaign.Status == CampaignStatus.Paused || campaign.Status == CampaignStatus.Unknown);
             CanApprove = campaign.Status == CampaignStatus.Draft || campaign.Status == CampaignStatus.Hidden || campaign.Status == CampaignStatus.Inactive;
             Duration = $"{campaign.Start.GetLocalDateString("MMM dd, yyyy")} - {campaign.End.GetLocalDateString("MMM dd, yyyy")}";
             SegmentDesc = $"{AppResources.StringCustomers}: {(campaign.Segments.Any() ? string.Join(", ", campaign.Segments.Select(c => c.Value)) : AppResources.StringAll)}";

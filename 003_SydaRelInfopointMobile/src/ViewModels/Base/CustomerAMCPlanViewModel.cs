@@ -53,7 +53,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Base
                     DateDescription = AppResources.StringEndsOn;
                     StatusColor = Color.Green;
                     break;
-                case CustomerAMCPlanStatus.Queued:
+                case CustomerAMCPlanStatus.InQueue:
                     IsQueue = true;
                     DateDescription = AppResources.StringStartsFrom;
                     StatusColor = Color.Orange;

@@ -151,7 +151,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Base
                 // Waiting, Started and Cancelled are orange, Completed green, and anything else,
                 // including a blank status, red.
                 VisitStatusColor = Status == VisitStatuses.Waiting.ToString() ||
-                    Status == VisitStatuses.Started.ToString() ||
+                    Status == VisitStatuses.WorkInProgress.ToString() ||
                     Status == VisitStatuses.Cancelled.ToString() ?
                         Color.DarkOrange :
                         Status == VisitStatuses.Completed.ToString() ?
@@ -177,7 +177,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Base
             }
 
             // A null VehicleDetails counts as four-wheeler, as does every type but BikeScooter.
-            this.IsFourWheeler = this.VehicleDetails?.VehicleType != VehicleTypes.BikeScooter;
+            this.IsFourWheeler = this.VehicleDetails?.VehicleType != VehicleTypes.TwoWheeler;
 
             // Show
             if (String.IsNullOrEmpty(customerVisit.InvoiceNumber))

@@ -120,12 +120,12 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Customers
 
                 if (IsServiveLocationAvailable)
                 {
-                    ServiceStartLocation = Visit.ServiceLocations.FirstOrDefault(x => x.ServiceLocationType == ServiceLocationTypes.StartLocation)?.Address;
-                    ServiceEndLocation = Visit.ServiceLocations.FirstOrDefault(x => x.ServiceLocationType == ServiceLocationTypes.EndLocation)?.Address;
+                    ServiceStartLocation = Visit.ServiceLocations.FirstOrDefault(x => x.ServiceLocationType == ServiceLocationTypes.ServiceStartLocation)?.Address;
+                    ServiceEndLocation = Visit.ServiceLocations.FirstOrDefault(x => x.ServiceLocationType == ServiceLocationTypes.ServiceEndLocation)?.Address;
                 }
 
-                JobcardOpenedDT = Visit.ServiceLocations.Find(x => x.ServiceLocationType == ServiceLocationTypes.StartLocation)?.CapturedDT.GetLocalDateString();
-                JobcardClosedDT = Visit.ServiceLocations.Find(x => x.ServiceLocationType == ServiceLocationTypes.EndLocation)?.CapturedDT.GetLocalDateString();
+                JobcardOpenedDT = Visit.ServiceLocations.Find(x => x.ServiceLocationType == ServiceLocationTypes.ServiceStartLocation)?.CapturedDT.GetLocalDateString();
+                JobcardClosedDT = Visit.ServiceLocations.Find(x => x.ServiceLocationType == ServiceLocationTypes.ServiceEndLocation)?.CapturedDT.GetLocalDateString();
 
                 // Only the first non-zero amount is named, checked in the order UPI, cash, card,
                 // net banking. A split payment shows just that first method, and with no payment
@@ -381,7 +381,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Customers
             foreach (var s in Visit.ServiceLocations)
             {
                 // Any type other than StartLocation is labelled as EndLocation.
-                string purpose = s.ServiceLocationType == ServiceLocationTypes.StartLocation ? ServiceLocationTypes.StartLocation.ToString() : ServiceLocationTypes.EndLocation.ToString();
+                string purpose = s.ServiceLocationType == ServiceLocationTypes.ServiceStartLocation ? ServiceLocationTypes.ServiceStartLocation.ToString() : ServiceLocationTypes.ServiceEndLocation.ToString();
 
                 Location.Pins.Add(new Pin
                 {

@@ -198,9 +198,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
             try
             {
                 // An empty status asks for all job cards. When All is off, anything other than
-                // InProgress falls to JobCardCompleted, the same status the PaymentPending filter
+                // InProgress falls to Completed, the same status the PaymentPending filter
                 // uses.
-                var status = All ? string.Empty : InProgress ? VisitStatuses.JobCardInProgress.ToString() : VisitStatuses.JobCardCompleted.ToString();
+                var status = All ? string.Empty : InProgress ? VisitStatuses.WorkInProgress.ToString() : VisitStatuses.Completed.ToString();
                 await Browser.OpenAsync($"{Utils.GetServiceUrl()}/reports/AllJobcardsReport?enterpriseId={App.BusinessEntityConfiguration.EnterpriseId}&enterpriseCode={App.BusinessEntityConfiguration.EnterpriseCode}&startDate={_start.GetUTCDateTimeString()}&endDate={_end.GetUTCDateTimeString()}&token={GetToken()}&visitStatus={status}&isDownloadVisible=true");
             }
             catch (Exception ex)
@@ -226,14 +226,14 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
 
             if (PaymentPending)
             {
-                WebContent = await GetWebContent(VisitStatuses.JobCardCompleted.ToString());
+                WebContent = await GetWebContent(VisitStatuses.Completed.ToString());
                 CanNavigate = true;
                 return;
             }
 
             if (InProgress)
             {
-                WebContent = await GetWebContent(VisitStatuses.JobCardInProgress.ToString());
+                WebContent = await GetWebContent(VisitStatuses.WorkInProgress.ToString());
                 CanNavigate = true;
                 return;
             }

@@ -362,7 +362,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                             ReserveProducts = false,
                             CountryCode = countryCode,
                             Country = _currency == "INR" ? "IN" : "AE",
-                            VehicleType = IsIndiaSelected && Automobile ? SelectedVehicleType : VehicleTypes.Unknown,
+                            VehicleType = IsIndiaSelected && Automobile ? SelectedVehicleType : VehicleTypes.None,
                         };
 
                         // An address is geocoded only when given. A failed lookup stops

@@ -307,7 +307,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
             {
                 { "For", "ProductsYSignup" },
                 { "ItemOnly", true },
-                { "Category", _productsYSignup.FirstOrDefault()?.Category ?? CampaignProductCategories.Item },
+                { "Category", _productsYSignup.FirstOrDefault()?.Category ?? CampaignProductCategories.Product },
                 { "Products", _productsYSignup }
             });
 
@@ -403,7 +403,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
             {
                 { "For", "ProductsYBirthday" },
                 { "ItemOnly", true },
-                { "Category", _productsYBirthday.FirstOrDefault()?.Category ?? CampaignProductCategories.Item },
+                { "Category", _productsYBirthday.FirstOrDefault()?.Category ?? CampaignProductCategories.Product },
                 { "Products", _productsYBirthday }
             });
 

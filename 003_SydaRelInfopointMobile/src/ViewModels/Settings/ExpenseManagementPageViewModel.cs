@@ -137,7 +137,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
             }
             // Only pending (not void) entries that passed the role filter are summed. Example:
             // pending amounts of 100 and 250 plus a void 400 give 350.
-            TotalExpenseAmount = Expenselist.Where(x => x.Status == ExpenseStatus.Pending).Sum(x => x.Amount);
+            TotalExpenseAmount = Expenselist.Where(x => x.Status == ExpenseStatus.Active).Sum(x => x.Amount);
             UserDialogs.Instance.HideLoading();
         }
     }

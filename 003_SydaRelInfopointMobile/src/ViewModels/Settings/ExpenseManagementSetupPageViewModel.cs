@@ -689,7 +689,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
             // Status follows ExpenseID alone. An expense with no ID is sent as new and Pending.
             // Any loaded expense is sent as Void, so this method only creates or voids and never
             // edits.
-            expenseRequest.Status = string.IsNullOrWhiteSpace(ExpenseID) ? ExpenseStatus.Pending : ExpenseStatus.Void;
+            expenseRequest.Status = string.IsNullOrWhiteSpace(ExpenseID) ? ExpenseStatus.Active : ExpenseStatus.Void;
             expenseRequest.IsNewCategory = IsNewCategory;
             // Only one of the two category fields is sent. The choice follows IsNewCategory,
             // matching the rule in CheckFilledDetails.
@@ -755,7 +755,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
             ISDetailsEditable = false;
             // Void is offered only for a saved expense that is still Pending. Already voided
             // expenses cannot be voided again.
-            IsVoidButtonVisible = (!string.IsNullOrWhiteSpace(expense.Id) && expense.Status == ExpenseStatus.Pending) ? true : false;
+            IsVoidButtonVisible = (!string.IsNullOrWhiteSpace(expense.Id) && expense.Status == ExpenseStatus.Active) ? true : false;
         }
 
         /// <summary>

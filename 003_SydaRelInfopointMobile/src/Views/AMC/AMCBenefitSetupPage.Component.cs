@@ -29,9 +29,9 @@ namespace SydaRel.Infopoint.Mobile.Views.AMC
                 (AppResources.StringConsumables, ServiceItemType.Consumable, nameof(AMCBenefitSetupPageViewModel.ConsumableSelected)),
                 (AppResources.StringLabour, ServiceItemType.Labour, nameof(AMCBenefitSetupPageViewModel.LabourSelected)));
             var classificationTypes = CreateRadioGroup(nameof(AMCBenefitSetupPageViewModel.SelectedClassificationType),
-                (AppResources.StringClass, ClassificationType.ByClass, nameof(AMCBenefitSetupPageViewModel.ClassSelected)),
-                (AppResources.StringDepartment, ClassificationType.ByDepartment, nameof(AMCBenefitSetupPageViewModel.DepartmentSelected)),
-                (AppResources.StringByItem, ClassificationType.ByItem, nameof(AMCBenefitSetupPageViewModel.ByItemSelected)),
+                (AppResources.StringClass, ClassificationType.Class, nameof(AMCBenefitSetupPageViewModel.ClassSelected)),
+                (AppResources.StringDepartment, ClassificationType.Department, nameof(AMCBenefitSetupPageViewModel.DepartmentSelected)),
+                (AppResources.StringByItem, ClassificationType.Item, nameof(AMCBenefitSetupPageViewModel.ByItemSelected)),
                 (AppResources.StringAll, ClassificationType.All, nameof(AMCBenefitSetupPageViewModel.AllSelected)));
 
             var benefitValue = new Label();
