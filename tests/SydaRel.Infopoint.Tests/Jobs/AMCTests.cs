@@ -130,20 +130,28 @@ namespace SydaRel.Infopoint.Tests.Jobs
             Assert.Equal((visit.Id, 450m, 45m), (oil.Redemptions.Single().VisitId, oil.Redemptions.Single().TotalPrice, oil.Redemptions.Single().DiscountPrice));
 
             var phoneAgain = harness.Launch(fingerprint: true);
-            phoneAgain.Tab("Customers");
-            search = phoneAgain.WaitForPage<CustomersPage>().Find("Vehicle Number or Name or Phone Number", "entry");
-            phoneAgain.Type(search, "Kavya");
-            phoneAgain.Tap(search.Number + 1);
-            var row = phoneAgain.WaitForText("Kavya Raman");
-            // The row's last action is its AMC plans.
-            phoneAgain.Tap(row.Elements.Last(e => e.Kind == "tap"));
-            phoneAgain.WaitForPage<CustomerAMCPlansPage>();
+            OpenPlans(phoneAgain);
             phoneAgain.Tap(phoneAgain.WaitForText("Gold Care").Find("Gold Care"));
             var benefits = phoneAgain.WaitForPage<CustomerBenefitsPage>();
             Assert.True(benefits.Shows("TN01AB1234") && benefits.Shows("Free car wash"));
 
             phoneAgain.Tap(benefits.Find("Engine oil discount"));
             phoneAgain.WaitForText("405");
+        }
+
+        [Fact]
+        public async Task APlanThatStartsLaterReadsAsQueuedOnTheCustomersPlans()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            SeedGarage(harness, BusinessCategories.Automobile, recentPlanId: "cap-kavya");
+            var queued = CustomerPlan(DateTime.UtcNow.Date.AddDays(375));
+            queued.StartDT = DateTime.UtcNow.Date.AddDays(10);
+            harness.Seed(queued);
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, CountryCode, OwnerMobile);
+
+            var plans = OpenPlans(phone);
+            Assert.True(plans.Shows("Starts From") && !plans.Shows("Ended on"), plans.Text);
         }
 
         [Fact]
@@ -260,6 +268,20 @@ namespace SydaRel.Infopoint.Tests.Jobs
                         BenefitApplicableFor = ServiceItemType.Service, ApplicableBenefitClassificationType = ClassificationType.Item, Items = new List<AMCServiceItem> { new AMCServiceItem { ItemId = "prd-wash", Name = "Car Wash" } } }
                 }
             };
+        }
+
+        /// <summary>
+        /// The Customers tab, Kavya's row, then its last action: her AMC plans.
+        /// </summary>
+        private static Screen OpenPlans(StandInPhone phone)
+        {
+            phone.Tab("Customers");
+            var search = phone.WaitForPage<CustomersPage>().Find("Vehicle Number or Name or Phone Number", "entry");
+            phone.Type(search, "Kavya");
+            phone.Tap(search.Number + 1);
+            phone.Tap(phone.WaitForText("Kavya Raman").Elements.Last(e => e.Kind == "tap"));
+            phone.WaitForPage<CustomerAMCPlansPage>();
+            return phone.WaitForText("Gold Care");
         }
 
         /// <summary>

@@ -84,6 +84,48 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         [Fact]
+        public async Task ALocalityCampaignsOfferIsTakenAtPaymentFromACustomerOfThatLocality()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            SeedSalon(harness);
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, "+91", OwnerMobile);
+            phone.Tab("Campaigns");
+            phone.WaitForText("Diwali Glow");
+
+            // Spend ₹1 or more, get ₹1 cash back, for the customers of Adyar.
+            NewCampaign(phone);
+            phone.Type("Name", "Adyar Week");
+            phone.SetDate(phone.ReadScreen().FindAll("").First(e => e.Kind == "date").Number, DateTime.Today.AddDays(1));
+            phone.Tap(phone.ReadScreen().Elements.First(e => e.Kind == "button" && e.Text == "+"));
+            phone.Tap("( ) Cash");
+            phone.Tap(phone.ReadScreen().Elements.Last(e => e.Kind == "button" && e.Text == "+"));
+            phone.Tap(CheckBefore(phone.ReadScreen(), "Adyar"));
+            phone.Tap(phone.WaitUntil(screen => screen.Find("Save", "button").IsEnabled).Find("Save", "button"));
+            phone.WaitForDialog();
+            phone.Answer("Ok");
+            phone.WaitForPage<CampaignsPage>();
+            phone.Tap(phone.WaitForText("Adyar Week").Find("Approve"));
+            phone.Tap(phone.WaitUntil(screen => screen.Find("Approve", "button")?.IsEnabled == true).Find("Approve", "button"));
+            phone.WaitForDialog();
+            phone.Answer("Ok");
+            phone.WaitForText("Approved");
+
+            // Meena of Adyar buys a shampoo on a new start of the app.
+            phone = harness.Launch(fingerprint: true);
+            phone.Tab("Customers");
+            var search = phone.WaitForPage<CustomersPage>().Find("Name or Phone Number", "entry");
+            phone.Type(search, "Meena");
+            phone.Tap(search.Number + 1);
+            phone.Tap(phone.WaitForText("Meena Iyer").Find("Meena Iyer"));
+            phone.Tap(phone.WaitForText("Herbal Shampoo").Find("Herbal Shampoo"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
+            // The campaign's offer is listed and taken on the payment page.
+            phone.WaitUntil(screen => screen.Page is PaymentPage && screen.Elements.Any(e => e.Kind == "item" && e.Text == "Adyar Week · ₹1.00 Cash · ₹1.00 · [x]"));
+        }
+
+        [Fact]
         public async Task ALiveCampaignEndsADraftIsDeletedAndTheListFiltersByStatusAndName()
         {
             await using var harness = await JobHarness.StartServerAsync();
@@ -159,12 +201,14 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 AuthMode = AuthModes.OTP,
                 TrialEndDate = DateTime.UtcNow.AddDays(-30),
                 SubscriptionEndDate = DateTime.UtcNow.AddDays(60),
-                BranchLocations = new List<BranchLocation> { new BranchLocation { BranchId = "br-main", BranchName = "Main Road", CountryCode = "+91" } },
+                BranchLocations = new List<BranchLocation> { new BranchLocation { BranchId = "br-main", BranchName = "Main Road", CountryCode = "+91", InvoiceLabels = new List<InvoiceLabel> { new InvoiceLabel { Description = "INV1", Active = true } } } },
                 Tiers = new List<Tier>
                 {
                     new Tier { Name = "Silver", Level = "1", Default = true, CustomerCount = 1 },
                     new Tier { Name = "Gold", Level = "2", CustomerCount = 1 }
                 }
+                ,
+                Localities = new List<Locality> { new Locality { Name = "Adyar", Tiers = new List<LocalityTier> { new LocalityTier { Level = "2", CustomerCount = 1 } } } }
             });
             harness.Seed(new UserProfile
             {
@@ -178,9 +222,9 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 Active = true,
                 Role = UserRoles.BranchAdmin
             });
-            harness.Seed(new CustomerPass { Id = "pass-meena", BusinessId = "biz-salon", CustomerId = "cus-meena", UserName = "Meena Iyer", CountryCode = "+91", MobileNumber = "9000000001", TierName = "Gold", TierLevel = "2" });
+            harness.Seed(new CustomerPass { Id = "pass-meena", BusinessId = "biz-salon", CustomerId = "cus-meena", UserName = "Meena Iyer", CountryCode = "+91", MobileNumber = "9000000001", TierName = "Gold", TierLevel = "2", Locality = "Adyar" });
             harness.Seed(new CustomerPass { Id = "pass-suresh", BusinessId = "biz-salon", CustomerId = "cus-suresh", UserName = "Suresh Nair", CountryCode = "+91", MobileNumber = "9000000002", TierName = "Silver", TierLevel = "1" });
-            harness.Seed(new Product { Id = "prd-shampoo", BusinessId = "biz-salon", Code = "SH1", ShortDesc = "Herbal Shampoo", Description = "Herbal Shampoo", Price = 250 });
+            harness.Seed(new Product { Id = "prd-shampoo", BusinessId = "biz-salon", Code = "SH1", ShortDesc = "Herbal Shampoo", Description = "Herbal Shampoo", Price = 250, Default = true });
             harness.Seed(new Product { Id = "prd-oil", BusinessId = "biz-salon", Code = "OI1", ShortDesc = "Hair Oil", Description = "Hair Oil", Price = 180 });
             harness.Seed(new Product { Id = "prd-comb", BusinessId = "biz-salon", Code = "CB1", ShortDesc = "Wooden Comb", Description = "Wooden Comb", Price = 90 });
             harness.Seed(new Campaign { Id = "camp-diwali", BusinessId = "biz-salon", BranchId = "br-main", Name = "Diwali Glow", Start = DateTime.UtcNow.AddDays(-2), End = DateTime.UtcNow.AddDays(10), Status = CampaignStatus.Active, Segments = new List<CampaignSegment>() });

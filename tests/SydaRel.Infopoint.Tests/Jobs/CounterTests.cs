@@ -76,10 +76,11 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         [Fact]
-        public async Task ACardPaymentWithNoReaderAsksToPairOneAndTheReaderInReachIsPaired()
+        public async Task ACardPaymentWithItsFixedFeeAndNoReaderAsksToPairOneAndTheReaderInReachIsPaired()
         {
             await using var harness = await JobHarness.StartServerAsync();
-            var owner = SeedBusiness(harness, "biz-bloom", "Bloom Salon", "br-main");
+            // The card's fixed fee of 1.50 is paid by the customer.
+            var owner = SeedBusiness(harness, "biz-bloom", "Bloom Salon", "br-main", cardFee: new FeeMethod { PaymentMethod = PaymentMethodTypes.Card, Type = FeeTypes.Fixed, Value = 1.50m, PaidByCustomer = true });
             SeedProduct(harness, "biz-bloom", "p-haircut", "Haircut", 30m, service: true);
 
             var phone = harness.Launch(fingerprint: true);
@@ -89,7 +90,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.Tap(phone.WaitForText("Haircut").Find("Haircut"));
             phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
             phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
-            phone.Tap(phone.WaitForText("Amount due 30.00").Find("Book", "button"));
+            phone.Tap(phone.WaitForText("Amount due 31.50").Find("Book", "button"));
             phone.Tap(phone.WaitForText("Card reader").Find("Card reader", "button"));
 
             // No reader in reach: the search ends with the code's question.
@@ -101,7 +102,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
 
             screen = phone.WaitForText("CHB20X0012345");
             phone.Tap(screen.Find("CHB20X0012345"));
-            phone.WaitUntil(s => s.Shows("Amount due 30.00") && !s.Shows("Select Payment Terminal"));
+            phone.WaitUntil(s => s.Shows("Amount due 31.50") && !s.Shows("Select Payment Terminal"));
             var terminal = phone.Run(() => harness.App.Container.Resolve<IStripeTerminalService>());
             Assert.True(terminal.IsTerminalConnected);
             Assert.Empty(harness.Server.Store.All(nameof(CustomerVisit)));
@@ -345,7 +346,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
         /// label the payment page totals under), and its owner
         /// (a super dealer) whose mobile number is returned.
         /// </summary>
-        private static string SeedBusiness(JobHarness harness, string businessId, string companyName, string branchId, string countryCode = CountryCode, string country = "US", bool payLater = false)
+        private static string SeedBusiness(JobHarness harness, string businessId, string companyName, string branchId, string countryCode = CountryCode, string country = "US", bool payLater = false, FeeMethod cardFee = null)
         {
             harness.Seed(new BusinessEntity
             {
@@ -356,7 +357,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 AuthMode = AuthModes.OTP,
                 SubscriptionEndDate = DateTime.UtcNow.Date.AddMonths(6),
                 Currency = country == "IN" ? "INR" : "USD",
-                FeeMethods = payLater ? new System.Collections.Generic.List<FeeMethod> { new FeeMethod { PaymentMethod = PaymentMethodTypes.Card }, new FeeMethod { PaymentMethod = PaymentMethodTypes.PayLater } } : new System.Collections.Generic.List<FeeMethod>(),
+                FeeMethods = payLater ? new System.Collections.Generic.List<FeeMethod> { new FeeMethod { PaymentMethod = PaymentMethodTypes.Card }, new FeeMethod { PaymentMethod = PaymentMethodTypes.PayLater } } : new System.Collections.Generic.List<FeeMethod> { cardFee }.Where(fee => fee != null).ToList(),
                 Tiers = new System.Collections.Generic.List<Tier> { new Tier { Name = "Member", Level = "1", PointsEarnRatio = 1, Default = true } },
                 BranchLocations = new System.Collections.Generic.List<BranchLocation>
                 {

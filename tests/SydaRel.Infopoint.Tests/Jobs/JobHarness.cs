@@ -85,6 +85,9 @@ namespace SydaRel.Infopoint.Tests.Jobs
             LocalSettings.DeviceInfo = null;
             LocalSettings.LoginSessionId = null;
             LocalSettings.CountryCode = string.Empty;
+            // Nor with the handlers an earlier app's tablet customer list left on the shared subscriber.
+            Xamarin.Forms.MessagingCenter.Unsubscribe<object, SydaRel.Infopoint.Base.Struct.CustomerPass>(LocalSettings.DummyObject, "RefreshCustomer");
+            Xamarin.Forms.MessagingCenter.Unsubscribe<object, System.Collections.Generic.List<SydaRel.Infopoint.Base.Struct.CustomerPass>>(LocalSettings.DummyObject, "RefreshCustomers");
             App = AppStart.Launch(Phone, Server.Url);
             Phone.Settle();
 

@@ -368,6 +368,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
         {
             await using var harness = await JobHarness.StartServerAsync();
             SeedSalon(harness, maximumBranches: 1);
+            harness.Seed(new Product { Id = "prd-oil", BusinessId = BusinessId, Code = "OI1", ShortDesc = "Hair Oil", Description = "Hair Oil", Price = 300 });
             var phone = LogInToSettings(harness, "+91", OwnerMobile);
 
             OpenMenuItem(phone, "Customer Setup");
@@ -377,18 +378,17 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.Tap(phone.ReadScreen().Find("200", "button"));
             phone.Tap(phone.ReadScreen().Find("OK", "button"));
             phone.Pick("Birthday offer", "Free");
-            Assert.True(phone.ReadScreen().Shows("Select Product"));
-            phone.Pick("Birthday offer", "Discount");
-            var plus = phone.ReadScreen().Elements.Where(element => element.Kind == "button" && element.Text == "+").Last();
-            phone.Tap(plus);
-            phone.Tap(plus);
+            phone.Tap(phone.ReadScreen().Find("Select Product", "button"));
+            phone.Tap(phone.WaitForText("Hair Oil").Find("Hair Oil"));
+            phone.Tap("Select");
+            phone.WaitUntil(screen => screen.Page is CustomerSetupPage && screen.Find("Hair Oil", "button") != null);
             SaveAndConfirm(phone, "Save");
             Assert.Equal("Changes saved.", phone.WaitForDialog().Message);
             phone.Answer("Ok");
 
             var events = StoredBusiness(harness).Events;
             Assert.Equal((OfferTypes.Cash, 200m), events.Where(e => e.Type == EventTypes.Signup).Select(e => (e.OfferType, e.OfferValue)).Single());
-            Assert.Equal((OfferTypes.Discount, 2m), events.Where(e => e.Type == EventTypes.Birthday).Select(e => (e.OfferType, e.OfferValue)).Single());
+            Assert.Equal((OfferTypes.Free, "OI1"), events.Where(e => e.Type == EventTypes.Birthday).Select(e => (e.OfferType, e.ProductsY.Single().Value)).Single());
         }
 
         /// <summary>

@@ -83,6 +83,57 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         [Fact]
+        public async Task AJobcardOpenedAndCheckedOutShowsWhenItWasOpenedAndClosedOnItsDetails()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            SeedGarage(harness);
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, "+91", OwnerMobile);
+
+            phone.Tap(phone.WaitForText("Raise Job Card").Find("Raise Job Card", "button"));
+            phone.Type(phone.WaitForText("Vehicle Number or Name or Phone Number").FindField("Vehicle Number or Name or Phone Number", "entry"), "arjun");
+            phone.Enter("Vehicle Number or Name or Phone Number");
+            phone.Tap(phone.WaitForText("Arjun Rao").Find("Arjun Rao"));
+            var screen = phone.WaitUntil(s => s.Page is AutomobileCheckInPage && s.FindField("Vehicle Number", "entry")?.Text == "KA01AB1234");
+            phone.Tap(screen.Find("Products", "button"));
+            phone.Type(phone.WaitForText("Search here...").FindField("Search here...", "entry"), "e");
+            phone.Enter("Search here...");
+            phone.Tap(phone.WaitForText("Brake Pads").Find("Brake Pads"));
+            phone.Tap(phone.ReadScreen().Find("Ok", "button"));
+            phone.Tap(phone.WaitUntil(s => s.Shows("Brake Pads") && s.Page is AutomobileCheckInPage).Find("Save", "button"));
+            phone.WaitForDialog();
+            phone.Answer("Ok");
+
+            // A new start on the dashboard: the jobcard's details (its next service is in 60 days), Edit, then its check-out.
+            phone = harness.Launch(fingerprint: true);
+            phone.Tap(OpenDetails(phone).Find("Edit", "button"));
+            phone.Tap(phone.WaitUntil(s => s.Page is AutomobileCheckInPage && s.Shows("Brake Pads")).Find("Check Out", "button"));
+            phone.WaitForPage<PaymentPage>();
+
+            var jobcard = harness.Server.Store.Typed<CustomerVisit>(BusinessId).Single();
+            Assert.Equal(new[] { ServiceLocationTypes.ServiceStartLocation, ServiceLocationTypes.ServiceEndLocation }, jobcard.ServiceLocations.Select(l => l.ServiceLocationType));
+            phone = harness.Launch(fingerprint: true);
+            screen = OpenDetails(phone);
+            var today = phone.Run(() => DateTime.Now.GetLocalDateString());
+            Assert.Equal(new[] { today, today }, screen.Elements.SkipWhile(e => e.Text != "JC00001").Skip(1).Take(2).Select(e => e.Text));
+        }
+
+        /// <summary>
+        /// Dashboard, Servicing Reminder up to the jobcard's next service, then the jobcard's row.
+        /// </summary>
+        private static Screen OpenDetails(StandInPhone phone)
+        {
+            phone.Tap(phone.WaitForText("Servicing Reminder").Find("Servicing Reminder", "button"));
+            var screen = phone.WaitForText("Submit");
+            phone.SetDate(screen.Elements.Last(e => e.Kind == "date"), DateTime.Today.AddDays(61));
+            phone.Tap("Submit");
+            screen = phone.WaitForText("KA01AB1234");
+            phone.Tap(screen.Elements.Last(e => e.Kind == "tap" && e.Number < screen.Find("KA01AB1234").Number));
+            phone.WaitForPage<SydaRel.Infopoint.Mobile.Views.Customers.JobcardDetailsPage>();
+            return phone.WaitForText("JC00001");
+        }
+
+        [Fact]
         public async Task AnAutomobileCustomerIsOfferedAJobcardOrADirectCheckout()
         {
             await using var harness = await JobHarness.StartServerAsync();
