@@ -15,13 +15,8 @@ namespace SydaRel.Infopoint.Base
         Multiplier,
         PercentDiscount,
         Points,
-        Discount,
         Item,
-        BonusPoints,
         Individual,
-        PointsDiscount,
-        PointsEquivalentMultiplier,
-        Money,
         NONE
     }
 }

@@ -11,10 +11,6 @@ namespace SydaRel.Infopoint.Base
     {
         Campaign,
         AMC,
-        OfferSource,
-        Rewards,
-        Custom,
-        Normal,
-        AMCBenefits
+        OfferSource
     }
 }

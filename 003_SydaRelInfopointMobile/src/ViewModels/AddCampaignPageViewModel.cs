@@ -309,7 +309,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 ProductXAny = false;
                 MultiplierSelected = false;
                 SelectedCampaignType = CampaignTypes.SpendXGetY;
-                SelectedOfferType = OfferTypes.Discount;
+                SelectedOfferType = OfferTypes.PercentDiscount;
                 OfferImage = string.Empty;
                 OfferImageSource = "upload.png";
                 SelectedBGColor = "White";
@@ -364,7 +364,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 SpendSelected = _campaign.Type == CampaignTypes.SpendXGetY;
                 VisitSelected = _campaign.Type == CampaignTypes.VisitXGetY;
                 CashSelected = _campaign.OfferType == OfferTypes.Cash;
-                DiscountSelected = _campaign.OfferType == OfferTypes.Discount;
+                DiscountSelected = _campaign.OfferType == OfferTypes.PercentDiscount;
                 FreeSelected = _campaign.OfferType == OfferTypes.Free;
                 PointsSelected = _campaign.OfferType == OfferTypes.Points;
                 ProductXAny = _campaign.ProductXAny;
@@ -1267,7 +1267,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     Name = CampaignName,
                     ProductsX = _productsX.ToList(),
                     ProductXAny = SelectedProductXAny == "Any",
-                    ProductsY = SelectedOfferType == OfferTypes.Free || SelectedOfferType == OfferTypes.Discount ? _productsY.ToList() : new List<CampaignProduct>(),
+                    ProductsY = SelectedOfferType == OfferTypes.Free || SelectedOfferType == OfferTypes.PercentDiscount ? _productsY.ToList() : new List<CampaignProduct>(),
                     Segments = segments.ToList(),
                     Start = StartDate,
                     Status = _campaign == null ? CampaignStatus.Scheduled : _approve ? CampaignStatus.Approved : _campaign.Status,
@@ -1578,7 +1578,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     || SelectedCampaignType != CampaignTypes.BuyXGetY && _xval > decimal.Zero)
                 && (SelectedCampaignType == CampaignTypes.Advertisement
                     || SelectedOfferType == OfferTypes.Free && _productsY.Any()
-                    || SelectedCampaignType == CampaignTypes.BuyXGetY && SelectedOfferType == OfferTypes.Discount && _productsY.Any() && _yval > decimal.Zero && double.TryParse(_yQuantity, out var qty) && qty > 0
+                    || SelectedCampaignType == CampaignTypes.BuyXGetY && SelectedOfferType == OfferTypes.PercentDiscount && _productsY.Any() && _yval > decimal.Zero && double.TryParse(_yQuantity, out var qty) && qty > 0
                     || SelectedOfferType != OfferTypes.Free && _yval > decimal.Zero);
         }
 

@@ -362,8 +362,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     _campaignList = (await StorageClient.GetListAsync<Infopoint.Base.Struct.Campaign>("AllCampaignsForBusiness", new List<string> { App.BusinessEntityConfiguration.BusinessId, App.Branch.BranchId }))
                         ?.ToList() ?? new List<Infopoint.Base.Struct.Campaign>();
 
-                    //Get expired campaigns
-                    LocalSettings.Campaigns = _campaignList?.Where(c => c.Status == CampaignStatus.Expired)?.ToList() ?? new List<Infopoint.Base.Struct.Campaign>();
+                    //Get active campaigns
+                    LocalSettings.Campaigns = _campaignList?.Where(c => c.Status == CampaignStatus.Active)?.ToList() ?? new List<Infopoint.Base.Struct.Campaign>();
 
                     Search();
 
@@ -422,8 +422,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     // one.
                     _campaignList = result.Campaigns.ToList();
 
-                    //Get expired campaigns
-                    LocalSettings.Campaigns = _campaignList?.Where(c => c.Status == CampaignStatus.Expired)?.ToList() ?? new List<Infopoint.Base.Struct.Campaign>();
+                    //Get active campaigns
+                    LocalSettings.Campaigns = _campaignList?.Where(c => c.Status == CampaignStatus.Active)?.ToList() ?? new List<Infopoint.Base.Struct.Campaign>();
 
                     Search();
                 }

@@ -37,7 +37,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                             
                             switch (birthday.OfferType)
                             {
-                                case OfferTypes.PointsDiscount:
+                                case OfferTypes.Points:
                                     // Points are converted to currency through the tier's
                                     // redemption ratio. With 500 points and a ratio of 100, the
                                     // result is 5.00.
@@ -61,7 +61,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                                     discountValueOffer = (Total * birthday.OfferValue / 100).ToString("C2");
                                     break;
                                 
-                                case OfferTypes.PointsEquivalentMultiplier:
+                                case OfferTypes.Multiplier:
                                     // Spend divided by the earn ratio gives base points, which are
                                     // then multiplied by the offer value.
                                     valueTotal = Total / selectedTier.PointsEarnRatio * birthday.OfferValue;
@@ -84,7 +84,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                             {
                                 CampaignId = birthday.Type.ToString(),
                                 CampaignType = CampaignTypes.Birthday,
-                                CanRedeem = birthday.OfferType != OfferTypes.PointsEquivalentMultiplier,
+                                CanRedeem = birthday.OfferType != OfferTypes.Multiplier,
                                 EventType = birthday.Type,
                                 Name = birthday.Type.ToString(),
                                 OfferTotal = Math.Round(valueTotal, 2),
@@ -131,7 +131,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                         CanRedeem = true,
                         Name = AppResources.StringRedeemPoints,
                         OfferTotal = (Pass.PointsAccrued - Pass.PointsExpired - Pass.PointsRedeemed) / selectedTier.PointsRedemptionRatio,
-                        OfferType = OfferTypes.PointsDiscount,
+                        OfferType = OfferTypes.Points,
                         OffersClassificationType = OffersClassificationType.Campaign,
                         OfferValue = Pass.PointsAccrued - Pass.PointsExpired - Pass.PointsRedeemed,
                         PointsRedemption = true,
@@ -164,20 +164,20 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
         private async Task ProcessCampaigns(List<Campaign> campaigns, decimal pointsEarnRatio, decimal pointsRedemptionRatio)
         {
             // Campaigns that have already ended are dropped, compared in UTC. The start date is
-            // not checked here, though frequency campaigns use it to bound the visit query.
+            // not checked here, though visit campaigns use it to bound the visit query.
             foreach (var campaign in campaigns.Where(c => c.End >= DateTime.UtcNow))
             {
                 // Points-based offers need both ratios above zero. The anonymous path passes 0 for
                 // both, so points discounts and multipliers are skipped there and only value,
                 // percentage and other offer types remain.
-                if ((campaign.OfferType != OfferTypes.PointsDiscount &&
-                    campaign.OfferType != OfferTypes.PointsEquivalentMultiplier) ||
+                if ((campaign.OfferType != OfferTypes.Points &&
+                    campaign.OfferType != OfferTypes.Multiplier) ||
                     (pointsEarnRatio > 0 && pointsRedemptionRatio > 0))
                 {
-                    if (campaign.Type == CampaignTypes.Frequency && campaign.XValue > 1)
+                    if (campaign.Type == CampaignTypes.VisitXGetY && campaign.XValue > 1)
                     {
                         // Without a pass or when anonymous, no visits are fetched and the null
-                        // result below skips the campaign. Frequency campaigns with XValue above 1
+                        // result below skips the campaign. Visit campaigns with XValue above 1
                         // therefore never apply without a known customer.
                         var visits = Anonymous || Pass == null ? null : await StorageClient.GetListAsync<CustomerVisit>("AllVisitsByCustomerByPeriod", new List<string>
                         {
@@ -201,7 +201,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                             continue;
                         }
                     }
-                    else if (campaign.Type == CampaignTypes.Product)
+                    else if (campaign.Type == CampaignTypes.BuyXGetY)
                     {
                         var productTotalCount = 0;
                         
@@ -288,7 +288,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                         }
 
                     }
-                    else if (campaign.Type == CampaignTypes.Value && campaign.XValue > 0)
+                    else if (campaign.Type == CampaignTypes.SpendXGetY && campaign.XValue > 0)
                     {
                         // A spend campaign applies only when the summed TotalPrice of the service
                         // lines reaches XValue.
@@ -305,7 +305,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                             
                     switch (campaign.OfferType)
                     {
-                        case OfferTypes.PointsDiscount:
+                        case OfferTypes.Points:
                             if (pointsRedemptionRatio > 0)
                             {
                                 valueTotal = campaign.OfferValue / pointsRedemptionRatio;
@@ -323,10 +323,10 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                             break;
                                     
                         case OfferTypes.PercentDiscount:
-                            // For product campaigns with ProductsY, the percentage applies only to
+                            // For Buy X Get Y campaigns with ProductsY, the percentage applies only to
                             // lines whose code or id matches a ProductsY value. With matched lines
                             // totalling 40 and OfferValue 25, the discount is 10.00.
-                            if (campaign.Type == CampaignTypes.Product && campaign.ProductsY.Any())
+                            if (campaign.Type == CampaignTypes.BuyXGetY && campaign.ProductsY.Any())
                             {
                                 var custom = 0M;
     
@@ -353,7 +353,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                             discountStringOffer = $"{AppResources.StringDiscount} {campaign.OfferValue:0.##}%";
                             break;
                                     
-                        case OfferTypes.PointsEquivalentMultiplier:
+                        case OfferTypes.Multiplier:
                             if (pointsEarnRatio > 0)
                             {
                                 // A multiplier converts spend into points, then scales it. With
@@ -380,7 +380,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     {
                         CampaignId = campaign.Id,
                         CampaignType = campaign.Type,
-                        CanRedeem = campaign.OfferType != OfferTypes.PointsEquivalentMultiplier,
+                        CanRedeem = campaign.OfferType != OfferTypes.Multiplier,
                         Name = campaign.Name,
                         OffersClassificationType = OffersClassificationType.Campaign,
                         OfferTotal = Math.Round(valueTotal, 2),

@@ -36,11 +36,11 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 					{
 						var campaign = LocalSettings.Campaigns.Find(c => c.Id == offerViewModel.CampaignId);
 
-						// Only Operational, Product and Combo campaigns with a Discount or Free
+						// Only Operational, Buy X Get Y and Combo campaigns with a percent or Free
 						// offer change the basket here. Other campaign types go straight to the
 						// selection toggle and offer recalculation.
-						if ((campaign.Type == CampaignTypes.Operational || campaign.Type == CampaignTypes.Product ||
-						     campaign.Type == CampaignTypes.Combo) && (campaign.OfferType == OfferTypes.Discount ||
+						if ((campaign.Type == CampaignTypes.Operational || campaign.Type == CampaignTypes.BuyXGetY ||
+						     campaign.Type == CampaignTypes.Combo) && (campaign.OfferType == OfferTypes.PercentDiscount ||
 						                                               campaign.OfferType == OfferTypes.Free))
 						{
 							var sourceProducts = new List<ServiceItem>();
@@ -120,7 +120,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 											var totalFree = campaign.OfferType == OfferTypes.Free
 												? decimal.Zero
 												: Math.Round(LocalSettings.Products.FirstOrDefault(c => c.Id == product.Value)
-													             .Price * quantity * (campaign.OfferType == OfferTypes.Discount
+													             .Price * quantity * (campaign.OfferType == OfferTypes.PercentDiscount
 													                     ? offerViewModel.OfferValue / 100 : 1),
 													2);
 
@@ -377,7 +377,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 									// voucher the multiplier is 1, so price 40 × 2 = 80.00.
 									var totalFree = Math.Round(
 										LocalSettings.Products.FirstOrDefault(c => c.Id == product.Value).Price *
-										@event.OfferValue * (offerViewModel.OfferType == OfferTypes.Discount
+										@event.OfferValue * (offerViewModel.OfferType == OfferTypes.PercentDiscount
 											? offerViewModel.OfferValue / 100
 											: 1), 2);
 
@@ -519,7 +519,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 							s => s.Level == Pass.TierLevel);
 
 						foreach (var offer in Offers.Where(c =>
-							c.CampaignType != CampaignTypes.Product ||
+							c.CampaignType != CampaignTypes.BuyXGetY ||
 							c.CampaignType != CampaignTypes.Voucher))
 						{
 							var totalBeforeTax = (decimal) 0;
@@ -527,7 +527,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 							// With more than one selected discount offer, percentages apply to the
 							// basket net of line discounts. Otherwise they apply to the gross
 							// total.
-							if (Offers.Where(c => c.Selected && c.OfferType == OfferTypes.Discount)?.Count() > 1)
+							if (Offers.Where(c => c.Selected && c.OfferType == OfferTypes.PercentDiscount)?.Count() > 1)
 							{
 								totalBeforeTax = _serviceItemList.Sum(c => c.TotalPrice - c.DiscountTotal);
 							}
@@ -537,17 +537,17 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 							}
 
 							// Points base: net basket minus the totals of other selected offers
-							// that are neither points redemptions nor product campaigns. The offer
+							// that are neither points redemptions nor Buy X Get Y campaigns. The offer
 							// itself is excluded by name.
 							var total = _serviceItemList.Sum(c => c.TotalPrice - c.DiscountTotal)
 							            - Offers.Where(c =>
-									            c.Selected && !c.PointsRedemption && c.CampaignType != CampaignTypes.Product &&
+									            c.Selected && !c.PointsRedemption && c.CampaignType != CampaignTypes.BuyXGetY &&
 									            c.Name != offer.Name)
 								            ?.Sum(c => c.OfferTotal) ?? 0;
 
 							switch (offer.OfferType)
 							{
-								case OfferTypes.Points:
+								case OfferTypes.Multiplier:
 									// For example, net 200 with an earn ratio of 10 and OfferValue
 									// 1 gives 20.00.
 									offer.OfferTotal = total / pointsConfig.PointsEarnRatio * offer.OfferValue;
@@ -555,10 +555,10 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 									offer.Value = offer.OfferTotal.ToString("C2");
 
 									break;
-								case OfferTypes.Discount:
+								case OfferTypes.PercentDiscount:
 									// Voucher discounts are a fixed amount. Other discounts are a
 									// percentage, e.g. 300 × 5/100 = 15.00.
-									offer.OfferTotal = offer.CampaignType == CampaignTypes.Voucher && offer.OfferType == OfferTypes.Discount
+									offer.OfferTotal = offer.CampaignType == CampaignTypes.Voucher && offer.OfferType == OfferTypes.PercentDiscount
 										? offer.OfferValue
 										: totalBeforeTax * offer.OfferValue / 100;
 

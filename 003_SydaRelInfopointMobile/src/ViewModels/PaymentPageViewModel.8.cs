@@ -104,7 +104,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 {
                     switch (deal.OffersClassificationType)
                     {
-                        case OffersClassificationType.Custom:
+                        case OffersClassificationType.Campaign:
                             {
                                 if (discount.DiscountType == OfferTypes.Cash)
                                 {
@@ -127,7 +127,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                                 {
                                     // For Amc, DiscountPercentage is a percentage of the item price while
                                     // FlatDiscount is a fixed amount, the reverse of how the values
-                                    // are named in the Custom branch.
+                                    // are named in the Campaign branch.
                                     discount.DiscountTotal = serviceItem.TotalPrice * deal.OfferValue / 100;
                                 }
                                 else if (discount.BenefitType == AMCBenefitType.FlatDiscount)
@@ -148,7 +148,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
         /// <summary>
         /// Adds discounts from each not-yet-applied offer to the matching service items and
         /// refreshes each item's DiscountTotal as the sum of its discounts. Offers are handled in
-        /// list order, and that order affects Custom discounts that follow.
+        /// list order, and that order affects campaign discounts that follow.
         /// </summary>
         private void ApplyDiscountsFromAMCBenefitsAndCampaigns()
         {
@@ -245,7 +245,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     }
                 }
 
-                else if (offer.OffersClassificationType == OffersClassificationType.Custom)
+                else if (offer.OffersClassificationType == OffersClassificationType.Campaign)
                 {
                     // An Amount offer is turned into a percentage of the order's remaining total
                     // so it can be spread across items: 10.00 off a 200.00 balance (price minus
@@ -263,11 +263,11 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                         campaign = LocalSettings.Campaigns.FirstOrDefault(c => c.Id == offer.CampaignId);
                     }
 
-                    // Items already holding a Custom Free discount or an Amc Cash0Out benefit are
+                    // Items already holding a campaign's Free discount or an Amc Cash0Out benefit are
                     // skipped, so this order-level discount never stacks on them.
                     foreach (var serviceItem in _serviceItemList.Where(s =>
                         !s.Discounts.Any(d =>
-                            d.OffersClassificationType == OffersClassificationType.Custom
+                            d.OffersClassificationType == OffersClassificationType.Campaign
                             && d.DiscountType == OfferTypes.Free
                             || d.OffersClassificationType == OffersClassificationType.AMC
                             && d.BenefitType == AMCBenefitType.Cash0Out)))

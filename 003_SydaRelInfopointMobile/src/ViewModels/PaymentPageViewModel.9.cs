@@ -104,7 +104,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
                     // Items already carrying a cash discount, whether a normal offer or a benefit,
                     // are skipped, so an order-level offer never lands on top of one.
-                    foreach (ServiceItem serviceItem in _serviceItemList.Where(s => !s.Discounts.Any(d => d.OffersClassificationType == OffersClassificationType.Normal && d.DiscountType == OfferTypes.Cash || d.OffersClassificationType == OffersClassificationType.AMCBenefits && d.BenefitType == AMCBenefitType.CashDiscount)))
+                    foreach (ServiceItem serviceItem in _serviceItemList.Where(s => !s.Discounts.Any(d => d.OffersClassificationType == OffersClassificationType.Campaign && d.DiscountType == OfferTypes.Cash || d.OffersClassificationType == OffersClassificationType.AMC && d.BenefitType == AMCBenefitType.CashDiscount)))
                     {
                         Discount discount = new Discount
                         {
@@ -131,7 +131,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             {
                 switch (offer.OffersClassificationType)
                 {
-                    case OffersClassificationType.Normal:
+                    case OffersClassificationType.Campaign:
                         offerValuesSum =
                             Math.Round(_serviceItemList.
                                        Where(s => s.Discounts.Any(d => d.CampaignId == offer.CampaignId)).
@@ -142,7 +142,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                         offer.Value = offerValuesSum.ToString("C2");
                         break;
 
-                    case OffersClassificationType.AMCBenefits:
+                    case OffersClassificationType.AMC:
                         offerValuesSum =
                             Math.Round(_serviceItemList.
                                        Where(s => s.Discounts.Any(d => d.CampaignId == offer.CampaignId && d.BenefitId == offer.BenefitId)).
@@ -256,9 +256,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
         private bool IsCampaignApplicable(ServiceItem serviceItem, Campaign campaign)
         {
-            // Non-product campaigns apply to every item; product campaigns need a match on one of
+            // Other campaigns apply to every item; Buy X Get Y campaigns need a match on one of
             // the listed categories.
-            return campaign.Type != CampaignTypes.Product || campaign.ProductsX.Any(p =>
+            return campaign.Type != CampaignTypes.BuyXGetY || campaign.ProductsX.Any(p =>
             {
                 switch (p.Category)
                 {

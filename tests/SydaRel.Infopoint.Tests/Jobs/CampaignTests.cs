@@ -93,13 +93,16 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.Tab("Campaigns");
             phone.WaitForText("Diwali Glow");
 
-            // Spend ₹1 or more, get ₹1 cash back, for the customers of Adyar.
+            // Spend ₹1 or more, get 5% off, for the customers of Adyar.
             NewCampaign(phone);
             phone.Type("Name", "Adyar Week");
             phone.SetDate(phone.ReadScreen().FindAll("").First(e => e.Kind == "date").Number, DateTime.Today.AddDays(1));
             phone.Tap(phone.ReadScreen().Elements.First(e => e.Kind == "button" && e.Text == "+"));
-            phone.Tap("( ) Cash");
-            phone.Tap(phone.ReadScreen().Elements.Last(e => e.Kind == "button" && e.Text == "+"));
+            // Discount, the percent offer, is ticked already.
+            for (var percent = 0; percent < 5; percent++)
+            {
+                phone.Tap(phone.ReadScreen().Elements.Last(e => e.Kind == "button" && e.Text == "+"));
+            }
             phone.Tap(CheckBefore(phone.ReadScreen(), "Adyar"));
             phone.Tap(phone.WaitUntil(screen => screen.Find("Save", "button").IsEnabled).Find("Save", "button"));
             phone.WaitForDialog();
@@ -121,8 +124,13 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.Tap(phone.WaitForText("Herbal Shampoo").Find("Herbal Shampoo"));
             phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
             phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
-            // The campaign's offer is listed and taken on the payment page.
-            phone.WaitUntil(screen => screen.Page is PaymentPage && screen.Elements.Any(e => e.Kind == "item" && e.Text == "Adyar Week · ₹1.00 Cash · ₹1.00 · [x]"));
+            // The campaign's offer takes 5% off the ₹250.00 shampoo on the payment page; a tap on its
+            // row declines it, and a second tap takes it again.
+            phone.WaitUntil(screen => screen.Page is PaymentPage && screen.Shows("Adyar Week · Discount 5% · ₹12.50") && screen.Shows("Amount due 237.50"));
+            phone.Tap(phone.ReadScreen().Elements.First(e => e.Kind == "item" && e.Text.StartsWith("Adyar Week")));
+            phone.WaitUntil(screen => screen.Shows("Adyar Week · Discount 5% · -") && screen.Shows("Amount due 250.00"));
+            phone.Tap(phone.ReadScreen().Elements.First(e => e.Kind == "item" && e.Text.StartsWith("Adyar Week")));
+            phone.WaitUntil(screen => screen.Shows("Adyar Week · Discount 5% · ₹12.50") && screen.Shows("Amount due 237.50"));
         }
 
         [Fact]
@@ -187,7 +195,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
 
         /// <summary>
         /// A salon in India with one branch, its owner, Silver and Gold tiers with a customer each,
-        /// three products and a live campaign.
+        /// three products and a live campaign for the Silver tier.
         /// </summary>
         private static void SeedSalon(JobHarness harness)
         {
@@ -227,7 +235,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             harness.Seed(new Product { Id = "prd-shampoo", BusinessId = "biz-salon", Code = "SH1", ShortDesc = "Herbal Shampoo", Description = "Herbal Shampoo", Price = 250, Default = true });
             harness.Seed(new Product { Id = "prd-oil", BusinessId = "biz-salon", Code = "OI1", ShortDesc = "Hair Oil", Description = "Hair Oil", Price = 180 });
             harness.Seed(new Product { Id = "prd-comb", BusinessId = "biz-salon", Code = "CB1", ShortDesc = "Wooden Comb", Description = "Wooden Comb", Price = 90 });
-            harness.Seed(new Campaign { Id = "camp-diwali", BusinessId = "biz-salon", BranchId = "br-main", Name = "Diwali Glow", Start = DateTime.UtcNow.AddDays(-2), End = DateTime.UtcNow.AddDays(10), Status = CampaignStatus.Active, Segments = new List<CampaignSegment>() });
+            harness.Seed(new Campaign { Id = "camp-diwali", BusinessId = "biz-salon", BranchId = "br-main", Name = "Diwali Glow", Start = DateTime.UtcNow.AddDays(-2), End = DateTime.UtcNow.AddDays(10), Status = CampaignStatus.Active, Segments = new List<CampaignSegment> { new CampaignSegment { Type = CampaignSegmentTypes.Tier, Value = "1" } } });
         }
     }
 }

@@ -129,7 +129,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Base
                     offerValDesc = OfferValue.ToString("C0"); 
 
                     break;
-                case OfferTypes.Item:
+                case OfferTypes.Free:
                     // Zero OfferValue shows just the free label; otherwise the quantity is placed
                     // before it, e.g. "2 Free".
                     offerValDesc = OfferValue > 0 ? $"{OfferValue} {AppResources.Free}" : AppResources.Free;
@@ -138,7 +138,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Base
                     CreativeLine4Link = campaign.ProductsY.Count > 1 ? AppResources.TitleProducts.ToLower() : string.Empty;
 
                     break;
-                case OfferTypes.Points:
+                case OfferTypes.Multiplier:
                     offerTypeDesc = AppResources.StringPoints;
                     offerValDesc = string.Format("{0}x", OfferValue);
 
@@ -162,7 +162,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Base
                     }
 
                     break;
-                case OfferTypes.BonusPoints:
+                case OfferTypes.Points:
                     offerTypeDesc = $"{AppResources.StringBonus} {AppResources.StringPoints}";
                     offerValDesc = OfferValue.ToString("N0");
                     

@@ -87,7 +87,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
 
         #region override methods
         /// <summary>
-        /// Loads the stored signup and birthday offers, or falls back to a Discount offer when none
+        /// Loads the stored signup and birthday offers, or falls back to a percent discount offer when none
         /// exists. In each branch the product list and value are set before SelectedOfferType*,
         /// because that setter runs *OfferTypeChanged, which reads both (the Free case enumerates
         /// the product list).
@@ -107,7 +107,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                 // calls below cover that case.
                 SelectedOfferTypeSignup = evt.OfferType;
                 CashSelectedSignup = evt.OfferType == OfferTypes.Cash;
-                DiscountSelectedSignup = evt.OfferType == OfferTypes.Discount;
+                DiscountSelectedSignup = evt.OfferType == OfferTypes.PercentDiscount;
                 FreeSelectedSignup = evt.OfferType == OfferTypes.Free;
                 PointsSelectedSignup = evt.OfferType == OfferTypes.Points;
                 MultiplierSelectedSignup = evt.OfferType == OfferTypes.Multiplier;
@@ -115,7 +115,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
             else
             {
                 _productsYSignup = new List<CampaignProduct>();
-                SelectedOfferTypeSignup = OfferTypes.Discount;
+                SelectedOfferTypeSignup = OfferTypes.PercentDiscount;
                 DiscountSelectedSignup = true;
             }
 
@@ -127,7 +127,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                 _yvalBirthday = evt.OfferValue;
                 SelectedOfferTypeBirthday = evt.OfferType;
                 CashSelectedBirthday = evt.OfferType == OfferTypes.Cash;
-                DiscountSelectedBirthday = evt.OfferType == OfferTypes.Discount;
+                DiscountSelectedBirthday = evt.OfferType == OfferTypes.PercentDiscount;
                 FreeSelectedBirthday = evt.OfferType == OfferTypes.Free;
                 PointsSelectedBirthday = evt.OfferType == OfferTypes.Points;
                 MultiplierSelectedBirthday = evt.OfferType == OfferTypes.Multiplier;
@@ -135,7 +135,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
             else
             {
                 _productsYBirthday = new List<CampaignProduct>();
-                SelectedOfferTypeBirthday = OfferTypes.Discount;
+                SelectedOfferTypeBirthday = OfferTypes.PercentDiscount;
                 DiscountSelectedBirthday = true;
             }
 
@@ -279,7 +279,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                     MultiplierSelectedSignup = true;
                     YValueSignup = $"{_yvalSignup}x";
                     break;
-                case OfferTypes.Discount:
+                case OfferTypes.PercentDiscount:
                     DiscountSelectedSignup = true;
                     YValueSignup = $"{_yvalSignup}% {AppResources.StringOff}";
                     break;
@@ -380,7 +380,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                 case OfferTypes.Multiplier:
                     YValueBirthday = $"{_yvalBirthday}x";
                     break;
-                case OfferTypes.Discount:
+                case OfferTypes.PercentDiscount:
                     YValueBirthday = $"{_yvalBirthday}% {AppResources.StringOff}";
                     break;
                 case OfferTypes.Points:
