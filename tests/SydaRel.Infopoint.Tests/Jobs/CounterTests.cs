@@ -93,10 +93,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             SavedLogin.LogIn(harness, CountryCode, owner);
             var screen = phone.WaitForText("Bloom Main Street");
             phone.Tap(screen.Find("Check Out", "button"));
-            phone.Tap(phone.WaitForText("Haircut").Find("Haircut"));
-            phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
-            phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
-            phone.Tap(phone.WaitForText("Amount due 31.50").Find("Book", "button"));
+            BookOnePiece(phone, "Haircut", "31.50");
             phone.Tap(phone.WaitForText("Card reader").Find("Card reader", "button"));
 
             // No reader in reach: the search ends with the code's question.
@@ -134,10 +131,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             var phone = harness.Launch(fingerprint: true);
             SavedLogin.LogIn(harness, CountryCode, owner);
             phone.Tap(phone.WaitForText("Bloom Main Street").Find("Check Out", "button"));
-            phone.Tap(phone.WaitForText("Haircut").Find("Haircut"));
-            phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
-            phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
-            phone.Tap(phone.WaitForText("Amount due 30.00").Find("Book", "button"));
+            BookOnePiece(phone, "Haircut", "30.00");
             phone.Tap(phone.WaitForText("Card").Find("Card", "button"));
 
             var form = phone.WaitUntil(s => s.Elements.Any(e => e.Kind == "web")).Elements.First(e => e.Kind == "web");
@@ -173,10 +167,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 SavedLogin.LogIn(harness, CountryCode, owner);
                 var screen = phone.WaitForText("Bloom Main Street");
                 phone.Tap(screen.Find("Check Out", "button"));
-                phone.Tap(phone.WaitForText("Comb").Find("Comb"));
-                phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
-                phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
-                phone.Tap(phone.WaitForText("Amount due 4.00").Find("Book", "button"));
+                BookOnePiece(phone, "Comb", "4.00");
                 phone.Tap(phone.WaitForText("Cash").Find("Cash", "button"));
 
                 phone.WaitForText("Receipt");
@@ -271,10 +262,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             SavedLogin.LogIn(harness, CountryCode, owner);
             phone.Tap(phone.WaitUntil(s => s.Find("Check Out", "button") != null).Find("Check Out", "button"));
             var screen = phone.WaitForPage<SydaRel.Infopoint.Mobile.Views.CheckOutPageTablet>();
-            phone.Tap(phone.WaitForText("Comb").Find("Comb"));
-            phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
-            phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
-            phone.Tap(phone.WaitForText("Amount due 4.00").Find("Book", "button"));
+            BookOnePiece(phone, "Comb", "4.00");
             phone.Tap(phone.WaitForText("Cash").Find("Cash", "button"));
 
             phone.WaitForText("Receipt");
@@ -327,10 +315,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             var phone = harness.Launch(fingerprint: true);
             SavedLogin.LogIn(harness, CountryCode, owner);
             phone.Tap(phone.WaitForText("Bloom Main Street").Find("Check Out", "button"));
-            phone.Tap(phone.WaitForText("Haircut").Find("Haircut"));
-            phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
-            phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
-            phone.Tap(phone.WaitForText("Amount due 30.00").Find("Book", "button"));
+            BookOnePiece(phone, "Haircut", "30.00");
             phone.Tap(phone.WaitForText("Pay later").Find("Pay later", "button"));
 
             var screen = phone.WaitForText("Scan the code to pay later");
@@ -383,6 +368,17 @@ namespace SydaRel.Infopoint.Tests.Jobs
         /// <summary>
         /// A call of the counter's app (the owner, paired with sidecar "side-1") to the server.
         /// </summary>
+        /// <summary>
+        /// On the check-out page: one of the item into the cart, on to payment, and Book once the amount due shows.
+        /// </summary>
+        private static void BookOnePiece(StandInPhone phone, string item, string amountDue)
+        {
+            phone.Tap(phone.WaitForText(item).Find(item));
+            phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
+            phone.Tap(phone.WaitForText("Amount due " + amountDue).Find("Book", "button"));
+        }
+
         private static async Task<Newtonsoft.Json.Linq.JObject> CounterCallAsync(JobHarness harness, string path, object data)
         {
             using var client = new System.Net.Http.HttpClient();
