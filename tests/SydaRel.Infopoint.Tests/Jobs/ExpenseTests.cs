@@ -38,7 +38,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             Assert.Null(phone.ReadScreen().Find("Save", "button"));
             phone.Type(form.FindField("Description", "entry"), "Engine oil");
             phone.Toggle(phone.ReadScreen().Elements.First(e => e.Kind == "switch" && e.Number > phone.ReadScreen().Find("Assign to Jobcard").Number));
-            phone.Pick(phone.WaitForText("Job Card").FindField("Job Card", "picker"), "JC00007");
+            phone.Pick(phone.WaitUntil(s => s.FindField("Job Card", "picker")?.Options.Contains("JC00007") == true).FindField("Job Card", "picker"), "JC00007");
             phone.Tap("Save");
             Assert.Equal("Expense created.", phone.WaitForDialog().Message);
             phone.Answer("Ok");
