@@ -305,7 +305,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             MessagingCenter.Unsubscribe<object>(this, "CustomerReservation");
             MessagingCenter.Subscribe<object>(this, "CustomerReservation", (vm) =>
             {
-                // Only reservations with status Open are counted.
+                // Only active reservations are counted.
                 this.Reservations = LocalSettings.Reservations.Count(c => c.Status == ReservationStatuses.Active);
             });
             if (App.BusinessEntityConfiguration.Category == BusinessCategories.Salon)
@@ -685,7 +685,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
         /// <summary>
         /// Each job card tile maps to the jobcard status the visit list filters by: opened is Open,
         /// assigned is Assigned, in progress is WorkInProgress, completed is Completed and
-        /// delivered is Paid.
+        /// delivered is Delivered.
         /// </summary>
         private async Task JobcardNavigation(VisitStatuses visitStatus)
         {

@@ -232,7 +232,7 @@ namespace SydaRel.Infopoint.Server.Routes
             visit.ServiceItems = items;
             visit.ServiceTime = minutes;
             visit.ServiceQty = items.Sum(i => i.Quantity);
-            visit.ServiceDesc = items.Any() ? items.First().Description + (items.Count > 1 ? $" +{items.Count - 1}" : string.Empty) : null;
+            visit.ServiceDesc = ServiceDescription(items);
             visit.Spend = items.Sum(i => i.TotalPrice);
             visit.ReservationForUserId = staff?.Id;
             visit.ReservationForUsername = staff?.UserName;
@@ -260,6 +260,14 @@ namespace SydaRel.Infopoint.Server.Routes
                 CustomerMobileNumber = pass?.MobileNumber,
                 ReservationCode = new Random().Next(100000, 1000000).ToString()
             };
+        }
+
+        /// <summary>
+        /// The visit lists' description of a visit's items: the first item and the count of the others ("Haircut +2").
+        /// </summary>
+        public static string ServiceDescription(IList<ServiceItem> items)
+        {
+            return items.Any() ? items.First().Description + (items.Count > 1 ? $" +{items.Count - 1}" : string.Empty) : null;
         }
 
         /// <summary>

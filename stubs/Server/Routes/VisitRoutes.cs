@@ -150,7 +150,7 @@ namespace SydaRel.Infopoint.Server.Routes
                     .Except(request.DeletedImages ?? new List<string>()).ToList();
                 visit.ServiceLocations = new[] { additional.ServiceStartLocation, additional.ServiceEndLocation }.Where(l => l != null).ToList();
                 visit.ServiceItems = request.ServiceItems ?? new List<ServiceItem>();
-                visit.ServiceDesc = visit.ServiceItems.Any() ? visit.ServiceItems.First().Description + (visit.ServiceItems.Count > 1 ? $" +{visit.ServiceItems.Count - 1}" : string.Empty) : null;
+                visit.ServiceDesc = ReservationRoutes.ServiceDescription(visit.ServiceItems);
                 visit.Spend = visit.ServiceItems.Sum(i => i.TotalPrice);
                 visit.Tax = visit.ServiceItems.Sum(i => i.TaxAmount);
                 visit.PaymentAmount = visit.ServiceItems.Sum(i => i.TotalPrice + i.TaxAmount);

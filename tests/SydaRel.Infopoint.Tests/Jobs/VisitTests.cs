@@ -106,31 +106,16 @@ namespace SydaRel.Infopoint.Tests.Jobs
 
             // A new start on the dashboard: the jobcard's details (its next service is in 60 days), Edit, then its check-out.
             phone = harness.Launch(fingerprint: true);
-            phone.Tap(OpenDetails(phone).Find("Edit", "button"));
+            phone.Tap(JobcardTests.OpenDetails(phone, 61).Find("Edit", "button"));
             phone.Tap(phone.WaitUntil(s => s.Page is AutomobileCheckInPage && s.Shows("Brake Pads")).Find("Check Out", "button"));
             phone.WaitForPage<PaymentPage>();
 
             var jobcard = harness.Server.Store.Typed<CustomerVisit>(BusinessId).Single();
             Assert.Equal(new[] { ServiceLocationTypes.ServiceStartLocation, ServiceLocationTypes.ServiceEndLocation }, jobcard.ServiceLocations.Select(l => l.ServiceLocationType));
             phone = harness.Launch(fingerprint: true);
-            screen = OpenDetails(phone);
+            screen = JobcardTests.OpenDetails(phone, 61);
             var today = phone.Run(() => DateTime.Now.GetLocalDateString());
             Assert.Equal(new[] { today, today }, screen.Elements.SkipWhile(e => e.Text != "JC00001").Skip(1).Take(2).Select(e => e.Text));
-        }
-
-        /// <summary>
-        /// Dashboard, Servicing Reminder up to the jobcard's next service, then the jobcard's row.
-        /// </summary>
-        private static Screen OpenDetails(StandInPhone phone)
-        {
-            phone.Tap(phone.WaitForText("Servicing Reminder").Find("Servicing Reminder", "button"));
-            var screen = phone.WaitForText("Submit");
-            phone.SetDate(screen.Elements.Last(e => e.Kind == "date"), DateTime.Today.AddDays(61));
-            phone.Tap("Submit");
-            screen = phone.WaitForText("KA01AB1234");
-            phone.Tap(screen.Elements.Last(e => e.Kind == "tap" && e.Number < screen.Find("KA01AB1234").Number));
-            phone.WaitForPage<SydaRel.Infopoint.Mobile.Views.Customers.JobcardDetailsPage>();
-            return phone.WaitForText("JC00001");
         }
 
         [Fact]
