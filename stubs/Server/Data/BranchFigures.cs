@@ -23,7 +23,6 @@ namespace SydaRel.Infopoint.Server.Data
         private static readonly string[] InProgressStatuses = { "WorkInProgress" };
         private static readonly string[] CompletedStatuses = { "Completed", "Closed" };
         private static readonly string[] DeliveredStatuses = { "Delivered" };
-        private static readonly string[] FinishedCampaignStatuses = { "Ended", "Deleted", "Expired" };
 
         private readonly DataStore _store;
 
@@ -167,15 +166,33 @@ namespace SydaRel.Infopoint.Server.Data
         }
 
         /// <summary>
-        /// The branch's campaigns (and the business-wide ones) that have not ended or been deleted.
+        /// The branch's campaigns (and the business-wide ones) that are live now: active and not
+        /// yet at their end. These are the campaigns the payment page offers.
         /// </summary>
         public List<JObject> Campaigns(string businessId, string branchId)
         {
-            return _store.InBusiness(nameof(Campaign), businessId)
-                .Where(d => d.Value<bool?>("Deleted") != true)
-                .Where(d => string.IsNullOrEmpty(d.Value<string>("BranchId")) || d.Value<string>("BranchId") == branchId)
-                .Where(d => !FinishedCampaignStatuses.Contains(d["Status"]?.ToString()))
+            var now = DateTime.UtcNow;
+            return StartCampaigns(businessId)
+                .Where(d => string.IsNullOrEmpty(d.Typed.BranchId) || d.Typed.BranchId == branchId)
+                .Where(d => d.Typed.Status == CampaignStatus.Active && Json.ToUtc(d.Typed.End) > now)
+                .Select(d => d.Raw)
                 .ToList();
+        }
+
+        /// <summary>
+        /// The business's campaigns, after each approved one whose start has come is stored as
+        /// Active.
+        /// </summary>
+        public List<StoredDocument<Campaign>> StartCampaigns(string businessId)
+        {
+            var now = DateTime.UtcNow;
+            foreach (var due in Documents<Campaign>(businessId).Where(d => d.Typed.Status == CampaignStatus.Approved && Json.ToUtc(d.Typed.Start) <= now))
+            {
+                due.Raw[nameof(Campaign.Status)] = CampaignStatus.Active.ToString();
+                _store.Upsert(nameof(Campaign), due.Raw);
+            }
+
+            return Documents<Campaign>(businessId);
         }
 
         /// <summary>

@@ -119,6 +119,7 @@ namespace SydaRel.Infopoint.Server.Routes
                 }
 
                 SetTotals(visit, request, pass, business);
+                SetFees(visit, business, _context.Store.AppOptions.PaymentProviderPercent);
                 visit.CheckOut = now;
                 visit.CheckOutUser = call.SessionUserId;
                 visit.LastModifiedDT = now;
@@ -239,6 +240,26 @@ namespace SydaRel.Infopoint.Server.Routes
             visit.PaymentAmount = Math.Round(Math.Max(0, visit.Spend - visit.Discount) + visit.Tax + visit.Tip, 2);
             var tier = pass == null ? null : business.Tiers?.FirstOrDefault(t => t.Level == pass.TierLevel);
             visit.BasePoints = tier == null ? 0 : Math.Floor(Math.Max(0, visit.Spend - visit.Discount) * tier.PointsEarnRatio);
+        }
+
+        /// <summary>
+        /// The card fee by the payment page's rule, on the amount with tax and tip whether or not
+        /// they are added: none on a zero amount or without a Card fee method; a Fixed fee is the
+        /// method's value, a Percent fee that percentage (plus a 0.04 share of the provider
+        /// percent) plus the method's constant. An included fee is added to the amount due.
+        /// </summary>
+        public static void SetFees(CustomerVisit visit, BusinessEntity business, decimal providerPercent)
+        {
+            var method = business.FeeMethods?.FirstOrDefault(f => f.PaymentMethod == PaymentMethodTypes.Card);
+            var amount = Math.Max(0, visit.Spend - visit.Discount) + visit.ServiceItems.Sum(i => i.TaxAmount) + visit.Tip;
+            visit.Fees = method == null || amount <= 0 ? 0
+                : method.Type == FeeTypes.Fixed ? method.Value
+                : method.Type == FeeTypes.Percent ? Math.Round(amount * ((method.Value + 0.04M * providerPercent) / 100), 2) + method.Constant
+                : 0;
+            if (visit.IncludeFees)
+            {
+                visit.PaymentAmount += visit.Fees;
+            }
         }
 
         /// <summary>

@@ -30,7 +30,7 @@ namespace SydaRel.Infopoint.Server.Routes
                 [Key(nameof(Product), "AllProductsAndMaterials")] = p => Products(p).Where(d => d.Typed.IsMaterial == (Parameter(p, 1) == "true")).Select(d => d.Raw),
                 [Key(nameof(Product), "AllProductsAndMaterialsForBusiness")] = p => Products(p).Select(d => d.Raw),
                 [Key(nameof(Product), "ProductByBusinessAndCode")] = p => Products(p).Where(d => MatchesCode(d.Typed, Parameter(p, 1))).Select(d => d.Raw),
-                [Key(nameof(Campaign), "AllCampaignsForBusiness")] = p => Figures.Documents<Campaign>(Parameter(p, 0)).Where(d => InBranch(d.Typed.BranchId, Parameter(p, 1), true)).OrderByDescending(d => d.Typed.Start).Select(d => d.Raw),
+                [Key(nameof(Campaign), "AllCampaignsForBusiness")] = p => Figures.StartCampaigns(Parameter(p, 0)).Where(d => InBranch(d.Typed.BranchId, Parameter(p, 1), true)).OrderByDescending(d => d.Typed.Start).Select(d => d.Raw),
                 [Key(nameof(CustomerVisit), "AllVisitsByCustomerByPeriod")] = p => Visits(p).Where(d => d.Typed.CustomerId == Parameter(p, 2) && InPeriod(BranchFigures.VisitDate(d.Typed), Parameter(p, 3), Parameter(p, 4))).Select(d => d.Raw),
                 [Key(nameof(CustomerVisit), "AllInvoicesForPeriod")] = p => Visits(p).Where(d => IsInvoice(d.Typed) && InPeriod(InvoiceDate(d.Typed), Parameter(p, 2), Parameter(p, 3))).Select(d => d.Raw),
                 [Key(nameof(CustomerVisit), "JobcardsByTechnician")] = p => Visits(p).Where(d => d.Typed.VisitType == VisitType.Jobcard && AssignedTo(d.Typed, Parameter(p, 2))).Select(d => d.Raw),

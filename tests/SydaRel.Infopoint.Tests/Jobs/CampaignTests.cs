@@ -114,6 +114,15 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.Answer("Ok");
             phone.WaitForText("Approved");
 
+            // A day on, the campaign's start has come; a draft copy for Adyar is not offered.
+            var week = harness.Server.Store.Typed<Campaign>("biz-salon").Single(c => c.Name == "Adyar Week");
+            week.Start = DateTime.UtcNow.AddDays(-1);
+            harness.Seed(week);
+            week.Id = "camp-adyar-draft";
+            week.Name = "Adyar Draft";
+            week.Status = CampaignStatus.Draft;
+            harness.Seed(week);
+
             // Meena of Adyar buys a shampoo on a new start of the app.
             phone = harness.Launch(fingerprint: true);
             phone.Tab("Customers");
@@ -126,7 +135,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
             // The campaign's offer takes 5% off the ₹250.00 shampoo on the payment page; a tap on its
             // row declines it, and a second tap takes it again.
-            phone.WaitUntil(screen => screen.Page is PaymentPage && screen.Shows("Adyar Week · Discount 5% · ₹12.50") && screen.Shows("Amount due 237.50"));
+            Assert.False(phone.WaitUntil(screen => screen.Page is PaymentPage && screen.Shows("Adyar Week · Discount 5% · ₹12.50") && screen.Shows("Amount due 237.50")).Shows("Adyar Draft"));
             phone.Tap(phone.ReadScreen().Elements.First(e => e.Kind == "item" && e.Text.StartsWith("Adyar Week")));
             phone.WaitUntil(screen => screen.Shows("Adyar Week · Discount 5% · -") && screen.Shows("Amount due 250.00"));
             phone.Tap(phone.ReadScreen().Elements.First(e => e.Kind == "item" && e.Text.StartsWith("Adyar Week")));

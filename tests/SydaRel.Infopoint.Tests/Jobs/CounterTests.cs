@@ -118,7 +118,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.Tap(phone.ReadScreen().Find("Card reader", "button"));
             phone.WaitForText("Receipt");
             var visit = harness.Server.Store.All(nameof(CustomerVisit)).Single().ToObject<CustomerVisit>();
-            Assert.Equal((true, 30m, "Card"), (visit.Paid, visit.CardPayment, visit.PaymentDesc));
+            Assert.Equal((true, 31.50m, 1.50m, "Card"), (visit.Paid, visit.CardPayment, visit.Fees, visit.PaymentDesc));
         }
 
         [Fact]

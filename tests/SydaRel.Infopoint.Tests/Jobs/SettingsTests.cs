@@ -382,6 +382,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             await using var harness = await JobHarness.StartServerAsync();
             SeedSalon(harness, maximumBranches: 1);
             harness.Seed(new Product { Id = "prd-oil", BusinessId = BusinessId, Code = "OI1", ShortDesc = "Hair Oil", Description = "Hair Oil", Price = 300 });
+            harness.Seed(new Product { Id = "prd-gel", BusinessId = BusinessId, Code = "GE1", ShortDesc = "Hair Gel", Description = "Hair Gel", Price = 250 });
             var phone = LogInToSettings(harness, "+91", OwnerMobile);
 
             OpenMenuItem(phone, "Customer Setup");
@@ -393,15 +394,16 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.Pick("Birthday offer", "Free");
             phone.Tap(phone.ReadScreen().Find("Select Product", "button"));
             phone.Tap(phone.WaitForText("Hair Oil").Find("Hair Oil"));
+            phone.Tap(phone.ReadScreen().Find("Hair Gel"));
             phone.Tap("Select");
-            phone.WaitUntil(screen => screen.Page is CustomerSetupPage && screen.Find("Hair Oil", "button") != null);
+            phone.WaitUntil(screen => screen.Page is CustomerSetupPage && screen.Find("2 Products Selected", "button") != null);
             SaveAndConfirm(phone, "Save");
             Assert.Equal("Changes saved.", phone.WaitForDialog().Message);
             phone.Answer("Ok");
 
             var events = StoredBusiness(harness).Events;
             Assert.Equal((OfferTypes.Cash, 200m), events.Where(e => e.Type == EventTypes.Signup).Select(e => (e.OfferType, e.OfferValue)).Single());
-            Assert.Equal((OfferTypes.Free, "OI1"), events.Where(e => e.Type == EventTypes.Birthday).Select(e => (e.OfferType, e.ProductsY.Single().Value)).Single());
+            Assert.Equal((OfferTypes.Free, "GE1 OI1"), events.Where(e => e.Type == EventTypes.Birthday).Select(e => (e.OfferType, string.Join(" ", e.ProductsY.Select(p => p.Value).OrderBy(v => v)))).Single());
         }
 
         /// <summary>

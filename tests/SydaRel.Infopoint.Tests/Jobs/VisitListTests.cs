@@ -41,6 +41,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             TapFigure(phone, "Opened");
             var screen = phone.WaitUntil(s => s.Page is VisitsPage && s.Shows("Brake Pads"));
             Assert.False(screen.Shows("Engine Oil"));
+            Assert.Contains("Open", screen.Find("Brake Pads", "item").Text);
             phone.Back();
 
             // The day's visits, then a range from three days back to today takes in the older jobcard.
@@ -181,6 +182,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             TapFigure(phone, "Visits");
             screen = phone.WaitUntil(s => s.Page is VisitsPage && s.Shows("Brake Pads"));
             Assert.Contains(DateTime.Now.ToString("dd/MM/yyyy"), screen.Find("Brake Pads", "item").Text);
+            Assert.Contains("Assigned", screen.Find("Brake Pads", "item").Text);
             TapRowUntil(phone, "Brake Pads", "Status", s => s.Shows("Update"));
             screen = phone.WaitForText("Update");
             phone.Toggle(screen.Elements[screen.Find("Assigned", "label").Number - 2]);

@@ -47,6 +47,25 @@ namespace SydaRel.Infopoint.Tests.Server
         }
 
         [Fact]
+        public void APercentCardFeeIsWorkedOutOnTheAmountWithTaxAndTipAndIsAddedOnlyWhenIncluded()
+        {
+            var business = new BusinessEntity { FeeMethods = new List<FeeMethod> { new FeeMethod { PaymentMethod = PaymentMethodTypes.Card, Type = FeeTypes.Percent, Value = 2.9m, Constant = 0.30m } } };
+            var kept = new CustomerVisit();
+            var included = new CustomerVisit { IncludeFees = true };
+            foreach (var visit in new[] { kept, included })
+            {
+                var request = Request(taxFree: true);
+                visit.ServiceItems = request.ServiceItems;
+                PaymentRoutes.SetTotals(visit, request, null, business);
+                PaymentRoutes.SetFees(visit, business, 2.5m);
+            }
+
+            // 3% (2.9 and a 0.04 share of 2.5) of 82 + 8 tax + 4 tip, plus 0.30.
+            Assert.Equal((3.12m, 86m), (kept.Fees, kept.PaymentAmount));
+            Assert.Equal((3.12m, 89.12m), (included.Fees, included.PaymentAmount));
+        }
+
+        [Fact]
         public void APartPaidBeforeStaysWithItsMethodAndTheMethodTakesTheRestUnlessTheVisitWasPaid()
         {
             var deposit = new CustomerVisit { PaymentAmount = 30m, PaidAmount = 10m, CardPayment = 10m, PaymentDesc = "Card" };

@@ -273,7 +273,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                     // The label shows the select-product prompt when the list is empty, "N
                     // products selected" when there is more than one, or else the single product's
                     // description.
-                    StringProductYSignup = !_productsYSignup.Any() ? AppResources.StringSelectProduct : _productsYSignup.Count > 1 ? $"{_productsYSignup.Count} {AppResources.StringProductsSelected}" : _productsYSignup.First().Description;
+                    StringProductYSignup = !_productsYSignup.Any() ? AppResources.StringSelectProduct : _productsYSignup.Count > 1 ? string.Format(AppResources.StringProductsSelected, _productsYSignup.Count) : _productsYSignup.First().Description;
                     break;
                 case OfferTypes.Multiplier:
                     MultiplierSelectedSignup = true;
@@ -375,7 +375,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                 case OfferTypes.Free:
                     YValueBirthday = _yvalBirthday > decimal.Zero ? $"{_yvalBirthday} {AppResources.Free}" : AppResources.Free;
                     ShowProductYBirthday = true;
-                    StringProductYBirthday = !_productsYBirthday.Any() ? AppResources.StringSelectProduct : _productsYBirthday.Count > 1 ? $"{_productsYBirthday.Count} {AppResources.StringProductsSelected}" : _productsYBirthday.First().Description;
+                    StringProductYBirthday = !_productsYBirthday.Any() ? AppResources.StringSelectProduct : _productsYBirthday.Count > 1 ? string.Format(AppResources.StringProductsSelected, _productsYBirthday.Count) : _productsYBirthday.First().Description;
                     break;
                 case OfferTypes.Multiplier:
                     YValueBirthday = $"{_yvalBirthday}x";
