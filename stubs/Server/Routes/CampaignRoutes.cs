@@ -70,8 +70,7 @@ namespace SydaRel.Infopoint.Server.Routes
             campaign.LastModifiedUser = call.SessionUserId;
             if (approving)
             {
-                var now = DateTime.UtcNow;
-                campaign.Status = Json.ToUtc(campaign.Start) <= now ? CampaignStatus.Active : CampaignStatus.Approved;
+                // An approved campaign goes live when the list below finds its start has come.
                 campaign.Invited = Send(campaign);
             }
             else
@@ -154,7 +153,7 @@ namespace SydaRel.Infopoint.Server.Routes
 
         private ServiceReply Campaigns(string businessId)
         {
-            return ServiceReply.Ok(new JObject { [nameof(CampaignResponse.Campaigns)] = new JArray(_context.Store.InBusiness(nameof(Campaign), businessId)) });
+            return ServiceReply.Ok(new JObject { [nameof(CampaignResponse.Campaigns)] = new JArray(_context.Figures.StartCampaigns(businessId).Select(d => d.Raw)) });
         }
     }
 }
