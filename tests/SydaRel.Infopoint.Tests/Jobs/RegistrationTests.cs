@@ -203,7 +203,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
         /// </summary>
         private static void Save(StandInPhone phone)
         {
-            phone.Tap("SAVE");
+            phone.Tap(phone.WaitUntil(s => s.Find("SAVE", "button")?.IsEnabled == true).Find("SAVE", "button"));
             Assert.Equal("Take profile picture", phone.WaitForDialog().Message);
             phone.Answer("Cancel");
             Assert.Equal("The login method cannot be changed.", phone.WaitForDialog().Message);

@@ -93,8 +93,9 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.Tap(screen.Find("Save", "button"));
 
             phone.WaitUntil(s => s.Elements.Any(e => e.Text == "12:00-13:00 Staff training"));
-            var user = harness.Server.Store.FindUser("user-owner");
-            var blocked = user["BlockedTimes"].Single();
+            // The day shows the time before the server has stored it.
+            phone.WaitUntil(_ => harness.Server.Store.FindUser("user-owner")["BlockedTimes"]?.Any() == true);
+            var blocked = harness.Server.Store.FindUser("user-owner")["BlockedTimes"].Single();
             Assert.Equal("Staff training", blocked.Value<string>("Description"));
             Assert.Equal(day.AddHours(12).ToUniversalTime(), blocked.Value<DateTime>("Start").ToUniversalTime());
         }
