@@ -27,7 +27,7 @@ namespace DevExpress.XamarinForms.Scheduler.Internal
         {
             var entry = sender as Entry;
             if (entry == null) return;
-            if (entry.Text.Length > MaxLength)
+            if (entry.Text != null && entry.Text.Length > MaxLength)
             {
                 entry.Text = entry.Text.Substring(0, MaxLength);
             }
