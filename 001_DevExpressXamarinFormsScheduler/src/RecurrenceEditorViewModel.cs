@@ -88,7 +88,6 @@ namespace DevExpress.XamarinForms.Scheduler {
             set { SetProperty(ref repeatEvery, value);  }
         }
         public override void Assign(IRecurrenceInfo recurrenceInfo) {
-            recurrenceInfo.Type = RecurrenceType.Daily;
             // The OR with WorkDays equals WorkDays only when every stored day is a work day, so a
             // stored rule with no days at all also counts as every weekday.
             DayRepeat = (recurrenceInfo.WeekDays | WeekDays.WorkDays) == WeekDays.WorkDays ? DailyRecurrenceType.EveryWeekday : DailyRecurrenceType.EveryDay;
@@ -96,6 +95,7 @@ namespace DevExpress.XamarinForms.Scheduler {
         }
 
         public override void Populate(IRecurrenceInfo recurrenceInfo) {
+            recurrenceInfo.Type = RecurrenceType.Daily;
             switch (DayRepeat) {
                 case DailyRecurrenceType.EveryDay:
                     recurrenceInfo.WeekDays = WeekDays.EveryDay;
@@ -226,8 +226,10 @@ namespace DevExpress.XamarinForms.Scheduler {
             OnDayNumber.OnDayNumber = recurrenceInfo.DayNumber;
             // Both sub-models are loaded whatever the mode, so the user can switch modes without
             // losing values. DayOfWeek matches by exact value, so a combined day set not in
-            // DayOfWeekItems leaves the item null.
+            // DayOfWeekItems falls back to the first item.
             OnDayOfWeek.DayOfWeek = recurrenceInfo.WeekDays;
+            if (OnDayOfWeek.DayOfWeekItem == null)
+                OnDayOfWeek.DayOfWeekItem = OnDayOfWeek.DayOfWeekItems[0];
         }
         public override void Populate(IRecurrenceInfo recurrenceInfo) {
             recurrenceInfo.Type = RecurrenceType.Monthly;
@@ -335,6 +337,8 @@ namespace DevExpress.XamarinForms.Scheduler {
                 InWeek.WeekNumber = recurrenceInfo.WeekOfMonth;
             }
             InWeek.DayOfWeek = recurrenceInfo.WeekDays;
+            if (InWeek.DayOfWeekItem == null)
+                InWeek.DayOfWeekItem = InWeek.DayOfWeekItems[0];
             // Month is stored as an int and cast to MonthOfYear. Populate casts back, so the round
             // trip keeps the number. Both yearly sub-models read the same stored month.
             InWeek.EveryMonth = (MonthOfYear)recurrenceInfo.Month;
