@@ -149,11 +149,9 @@ namespace SydaRel.Infopoint.Base.Core
                 // Only format strings that contain "{0}" go through string.Format. The
                 // message-mode strings for +91 and +971 are already filled in.
                 doX.CreativeLine1 = doX.CampaignTypeString.Contains("{0}") ? string.Format(doX.CampaignTypeString, doX.XValue) : doX.CampaignTypeString;
-                // The wording says "hours" when the campaign starts in the future and ends the
-                // same day, or has already started and ends today. GetDays only gives hours when
-                // start and end share a date, so in the second case a multi-day campaign can read
-                // as "N hours" with N being a day count.
-                doX.CreativeLine2 = ((startTime > DateTime.UtcNow && startTime.Date == endTime.Date) || (startTime < DateTime.UtcNow && DateTime.UtcNow.Date == endTime.Date)) ? $"in the next {doX.InBetweenDays} hours and" : $"in the next {doX.InBetweenDays} days and";
+                // The wording says "hours" when start and end share a date, which is exactly when
+                // GetDays gives hours, and "days" otherwise.
+                doX.CreativeLine2 = startTime.Date == endTime.Date ? $"in the next {doX.InBetweenDays} hours and" : $"in the next {doX.InBetweenDays} days and";
             }
 
             doX.ShowProductXAny = productsX.Count > 1;
