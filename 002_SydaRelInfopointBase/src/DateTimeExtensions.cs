@@ -8,11 +8,11 @@ namespace SydaRel.Infopoint.Base
 
 		/// <summary>
 		/// MM/dd/yyyy only when the default thread culture is en-US, else dd/MM/yyyy.
-		/// DefaultThreadCurrentCulture is null unless set, which throws here.
+		/// DefaultThreadCurrentCulture is null unless set, which gives dd/MM/yyyy here.
 		/// </summary>
 		public static string GetLocalDateString(this DateTime dt)
 		{
-			var cn = CultureInfo.DefaultThreadCurrentCulture.Name;
+			var cn = CultureInfo.DefaultThreadCurrentCulture?.Name;
 
 			if (cn == "en-US")
 			{
@@ -28,7 +28,7 @@ namespace SydaRel.Infopoint.Base
 
 		public static string GetDateString(this DateTime dt)
 		{
-			var cn = CultureInfo.DefaultThreadCurrentCulture.Name;
+			var cn = CultureInfo.DefaultThreadCurrentCulture?.Name;
 
 			if (cn == "en-US")
 			{
