@@ -160,6 +160,7 @@ namespace SydaRel.Infopoint.Base.Struct
         /// </summary>
         public void InitiateForDate(DateTime date,TimeZoneInfo timeZone)
         {
+            date = DateTime.SpecifyKind(date.Date, DateTimeKind.Unspecified);
             foreach (var timing in Timings)
             {
                 timing.StartDT = TimeZoneInfo.ConvertTimeToUtc((date.Date + timing.Start), timeZone);
