@@ -84,11 +84,11 @@ namespace SydaRel.Infopoint.Mobile.Core
             // no progress... no contentLength... very sad
             if (progress == null || !contentLength.HasValue)
             {
-                var bytes = new byte[stream.Length];
+                using var memoryStream = new MemoryStream();
 
-                await stream.ReadAsync(bytes, 0, (int)stream.Length);
+                await stream.CopyToAsync(memoryStream, 81920, CT);
 
-                return bytes;
+                return memoryStream.ToArray();
             }
             else
             {
