@@ -287,12 +287,13 @@ namespace SydaRel.Infopoint.Mobile.Core
                 Crashes.TrackError(exc);
             }
 
-            // This method never calls CreateTableAsync, so the local read here relies on another
-            // call having created the table for T.
+            // The table for T is created just before the local read, since the server path
+            // above does not create it.
             if (retList == null || !retList.Any())
             {
                 if (saveLocal)
                 {
+                    await _database.CreateTableAsync<T>();
                     var pre = await _database.GetAllWithChildrenAsync<T>();
                     retList = pre.Where(i => !i.Deleted);
                 }
@@ -341,18 +342,19 @@ namespace SydaRel.Infopoint.Mobile.Core
             {
                 await _database.CreateTableAsync<T>();
 
+                bool saved = false;
                 if (LocalSettings.IsDebug || Connectivity.NetworkAccess == NetworkAccess.Internet)
                 {
                     _isServerUnAvailable = false;
                     // The nine-argument overload passes an empty query id, a null parameter list
                     // and an empty string before newRecord. A null device token is sent as an
                     // empty string.
-                    await _serviceClient.PostAsync<T, bool>(MethodOperations.Save, string.Empty, App.AppConfiguration.ServiceConfig.AppServiceUrls.Find(c => c.Type.Equals(typeof(T).Name)).URL, item, LocalSettings.DeviceInfo.Token ?? string.Empty, string.Empty, null, string.Empty, newRecord);
+                    saved = await _serviceClient.PostAsync<T, bool>(MethodOperations.Save, string.Empty, App.AppConfiguration.ServiceConfig.AppServiceUrls.Find(c => c.Type.Equals(typeof(T).Name)).URL, item, LocalSettings.DeviceInfo.Token ?? string.Empty, string.Empty, null, string.Empty, newRecord);
                 }
 
-                // True covers the offline case as well, in which nothing was sent and nothing was
-                // stored locally. The server's boolean answer is ignored.
-                return true;
+                // False covers the offline case, in which nothing was sent and nothing was
+                // stored locally. Otherwise the server's boolean answer is returned.
+                return saved;
             }
             catch (TaskCanceledException tce)
             {
@@ -555,7 +557,7 @@ namespace SydaRel.Infopoint.Mobile.Core
 
                 // result is true only when the server confirmed the hard delete. Otherwise every
                 // row not yet deleted is marked Deleted, so local reads hide it while it stays
-                // stored. Sync is left unchanged on these rows.
+                // stored. Sync is set to false so each row stays a pending deletion.
                 if (result)
                 {
                     await _database.DeleteAllAsync<T>();
@@ -567,6 +569,7 @@ namespace SydaRel.Infopoint.Mobile.Core
                     {
                         foreach (T entity in entityList)
                         {
+                            entity.Sync = false;
                             entity.Deleted = true;
                             await _database.UpdateWithChildrenAsync(entity);
                         }
