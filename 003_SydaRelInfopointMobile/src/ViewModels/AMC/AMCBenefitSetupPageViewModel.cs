@@ -412,6 +412,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
             if (item != null)
                 AMCItems.Remove(item);
 
+            CheckDetailsFilled();
+
             CanNavigate = true;
         }
 
