@@ -233,17 +233,17 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
 
                     if (SelectedProductList.Count > 0)
                     {
-                        // Matches by Code but removes the instance itself, so a different
-                        // ProductViewModel with an equal Code that was marked before a reload is
-                        // not removed; the Selected flag flips anyway and the list and the
-                        // checkmark can disagree.
+                        // Matches by Code and removes every entry with an equal Code, so a
+                        // ProductViewModel marked before a reload is replaced by this instance
+                        // when its Selected flag is now set.
                         if (!SelectedProductList.Any(x => ((dynamic) x).Code == product.Code))
                         {
                             SelectedProductList.Add(product);
                         }
                         else
                         {
-                            SelectedProductList.Remove(product);
+                            SelectedProductList.RemoveAll(x => ((dynamic) x).Code == product.Code);
+                            if (product.Selected) SelectedProductList.Add(product);
 
                         }
                     }
@@ -267,16 +267,17 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
 
                     if (SelectedProductList.Count > 0)
                     {
-                        // Class entries are matched by Name, and the Remove in the else branch
-                        // takes out this exact instance only, so after a search rebuilds
-                        // Categories an equal Name from an older instance stays in the list.
+                        // Class entries are matched by Name, and the else branch removes every
+                        // entry with an equal Name, so after a search rebuilds Categories an
+                        // older instance is replaced by this one when it is now selected.
                         if (!SelectedProductList.Any(x => ((dynamic) x).Name == productClassViewModel.Name))
                         {
                             SelectedProductList.Add(productClassViewModel);
                         }
                         else
                         {
-                            SelectedProductList.Remove(productClassViewModel);
+                            SelectedProductList.RemoveAll(x => ((dynamic) x).Name == productClassViewModel.Name);
+                            if (productClassViewModel.Selected) SelectedProductList.Add(productClassViewModel);
 
                         }
                     }
@@ -306,7 +307,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
                         }
                         else
                         {
-                            SelectedProductList.Remove(productDepartmentViewModel);
+                            SelectedProductList.RemoveAll(x => ((dynamic) x).Name == productDepartmentViewModel.Name);
+                            if (productDepartmentViewModel.Selected) SelectedProductList.Add(productDepartmentViewModel);
                             
                         }
                     }
