@@ -365,8 +365,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.AMC
             {
                 Benefits.Remove(benefitViewModel);
             }
-            CalculateBenefitCount();
             CanNavigate = true;
+            CalculateBenefitCount();
         }
 
         private void OnChangeTotalPrice()
