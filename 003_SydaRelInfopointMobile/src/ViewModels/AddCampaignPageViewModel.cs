@@ -218,10 +218,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                             Tiers.First(c => c.Value == tier.Level).Count = tier.CustomerCount;
                         }
 
-                        // This path adds up only the selected tiers, so with no tier selected the
-                        // count is zero. The location path above counts every tier in that case
-                        // instead.
-                        count = Tiers.Where(c => c.Selected).Sum(c => c.Count);
+                        // This path adds up the selected tiers, or every tier when none is
+                        // selected, the same as the location path above.
+                        count = Tiers.Where(c => c.Selected || Tiers.All(d => !d.Selected)).Sum(c => c.Count);
                     }
 
                     CustomerCount = count;
