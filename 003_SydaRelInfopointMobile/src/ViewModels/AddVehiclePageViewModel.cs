@@ -429,6 +429,19 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     }
                 }
             }
+            catch (Exception theException)
+            {
+                UserDialogs.Instance.HideLoading();
+                if (Connectivity.NetworkAccess == NetworkAccess.Internet)
+                {
+                    Crashes.TrackError(theException);
+                    await UserDialogs.Instance.AlertAsync(theException.Message);
+                }
+                else
+                {
+                    await UserDialogs.Instance.AlertAsync(AppMessages.ErrorNoInternetAccess, AppResources.StringOffline, AppResources.StringOK);
+                }
+            }
             finally
             {
                 // Runs even if the request throws, so the commands and the spinner are always
@@ -606,14 +619,15 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
         private void CheckIsDetailsFilled()
         {
             // There are two ways to pass. A custom make/model requires the number and both custom
-            // names. A catalogue make/model requires make, model, fuel type, a set expiry date and
+            // names. A catalogue make/model requires the number, make, model, fuel type, a set expiry date and
             // a valid optional engine number, chassis number and GSTIN.
             IsDetailsFilled =
                 (!string.IsNullOrEmpty(VehicleNumber)
                     && IsCustomMakeModel
                     && !string.IsNullOrEmpty(CustomVehicleMake)
                     && !string.IsNullOrWhiteSpace(CustomVehicleModel))
-                || (!string.IsNullOrWhiteSpace(VehicleMake)
+                || (!string.IsNullOrWhiteSpace(VehicleNumber)
+                    && !string.IsNullOrWhiteSpace(VehicleMake)
                     && !string.IsNullOrWhiteSpace(VehicleModel)
                     && !string.IsNullOrWhiteSpace(FuelType)
                     && ((string.IsNullOrWhiteSpace(EngineNumber) || Regex.IsMatch(EngineNumber, _alphaNumericRegex, RegexOptions.IgnoreCase, TimeSpan.FromMilliseconds(250))))
