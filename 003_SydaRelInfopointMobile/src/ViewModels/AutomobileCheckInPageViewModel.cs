@@ -88,6 +88,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
         private List<string> _fuelTypes = new List<string>();
         private List<UserProfile> _techniciansList = new List<UserProfile>();
+        private Task _techniciansTask;
         private ObservableCollection<UserProfile> _serviceAdvisors = new ObservableCollection<UserProfile>();
         private ObservableCollection<ViewModels.Base.TechnicianViewModel> _technicians = new ObservableCollection<ViewModels.Base.TechnicianViewModel>();
 
@@ -236,9 +237,17 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             // Checking if the user is authorised to view phone number or not
             Mask = !App.Admin && LocalSettings.User != null && LocalSettings.User.MaskCustomerDetails;
 
-            // Technicians load before base.Initialize; PopulateMultipleTechnicians reads this
-            // list, so if navigation fills the details first the technician checklist can come up
-            // empty.
+            // Technicians and advisors load before base.Initialize; PopulateMultipleTechnicians
+            // and the advisor choice read them, so OnNavigatedTo waits for the same load before
+            // filling the details.
+            _techniciansTask = LoadTechnicians();
+            await _techniciansTask;
+            
+            base.Initialize(parameters);
+        }
+
+        private async Task LoadTechnicians()
+        {
             _techniciansList = await GetTechnicians();
             if(_techniciansList != null)
             {
@@ -250,8 +259,6 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 // later.
                 SelectedServiceAdvisor = null;
             }
-            
-            base.Initialize(parameters);
         }
 
         private async Task<List<UserProfile>> GetTechnicians()
@@ -638,6 +645,10 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     _locationAccess = await LocationWhenInUseAccess();
                 }
                 UserDialogs.Instance.ShowLoading();
+                if (_techniciansTask != null)
+                {
+                    await _techniciansTask;
+                }
 
                 var productList = parameters.GetValue<List<Product>>("ProductList");
                 if (productList != null && productList.Count > 0)
@@ -1040,18 +1051,28 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 return;
             }
 
-            // Without a loaded visit, _customer must be set or this line throws.
-            var provisionalInvoice = await Helpers.ProvisionalInvoiceHelper.GenerateProvisionalInvoice(ServiceClient,serviceItems, _visit == null? _customer.Id : _visit.CustomerId, VisitType.Service, _vehicleDetails, GetServiceDetails());
-
-            WebContent = provisionalInvoice;
-
-            if (!string.IsNullOrWhiteSpace(WebContent))
+            try
             {
-                ShowPopup = true;
-                IsWebviewVisible = true;
-            }
+                // Without a loaded visit, _customer must be set or this line throws.
+                var provisionalInvoice = await Helpers.ProvisionalInvoiceHelper.GenerateProvisionalInvoice(ServiceClient,serviceItems, _visit == null? _customer.Id : _visit.CustomerId, VisitType.Service, _vehicleDetails, GetServiceDetails());
 
-            CanNavigate = true;
+                WebContent = provisionalInvoice;
+
+                if (!string.IsNullOrWhiteSpace(WebContent))
+                {
+                    ShowPopup = true;
+                    IsWebviewVisible = true;
+                }
+            }
+            catch (Exception exception)
+            {
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(exception);
+                await UserDialogs.Instance.AlertAsync(exception.Message, null);
+            }
+            finally
+            {
+                CanNavigate = true;
+            }
         }
 
         async Task<InitiateVisitResponse> SaveVisitDetails()
@@ -1105,7 +1126,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                         KmDrivenOut = kmDrivenOut,
                         AverageMileage = AverageMileage ?? string.Empty,
                         TyreCondition = TyreCondition ?? string.Empty,
-                        VehicleInsuranceDetails = _vehicleDetails.VehicleInsuranceDetails
+                        VehicleInsuranceDetails = _vehicleDetails?.VehicleInsuranceDetails
                     },
                     ServiceDetails = GetServiceDetails(),
                     ServiceStartLocation = _serviceStartLocation,
@@ -1361,6 +1382,19 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     { "IsVisitEdit", _isVisitEdit },
                     { "SentFromSelectCheckout", _fromSelectCheckout }
                 });
+            }
+            catch (Exception exception)
+            {
+                UserDialogs.Instance.HideLoading();
+                if (Connectivity.NetworkAccess == NetworkAccess.Internet)
+                {
+                    Microsoft.AppCenter.Crashes.Crashes.TrackError(exception);
+                    await UserDialogs.Instance.AlertAsync(exception.Message, null);
+                }
+                else
+                {
+                    await UserDialogs.Instance.AlertAsync(AppMessages.ErrorNoInternetAccess, AppResources.StringOffline, AppResources.StringOK);
+                }
             }
             finally
             {
