@@ -9,6 +9,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 {
     public class BarcodePageViewModel : ViewModelBase
     {
+        private bool _barcodeHandled;
+
         public BarcodePageViewModel(INavigationService navigationService, IServiceClient serviceClient, IStorageClient storageClient) : base(navigationService, serviceClient, storageClient)
         {
         }
@@ -23,8 +25,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             Device.BeginInvokeOnMainThread(async () =>
             {
                 // Empty scans are ignored, and the page stays open for the next scan.
-                if (!string.IsNullOrWhiteSpace(result.Text))
+                if (!_barcodeHandled && !string.IsNullOrWhiteSpace(result.Text))
                 {
+                    _barcodeHandled = true;
                     await NavigationService.GoBackAsync(new NavigationParameters { { "Barcode", result.Text } });
                 }
             });
