@@ -80,8 +80,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Base
         /// </summary>
         private void FocusAccountNumber()
         {
-            HideAccountNumber = false;
             AccountNumberConfirm = string.Empty;
+            HideAccountNumber = false;
+            AccountNumberError = string.Empty;
         }
 
         /// <summary>
@@ -93,7 +94,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Base
             // A code shorter than the expected length cannot be valid, so any bank details filled
             // by an earlier lookup are cleared. PayoutAccountFICode must not be null here, because
             // Length is read without a null check.
-            if (PayoutAccountFICode.Length < _fiCodeLength)
+            if (App.Branch.Country != "US" && PayoutAccountFICode.Length < _fiCodeLength)
             {
                 _rtgs = false;
                 PayoutAccountBankName = string.Empty;
