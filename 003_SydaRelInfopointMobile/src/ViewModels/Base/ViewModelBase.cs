@@ -113,8 +113,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Base
             StorageClient = storageClient;
             PhoneNumberValidationRegex = _phoneNumberRegex;
 
-            // Unsubscribing before subscribing keeps at most one handler from this instance, but
-            // the static Connectivity event keeps the view model alive after navigation away.
+            // Unsubscribing before subscribing keeps at most one handler from this instance;
+            // Destroy removes both handlers.
             StorageClient.OnServerUnAvailable -= StorageClient_OnServerUnAvailable;
             StorageClient.OnServerUnAvailable += StorageClient_OnServerUnAvailable;
 
@@ -461,6 +461,11 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Base
 
         public virtual void Destroy()
         {
+            Connectivity.ConnectivityChanged -= Connectivity_ConnectivityChanged;
+            if (StorageClient != null)
+            {
+                StorageClient.OnServerUnAvailable -= StorageClient_OnServerUnAvailable;
+            }
         }
 
         public virtual void Initialize(INavigationParameters parameters)
