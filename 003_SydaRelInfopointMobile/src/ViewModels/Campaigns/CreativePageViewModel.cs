@@ -38,11 +38,11 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Campaigns
         public override void Initialize(INavigationParameters parameters)
         {
             Content = parameters.GetValue<string>(nameof(CreativePage.Creative));
-            // The current content goes into the page URI as a query value exactly as it is; null
+            // The current content goes into the page URI as an escaped query value; null
             // becomes an empty value.
             Source = new HybridWebView
             {
-                Uri = "creative.html?content=" + (Content ?? string.Empty)
+                Uri = "creative.html?content=" + System.Uri.EscapeDataString(Content ?? string.Empty)
             };
 
             // The web page's callback may arrive off the UI thread, so property changes and
