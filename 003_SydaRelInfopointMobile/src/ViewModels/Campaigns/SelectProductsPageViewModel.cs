@@ -64,7 +64,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Campaigns
         {
             _for = parameters.GetValue<string>("For");
             ItemOnly = parameters.GetValue<bool>("ItemOnly");
-            _selectedProducts = parameters.GetValue<List<CampaignProduct>>("Products");
+            // A copy, so picks made here reach the caller's list only through Select.
+            _selectedProducts = parameters.GetValue<List<CampaignProduct>>("Products")?.ToList() ?? new List<CampaignProduct>();
 
             // _selectedProducts must be assigned before this line: the ShowSelected setter runs
             // Search when the value changes, and Search reads _selectedProducts.
@@ -89,14 +90,14 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Campaigns
             // navigation finishes. This blocks double taps.
             CanNavigate = false;
 
-            // Only rows currently in Products are returned, so earlier picks hidden by the current
-            // search text or the "show selected" filter are left out of the result. The list goes
-            // back under the key given as "For", so the caller must read the same key.
+            // Every pick of the current category kept in _selectedProducts is returned, including
+            // earlier picks hidden by the current search text or the "show selected" filter. The
+            // list goes back under the key given as "For", so the caller must read the same key.
             await NavigationService.GoBackAsync(
                 new NavigationParameters
                 {
                     {
-                        _for, Products.Where(c => c.Selected)?.ToList<CampaignProduct>() ?? new List<CampaignProduct>()
+                        _for, _selectedProducts?.Where(c => c.Category == SelectedCategory).ToList() ?? new List<CampaignProduct>()
                     }
                 });
 
@@ -114,9 +115,13 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Campaigns
             if (!selectProductViewModel.Selected)
             {
                 // Removing the deselected value keeps later Search runs from marking it selected
-                // again, and lets the "show selected" filter drop it. Selecting a row does not add
-                // it here; the pick lives only on the row.
+                // again, and lets the "show selected" filter drop it. Selecting a row adds it
+                // here, so the pick survives later Search runs.
                 _selectedProducts.RemoveAll(c => c.Value == selectProductViewModel.Value);
+            }
+            else if (!_selectedProducts.Any(c => c.Value == selectProductViewModel.Value))
+            {
+                _selectedProducts.Add(selectProductViewModel);
             }
 
             // This becomes true once any listed row is picked and false when none are, so it can
