@@ -62,8 +62,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                                         new VehicleInsuranceSearchRequest { InsuranceExpStartDate = this.StartDate, InsuranceExpEndDate = this.EndDate }, LocalSettings.DeviceInfo.Token);
 
                     // A null response leaves the previous Vehicles list in place. No error is
-                    // shown, and no exception is handled here; the finally block only restores the
-                    // UI.
+                    // shown for it; a thrown exception is reported by the catch block, and the
+                    // finally block restores the UI.
                     if (response != null)
                     {
                         // A new collection replaces the bound list, so the view rebinds once
@@ -74,7 +74,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                             // The same date range is applied again on the client. Only the
                             // matching vehicles of each pass are shown, even if the pass holds
                             // other vehicles.
-                            foreach (var vehicle in pass.VehicleDetails.Where(x => x.VehicleInsuranceDetails.ExpiryDate >= this.StartDate && x.VehicleInsuranceDetails.ExpiryDate <= this.EndDate))
+                            foreach (var vehicle in pass.VehicleDetails.Where(x => x.VehicleInsuranceDetails?.ExpiryDate >= this.StartDate && x.VehicleInsuranceDetails?.ExpiryDate <= this.EndDate))
                             {
                                 // One row is added per matching vehicle, so a customer with two
                                 // expiring vehicles appears twice. Every type other than
@@ -83,6 +83,11 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                             }
                         }
                     }
+                }
+                catch (Exception ex)
+                {
+                    UserDialogs.Instance.HideLoading();
+                    await UserDialogs.Instance.AlertAsync(ex.Message);
                 }
                 finally
                 {
