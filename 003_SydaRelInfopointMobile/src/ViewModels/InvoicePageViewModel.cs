@@ -62,7 +62,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             if (business != null && customer != null)
             {
                 this.EmailId = customer.EmailId;
-                // The visit is optional here. SendEmail reads its Id, so it dereferences a missing
+                // The visit is optional here. SendEmail reads its Id, so it skips a missing
                 // visit.
                 this._visit = parameters.GetValue<CustomerVisit>("Visit");
 
@@ -123,8 +123,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             try
             {
                 this.CanNavigate = false;
-                // A blank address is skipped silently, with no message.
-                if (string.IsNullOrWhiteSpace(this.EmailId))
+                // A blank address or a missing visit is skipped silently, with no message.
+                if (string.IsNullOrWhiteSpace(this.EmailId) || this._visit == null)
                 {
                     return;
                 }
