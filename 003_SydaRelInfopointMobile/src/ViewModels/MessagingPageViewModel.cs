@@ -626,9 +626,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 CanNavigate = false;
                 ShowActionSheet = false;
                 IsMedia = false;
-                // The next media id is one more than the current list count. A removed item can
-                // leave a gap or a repeated id, and RemoveMedia deletes by id.
-                var count = SelectedMediaList.Count + 1;
+                // The next media id is one more than the highest id in the list, so it stays
+                // unique after removals. RemoveMedia deletes by id.
+                var count = SelectedMediaList.Select(c => c.MediaId).DefaultIfEmpty().Max() + 1;
                 using var file = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
                 {
                     Directory = "Messaging",
@@ -709,7 +709,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                         _selectedMedia.Clear();
                     }
                     IsMedia = true;
-                    var count = SelectedMediaList.Count + 1;
+                    var count = SelectedMediaList.Select(c => c.MediaId).DefaultIfEmpty().Max() + 1;
                     foreach (var image in images)
                     {
                         var media = Utils.ConvertToBase64(image.GetStream());
@@ -1078,7 +1078,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             AudioMessageTimer = string.Empty;
             if (_audioRecorderService.IsRecording)
             {
-                await _audioRecorderService.StopRecording(true);
+                await _audioRecorderService.StopRecording(false);
             }
             SendButtonBGColor = "SeaGreen";
             SetMessage();
@@ -1487,7 +1487,6 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     await _audioRecorderService.StopRecording(true);
                     return;
                 }
-                EnableAdd = false;
                 ShowSend = false;
                 // This short yield lets the view pick up ShowSend = false, which disables
                 // CommandSend through ObservesCanExecute, before the slower work starts. It helps
@@ -1509,6 +1508,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                         }
                         return;
                     }
+                    EnableAdd = false;
                     // ToUserListFinal is filled from ToUserList only the first time in a
                     // conversation. After that, recipient changes in ToUserList are not picked up
                     // by later sends.
@@ -1710,12 +1710,11 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
         // Receives the sent.
         private void ReceiveSent(string messageId)
         {
-            // The indexer throws if the id is not in the local store. Only the current user's
-            // unsent messages in the open group are marked sent, and they are marked all at once
-            // rather than only the one with this id.
-            if (_group == LocalSettings.Messages[messageId].GroupId)
+            // Ids that are not in the local store are ignored. Only the current user's unsent
+            // message with this id in the open group is marked sent.
+            if (LocalSettings.Messages.TryGetValue(messageId, out var sentMessage) && _group == sentMessage.GroupId)
             {
-                foreach (var message in Messages.Where(c => c.Sender && !c.MessageSent))
+                foreach (var message in Messages.Where(c => c.MessageId == messageId && c.Sender && !c.MessageSent))
                 {
                     message.MessageSent = true;
                 }
