@@ -79,6 +79,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
         string _reservationDescription;
         DateTime _start;
         DateTime _end;
+        DateTime _previousStart;
+        DateTime _previousEnd;
         DateTime _selectedDate;
         DateTime _maxDate;
         ObservableCollection<BranchStatTier> _tierSummary = new ObservableCollection<BranchStatTier>();
@@ -730,7 +732,13 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
         private void DisplayDateSelector()
         {
             // Clearing both ends makes the next tap in DateSelected start a new range.
-            // ClearDateRange lets the view clear its own selection.
+            // ClearDateRange lets the view clear its own selection. Only a complete range is kept
+            // to restore, so opening the selector again while it is open keeps the one in use.
+            if (_start != DateTime.MinValue && _end != DateTime.MinValue)
+            {
+                _previousStart = _start;
+                _previousEnd = _end;
+            }
             _start = DateTime.MinValue;
             _end = DateTime.MinValue;
             ClearDateRange?.Invoke();
@@ -739,10 +747,13 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
         private void CloseDateSelector()
         {
-            // Closing without picking leaves both ends at MinValue until DateSelected sets a start
-            // again.
-            _start = DateTime.MinValue;
-            _end = DateTime.MinValue;
+            // Closing without completing a range restores the range that was in use before the
+            // selector was opened.
+            if (_start == DateTime.MinValue || _end == DateTime.MinValue)
+            {
+                _start = _previousStart;
+                _end = _previousEnd;
+            }
             this.ShowDateSelector = false;
         }
 
