@@ -485,7 +485,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
                 // The cash drawer path finishes asynchronously in CashDrawerStatusAction, which
                 // books the payment and hides the loader. When the drawer is unreachable, the
-                // loader shown here is not hidden.
+                // loader shown here is hidden before the alert.
                 if (Cash && CashDrawerInstalled)
                 {
                     // A value of zero means not connected. If connecting fails, the check below
@@ -508,6 +508,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     }
                     else
                     {
+                        UserDialogs.Instance.HideLoading();
                         await UserDialogs.Instance.AlertAsync(AppMessages.CashDrawerDisconnected,
                             AppResources.StringInfo, AppResources.StringOK);
                     }
@@ -555,6 +556,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 }
                 else
                 {
+                    UserDialogs.Instance.HideLoading();
                     await UserDialogs.Instance.AlertAsync(AppMessages.CashDrawerDisconnected,
                         AppResources.StringInfo, AppResources.StringOK);
                 }
