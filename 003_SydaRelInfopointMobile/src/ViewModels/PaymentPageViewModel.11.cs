@@ -401,7 +401,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                             await UserDialogs.Instance.AlertAsync(cancelVisitResponse, AppResources.StringInfo, AppResources.StringOK);
                         }
                     }
-
+                    UserDialogs.Instance.HideLoading();
                 }
                 _serviceItemCheckOutList?.Clear();
                 _serviceItemList?.Clear();
@@ -480,6 +480,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             // numbers.
             if (!await IsMobileNumberValid(Mask ? Pass?.MobileNumber : MobileNumbers, true))
             {
+                UserDialogs.Instance.HideLoading();
                 CanNavigate = true;
                 return;
             }
