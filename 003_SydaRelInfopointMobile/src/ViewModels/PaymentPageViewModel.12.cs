@@ -400,6 +400,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             }
             catch (Exception ex)
             {
+                UserDialogs.Instance.HideLoading();
                 if (Connectivity.NetworkAccess == NetworkAccess.Internet)
                 {
                     Crashes.TrackError(ex);
@@ -498,12 +499,17 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             if (liveDisconnect)
             {
                 // The port is opened with a 10000 timeout. It is released, and the state reset,
-                // only when the drawer reports that it is online.
+                // whether or not the drawer reports that it is online.
                 var printerPort = Port.GetPort(LocalSettings.CashDrawer.PortName, string.Empty, 10000);
                 if (printerPort != null)
                 {
                     var statusLive = printerPort.BeginCheckedBlock();
                     if (!statusLive.Offline)
+                    {
+                        Port.ReleasePort(printerPort);
+                        CashDrawerConnected = 0;
+                    }
+                    else
                     {
                         Port.ReleasePort(printerPort);
                         CashDrawerConnected = 0;
