@@ -201,8 +201,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 if (LocalSettings.IsLocationServicesEnabled)
                 {
                     // The terminal manager is set up only once per app session through this flag.
-                    // If the flag is already set, the state stays at connecting and no discovery
-                    // runs here.
+                    // If the flag is already set, the state goes back to disconnected and no
+                    // discovery runs here.
                     if (!LocalSettings.IsTerminalConnectionInitialized)
                     {
                         try
@@ -227,9 +227,14 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                         {
                             UserDialogs.Instance.HideLoading();
                             // Clears the flag so the next attempt starts setup again. The
-                            // connection state is left at connecting.
+                            // connection state goes back to disconnected.
                             LocalSettings.IsTerminalConnectionInitialized = false;
+                            PaymentTerminalConnected = TerminalDisconnected;
                         }
+                    }
+                    else
+                    {
+                        PaymentTerminalConnected = TerminalDisconnected;
                     }
                 }
                 else
