@@ -169,9 +169,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 			catch (Exception ex)
 			{
 				UserDialogs.Instance.HideLoading();
-				// The navigation parameters are attached to the crash report to reproduce the
+				// The navigation parameter names are attached to the crash report to reproduce the
 				// failing checkout.
-				Microsoft.AppCenter.Crashes.Crashes.TrackError(ex, new Dictionary<string, string> { { "Parameters", JsonConvert.SerializeObject(parameters) } });
+				Microsoft.AppCenter.Crashes.Crashes.TrackError(ex, new Dictionary<string, string> { { "Parameters", string.Join(",", parameters.Keys) } });
 				if (Connectivity.NetworkAccess == NetworkAccess.Internet)
 				{
 					Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
@@ -287,8 +287,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 			// and a total of quantity times price, e.g. 2 × 50 gives 100.
 			if(SelectedInvoiceLabel is not null && !SelectedInvoiceLabel.TaxIncluded)
 			{
+				var taxedItems = _serviceItemList.Where(c => c.TaxPercent > 0 || c.TaxAmount > 0).ToList();
 				var taxChangedItems = new List<ServiceItem>();
-				foreach (var item in _serviceItemList.Where(c => c.TaxPercent > 0 || c.TaxAmount > 0))
+				foreach (var item in taxedItems)
 				{
 					taxChangedItems.Add(new ServiceItem
 					{
@@ -324,12 +325,12 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 					});
 				}
 
-				foreach (var taxRemovedItem in taxChangedItems)
+				for (var i = 0; i < taxChangedItems.Count; i++)
                 {
-					// Matches by ProductId, so two lines of one product collapse into the copy and
-					// any untaxed line of that product is also removed.
-					_serviceItemList.RemoveAll(c => c.ProductId == taxRemovedItem.ProductId);
-					_serviceItemList.Add(taxRemovedItem);
+					// Removes only the taxed line the copy was made from, so other lines of the
+					// same product are kept.
+					_serviceItemList.Remove(taxedItems[i]);
+					_serviceItemList.Add(taxChangedItems[i]);
 				}
 			}
 
