@@ -239,7 +239,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 					DescriptionDetail = d.Type,
 					DiscountTotal = d.OfferTotal > totalMinusOffers ? totalMinusOffers : d.OfferTotal,
 					DiscountType = d.OfferType,
-					DiscountValue = d.OfferTotal > totalMinusOffers ? Math.Round(totalMinusOffers * tier.PointsRedemptionRatio, 0) : d.OfferValue,
+					DiscountValue = d.OfferTotal > totalMinusOffers ? Math.Round(totalMinusOffers * (tier?.PointsRedemptionRatio ?? d.OfferValue / d.OfferTotal), 0) : d.OfferValue,
 					PointsRedemption = true
 				}).FirstOrDefault() ?? new Discount();
 			}
