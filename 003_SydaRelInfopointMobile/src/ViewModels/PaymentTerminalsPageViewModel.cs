@@ -116,8 +116,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
         private async void OnReaderConnectionSuccess(ReaderConnectionResult result)
         {
-            // A null result counts as failure, but the else branch still reads
-            // result.ErrorMessage.
+            // A null result counts as failure and shows an alert without a message.
             if (result?.IsConnected ?? false)
             {
                 _stripeTerminalService.CancelDiscover();
@@ -140,7 +139,15 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                             UserDialogs.Instance.HideLoading();
                             await UserDialogs.Instance.AlertAsync(ex, AppResources.StringError, AppResources.StringOK);
                         }
+                        else
+                        {
+                            UserDialogs.Instance.HideLoading();
+                        }
                     });
+                }
+                else
+                {
+                    UserDialogs.Instance.HideLoading();
                 }
 
                 Close();
@@ -148,7 +155,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             else
             {
                 UserDialogs.Instance.HideLoading();
-                await UserDialogs.Instance.AlertAsync(result.ErrorMessage, AppResources.StringError, AppResources.StringOK);
+                await UserDialogs.Instance.AlertAsync(result?.ErrorMessage, AppResources.StringError, AppResources.StringOK);
             }
         }
 
