@@ -235,10 +235,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                                 foreach (var p in payment.Payouts.GroupBy(d => d.PayoutType).Select(x => new { Type = x.Key ?? PayoutType.Product.ToString(), Amount = x.Sum(z => z.SettledAmount) - x.Sum(z => z.RefundAmount) }))
                                     PayoutAmount.Add(new PayoutAmountViewModel { Type = p.Type, Amount = p.Amount });
 
-                                // The visit fees are assigned to the first entry of the day rather
-                                // than added to it.
+                                // The visit fees are added to the first entry of the day.
                                 if (PayoutAmount != null && PayoutAmount.Count > 0)
-                                    PayoutAmount[0].VisitFees = customerVisit != null && customerVisit.IncludeFees ? customerVisit.Fees : 0;
+                                    PayoutAmount[0].VisitFees += customerVisit != null && customerVisit.IncludeFees ? customerVisit.Fees : 0;
                             }
                             else if (customerVisit != null)
                             {
@@ -286,7 +285,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                                 }
 
                                 if (PayoutAmount != null && PayoutAmount.Count > 0)
-                                    PayoutAmount[0].VisitFees = customerVisit != null && customerVisit.IncludeFees ? customerVisit.Fees : 0;
+                                    PayoutAmount[0].VisitFees += customerVisit != null && customerVisit.IncludeFees ? customerVisit.Fees : 0;
                             }
 
                         }
