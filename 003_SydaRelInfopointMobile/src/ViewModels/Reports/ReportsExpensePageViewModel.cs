@@ -40,7 +40,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
         private List<BranchLocation> _branches = new List<BranchLocation>();
         private BranchLocation _selectedBranch;
 
-        private DateTime _start, _end, _selectedDate, _maxDate;
+        private DateTime _start, _end, _selectedDate, _maxDate, _previousStart, _previousEnd;
 
         public ReportsExpensePageViewModel(INavigationService navigationService, IServiceClient serviceClient, IStorageClient storageClient) : base(navigationService, serviceClient, storageClient)
         {
@@ -216,7 +216,13 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
         void DisplayDateSelector()
         {
             // Opening the selector discards the old range, so the next tap always starts a new
-            // range through the default-start branch of DateSelected.
+            // range through the default-start branch of DateSelected. Only a complete range is
+            // kept to restore, so opening the selector again while it is open keeps the one in use.
+            if (_start != new DateTime() && _end != new DateTime())
+            {
+                _previousStart = _start;
+                _previousEnd = _end;
+            }
             _start = new DateTime();
             _end = new DateTime();
 
@@ -227,10 +233,13 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
 
         void CloseDateSelector()
         {
-            // Closing without finishing also clears both ends. SelectedDateRange keeps its last
-            // text, but the dates sent are reset.
-            _start = new DateTime();
-            _end = new DateTime();
+            // Closing without finishing brings back the range in place before the selector
+            // opened, so the dates sent stay with the last SelectedDateRange text.
+            if (_start == new DateTime() || _end == new DateTime())
+            {
+                _start = _previousStart;
+                _end = _previousEnd;
+            }
 
             ShowDateSelector = false;
         }
