@@ -363,6 +363,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
                 return;
             }
 
+            try
+            {
             var data = string.Empty;
             UserDialogs.Instance.ShowLoading();
             // Only selected rows are printed, each looked up by its customer pass. The HTML of
@@ -384,7 +386,17 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
                 }
             };
             _printService.Print(webView);
-            UserDialogs.Instance.HideLoading();
+            }
+            catch (Exception e)
+            {
+                UserDialogs.Instance.HideLoading();
+                Crashes.TrackError(e);
+                await UserDialogs.Instance.AlertAsync(e.Message);
+            }
+            finally
+            {
+                UserDialogs.Instance.HideLoading();
+            }
         }
 
         private async void SendEmail()
