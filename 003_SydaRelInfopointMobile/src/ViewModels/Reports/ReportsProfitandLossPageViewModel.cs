@@ -118,9 +118,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
                 var report = await ServiceClient.PostAsync<ProfitandLossRequest, ProfitandLossResponse>(MethodOperations.Post, "Post", "{0}/Reports/ProfitandLossReport", new ProfitandLossRequest { BusinessId = App.BusinessEntityConfiguration.Id, CompanyName = App.BusinessEntityConfiguration.CompanyName, StartDate = _start.ToUniversalTime(), EndDate = _end.ToUniversalTime(), EmailId = emailId, IsSendEmail = isSendEmail, IsAdmin = IsAdminBranchSelected, Token = token, UserProfile = LocalSettings.User, BranchId = SelectedBranch != null && IsFilterSelected? SelectedBranch.BranchId : branchId, LocalDate = DateTime.Now }, LocalSettings.DeviceInfo.Token);
                 if (report != null)
                 {
-                    // Branches on the field, not the parameter: the field is what OnNavigatedTo
-                    // set from the popup.
-                    if (!_sendEmail)
+                    // Branches on the parameter, so a view request is never treated as an email
+                    // send.
+                    if (!isSendEmail)
                     {
                         UserDialogs.Instance.HideLoading();
                         IsWebviewVisible = !string.IsNullOrWhiteSpace(report.WebContent);
@@ -129,15 +129,19 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
                     else
                     {
                         // The email state is cleared only when the service confirms sending, so a
-                        // failed send is not reset; the alert shows either way.
+                        // failed send is not reset.
                         if (report.EmailSent)
                         {
                             UserDialogs.Instance.HideLoading();
                             _email = string.Empty;
                             _sendEmail = false;
                             _fromEmailPopup = false;
+                            await UserDialogs.Instance.AlertAsync(AppMessages.EmailSent, AppResources.StringInfo, AppResources.StringOK);
                         }
-                        await UserDialogs.Instance.AlertAsync(AppMessages.EmailSent, AppResources.StringInfo, AppResources.StringOK);
+                        else
+                        {
+                            await UserDialogs.Instance.AlertAsync(AppResources.StringError);
+                        }
                     }
                 }
 
