@@ -38,6 +38,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
         private DateTime _end;
         private DateTime _selectedDate;
         private DateTime _maxDate;
+        private DateTime _previousStart;
+        private DateTime _previousEnd;
         #endregion
         #region -- Constructor --
         public StatementPageViewModel(INavigationService navigationService,
@@ -81,6 +83,13 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
 
         private void DisplayDateSelector()
         {
+            // Only a complete range is kept to restore, so opening the selector again while it
+            // is open keeps the one in use.
+            if (_start != new DateTime() && _end != new DateTime())
+            {
+                _previousStart = _start;
+                _previousEnd = _end;
+            }
             _start = new DateTime();
             _end = new DateTime();
             ClearDateRange?.Invoke();
@@ -89,8 +98,11 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
 
         private void CloseDateSelector()
         {
-            _start = new DateTime();
-            _end = new DateTime();
+            if (_start == new DateTime() || _end == new DateTime())
+            {
+                _start = _previousStart;
+                _end = _previousEnd;
+            }
             ShowDateSelector = false;
         }
 
