@@ -60,7 +60,12 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
         ObservableCollection<ReservationTimeViewModel> _times = new ObservableCollection<ReservationTimeViewModel>();
         ObservableCollection<ProductViewModel> _products = new ObservableCollection<ProductViewModel>();
         List<CustomerVisit> _reseravtionsOnSelectedDate = new List<CustomerVisit>();
-        bool Confirm { get; set; } = true;
+        bool _confirm = true;
+        bool Confirm
+        {
+            get { return _confirm; }
+            set { SetProperty(ref _confirm, value); }
+        }
 
         //Commands
         public ICommand CommandProductDetails => new Command(ProductDetails);
@@ -194,7 +199,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                         Reservation.Status == ReservationStatuses.Active)
                     {
                         CanCancel = true;
-                        CanCheckIn = Reservation.ReservationDT.Date == SydaRel.Infopoint.Mobile.Helpers.Utils.GetStartDate();
+                        CanCheckIn = Reservation.ReservationDT.ToLocalTime().Date == SydaRel.Infopoint.Mobile.Helpers.Utils.GetStartDate();
                         StringConfirm = AppResources.StringChange;
                         SelectedTime = Reservation.ReservationDT.ToLocalTime();
                         SelectedDate = Reservation.ReservationDT.ToLocalTime().Date;
@@ -758,6 +763,20 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                             { "ReservationUpdate", true }
                         });
                     }
+                }
+            }
+            catch (Exception ex)
+            {
+                UserDialogs.Instance.HideLoading();
+
+                if (Connectivity.NetworkAccess == NetworkAccess.Internet)
+                {
+                    Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                    await UserDialogs.Instance.AlertAsync(ex.Message);
+                }
+                else
+                {
+                    await UserDialogs.Instance.AlertAsync(AppMessages.ErrorNoInternetAccess, AppResources.StringOffline, AppResources.StringOK);
                 }
             }
             finally
