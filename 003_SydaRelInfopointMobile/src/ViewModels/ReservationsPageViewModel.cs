@@ -445,6 +445,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 // visibility, and if the editor were already open it would close and clear the
                 // selection.
                 _selectedTimeframe = new TimeframeViewModel(frame);
+                SelectedTimeBlockType = type == "User" ? "User" : "Branch";
                 DisplayTimeBlock();
                 SelectTimeBlock(_selectedTimeframe);
             }
