@@ -39,9 +39,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             if (!string.IsNullOrWhiteSpace(result.Text))
             {
                 string[] seperator = { "\n" };
-                // Each field is on its own line. A "\r" may remain on each line and is removed
-                // only when reading the tag.
-                string[] segments = result.Text.Split(seperator, StringSplitOptions.None);
+                // Each field is on its own line. Every "\r" is removed before the text is split,
+                // so no field keeps a trailing one.
+                string[] segments = result.Text.Replace("\r", "").Split(seperator, StringSplitOptions.None);
 
                 var customer = new Customer();
                 foreach (string segment in segments)
@@ -54,8 +54,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     string sIdentifier = segment.Replace("\r", "").Substring(0, 3);
                     if (sIdentifier == "DCS")
                     {
-                        // Field values keep any trailing "\r". Replace also removes every copy of
-                        // the tag inside the value, not just the leading one.
+                        // Replace removes every copy of the tag inside the value, not just the
+                        // leading one.
                         customer.LastName = segment.Replace("DCS", "");
                     }
                     if (sIdentifier == "DCT")
@@ -68,7 +68,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     }
                     if (sIdentifier == "DBB")
                     {
-                        // A date that is not exactly MMddyyyy, for example 07041990, gives
+                        // A date that is not exactly MMddyyyy, for example 0704199, gives
                         // DateTime's default value instead of throwing.
                         customer.Dob = DateTime.TryParseExact(segment.Replace("DBB", ""), "MMddyyyy", CultureInfo.DefaultThreadCurrentCulture, DateTimeStyles.None, out var date) ? date : new DateTime();
                     }
@@ -108,7 +108,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     }
                 }
 
-                var culture = CultureInfo.DefaultThreadCurrentCulture.TextInfo;
+                var culture = (CultureInfo.DefaultThreadCurrentCulture ?? CultureInfo.CurrentCulture).TextInfo;
 
                 // Names are lower-cased before title-casing, so "SMITH" becomes "Smith". A missing
                 // name becomes an empty string, never null.
