@@ -247,10 +247,10 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                 // editing without changing it causes no server call.
                 _validated = true;
 
-                // The trigger time is stored as a UTC time of day in ticks. It is wrapped in a
-                // DateTime at year 1 to convert it to a local time of day. Save reverses this at
+                // The trigger time is stored as a UTC time of day in ticks. It is added to today's
+                // UTC date to convert it to a local time of day. Save reverses this at
                 // rTimeSpan.
-                var reminderSpan = new DateTime(_branch.ServiceReminderTriggerTime.Ticks).ToLocalTime();
+                var reminderSpan = DateTime.UtcNow.Date.Add(_branch.ServiceReminderTriggerTime).ToLocalTime();
 
                 ReminderTime = reminderSpan.TimeOfDay;
 
@@ -663,7 +663,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                 // Converts the local reminder time of day back to UTC for storage, mirroring
                 // Initialize.
                 var rTime = ReminderTime;
-                var rSpan = new DateTime(rTime.Ticks).ToUniversalTime();
+                var rSpan = DateTime.Today.Add(rTime).ToUniversalTime();
                 var rTimeSpan = rSpan.TimeOfDay;
 
                 // Fields not edited on this screen (beacons, payout, products date, QR code,
@@ -806,6 +806,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                     App.Branch = branch;
 
                     App.BusinessEntityConfiguration.BranchLocations.Add(branch);
+
+                    UserDialogs.Instance.HideLoading();
 
                     await NavigationService.NavigateAsync("UserSetupPage", new NavigationParameters { { "EmailId", _emailId }, { "FirstName", _firstName }, { "LastName", _lastName }, { "NewRegistration", true } });
                 }
