@@ -481,6 +481,10 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                             }
                             return;
                         }
+                        else
+                        {
+                            UserDialogs.Instance.HideLoading();
+                        }
                     }
                     else
                     {
