@@ -21,6 +21,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
         private string _selectedDateRange;
         private DateTime _start;
         private DateTime _end;
+        private DateTime _rangeStart;
+        private DateTime _rangeEnd;
         private DateTime _selectedDate;
         private DateTime _maxDate;
         private ObservableCollection<CustomerEnquiry> _enquiries;
@@ -45,11 +47,19 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
         }
 
         /// <summary>
-        /// async void because DelegateCommand needs a void handler; exceptions here are not caught.
+        /// async void because DelegateCommand needs a void handler; exceptions are caught here so they do not escape.
         /// </summary>
         private async void RefreshEnquiriesData()
         {
-            await PopulateCustomerEnquiries();
+            try
+            {
+                await PopulateCustomerEnquiries();
+            }
+            catch (Exception ex)
+            {
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(ex, null);
+                await UserDialogs.Instance.AlertAsync(ex.Message);
+            }
         }
 
         private async void ViewEnquiry(CustomerEnquiry enquiry)
@@ -65,7 +75,15 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
         {
             // Enquiries are loaded before the base handler runs, each time the page is navigated
             // to.
-            await PopulateCustomerEnquiries();
+            try
+            {
+                await PopulateCustomerEnquiries();
+            }
+            catch (Exception ex)
+            {
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(ex, null);
+                await UserDialogs.Instance.AlertAsync(ex.Message);
+            }
             base.OnNavigatedTo(parameters);
         }
 
@@ -77,6 +95,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
             this._start = this._start.ToLocalTime();
             this._start = new DateTime(this._start.Year, 1, 1);
             this._end = DateTime.UtcNow;
+            // Until a range is picked, the list shows the last week.
+            this._rangeStart = Utils.GetStartDate().AddDays(-7).AddMinutes(-1);
+            this._rangeEnd = Utils.GetStartDate().AddDays(1).AddMinutes(-1);
             // The shown range is built separately from _start and _end, using the local clock.
             this.SelectedDateRange = String.Format("01/01/{0} - {1}", DateTime.Now.Year, DateTime.Now.GetDateString());
             MaxDate = Utils.GetStartDate();
@@ -98,8 +119,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                             "{0}/Business/GetCustomerEnquiry",
                             new GetCustomerEnquiryRequest
                             {
-                                EndDate = Utils.GetStartDate().AddDays(1).AddMinutes(-1),
-                                StartDate = Utils.GetStartDate().AddDays(-7).AddMinutes(-1)
+                                EndDate = this._rangeEnd,
+                                StartDate = this._rangeStart
                             },
                             LocalSettings.DeviceInfo.Token);
 
@@ -170,6 +191,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                     this.ShowDateSelector = false;
                     this.SelectedDateRange = $"{_start.GetDateString()} - {_end.GetDateString()}";
                     UserDialogs.Instance.ShowLoading();
+                    this._rangeStart = this._start;
+                    this._rangeEnd = this._end;
+                    await PopulateCustomerEnquiries();
                 }
             }
             catch (Exception ex)
