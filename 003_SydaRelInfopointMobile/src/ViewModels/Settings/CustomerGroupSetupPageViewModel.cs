@@ -186,7 +186,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                     if (await StorageClient.SaveAsync(new CustomerGroup
                     {
                         BusinessId = App.BusinessEntityConfiguration.Id,
-                        Customers = Customers.Where(c => c.Selected).ToList<CustomerGroupItem>(),
+                        Customers = _selectedCustomers.ToList(),
                         Id = _group?.Id ?? PlatformHelper.GetId<CustomerGroup>(App.BusinessEntityConfiguration.Id, DateTime.MinValue),
                         InActive = false,
                         LastModifiedUser = LocalSettings.User.UserName,
@@ -294,6 +294,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
             // The label shows how many customers are in the member list, for example "Selected
             // (3)".
             StringSelected = $"{AppResources.StringSelected} ({_selectedCustomers.Count()})";
+            CheckDetailsFilled();
         }
 
         private void FluidSearch()
