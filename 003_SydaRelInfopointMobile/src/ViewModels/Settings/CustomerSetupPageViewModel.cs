@@ -190,6 +190,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
 
                 // RemoveAll then Add leaves exactly one Signup event, whether there were none or
                 // several before.
+                App.BusinessEntityConfiguration.Events ??= new List<Event>();
                 App.BusinessEntityConfiguration.Events.RemoveAll(c => c.Type == EventTypes.Signup);
                 App.BusinessEntityConfiguration.Events.Add(new Event
                 {
