@@ -13,6 +13,7 @@ using Prism.Navigation;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 
 namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
 {
@@ -584,7 +585,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                     return;
                 }
 
-                SaveExpenseDetail(AppMessages.ExpenseCreatedSucessfully);
+                await SaveExpenseDetail(AppMessages.ExpenseCreatedSucessfully);
             }
             finally
             {
@@ -609,7 +610,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                     UserDialogs.Instance.ShowLoading();
                     // ExpenseID is set here, so SaveExpenseDetail sends the request with Void
                     // status.
-                    SaveExpenseDetail(AppMessages.ExpenseVoidedSucessfully);
+                    await SaveExpenseDetail(AppMessages.ExpenseVoidedSucessfully);
                 }
             }
             finally
@@ -663,7 +664,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
         ///  Save Expense Detail method.
         /// </summary>
         /// <param name="alertMsg">Provide alert message to be displayed.</param>
-        private async void SaveExpenseDetail(string alertMsg)
+        private async Task SaveExpenseDetail(string alertMsg)
         {
             ExpenseRequest expenseRequest = new ExpenseRequest
             {
@@ -702,9 +703,29 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                 expenseRequest.Category = Category;
             }
 
-            ExpenseResponse response = await ServiceClient.PostAsync<ExpenseRequest, ExpenseResponse>(MethodOperations.Insert, "Post", "{0}/Expense/SaveExpense", expenseRequest, LocalSettings.DeviceInfo.Token, "", null, "", false);
+            ExpenseResponse response = null;
+            try
+            {
+                response = await ServiceClient.PostAsync<ExpenseRequest, ExpenseResponse>(MethodOperations.Insert, "Post", "{0}/Expense/SaveExpense", expenseRequest, LocalSettings.DeviceInfo.Token, "", null, "", false);
+            }
+            catch (Exception exception)
+            {
+                UserDialogs.Instance.HideLoading();
+                if (Xamarin.Essentials.Connectivity.NetworkAccess == Xamarin.Essentials.NetworkAccess.Internet)
+                {
+                    Microsoft.AppCenter.Crashes.Crashes.TrackError(exception);
+                    await UserDialogs.Instance.AlertAsync(exception.Message);
+                }
+                else
+                {
+                    await UserDialogs.Instance.AlertAsync(AppMessages.ErrorNoInternetAccess, AppResources.StringOffline, AppResources.StringOK);
+                }
+                return;
+            }
+
+            UserDialogs.Instance.HideLoading();
             // On failure the user stays on the page with the entered data, so they can try again.
-            if (response.IsResponseSaved)
+            if (response != null && response.IsResponseSaved)
             {
                 await UserDialogs.Instance.AlertAsync(alertMsg, AppResources.StringInfo, AppResources.StringOK);
                 
