@@ -179,7 +179,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                     Price = serviceStaff?.Price ?? _product?.Price ?? 0,
                     RetailPrice = serviceStaff?.RetailPrice ?? _product?.RetailPrice ?? 0,
                     ServiceTime = serviceStaff?.ServiceTime ?? _product?.ServiceTime ?? 0
-                }, _product == null || _product.Staff.Any(c => c.Id == user.Id)));
+                }, _product == null || (_product.Staff?.Any(c => c.Id == user.Id) ?? false)));
             }
 
             CheckDetailsFilled();
@@ -477,9 +477,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                                 double.TryParse(RetailPrice, out var retailPrice) && retailPrice > 0)) &&
                               (_product != null && LocalSettings.Products != null &&
                                !LocalSettings.Products.Any(
-                                   c => c.Id != _product.Id && c.Code == Code) ||
+                                   c => c.Id != _product.Id && c.Code == Code.Trim().ToUpper()) ||
                                _product == null && LocalSettings.Products != null &&
-                               !LocalSettings.Products.Any(c => c.Code == Code));
+                               !LocalSettings.Products.Any(c => c.Code == Code.Trim().ToUpper()));
         }
 
         public bool IsDetailsFilled
