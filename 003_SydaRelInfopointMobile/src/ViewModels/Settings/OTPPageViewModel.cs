@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Acr.UserDialogs;
 using SydaRel.Infopoint.Mobile.Core;
 using SydaRel.Infopoint.Mobile.Resx;
@@ -103,6 +104,11 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
 
         public async void ClosePopupAsync()
         {
+            await ClosePopupTaskAsync();
+        }
+
+        private async Task ClosePopupTaskAsync()
+        {
             OTP1 = OTP2 = OTP3 = OTP4 = OTP5 = OTP6 = string.Empty;
             if (_clearPopup)
                 await NavigationService.ClearPopupStackAsync(new NavigationParameters
@@ -149,7 +155,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
             else
             {
                 _otpValid = true;
-                ClosePopupAsync();
+                await ClosePopupTaskAsync();
                 if (!string.IsNullOrWhiteSpace(_url))
                 {
                     await this.NavigationService.NavigateAsync(_url);
