@@ -122,7 +122,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                         {
                             PayoutType = paymentSetting.PayoutType.ToString(),
                             PayoutAccountName = paymentSetting.PayoutAccountName,
-                            PayoutAccountNumber = paymentSetting.PayoutAccountNumber,
+                            PayoutAccountNumber = ResolveAccountNumber(paymentSetting),
                             PayoutAccountBankBranchAddress = paymentSetting.PayoutAccountBankBranchAddress,
                             PayoutAccountBankBranchName = paymentSetting.PayoutAccountBankBranchName,
                             PayoutAccountBankName = paymentSetting.PayoutAccountBankName,
@@ -172,6 +172,15 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                 CanNavigate = true;
             }
 
+        }
+
+        private string ResolveAccountNumber(PayoutSettingsViewModel setting)
+        {
+            var stored = App.Branch.Payout?.FirstOrDefault(p => p.PayoutType.ToString() == setting.PayoutType?.ToString());
+            if (stored == null || string.IsNullOrWhiteSpace(stored.PayoutAccountNumber)) return setting.PayoutAccountNumber;
+            var n = stored.PayoutAccountNumber;
+            var masked = $"******{(n.Length >= 4 ? n.Substring(n.Length - 4, 4) : string.Empty)}";
+            return setting.PayoutAccountNumber == masked ? n : setting.PayoutAccountNumber;
         }
 
         public ObservableCollection<PayoutSettingsViewModel> PayoutSettings
