@@ -558,6 +558,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
 
         private async void SaveStockingQty()
         {
+            int? previousQty = null;
+
             try
             {
                 if (string.IsNullOrWhiteSpace(StockingQuantity))
@@ -611,8 +613,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                 if (totalQty >= 0)
                 {
                     // The new count is written into the shared ProductViewModel before the user
-                    // confirms. Answering No returns without restoring it, so the list row keeps
-                    // the edited count until the next refresh.
+                    // confirms. Answering No, or a failed save, restores the previous count.
+                    previousQty = _selectedProduct.OnHandQuantity;
                     _selectedProduct.OnHandQuantity = totalQty;
 
                     CanNavigate = false;
@@ -620,7 +622,10 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                     // Returning here still runs the finally block, so CanNavigate is re-enabled
                     // even though nothing was posted.
                     if (!await UserDialogs.Instance.ConfirmAsync(AppMessages.ConfirmSaveChanges, AppResources.StringConfirm, AppResources.StringYes, AppResources.StringNo))
+                    {
+                        _selectedProduct.OnHandQuantity = previousQty.Value;
                         return;
+                    }
 
                     UserDialogs.Instance.ShowLoading();
 
@@ -641,12 +646,18 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                     // still closed on the next line.
                     if (response is not null)
                     {
+                        previousQty = null;
+
                         await UserDialogs.Instance.AlertAsync(AppMessages.SaveChangesSuccess, AppResources.StringInfo, AppResources.StringOK);
 
                         // Refresh is async void and not awaited, so the reload and re-search run
                         // after this method returns. Its exceptions are handled inside Refresh
                         // itself, not by the catch below.
                         Refresh();
+                    }
+                    else
+                    {
+                        _selectedProduct.OnHandQuantity = previousQty.Value;
                     }
 
                     ShowStockingQty = false;
@@ -655,6 +666,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
             catch (Exception e)
             {
                 UserDialogs.Instance.HideLoading();
+
+                if (previousQty.HasValue)
+                    _selectedProduct.OnHandQuantity = previousQty.Value;
 
                 // The finally block below still re-enables CanNavigate after either alert.
                 if (Connectivity.NetworkAccess == NetworkAccess.Internet)
