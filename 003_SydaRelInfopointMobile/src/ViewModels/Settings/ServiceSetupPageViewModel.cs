@@ -554,6 +554,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
 
         private async void Save()
         {
+            var isNew = false;
             try
             {
                 // Turning off CanNavigate disables every command bound to it, so save, delete and
@@ -567,11 +568,10 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                 }
 
                 UserDialogs.Instance.ShowLoading();
-                var isNew = false;
 
                 // A new Product is created only at save time, so the NewProduct flag below
                 // reflects whether this screen opened without one. If the save fails, _product
-                // stays set and a retry is sent as an update.
+                // is cleared again so a retry is still sent as a new product.
                 if (_product == null)
                 {
                     isNew = true;
@@ -595,8 +595,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                 _product.Description = Description?.Trim();
                 _product.ShortDesc = ShortDesc?.Trim();
                 // Codes are stored trimmed and upper-cased. The uniqueness check in
-                // CheckDetailsFilled compares the raw Code text, so it is case-sensitive while
-                // saved codes are not.
+                // CheckDetailsFilled ignores surrounding spaces and case to match.
                 _product.Code = Code?.Trim().ToUpper();
                 _product.ImageUrl = ImageUrl;
                 // When the user is typing a new category or type, the free-text field replaces the
@@ -635,16 +634,24 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
 
                 if (response != null)
                 {
+                    isNew = false;
                     // The server returns the full product list, which replaces the local cache so
                     // later code-uniqueness checks see this save.
                     LocalSettings.Products = response.Products.ToList();
                     await UserDialogs.Instance.AlertAsync(AppMessages.SaveChangesSuccess, AppResources.StringInfo, AppResources.StringOK);
                     await NavigationService.GoBackAsync();
                 }
+                else if (isNew)
+                {
+                    _product = null;
+                }
             }
             catch (Exception e)
             {
                 UserDialogs.Instance.HideLoading();
+
+                if (isNew)
+                    _product = null;
 
                 // Errors are reported to App Center only when the device is online. Offline, the
                 // user sees a no-connection message instead.
@@ -728,8 +735,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                             && ( !IsUSBusiness || double.TryParse(Cost, out var cost) && cost > 0 )
                             && double.TryParse(Price, out var price) && price > 0
                             && ( !IsUSBusiness || double.TryParse(RetailPrice, out var retail) && retail > 0 )
-                            && ( ( _product != null && LocalSettings.Products != null && !LocalSettings.Products.Any(c => c.Id != _product.Id && c.Code == Code) )
-                                || ( _product == null && LocalSettings.Products != null && !LocalSettings.Products.Any(c => c.Code == Code) ) );
+                            && ( ( _product != null && LocalSettings.Products != null && !LocalSettings.Products.Any(c => c.Id != _product.Id && string.Equals(c.Code?.Trim(), Code.Trim(), StringComparison.OrdinalIgnoreCase)) )
+                                || ( _product == null && LocalSettings.Products != null && !LocalSettings.Products.Any(c => string.Equals(c.Code?.Trim(), Code.Trim(), StringComparison.OrdinalIgnoreCase)) ) );
         }
     }
 }
