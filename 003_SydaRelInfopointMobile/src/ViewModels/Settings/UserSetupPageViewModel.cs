@@ -573,7 +573,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                             // When a new user's save fails, the profile is discarded so the next
                             // attempt builds it again with a new login ID. The message assumes the
                             // failure is a duplicate email or mobile number.
-                            _user = null;
+                            if (CanChangeIdType)
+                                _user = null;
                             var msg = string.Format(AppMessages.DuplicateUser, UseEmailId ? AppResources.StringEmail : AppResources.StringMobileNumber);
                             await UserDialogs.Instance.AlertAsync(msg, AppResources.StringError, AppResources.StringOK);
                         }
