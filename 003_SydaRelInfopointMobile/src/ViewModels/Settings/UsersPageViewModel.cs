@@ -126,6 +126,10 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
         private void Search()
         {
             Users.Clear();
+            if (_userList == null)
+            {
+                return;
+            }
             if (string.IsNullOrWhiteSpace(SearchText))
             {
                 foreach (var user in _userList.OrderBy(c => c.UserName))
@@ -162,6 +166,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                     // null.
                     _userList = (await StorageClient.GetListAsync<UserProfile>("AllUsersForBusiness", new List<string> { App.BusinessEntityConfiguration.BusinessId }, false))?.ToList() ?? new List<UserProfile>();
                     LocalSettings.Staff = _userList.ToList();
+                    _isRoleChangable = _userList.FindAll(u => u.Role == UserRoles.GlobalAdmin).Count > 1;
                     Search();
 
                 }
