@@ -492,9 +492,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
         {
             // The current tip and the pay-later fee method are written into the request before it
             // is serialized, so the QR payload carries them. SetTotal then shows totals under that
-            // fee.
+            // fee. A business without a pay-later fee method keeps the request's own one.
             _walletPayRequest.Tip = AddedTip;
-            _walletPayRequest.FeeMethod = _businessEntity.FeeMethods.FirstOrDefault(c => c.PaymentMethod == PaymentMethodTypes.PayLater);
+            _walletPayRequest.FeeMethod = _businessEntity?.FeeMethods.FirstOrDefault(c => c.PaymentMethod == PaymentMethodTypes.PayLater) ?? _walletPayRequest.FeeMethod;
 
             SetTotal();
 
