@@ -88,25 +88,32 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 // culture's date format.
                 var filename = Regex.Replace($"{Title}-{Subtitle}-{DateTime.Now}.mp4", "[^A-Za-z0-9-.]", "");
 
-                // The whole file is read into memory before it is handed to the media service.
-                using (var filestream = File.Open(_videoUrl, FileMode.Open, FileAccess.Read, FileShare.Read))
+                try
                 {
-                    var responseMessage = _mediaService.SaveMedia(filestream.ToByteArray(), filename);
+                    // The whole file is read into memory before it is handed to the media service.
+                    using (var filestream = File.Open(_videoUrl, FileMode.Open, FileAccess.Read, FileShare.Read))
+                    {
+                        var responseMessage = _mediaService.SaveMedia(filestream.ToByteArray(), filename);
 
-                    // A non-empty reply from the media service is shown as a message; an empty
-                    // reply is treated as success.
-                    if (!string.IsNullOrWhiteSpace(responseMessage))
-                    {
-                        await UserDialogs.Instance.AlertAsync(responseMessage, AppResources.StringInfo, AppResources.StringOK);
-                    }
-                    else
-                    {
-                        UserDialogs.Instance.Toast(new ToastConfig(AppMessages.VideoSavedToLibrary)
+                        // A non-empty reply from the media service is shown as a message; an empty
+                        // reply is treated as success.
+                        if (!string.IsNullOrWhiteSpace(responseMessage))
                         {
-                            Position = ToastPosition.Bottom,
-                            Duration = TimeSpan.FromSeconds(3)
-                        });
+                            await UserDialogs.Instance.AlertAsync(responseMessage, AppResources.StringInfo, AppResources.StringOK);
+                        }
+                        else
+                        {
+                            UserDialogs.Instance.Toast(new ToastConfig(AppMessages.VideoSavedToLibrary)
+                            {
+                                Position = ToastPosition.Bottom,
+                                Duration = TimeSpan.FromSeconds(3)
+                            });
+                        }
                     }
+                }
+                catch (Exception ex)
+                {
+                    await UserDialogs.Instance.AlertAsync(ex.Message, AppResources.StringInfo, AppResources.StringOK);
                 }
             }
             else
@@ -117,8 +124,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 CrossPermissions.Current.OpenAppSettings();
             }
 
-            // This is reached only if nothing above throws; otherwise the save command stays
-            // disabled.
+            // This is reached only if no exception escapes the code above; otherwise the save
+            // command stays disabled.
             CanNavigate = true;
         }
 
