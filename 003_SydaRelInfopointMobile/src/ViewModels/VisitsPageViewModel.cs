@@ -849,8 +849,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
         private async void FilterVisits()
         {
-            // If the cache is still empty after the reload, the early return below leaves the list
-            // as it was.
+            // If the cache is still empty after the reload, the early return below clears the list.
             if (!_allVisits.Any())
                 await GetCustomerVisits(true);
 
@@ -864,6 +863,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             {
                 if (!_allVisits.Any())
                 {
+                    Visits.Clear();
                     IsRefreshing = false;
                     return;
                 }
@@ -944,9 +944,10 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
         private void DisplayAll()
         {
-            // With an empty cache the existing list is left untouched and not cleared.
+            // With an empty cache the list is cleared and nothing more is shown.
             if (!_allVisits.Any())
             {
+                Visits.Clear();
                 IsRefreshing = false;
                 return;
             }
