@@ -95,9 +95,7 @@ namespace SydaRel.Infopoint.Mobile.Views
 
         public void ResetAddProductData()
         {
-            // Each call attaches another handler to Scrolled and none is ever removed, so calling
-            // this more than once makes every scroll rebuild the list and total once per call.
-            this.CustomProductFormScrollView.Scrolled += delegate
+            // Rebuilds the filtered list and total straight away, then resets the product form.
             {
                 (BindingContext as AutomobileCheckInPageViewModel).FilteredItems = new ObservableCollection<JobCardItemViewModel>((BindingContext as AutomobileCheckInPageViewModel).ProfileItems
                     .Where(x =>
@@ -120,7 +118,7 @@ namespace SydaRel.Infopoint.Mobile.Views
                                 (BindingContext as AutomobileCheckInPageViewModel).FilteredItems.Sum(x => x.TotalAmount);
 
                 ResetProductViewModel();
-            };
+            }
         }
         #endregion
     }
