@@ -27,6 +27,8 @@ namespace SydaRel.Infopoint.Mobile.Views
             opts.CameraResolutionSelector = HandleCameraResolutionSelectorDelegate;
 
             // A new scanner and overlay are built and added to MainContainer on every appearance.
+            if (zxing?.Parent is View previous)
+                MainContainer.Children.Remove(previous);
             zxing = new ZXingScannerView
             {
                 HeightRequest = 400,
