@@ -45,8 +45,8 @@ namespace SydaRel.Infopoint.Mobile.Views.Base
             // "JobcardReport" module, the user has either jobcard role, or the business country is
             // the USA. Any one of these is enough.
             if (!SubscriptionHelper.IsModuleAvailable(App.BusinessEntityConfiguration, "JobcardReport") 
-                || LocalSettings.User.Role == UserRoles.jobcard
-                || LocalSettings.User.Role == UserRoles.jobcard_with_csr
+                || LocalSettings.User?.Role == UserRoles.jobcard
+                || LocalSettings.User?.Role == UserRoles.jobcard_with_csr
                 || App.Branch.IsBusinessCountryUSA())
             {
                 SettingsTable.Root[1].Remove(ReportsJobcardItem);
@@ -55,7 +55,7 @@ namespace SydaRel.Infopoint.Mobile.Views.Base
             // Jobcard-only roles keep a reduced menu. All business, customer, payout,
             // pricing-tier, user and enquiry setup is removed, along with the financial and
             // employee reports.
-            if (LocalSettings.User.Role == UserRoles.jobcard || LocalSettings.User.Role == UserRoles.jobcard_with_csr)
+            if (LocalSettings.User?.Role == UserRoles.jobcard || LocalSettings.User?.Role == UserRoles.jobcard_with_csr)
             {
                 // TableSection.Remove returns false rather than throwing when the item is not in
                 // that section. Later steps therefore remove items that this block may already
