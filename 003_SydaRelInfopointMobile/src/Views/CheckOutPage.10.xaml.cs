@@ -45,7 +45,8 @@ namespace SydaRel.Infopoint.Mobile.Views
 
                     // The price is set before AddToShoppingCart so the cart gets the entered
                     // price. The text is parsed with the current culture's number format.
-                    product.Price = Convert.ToDecimal(newPrice.Text);
+                    if (!decimal.TryParse(newPrice.Text, out var parsedPrice)) return;
+                    product.Price = parsedPrice;
             }
 
                 AddToShoppingCart(product?.PosProduct);
