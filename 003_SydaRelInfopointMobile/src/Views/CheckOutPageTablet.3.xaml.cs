@@ -46,6 +46,7 @@ namespace SydaRel.Infopoint.Mobile.Views
 
 			if (checkOutViewModel != null)
 			{
+				checkOutViewModel.PropertyChanged -= ViewModel_PropertyChanged;
 				checkOutViewModel.PropertyChanged += ViewModel_PropertyChanged;
 
 				AppCenterLogService.TrackEvent($"Infopoint - PC - {nameof(CheckOutPageTablet)}");
@@ -184,7 +185,10 @@ namespace SydaRel.Infopoint.Mobile.Views
 			else if (e.PropertyName == nameof(checkOutViewModel.WebContent))
 			{
 				// Marks the web content request as coming from a tablet.
-				checkOutViewModel.WebContent = $"{checkOutViewModel.WebContent}&isTablet=true";
+				if (!(checkOutViewModel.WebContent ?? string.Empty).EndsWith("&isTablet=true"))
+				{
+					checkOutViewModel.WebContent = $"{checkOutViewModel.WebContent}&isTablet=true";
+				}
 			}
 			else if (e.PropertyName == nameof(checkOutViewModel.PaymentViewModel.SelectedLocation))
 			{
