@@ -241,7 +241,7 @@ namespace SydaRel.Infopoint.Mobile.Views.Controls
                 if (string.IsNullOrWhiteSpace(args.NewTextValue) ||
                     (!string.IsNullOrWhiteSpace(args.OldTextValue) && args.OldTextValue == args.NewTextValue) ||
                     (!string.IsNullOrWhiteSpace(OriginalAddress) && args.NewTextValue == OriginalAddress) ||
-                    _processing)
+                    _processing || _selectingItem)
                 {
                     // No lookup runs for blank text, unchanged text, or text equal to the bound
                     // original address, so loading an existing address shows no suggestions. It
@@ -268,7 +268,9 @@ namespace SydaRel.Infopoint.Mobile.Views.Controls
             }
             catch
             {
-                // Do nothing.
+                // Stop the refresh and allow later lookups.
+                AutoFillListView.EndRefresh();
+                _processing = false;
             }
         }
 
@@ -320,7 +322,9 @@ namespace SydaRel.Infopoint.Mobile.Views.Controls
             if (selectedItem != null)
             {
                 // Setting the text raises TextChanged, which runs the handler above.
+                _selectingItem = true;
                 entry.Text = ((Prediction)selectedItem).Description;
+                _selectingItem = false;
                 // The locality falls back to an empty string when the suggestion has no structured
                 // formatting.
                 AddressLocality = ((Prediction)selectedItem).StructuredFormatting?.SecondaryText ?? string.Empty;
@@ -336,6 +340,7 @@ namespace SydaRel.Infopoint.Mobile.Views.Controls
         #region Fields
 
         private bool _processing;
+        private bool _selectingItem;
 
         #endregion Fields
     }
