@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
@@ -40,19 +41,22 @@ namespace SydaRel.Infopoint.Mobile.Views.Customers
 					PreviousTime = DateTime.Now.TimeOfDay;
 					if (response != null && response.Result)
 					{
-						var p = System.Uri.IsWellFormedUriString(response.Data[0].Details.ProfilePicture, UriKind.Absolute);
-						if (response.Data[0].Details.ProfilePicture == null || response.Data[0].Details.ProfilePicture == string.Empty)
+						if (response.Data.Any())
 						{
-							// Null becomes an empty string, so the binding always gets a string.
-							response.Data[0].Details.ProfilePicture = string.Empty;
-						}
-						else if (!p)
-						{
-							// A relative path becomes a server download address, e.g. "a.jpg"
-							// gives the server URL plus
-							// "/Files/DownloadProfilePicture?filePath=a.jpg&output=.jpg". Absolute
-							// addresses are kept as they are.
-							response.Data[0].Details.ProfilePicture = string.Format("{0}{1}&output=.jpg", Settings.LaunchQRServerUrl + "/Files/DownloadProfilePicture?filePath=", response.Data[0].Details.ProfilePicture);
+							var p = System.Uri.IsWellFormedUriString(response.Data[0].Details.ProfilePicture, UriKind.Absolute);
+							if (response.Data[0].Details.ProfilePicture == null || response.Data[0].Details.ProfilePicture == string.Empty)
+							{
+								// Null becomes an empty string, so the binding always gets a string.
+								response.Data[0].Details.ProfilePicture = string.Empty;
+							}
+							else if (!p)
+							{
+								// A relative path becomes a server download address, e.g. "a.jpg"
+								// gives the server URL plus
+								// "/Files/DownloadProfilePicture?filePath=a.jpg&output=.jpg". Absolute
+								// addresses are kept as they are.
+								response.Data[0].Details.ProfilePicture = string.Format("{0}{1}&output=.jpg", Settings.LaunchQRServerUrl + "/Files/DownloadProfilePicture?filePath=", response.Data[0].Details.ProfilePicture);
+							}
 						}
 
 
