@@ -17,13 +17,16 @@ namespace SydaRel.Infopoint.Mobile.Views
 
 			var mobileNumberLabel = new Label();
 			mobileNumberLabel.SetBinding(Label.TextProperty, "Pass.MobileNumber");
+			var hideWhenMasked = new DataTrigger(typeof(Label)) { Binding = new Binding(nameof(InsuranceDetailViewModel.Mask)), Value = true };
+			hideWhenMasked.Setters.Add(new Setter { Property = IsVisibleProperty, Value = false });
+			mobileNumberLabel.Triggers.Add(hideWhenMasked);
 
 			var maskSwitch = new Switch();
 			maskSwitch.SetBinding(Switch.IsToggledProperty, nameof(InsuranceDetailViewModel.Mask));
 
 			var maskedMobileNumberLabel = new Label();
 			// Visibility and text share the Mask binding, so the masked number appears only while
-			// the switch is on; the plain number above stays visible either way.
+			// the switch is on; the plain number above is hidden while it is on.
 			maskedMobileNumberLabel.SetBinding(IsVisibleProperty, nameof(InsuranceDetailViewModel.Mask));
 			maskedMobileNumberLabel.SetBinding(Label.TextProperty, nameof(InsuranceDetailViewModel.MaskedMobileNumber));
 
