@@ -128,6 +128,7 @@ namespace SydaRel.Infopoint.Mobile.Views
 
                         if (localClaims == null || localClaims.User == null)
                         {
+                            UserDialogs.Instance.HideLoading();
                             await vm.NavigationService.NavigateAsync("/LoginNavPage/LoginPage");
                             return;
                         }
@@ -137,6 +138,7 @@ namespace SydaRel.Infopoint.Mobile.Views
                         // untouched.
                         if (localClaims.ForceAppUpdate)
                         {
+                            UserDialogs.Instance.HideLoading();
                             await UserDialogs.Instance.AlertAsync(Resx.AppMessages.ForceAppUpdate, Resx.AppResources.StringInfo, Resx.AppResources.StringOK);
                             await vm.NavigationService.NavigateAsync("/LoginNavPage/LoginPage");
                             return;
@@ -149,6 +151,7 @@ namespace SydaRel.Infopoint.Mobile.Views
                         if (!Helpers.LoginHelper.IsDesktopModuleEnabled(localClaims.User, localClaims.BusinessEntityConfig, localClaims.BusinessEntities))
                         {
                             await vm.StorageClient.DeleteLocalGenericAsync("Login");
+                            UserDialogs.Instance.HideLoading();
                             await UserDialogs.Instance.AlertAsync(Resx.AppMessages.ErrorActivateDesktop, Resx.AppResources.StringInfo, Resx.AppResources.StringOK);
                             await vm.NavigationService.NavigateAsync("/LoginNavPage/LoginPage");
                             return;
@@ -209,6 +212,7 @@ namespace SydaRel.Infopoint.Mobile.Views
                             }
                             else
                             {
+                                UserDialogs.Instance.HideLoading();
                                 await vm.NavigationService.NavigateAsync("/LoginNavPage/LoginPage");
                             }
                         }
@@ -219,6 +223,7 @@ namespace SydaRel.Infopoint.Mobile.Views
                     }
                     else
                     {
+                        UserDialogs.Instance.HideLoading();
                         await vm.NavigationService.NavigateAsync("/LoginNavPage/LoginPage");
                     }
                     vm = null;
