@@ -29,7 +29,12 @@ namespace SydaRel.Infopoint.Mobile.Views
             logoBlock.SetBinding(VisualElement.IsVisibleProperty, nameof(LoginPageViewModel.ShowBusinessLogo));
 
             var userLoginBlock = new StackLayout();
-            userLoginBlock.SetBinding(VisualElement.IsEnabledProperty, nameof(LoginPageViewModel.POSLoginEnabled));
+            userLoginBlock.Triggers.Add(new DataTrigger(typeof(StackLayout))
+            {
+                Binding = new Binding(nameof(LoginPageViewModel.POSLoginEnabled)),
+                Value = true,
+                Setters = { new Setter { Property = VisualElement.IsEnabledProperty, Value = false } }
+            });
 
             var emailBlock = new StackLayout();
             emailBlock.SetBinding(VisualElement.IsVisibleProperty, nameof(LoginPageViewModel.UseEmailId));
