@@ -70,10 +70,15 @@ namespace SydaRel.Infopoint.Mobile.Views
 			var gstTitleLabel = new Label();
 			gstTitleLabel.SetBinding(VisualElement.IsVisibleProperty, "ShowGST");
 
-			// Shares ShowGST with gstRow, so the single Tax amount and the CGST/SGST pair are
-			// shown or hidden together.
+			// Shown only when ShowGST is false, so exactly one of the single Tax amount and the
+			// CGST/SGST pair is shown.
 			var taxAmountRow = new StackLayout { Orientation = StackOrientation.Horizontal };
-			taxAmountRow.SetBinding(VisualElement.IsVisibleProperty, "ShowGST");
+			taxAmountRow.Triggers.Add(new DataTrigger(typeof(StackLayout))
+			{
+				Binding = new Binding("ShowGST"),
+				Value = true,
+				Setters = { new Setter { Property = VisualElement.IsVisibleProperty, Value = false } }
+			});
 
 			var taxLabel = new Label();
 			taxLabel.SetBinding(Label.TextProperty, "Tax");
