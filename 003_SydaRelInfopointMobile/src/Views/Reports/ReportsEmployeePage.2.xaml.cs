@@ -327,9 +327,9 @@ namespace SydaRel.Infopoint.Mobile.Views.Reports
             };
             dateSelectorFrame.SetBinding(VisualElement.IsVisibleProperty, "ShowDateSelector");
             RelativeLayout.SetWidthConstraint(dateSelectorFrame,
-                new ConstraintExpression { Type = ConstraintType.RelativeToView, Property = "Width", Factor = 1 }.ProvideValue(null));
+                Constraint.RelativeToView(mainGrid, (parent, view) => view.Width * 1));
             RelativeLayout.SetYConstraint(dateSelectorFrame,
-                new ConstraintExpression { Type = ConstraintType.RelativeToView, Property = "Height", Factor = 0.2 }.ProvideValue(null));
+                Constraint.RelativeToView(mainGrid, (parent, view) => view.Height * 0.2));
 
             var dateSelectorGrid = new Grid
             {
