@@ -19,9 +19,9 @@ namespace SydaRel.Infopoint.Mobile.Views.Reports
 				DateTime? startDate = e.StartDate;
 				DateTime? endDate = e.EndDate;
 
-				// When no start date arrives, the applied dates stay unchanged, but the calendar
-				// still collapses and RemoveDay still runs.
-				if (startDate != null)
+				// When no start or end date arrives, the applied dates stay unchanged, but the
+				// calendar still collapses and RemoveDay still runs.
+				if (startDate != null && endDate != null)
 				{
 					((ReportsStaffPerformancePageViewModel)BindingContext).CommandCloseDateSelector?.Execute();
 					DateTime start = (DateTime)startDate;
