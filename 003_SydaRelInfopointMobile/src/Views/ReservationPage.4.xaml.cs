@@ -46,9 +46,12 @@ namespace SydaRel.Infopoint.Mobile.Views
 
         protected override bool OnBackButtonPressed()
         {
+            if (PopupNavigation.Instance.PopupStack.Count == 0)
+                return base.OnBackButtonPressed();
+
             PopupNavigation.Instance.PopPopupAsync();
 
-            // Returning true marks the back press as handled, so the platform does not also
+            // With a popup open, returning true marks the back press as handled, so the platform does not also
             // navigate back; only the popup is closed, and the pop is not awaited.
             return true;
         }
