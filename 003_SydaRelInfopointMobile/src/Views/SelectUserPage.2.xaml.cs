@@ -311,7 +311,6 @@ namespace SydaRel.Infopoint.Mobile.Views
                 Content = mediaStack
             };
             mediaGrid.Children.Add(mediaScroll);
-            messageGrid.Children.Add(mediaGrid);
 
             var mediaFrame = new Frame
             {
@@ -322,6 +321,8 @@ namespace SydaRel.Infopoint.Mobile.Views
                 WidthRequest = 250
             };
             mediaFrame.SetAppThemeColor(VisualElement.BackgroundColorProperty, Color.White, Color.FromHex("#1B1F2A"));
+            mediaFrame.Content = mediaGrid;
+            mediaFrame.SetBinding(VisualElement.IsVisibleProperty, "HasMedia");
             messageGrid.Children.Add(mediaFrame);
 
             var mediaSeparator = new BoxView
