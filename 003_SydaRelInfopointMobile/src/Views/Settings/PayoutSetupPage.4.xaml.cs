@@ -23,7 +23,7 @@ namespace SydaRel.Infopoint.Mobile.Views.Settings
             NavigationPage.SetHasNavigationBar(this, false);
         }
 
-        protected override void OnNavigatedTo(NavigatedToEventArgs args)
+        protected override void OnAppearing()
         {
             if (BindingContext is PayoutSettingsViewModel viewModel)
             {
