@@ -17,8 +17,8 @@ namespace SydaRel.Infopoint.Mobile.Views.Settings
 
 
         /// <summary>
-        /// The handler runs on any change to the UK option. It never reads e.Value, so it clears
-        /// IsIndiaSelected whether the option was just checked or unchecked.
+        /// The handler runs on any change to the UK option. It reads e.Value and clears
+        /// IsIndiaSelected only when the option was just checked.
         /// </summary>
         void UKCheckedChanged(object sender, CheckedChangedEventArgs e)
         {
@@ -29,7 +29,7 @@ namespace SydaRel.Infopoint.Mobile.Views.Settings
                 // The cast yields null if the context is unset or is another view model. In that
                 // case the flag is left unchanged.
                 ProductSetupPageViewModel viewModel = BindingContext as ProductSetupPageViewModel;
-                if (viewModel is not null)
+                if (viewModel is not null && e.Value)
                 {
                     viewModel.IsIndiaSelected = false;
                 }
@@ -50,8 +50,8 @@ namespace SydaRel.Infopoint.Mobile.Views.Settings
             }
         }
         /// <summary>
-        /// This mirrors the UK handler. It sets IsIndiaSelected to true on every change event,
-        /// again without reading e.Value.
+        /// This mirrors the UK handler. It sets IsIndiaSelected to true only when the India
+        /// option was just checked, again reading e.Value.
         /// </summary>
         void IndiaCheckedChanged(object sender, CheckedChangedEventArgs e)
         {
@@ -60,7 +60,7 @@ namespace SydaRel.Infopoint.Mobile.Views.Settings
             try
             {
                 ProductSetupPageViewModel viewModel = BindingContext as ProductSetupPageViewModel;
-                if (viewModel is not null)
+                if (viewModel is not null && e.Value)
                 {
                     viewModel.IsIndiaSelected = true;
                 }
