@@ -53,11 +53,11 @@ namespace SydaRel.Infopoint.Mobile.Views
             SetForwardButtonEnabled(btn, true);
         }
 
-        private void OnForwardButtonClicked(object sender, System.EventArgs e)
+        private async void OnForwardButtonClicked(object sender, System.EventArgs e)
         {
             btn.IsEnabled = false;
             btn2.IsEnabled = false;
-            HandleNextButton();
+            await HandleNextButton();
             var currentLocation = ((VisitsPageModel)BindingContext).VisitSwipper.CurrentPageInAction ?? Task.FromResult(0);
             // Forward stays disabled on step 6, the last step.
             SetForwardButtonEnabled(btn, currentLocation.Result != 6);
@@ -93,10 +93,10 @@ namespace SydaRel.Infopoint.Mobile.Views
 
 
         /// <summary>
-        /// Runs as async void, so click handlers continue before it finishes; its own re-enabling
-        /// of both buttons at the end can override the enabled state the caller computed.
+        /// Returns a Task that the forward click handler awaits, so the caller sets the final
+        /// button state only after the step change has finished.
         /// </summary>
-        private async void HandleNextButton()
+        private async Task HandleNextButton()
         {
             if (!((VisitsPageModel)BindingContext).VisitSwipper.CanScrollNext) return;
            
