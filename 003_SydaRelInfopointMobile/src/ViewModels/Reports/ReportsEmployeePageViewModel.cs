@@ -34,7 +34,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
         private ObservableCollection<UserProfile> _technicians = new ObservableCollection<UserProfile>();
         private BranchLocation _selectedBranch;
         public Action ClearDateRange { get; set; }
-        private DateTime _start, _end, _selectedDate, _maxDate;
+        private DateTime _start, _end, _selectedDate, _maxDate, _previousStart, _previousEnd;
         private UserProfile _selectedTechnician;
 
         #endregion
@@ -102,6 +102,13 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
 
         private void DisplayDateSelector()
         {
+            // Only a complete range is kept to restore, so opening the selector again while it
+            // is open keeps the one in use.
+            if (_start != new DateTime() && _end != new DateTime())
+            {
+                _previousStart = _start;
+                _previousEnd = _end;
+            }
             _start = new DateTime();
             _end = new DateTime();
             ClearDateRange?.Invoke();
@@ -111,8 +118,11 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
 
         private void CloseDateSelector()
         {
-            _start = new DateTime();
-            _end = new DateTime();
+            if (_start == new DateTime() || _end == new DateTime())
+            {
+                _start = _previousStart;
+                _end = _previousEnd;
+            }
 
             ShowDateSelector = false;
         }
