@@ -18,6 +18,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
     {
         private DateTime _start;
         private DateTime _end;
+        private DateTime _previousStart;
+        private DateTime _previousEnd;
         private DateTime _maxDate;
         private DateTime _selectedDate;
         private string _selectedDateRange;
@@ -119,6 +121,13 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
         /// </summary>
         private void DisplayDateSelector()
         {
+            // Only a complete range is kept to restore, so opening the selector again while it
+            // is open keeps the one in use.
+            if (_start != new DateTime() && _end != new DateTime())
+            {
+                _previousStart = _start;
+                _previousEnd = _end;
+            }
             _start = new DateTime();
             _end = new DateTime();
             ClearDateRange?.Invoke();
@@ -127,8 +136,11 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
 
         private void CloseDateSelector()
         {
-            _start = new DateTime();
-            _end = new DateTime();
+            if (_start == new DateTime() || _end == new DateTime())
+            {
+                _start = _previousStart;
+                _end = _previousEnd;
+            }
             ShowDateSelector = false;
         }
 
