@@ -24,6 +24,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
     {
         DateTime _startTime;
         DateTime _endTime;
+        DateTime _previousStartTime;
+        DateTime _previousEndTime;
         DateTime _maxDate;
         DateTime _selectedDate;
         string _selectedDateRange;
@@ -73,7 +75,13 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
         void DisplayDateSelector()
         {
             // Resetting both ends to default DateTime makes the next DateSelected treat its date
-            // as a fresh start.
+            // as a fresh start. Only a complete range is kept to restore, so opening the selector
+            // again while it is open keeps the one in use.
+            if (_startTime != new DateTime() && _endTime != new DateTime())
+            {
+                _previousStartTime = _startTime;
+                _previousEndTime = _endTime;
+            }
             _startTime = new DateTime();
             _endTime = new DateTime();
             ClearDateRange?.Invoke();
@@ -82,8 +90,11 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
 
         void CloseDateSelector()
         {
-            _startTime = new DateTime();
-            _endTime = new DateTime();
+            if (_startTime == new DateTime() || _endTime == new DateTime())
+            {
+                _startTime = _previousStartTime;
+                _endTime = _previousEndTime;
+            }
             ShowDateSelector = false;
         }
 
