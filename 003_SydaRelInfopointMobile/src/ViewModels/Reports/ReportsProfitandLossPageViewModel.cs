@@ -24,6 +24,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
         public DateTime _end;
         public DateTime _selectedDate;
         public DateTime _maxDate;
+        DateTime _previousStart;
+        DateTime _previousEnd;
         bool _showDateSelector;
         bool _isAdmin;
         bool _isFilterSelected;
@@ -174,6 +176,13 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
 
         void DisplayDateSelector()
         {
+            // Only a complete range is kept to restore, so opening the selector again while it
+            // is open keeps the one in use.
+            if (_start != new DateTime() && _end != new DateTime())
+            {
+                _previousStart = _start;
+                _previousEnd = _end;
+            }
             _start = new DateTime();
             _end = new DateTime();
             ClearDateRange?.Invoke();
@@ -182,8 +191,11 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
 
         void CloseDateSelector()
         {
-            _start = new DateTime();
-            _end = new DateTime();
+            if (_start == new DateTime() || _end == new DateTime())
+            {
+                _start = _previousStart;
+                _end = _previousEnd;
+            }
             ShowDateSelector = false;
         }
         private async void DateSelected()
