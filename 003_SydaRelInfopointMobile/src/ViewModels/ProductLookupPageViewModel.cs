@@ -90,8 +90,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             //Selected/Unselect code here
             if (SelectedProductList.Count > 0)
             {
-                // Whether the product is already selected is decided by Code, but removal below
-                // goes through List.Remove, which relies on Equals on the instance passed in.
+                // Whether the product is already selected is decided by Code, and removal below
+                // takes out every entry with an equal Code, so a product marked before a search
+                // rebuilt the rows is replaced by this instance when it is now selected.
                 if (!SelectedProductList.Any(x => x.Code == productViewModel.Code))
                 {
                     // A ProductViewModel is added to a List<Product>, so it has to stay a Product
@@ -100,7 +101,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 }
                 else
                 {
-                    SelectedProductList.Remove(productViewModel);
+                    SelectedProductList.RemoveAll(x => x.Code == productViewModel.Code);
+                    if (productViewModel.Selected) SelectedProductList.Add(productViewModel);
                 }
             }
             else
