@@ -309,6 +309,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
 
         private async void Save()
         {
+            var newProduct = false;
             try
             {
                 // Blocking navigation first stops a second tap from starting a parallel save. The
@@ -324,10 +325,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
 
                 UserDialogs.Instance.ShowLoading();
 
-                var newProduct = false;
                 // A missing _product means this is a create. _product is assigned before the
-                // request is sent, so a failed save leaves this instance treated as an existing
-                // product on the next attempt.
+                // request is sent, so a failed save clears it again and the next attempt is
+                // still a create.
                 if (_product == null)
                 {
                     newProduct = true;
@@ -381,14 +381,21 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                 // so other screens see the change.
                 if (request != null)
                 {
+                    newProduct = false;
                     LocalSettings.Products = request.Products.ToList();
                     await UserDialogs.Instance.AlertAsync(AppMessages.SaveChangesSuccess, AppResources.StringInfo, AppResources.StringOK);
                     await NavigationService.GoBackAsync();
+                }
+                else if (newProduct)
+                {
+                    _product = null;
                 }
             }
             catch (Exception x)
             {
                 UserDialogs.Instance.HideLoading();
+                if (newProduct)
+                    _product = null;
                 // Errors are reported to crash tracking only when the device has internet access.
                 // Offline failures show a fixed offline message instead of the exception text.
                 if (Connectivity.NetworkAccess == NetworkAccess.Internet)

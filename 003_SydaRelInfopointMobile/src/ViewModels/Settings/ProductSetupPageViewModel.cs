@@ -821,6 +821,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
         /// </summary>
         async void Save()
         {
+            bool isNew = false;
             try
             {
                 CanNavigate = false;
@@ -831,10 +832,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                 }
                 UserDialogs.Instance.ShowLoading();
 
-                bool isNew = false;
                 // A null _product means this is a new product. _product is assigned before the
-                // request, so if the request fails, a retry sends the same object with NewProduct
-                // false.
+                // request, so if the request fails, it is cleared again and a retry is still sent
+                // as a new product.
                 if (_product == null)
                 {
                     isNew = true;
@@ -913,6 +913,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                 // product list is not updated.
                 if (response != null)
                 {
+                    isNew = false;
                     // The server returns the full product list. It replaces the local cache, which
                     // the duplicate-code check and the category lists read from.
                     LocalSettings.Products = response.Products.ToList();
@@ -920,10 +921,17 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                         AppResources.StringOK);
                     await NavigationService.GoBackAsync();
                 }
+                else if (isNew)
+                {
+                    _product = null;
+                }
             }
             catch (Exception ex)
             {
                 UserDialogs.Instance.HideLoading();
+
+                if (isNew)
+                    _product = null;
 
                 // Errors are only reported to crash tracking when the device has internet. Without
                 // it, the failure is shown as an offline message instead.
