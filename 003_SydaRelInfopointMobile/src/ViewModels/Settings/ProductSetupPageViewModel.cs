@@ -1017,9 +1017,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                                   || double.TryParse(RetailPrice, out var retailPriceLength) && retailPriceLength > 0)
                               && ((_product != null && LocalSettings.Products != null
                                                     && !LocalSettings.Products.Any(
-                                                        c => c.Id != _product.Id && c.Code == Code))
+                                                        c => c.Id != _product.Id && string.Equals(c.Code?.Trim(), Code.Trim(), StringComparison.OrdinalIgnoreCase)))
                                   || (_product == null && LocalSettings.Products != null
-                                                       && !LocalSettings.Products.Any(c => c.Code == Code)))
+                                                       && !LocalSettings.Products.Any(c => string.Equals(c.Code?.Trim(), Code.Trim(), StringComparison.OrdinalIgnoreCase))))
                               && (!TrackInventory ||
                                   (int.TryParse(SellingUnit, out var sellingUnitLength) && sellingUnitLength > 0
                                                                                         && int.TryParse(
