@@ -159,7 +159,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
             {
                 // A group starts selected only if the product being edited already lists its Id.
                 // For a new material every group starts unselected.
-                Groups.Add(new CustomerGroupViewModel(group, _product?.CustomerGroups.Any(c => c == group.Id) ?? false));
+                Groups.Add(new CustomerGroupViewModel(group, _product?.CustomerGroups?.Any(c => c == group.Id) ?? false));
             }
             ShowGroups = Groups.Any();
 

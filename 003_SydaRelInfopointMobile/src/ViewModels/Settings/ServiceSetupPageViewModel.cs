@@ -166,7 +166,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
             {
                 // Groups are preselected only when they are listed on the existing product. For a
                 // new service none are selected.
-                Groups.Add(new CustomerGroupViewModel(group, _product?.CustomerGroups.Any(x => x == group.Id) == true));
+                Groups.Add(new CustomerGroupViewModel(group, _product?.CustomerGroups?.Any(x => x == group.Id) == true));
             }
 
             ShowGroups = Groups.Any();
@@ -190,7 +190,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                     Price = user1?.Price ?? _product?.Price ?? 0,
                     RetailPrice = user1?.RetailPrice ?? _product?.RetailPrice ?? 0,
                     ServiceTime = user1?.ServiceTime ?? _product?.ServiceTime ?? 0
-                }, _product == null || _product.Staff.Any(c => c.Id == user.Id)));
+                }, _product == null || (_product.Staff?.Any(c => c.Id == user.Id) ?? false)));
             }
 
             // Called after staff and groups load because the property setters above ran before
