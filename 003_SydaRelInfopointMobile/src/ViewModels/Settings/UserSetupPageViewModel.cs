@@ -515,7 +515,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                         Id = LoginHelper.BuildLoginId(id),
                     };
                 }
-                TextInfo textInfo = CultureInfo.DefaultThreadCurrentCulture.TextInfo;
+                TextInfo textInfo = (CultureInfo.DefaultThreadCurrentCulture ?? CultureInfo.CurrentCulture).TextInfo;
 
                 _user.ShiftConfiguration = ShiftConfiguration;
                 _user.Active = Active;
