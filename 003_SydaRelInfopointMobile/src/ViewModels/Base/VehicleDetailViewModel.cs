@@ -16,10 +16,10 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Base
         #endregion
 
         /// <summary>
-        /// A default expiry date counts as not expired, so a record with no insurance date never
-        /// shows as expired.
+        /// A default or missing expiry date counts as not expired, so a record with no insurance
+        /// date never shows as expired.
         /// </summary>
-        public bool IsInsuranceExpired => VehicleInsuranceDetails.ExpiryDate != default(DateTime) && Utils.GetStartDate() > VehicleInsuranceDetails.ExpiryDate;
+        public bool IsInsuranceExpired => VehicleInsuranceDetails?.ExpiryDate != default(DateTime) && Utils.GetStartDate() > VehicleInsuranceDetails?.ExpiryDate;
 
         /// <summary>
         /// Every type other than TwoWheel is treated as four-wheeled, including any type added
@@ -27,12 +27,12 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Base
         /// </summary>
         public bool IsFourWheeler => VehicleType != VehicleTypes.TwoWheeler;
 
-        public bool IsInsuranceAvailable => !string.IsNullOrWhiteSpace(VehicleInsuranceDetails.PolicyNumber);
+        public bool IsInsuranceAvailable => !string.IsNullOrWhiteSpace(VehicleInsuranceDetails?.PolicyNumber);
 
         /// <summary>
         /// Formats with the current culture, and shows the default date when no expiry date is set.
         /// </summary>
-        public string InsuranceExpiryDate => VehicleInsuranceDetails.ExpiryDate.ToShortDateString();
+        public string InsuranceExpiryDate => VehicleInsuranceDetails?.ExpiryDate.ToShortDateString();
 
         public bool IsModified
         {
