@@ -779,7 +779,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                         {
                             Height = info.Height,
                             MediaType = MediaTypes.Video,
-                            MediaId = SelectedMediaList.Count + 1,
+                            MediaId = SelectedMediaList.Select(c => c.MediaId).DefaultIfEmpty().Max() + 1,
                             MediaUrl = video,
                             Width = info.Width
                         });
@@ -788,7 +788,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                             IsVideo = true,
                             MediaBytes = Utils.ToByteArray(file.GetStream()),
                             MediaHeight = info.Height,
-                            MediaId = SelectedMediaList.Count + 1,
+                            MediaId = SelectedMediaList.Select(c => c.MediaId).DefaultIfEmpty().Max() + 1,
                             MediaPathLocal = file.Path,
                             MediaWidth = info.Width,
                             MediaWidthScaled = 100d / info.Height * info.Width,
@@ -840,7 +840,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                         {
                             Height = info.Height,
                             MediaType = MediaTypes.Video,
-                            MediaId = SelectedMediaList.Count + 1,
+                            MediaId = SelectedMediaList.Select(c => c.MediaId).DefaultIfEmpty().Max() + 1,
                             MediaUrl = video,
                             Width = info.Width
                         });
@@ -849,7 +849,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                             IsVideo = true,
                             MediaBytes = Utils.ToByteArray(file.GetStream()),
                             MediaHeight = info.Height,
-                            MediaId = SelectedMediaList.Count + 1,
+                            MediaId = SelectedMediaList.Select(c => c.MediaId).DefaultIfEmpty().Max() + 1,
                             MediaPathLocal = file.Path,
                             MediaWidth = info.Width,
                             MediaWidthScaled = 100d / info.Height * info.Width,
@@ -917,7 +917,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     _selectedMedia.Add(new MessageMedia
                     {
                         MediaType = MediaTypes.Document,
-                        MediaId = SelectedMediaList.Count + 1,
+                        MediaId = SelectedMediaList.Select(c => c.MediaId).DefaultIfEmpty().Max() + 1,
                         MediaInfo = file.FileName,
                         MediaUrl = Convert.ToBase64String(file.DataArray)
                     });
@@ -925,7 +925,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     {
                         IsDocument = true,
                         MediaBytes = file.DataArray,
-                        MediaId = SelectedMediaList.Count + 1,
+                        MediaId = SelectedMediaList.Select(c => c.MediaId).DefaultIfEmpty().Max() + 1,
                         MediaInfo = file.FileName
                     });
                     IsMedia = true;
