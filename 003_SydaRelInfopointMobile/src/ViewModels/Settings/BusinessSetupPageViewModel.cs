@@ -489,6 +489,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                     else
                     {
                         // Collect Country specific data.
+                        UserDialogs.Instance.HideLoading();
                         await NavigationService.NavigateAsync("BranchSetupPage", new NavigationParameters
                         {
                             { "NewRegistration", true },
