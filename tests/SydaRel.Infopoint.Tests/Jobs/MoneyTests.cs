@@ -51,6 +51,17 @@ namespace SydaRel.Infopoint.Tests.Jobs
             var payout = harness.Server.Store.Typed<BusinessEntity>("biz-shop").Single().BranchLocations.Single().Payout.Single();
             Assert.Equal(("Product", "Corner Shop LLC", "123456789012", "021000021", "First Bank"),
                 (payout.PayoutType, payout.PayoutAccountName, payout.PayoutAccountNumber, payout.PayoutAccountFICode, payout.PayoutAccountBankName));
+
+            // Reopened, the account shows masked; changing only the bank name keeps the stored number.
+            phone.Back();
+            phone.Tap(phone.WaitForPage<PayoutBranchesPage>().Find("Main Street", "tap"));
+            phone.Type(EntryTitled(phone.WaitForPage<PayoutSetupPage>(), "Bank Name"), "Second Bank");
+            phone.Tap("Save");
+            phone.Answer("Yes");
+            Assert.Contains("Changes saved.", phone.WaitForDialog().Text);
+            phone.Answer("Ok");
+            payout = harness.Server.Store.Typed<BusinessEntity>("biz-shop").Single().BranchLocations.Single().Payout.Single();
+            Assert.Equal(("Second Bank", "123456789012"), (payout.PayoutAccountBankName, payout.PayoutAccountNumber));
         }
 
         [Fact]
