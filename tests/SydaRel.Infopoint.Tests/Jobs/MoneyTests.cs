@@ -104,6 +104,12 @@ namespace SydaRel.Infopoint.Tests.Jobs
             harness.Seed(new CustomerVisit { Id = "visit-cash", BusinessId = "biz-shop", BranchId = "br-biz-shop", Paid = true, PaidDT = today, CheckOut = today, FeeMethod = new FeeMethod { Type = FeeTypes.Fixed, Value = 1 }, ServiceItems = new List<ServiceItem> { new ServiceItem { TotalPrice = 50 } } });
             harness.Seed(new Payment { Id = "pay-card", BusinessId = "biz-shop", PayToBusinessBranchId = "br-biz-shop", PaidByCustomerVisitId = "visit-card", CreatedDT = today, Spend = 100, Tax = 8, Tip = 2, PayToBusinessAmount = 110 });
             harness.Seed(new Payment { Id = "pay-cash", BusinessId = "biz-shop", PayToBusinessBranchId = "br-biz-shop", PaidByCustomerVisitId = "visit-cash", CreatedDT = today, Spend = 50, Cash = true, CashAmount = 50, PayToBusinessAmount = 50 });
+            // Two card payments already paid out, each visit's customer paying a fee of 1.50.
+            foreach (var id in new[] { "paid-1", "paid-2" })
+            {
+                harness.Seed(new CustomerVisit { Id = "visit-" + id, BusinessId = "biz-shop", BranchId = "br-biz-shop", Paid = true, PaidDT = today, CheckOut = today, IncludeFees = true, Fees = 1.50m });
+                harness.Seed(new Payment { Id = "pay-" + id, BusinessId = "biz-shop", PayToBusinessBranchId = "br-biz-shop", PaidByCustomerVisitId = "visit-" + id, CreatedDT = today, Spend = 20, PayToBusinessAmount = 21.50m, Payouts = new List<PayoutInfo> { new PayoutInfo { Settled = true, SettledAmount = 21.50m } } });
+            }
             var phone = harness.Launch(fingerprint: true);
             SavedLogin.LogIn(harness, "+1", "5550001111");
             phone.Tap(phone.WaitForText("Corner Shop").Find("Main Street"));
@@ -122,6 +128,14 @@ namespace SydaRel.Infopoint.Tests.Jobs
             Assert.Equal((110m, 10695L, 3.05m), (payout.SettledAmount, payout.PayoutAmount, payout.PayoutFees));
             var cash = payments.Single(p => p.Id == "pay-cash");
             Assert.Equal((true, 1m), (cash.FeeSettled, cash.FeeSettledAmount));
+
+            // Searching "paid" (the card payments; the cash one's takings stay in the till) lists
+            // the day's 140.00 spend with both fees its customers paid.
+            phone.WaitForText("$190.00");
+            phone.Type(phone.ReadScreen().Elements.First(e => e.Kind == "entry"), "paid");
+            phone.Tap(phone.ReadScreen().Elements.First(e => e.Kind == "tap"));
+            var found = phone.WaitUntil(screen => screen.Shows("$140.00") && !screen.Shows("$190.00"));
+            Assert.Equal("+ $3.00", found.Elements[found.Find("Fee Paid", "label").Number].Text);
         }
 
         /// <summary>
