@@ -287,10 +287,17 @@ namespace SydaRel.Infopoint.Tests.Jobs
 
             // The counter (its SidecarId set to the display's) sends its cart.
             var item = new ServiceItem { ProductId = "p-haircut", Description = "Haircut", Quantity = 1, Price = 30m, TotalPrice = 30m, Service = true };
-            var sent = await CounterCallAsync(harness, "/Customer/ConfirmVisitRequest", new WalletPayRequest { BusinessId = "biz-bloom", BranchId = "br-main", BookingRef = "ref-1", ServiceItems = new System.Collections.Generic.List<ServiceItem> { item }, FeeMethod = new FeeMethod() });
+            var sent = await CounterCallAsync(harness, "/Customer/ConfirmVisitRequest", new WalletPayRequest { BusinessId = "biz-bloom", BranchId = "br-main", BookingRef = "ref-1", ServiceItems = new System.Collections.Generic.List<ServiceItem> { item }, FeeMethod = new FeeMethod(), AcceptPayLater = true });
             Assert.False(sent.Value<bool>("Error"));
             var screen = phone.WaitForText("Haircut");
             Assert.True(screen.Shows("Total 30.00"));
+
+            // The business has no pay-later fee method: "Pay later" still shows the cart's code.
+            phone.Tap(screen.Find("Pay later", "button"));
+            phone.WaitUntil(s => s.FindAll("Close").Count == 2);
+            Assert.Contains("/home/paylater?data=", phone.Run(() => ((SydaRel.Infopoint.Mobile.ViewModels.SidecarPageViewModel)screen.Page.BindingContext).PayLaterQRCode.BarcodeValue));
+            phone.Tap(phone.ReadScreen().Find("Close", "button"));
+            screen = phone.WaitUntil(s => s.FindAll("Close").Count == 1);
 
             phone.Tap(screen.Find("15%", "button"));
             phone.Tap(phone.WaitForText("Total 34.50").Find("Confirm", "button"));
