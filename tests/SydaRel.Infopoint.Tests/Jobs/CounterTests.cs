@@ -252,6 +252,32 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         [Fact]
+        public async Task AnInvoiceLabelWithoutTaxKeepsBothLinesOfOneTaxedProduct()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedBusiness(harness, "biz-bloom", "Bloom Salon", "br-main", taxIncluded: false);
+            var now = DateTime.UtcNow;
+            // Two lines of the taxed shampoo on the checked-in visit: one bottle and two more.
+            var lines = new[] { 1, 2 }.Select(n => new ServiceItem { ProductId = "p-shampoo", Description = "Shampoo", Quantity = n, Price = 12.50m, TotalPrice = n * 12.50m, TaxPercent = 8m, TaxAmount = n * 1m, Sequence = n }).ToList();
+            harness.Seed(new CustomerVisit { Id = "v-maya", BusinessId = "biz-bloom", BranchId = "br-main", CustomerId = "cus-maya", ReservationDT = now, CheckIn = now.AddMinutes(-10), ServiceItems = lines });
+            harness.Seed(new CustomerPass
+            {
+                Id = "pass-maya", BusinessId = "biz-bloom", CustomerId = "cus-maya", UserName = "Maya Lee", CountryCode = CountryCode, MobileNumber = "5550002001", TierName = "Member", TierLevel = "1",
+                CheckIn = now.AddMinutes(-10), CheckInBranch = "br-main", Reservation = now, ReservationBranch = "br-main", VisitId = "v-maya"
+            });
+
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, CountryCode, owner);
+            phone.Tap(phone.WaitForText("Checked In").Find("Checked In"));
+            phone.Tap(phone.WaitForText("Maya Lee").Find("Maya Lee"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
+
+            // The label leaves the tax out: both lines stay, untaxed, and 3 × 12.50 is due.
+            var screen = phone.WaitForText("Amount due 37.50");
+            Assert.Equal(new[] { "1.0 · Shampoo · 12.50 · 12.50", "2.0 · Shampoo · 12.50 · 25.00" }, screen.Elements.Where(e => e.Kind == "item").Select(e => e.Text));
+        }
+
+        [Fact]
         public async Task TheTabletsCheckoutSellsAProductForCash()
         {
             await using var harness = await JobHarness.StartServerAsync();
@@ -425,7 +451,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
         /// label the payment page totals under), and its owner
         /// (a super dealer) whose mobile number is returned.
         /// </summary>
-        private static string SeedBusiness(JobHarness harness, string businessId, string companyName, string branchId, string countryCode = CountryCode, string country = "US", bool payLater = false, FeeMethod cardFee = null)
+        private static string SeedBusiness(JobHarness harness, string businessId, string companyName, string branchId, string countryCode = CountryCode, string country = "US", bool payLater = false, FeeMethod cardFee = null, bool taxIncluded = true)
         {
             harness.Seed(new BusinessEntity
             {
@@ -443,7 +469,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
                     new BranchLocation { BranchId = branchId, BranchName = "Bloom Main Street", CountryCode = countryCode, Country = country, City = "Springfield",
                         UPI = new UPI { UPIId = "bloom@okbank", UPIPayeeName = "Bloom Salon" },
                         QRCodeUrl = "http://127.0.0.1/qrcodes/br-main.png",
-                        InvoiceLabels = new System.Collections.Generic.List<InvoiceLabel> { new InvoiceLabel { Description = "Invoice", Active = true, TaxIncluded = true } } }
+                        InvoiceLabels = new System.Collections.Generic.List<InvoiceLabel> { new InvoiceLabel { Description = "Invoice", Active = true, TaxIncluded = taxIncluded } } }
                 }
             });
 
