@@ -209,7 +209,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
         {
             await using var harness = await JobHarness.StartServerAsync();
             var owner = SeedGarage(harness, "+91");
-            SeedCustomer(harness, "c-dana", "Dana", "Brooks", "9876512345", new DateTime(1985, 3, 14), Vehicle(1, "KA01AB1234", "Blue", DateTime.Today.AddDays(10)));
+            SeedCustomer(harness, "c-dana", "Dana", "Brooks", "9876512345", new DateTime(1985, 3, 14), new VehicleDetails { Id = 2, Number = "KA03EF9012" }, Vehicle(1, "KA01AB1234", "Blue", DateTime.Today.AddDays(10)));
             SeedCustomer(harness, "c-lee", "Lee", "Park", "9876554321", new DateTime(1992, 11, 2), Vehicle(1, "KA02CD5678", "Red", DateTime.Today.AddMonths(3)));
             SeedServicedVisit(harness, "v-dana", "c-dana", "Dana Brooks", "9876512345", "KA01AB1234", DateTime.Today.AddDays(5));
             SeedServicedVisit(harness, "v-lee", "c-lee", "Lee Park", "9876554321", "KA02CD5678", DateTime.Today.AddDays(40));
