@@ -244,6 +244,22 @@ namespace SydaRel.Infopoint.Tests.Jobs
             Assert.False(screen.Shows("KA02CD5678"));
         }
 
+        [Fact]
+        public async Task AUserWhoseCustomerDetailsAreMaskedSeesOnlyMaskedNumbersOnTheInsuranceReminders()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedGarage(harness, "+91", masked: true);
+            SeedCustomer(harness, "c-dana", "Dana", "Brooks", "9876512345", new DateTime(1985, 3, 14), Vehicle(1, "KA01AB1234", "Blue", DateTime.Today.AddDays(10)));
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, "+91", owner);
+
+            phone.Tap(phone.WaitForText("Insurance Reminder").Find("Insurance Reminder", "button"));
+            phone.Tap(ElementAfter(phone.WaitForText("From Date"), "To Date", "tap"));
+            var screen = phone.WaitForText("KA01AB1234");
+            Assert.True(screen.Shows("********45"));
+            Assert.False(screen.Shows("9876512345"));
+        }
+
         /// <summary>
         /// Opens the new-customer form from the Customers tab's title bar.
         /// </summary>
@@ -312,7 +328,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
         /// An automobile business with a paid-up subscription, one car branch in the country of
         /// this code, a default tier and its business admin, whose mobile number is returned.
         /// </summary>
-        private static string SeedGarage(JobHarness harness, string countryCode, bool jobcards = false)
+        private static string SeedGarage(JobHarness harness, string countryCode, bool jobcards = false, bool masked = false)
         {
             harness.Seed(new BusinessEntity
             {
@@ -339,6 +355,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 CountryCode = countryCode,
                 MobileNumber = mobileNumber,
                 Role = UserRoles.BusinessAdmin,
+                MaskCustomerDetails = masked,
                 Active = true
             });
 
