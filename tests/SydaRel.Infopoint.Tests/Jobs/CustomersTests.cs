@@ -171,7 +171,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
 
             phone.Tap("Scan Driving Lisence");
             phone.WaitForText("a camera scanning codes");
-            phone.Scan("@\nANSI 636014040002DL00410278\nDCSMORGAN\nDCTALEX\nDBB07041990\nDBC1\nDAG400 Oak Avenue\nDAISpringfield\nDAJIL\nDAK62704\nDCGUSA\nDAQD1234567");
+            phone.Scan("@\r\nANSI 636014040002DL00410278\r\nDCSMORGAN\r\nDCTALEX\r\nDBB07041990\r\nDBC1\r\nDAG400 Oak Avenue\r\nDAISpringfield\r\nDAJIL\r\nDAK62704\r\nDCGUSA\r\nDAQD1234567");
             var screen = phone.WaitUntil(s => s.Shows("New Customer") && s.Find("First Name", "entry")?.Text == "Alex");
             Assert.Equal("Morgan", screen.Find("Last Name", "entry").Text);
             phone.Type("Mobile Number", "5559876543");
