@@ -43,6 +43,11 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.WaitForPage<SydaRel.Infopoint.Mobile.Views.Campaigns.SelectProductsPage>();
             phone.WaitForText("Hair Oil");
             phone.Tap("Hair Oil");
+            // A search hides the first pick; it is kept all the same.
+            var search = phone.ReadScreen().FindAll("").First(e => e.Kind == "entry");
+            phone.Type(search, "Shampoo");
+            phone.Enter(search);
+            phone.WaitUntil(screen => !screen.Shows("Hair Oil"));
             phone.Tap("Herbal Shampoo");
             phone.Tap("Select");
             phone.WaitForText("2 Products Selected");
