@@ -100,6 +100,18 @@ namespace SydaRel.Infopoint.Tests.Base
             Assert.Equal(expectedLine2, doX.CreativeLine2);
         }
 
+        /// <summary>
+        /// A campaign that started three days ago and ends today at 23:00 still counts days.
+        /// </summary>
+        [Fact]
+        public void ACampaignThatStartedDaysAgoAndEndsTodayIsInDays()
+        {
+            var start = DateTime.UtcNow.Date.AddDays(-3);
+            var doX = InUsCulture(() => CampaignHelperMethods.CampaignTypeChanged(start, start.AddDays(3).AddHours(23), CampaignTypes.Advertisement, OfferTypes.Cash, 0, new List<CampaignProduct>(), new List<CampaignProduct>(), 0));
+
+            Assert.Equal("in the next 4 days and", doX.CreativeLine2);
+        }
+
         [Theory]
         [InlineData(OfferTypes.Cash, 50, "Cash", "$50", "cash")]
         [InlineData(OfferTypes.Free, 0, "Pencil", "Free", "pencil")]
