@@ -42,6 +42,11 @@ namespace SydaRel.Infopoint.Tests.Jobs
 
             // Five units come in, then seven go out: more than on hand, so the code refuses.
             var list = phone.WaitForText("Oil filter");
+            // Three offered first and declined leave the count as it was.
+            phone.Tap(list.Elements.Where(e => e.Kind == "image" && e.Text == "\uf216").ElementAt(1));
+            phone.Type(phone.WaitForText("No of Units").FindField("No of Units", "entry"), "3");
+            phone.Tap("Save");
+            phone.Answer("No");
             phone.Tap(list.Elements.Where(e => e.Kind == "image" && e.Text == "\uf216").ElementAt(1));
             phone.Type(phone.WaitForText("No of Units").FindField("No of Units", "entry"), "5");
             phone.Tap("Save");
