@@ -100,6 +100,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.Enter("Search here...");
             phone.Tap(phone.WaitForText("Brake Pads").Find("Brake Pads"));
             phone.Tap(phone.ReadScreen().Find("Ok", "button"));
+            phone.Pick(phone.WaitUntil(s => s.Shows("Brake Pads") && s.Page is AutomobileCheckInPage).FindField("Service Advisor", "picker"), "Sunil");
             phone.Tap(phone.WaitUntil(s => s.Shows("Brake Pads") && s.Page is AutomobileCheckInPage).Find("Save", "button"));
             phone.WaitForDialog();
             phone.Answer("Ok");
@@ -112,6 +113,8 @@ namespace SydaRel.Infopoint.Tests.Jobs
 
             var jobcard = harness.Server.Store.Typed<CustomerVisit>(BusinessId).Single();
             Assert.Equal(new[] { ServiceLocationTypes.ServiceStartLocation, ServiceLocationTypes.ServiceEndLocation }, jobcard.ServiceLocations.Select(l => l.ServiceLocationType));
+            // The service advisor, left as it was on the edit, is still the jobcard's.
+            Assert.Equal(("user-tech", "Sunil Tech"), (jobcard.VehicleServiceDetails.TechnicianId, jobcard.VehicleServiceDetails.TechnicianName));
             phone = harness.Launch(fingerprint: true);
             screen = JobcardTests.OpenDetails(phone, 61);
             var today = phone.Run(() => DateTime.Now.GetLocalDateString());
