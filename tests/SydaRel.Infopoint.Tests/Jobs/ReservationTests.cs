@@ -101,6 +101,27 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         [Fact]
+        public async Task ABranchsBlockedTimeIsEditedOnTheBranch()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedBusiness(harness);
+            var day = DateTime.Today.AddDays(1);
+            var business = harness.Server.Store.Typed<BusinessEntity>(BusinessId).Single();
+            business.BranchLocations[0].ReservationBlockedTimes = new List<Timeframe> { new Timeframe { Id = 7, Description = "Lunch", Start = day.AddHours(12).ToUniversalTime(), End = day.AddHours(13).ToUniversalTime() } };
+            harness.Seed(business);
+            var phone = OpenDay(harness, owner, day, "12:00-13:00 Lunch");
+
+            phone.Tap(phone.ReadScreen().Elements.First(e => e.Text.StartsWith("12:00-13:00 Lunch")));
+            var screen = phone.WaitUntil(s => s.Find("Save", "button") != null);
+            phone.Type(screen.Elements.First(e => e.Kind == "entry"), "Team lunch");
+            phone.Tap(screen.Find("Save", "button"));
+            phone.Tap(phone.ReadScreen().Elements.Last(e => e.Kind == "button" && e.Text == "Save"));
+
+            phone.WaitUntil(_ => harness.Server.Store.Typed<BusinessEntity>(BusinessId).Single().BranchLocations[0].ReservationBlockedTimes.Single().Description == "Team lunch");
+            Assert.Empty(harness.Server.Store.Typed<UserProfile>(BusinessId).Single().BlockedTimes);
+        }
+
+        [Fact]
         public async Task MovingAReservationToAnotherTimeSavesTheNewTimeAfterAskingForAMissingOne()
         {
             await using var harness = await JobHarness.StartServerAsync();
