@@ -133,6 +133,13 @@ namespace SydaRel.Infopoint.Tests.Jobs
             Assert.Contains("Gross sales | 150.00", page);
             Assert.Contains("Discounts | 10.00", page);
             Assert.Contains("Total paid | 140.00", page);
+
+            // The calendar opened again and closed keeps last month.
+            phone.Tap(phone.ReadScreen().Elements.First(e => e.Kind == "tap" && e.Text.Contains(" - ")));
+            phone.Tap(phone.WaitUntil(s => s.Find("Close", "button") != null).Find("Close", "button"));
+            mark = phone.OutputMark;
+            phone.Tap("Show Statement");
+            Assert.Contains("Total paid | 140.00", WaitForOutput(phone, mark, "Total paid"));
         }
 
         [Fact]
