@@ -330,6 +330,9 @@ namespace SydaRel.Infopoint.Tests.Jobs
             WaitUntilLoaded(phone);
             phone.Tap(phone.ReadScreen().Find("Bridal Clients"));
             phone.WaitForText("Selected (2)");
+            // A search that shows one of the two members leaves the other in the group.
+            phone.Type(phone.ReadScreen().Elements.Where(element => element.Kind == "entry").ElementAt(1), "Meena");
+            phone.WaitUntil(screen => screen.Shows("Meena Iyer") && !screen.Shows("Suresh Nair"));
             phone.Type(NameEntry(phone), "Bridal Parties");
             SaveAndConfirm(phone, "Save");
             phone.WaitUntil(screen => screen.Page is CustomerGroupsPage && screen.Shows("Bridal Parties"));
