@@ -91,6 +91,37 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         [Fact]
+        public async Task InIndiaTheBranchsReminderTimeIsKeptWhenTheBranchIsSaved()
+        {
+            // The app's local time is the test process's: India's for this test only.
+            var zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Asia/Kolkata");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                await using var harness = await JobHarness.StartServerAsync();
+                SeedSalon(harness, maximumBranches: 1);
+                var business = StoredBusiness(harness);
+                // 03:00 in India, kept as a UTC time of day.
+                business.BranchLocations[0].ServiceReminderTriggerTime = new TimeSpan(21, 30, 0);
+                harness.Seed(business);
+                var phone = LogInToSettings(harness, "+91", OwnerMobile);
+
+                OpenMenuItem(phone, "Branch Setup");
+                phone.Tap(phone.WaitForText("Branch Locations").Find("Main Road"));
+                phone.WaitUntil(screen => screen.Page is BranchSetupPage && screen.FindField("Branch name", "entry")?.Text == "Main Road");
+                SaveAndConfirm(phone, "Save");
+                phone.WaitForPage<BranchesPage>();
+                Assert.Equal(new TimeSpan(21, 30, 0), StoredBusiness(harness).BranchLocations.Single().ServiceReminderTriggerTime);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
+
+        [Fact]
         public async Task APlatformAdminDeletesABranch()
         {
             await using var harness = await JobHarness.StartServerAsync(AdminMobile);
