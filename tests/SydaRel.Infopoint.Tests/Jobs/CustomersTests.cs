@@ -171,7 +171,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
 
             phone.Tap("Scan Driving Lisence");
             phone.WaitForText("a camera scanning codes");
-            phone.Scan("@\nANSI 636014040002DL00410278\nDCSMORGAN\nDCTALEX\nDBB07041990\nDBC1\nDAG400 Oak Avenue\nDAISpringfield\nDAJIL\nDAK62704\nDCGUSA\nDAQD1234567");
+            phone.Scan("@\r\nANSI 636014040002DL00410278\r\nDCSMORGAN\r\nDCTALEX\r\nDBB07041990\r\nDBC1\r\nDAG400 Oak Avenue\r\nDAISpringfield\r\nDAJIL\r\nDAK62704\r\nDCGUSA\r\nDAQD1234567");
             var screen = phone.WaitUntil(s => s.Shows("New Customer") && s.Find("First Name", "entry")?.Text == "Alex");
             Assert.Equal("Morgan", screen.Find("Last Name", "entry").Text);
             phone.Type("Mobile Number", "5559876543");
@@ -209,7 +209,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
         {
             await using var harness = await JobHarness.StartServerAsync();
             var owner = SeedGarage(harness, "+91");
-            SeedCustomer(harness, "c-dana", "Dana", "Brooks", "9876512345", new DateTime(1985, 3, 14), Vehicle(1, "KA01AB1234", "Blue", DateTime.Today.AddDays(10)));
+            SeedCustomer(harness, "c-dana", "Dana", "Brooks", "9876512345", new DateTime(1985, 3, 14), new VehicleDetails { Id = 2, Number = "KA03EF9012" }, Vehicle(1, "KA01AB1234", "Blue", DateTime.Today.AddDays(10)));
             SeedCustomer(harness, "c-lee", "Lee", "Park", "9876554321", new DateTime(1992, 11, 2), Vehicle(1, "KA02CD5678", "Red", DateTime.Today.AddMonths(3)));
             SeedServicedVisit(harness, "v-dana", "c-dana", "Dana Brooks", "9876512345", "KA01AB1234", DateTime.Today.AddDays(5));
             SeedServicedVisit(harness, "v-lee", "c-lee", "Lee Park", "9876554321", "KA02CD5678", DateTime.Today.AddDays(40));
@@ -242,6 +242,22 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.Tap(ElementAfter(screen, "To Date", "tap"));
             screen = phone.WaitForText("KA01AB1234");
             Assert.False(screen.Shows("KA02CD5678"));
+        }
+
+        [Fact]
+        public async Task AUserWhoseCustomerDetailsAreMaskedSeesOnlyMaskedNumbersOnTheInsuranceReminders()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedGarage(harness, "+91", masked: true);
+            SeedCustomer(harness, "c-dana", "Dana", "Brooks", "9876512345", new DateTime(1985, 3, 14), Vehicle(1, "KA01AB1234", "Blue", DateTime.Today.AddDays(10)));
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, "+91", owner);
+
+            phone.Tap(phone.WaitForText("Insurance Reminder").Find("Insurance Reminder", "button"));
+            phone.Tap(ElementAfter(phone.WaitForText("From Date"), "To Date", "tap"));
+            var screen = phone.WaitForText("KA01AB1234");
+            Assert.True(screen.Shows("********45"));
+            Assert.False(screen.Shows("9876512345"));
         }
 
         /// <summary>
@@ -312,7 +328,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
         /// An automobile business with a paid-up subscription, one car branch in the country of
         /// this code, a default tier and its business admin, whose mobile number is returned.
         /// </summary>
-        private static string SeedGarage(JobHarness harness, string countryCode, bool jobcards = false)
+        private static string SeedGarage(JobHarness harness, string countryCode, bool jobcards = false, bool masked = false)
         {
             harness.Seed(new BusinessEntity
             {
@@ -339,6 +355,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 CountryCode = countryCode,
                 MobileNumber = mobileNumber,
                 Role = UserRoles.BusinessAdmin,
+                MaskCustomerDetails = masked,
                 Active = true
             });
 

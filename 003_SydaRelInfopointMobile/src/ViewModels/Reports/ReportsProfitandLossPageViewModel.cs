@@ -24,6 +24,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
         public DateTime _end;
         public DateTime _selectedDate;
         public DateTime _maxDate;
+        DateTime _previousStart;
+        DateTime _previousEnd;
         bool _showDateSelector;
         bool _isAdmin;
         bool _isFilterSelected;
@@ -118,9 +120,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
                 var report = await ServiceClient.PostAsync<ProfitandLossRequest, ProfitandLossResponse>(MethodOperations.Post, "Post", "{0}/Reports/ProfitandLossReport", new ProfitandLossRequest { BusinessId = App.BusinessEntityConfiguration.Id, CompanyName = App.BusinessEntityConfiguration.CompanyName, StartDate = _start.ToUniversalTime(), EndDate = _end.ToUniversalTime(), EmailId = emailId, IsSendEmail = isSendEmail, IsAdmin = IsAdminBranchSelected, Token = token, UserProfile = LocalSettings.User, BranchId = SelectedBranch != null && IsFilterSelected? SelectedBranch.BranchId : branchId, LocalDate = DateTime.Now }, LocalSettings.DeviceInfo.Token);
                 if (report != null)
                 {
-                    // Branches on the field, not the parameter: the field is what OnNavigatedTo
-                    // set from the popup.
-                    if (!_sendEmail)
+                    // Branches on the parameter, so a view request is never treated as an email
+                    // send.
+                    if (!isSendEmail)
                     {
                         UserDialogs.Instance.HideLoading();
                         IsWebviewVisible = !string.IsNullOrWhiteSpace(report.WebContent);
@@ -129,15 +131,19 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
                     else
                     {
                         // The email state is cleared only when the service confirms sending, so a
-                        // failed send is not reset; the alert shows either way.
+                        // failed send is not reset.
                         if (report.EmailSent)
                         {
                             UserDialogs.Instance.HideLoading();
                             _email = string.Empty;
                             _sendEmail = false;
                             _fromEmailPopup = false;
+                            await UserDialogs.Instance.AlertAsync(AppMessages.EmailSent, AppResources.StringInfo, AppResources.StringOK);
                         }
-                        await UserDialogs.Instance.AlertAsync(AppMessages.EmailSent, AppResources.StringInfo, AppResources.StringOK);
+                        else
+                        {
+                            await UserDialogs.Instance.AlertAsync(AppResources.StringError);
+                        }
                     }
                 }
 
@@ -170,6 +176,13 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
 
         void DisplayDateSelector()
         {
+            // Only a complete range is kept to restore, so opening the selector again while it
+            // is open keeps the one in use.
+            if (_start != new DateTime() && _end != new DateTime())
+            {
+                _previousStart = _start;
+                _previousEnd = _end;
+            }
             _start = new DateTime();
             _end = new DateTime();
             ClearDateRange?.Invoke();
@@ -178,8 +191,11 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Reports
 
         void CloseDateSelector()
         {
-            _start = new DateTime();
-            _end = new DateTime();
+            if (_start == new DateTime() || _end == new DateTime())
+            {
+                _start = _previousStart;
+                _end = _previousEnd;
+            }
             ShowDateSelector = false;
         }
         private async void DateSelected()

@@ -481,10 +481,15 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                             }
                             return;
                         }
+                        else
+                        {
+                            UserDialogs.Instance.HideLoading();
+                        }
                     }
                     else
                     {
                         // Collect Country specific data.
+                        UserDialogs.Instance.HideLoading();
                         await NavigationService.NavigateAsync("BranchSetupPage", new NavigationParameters
                         {
                             { "NewRegistration", true },

@@ -159,7 +159,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
             {
                 // A group starts selected only if the product being edited already lists its Id.
                 // For a new material every group starts unselected.
-                Groups.Add(new CustomerGroupViewModel(group, _product?.CustomerGroups.Any(c => c == group.Id) ?? false));
+                Groups.Add(new CustomerGroupViewModel(group, _product?.CustomerGroups?.Any(c => c == group.Id) ?? false));
             }
             ShowGroups = Groups.Any();
 
@@ -179,7 +179,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                     Price = serviceStaff?.Price ?? _product?.Price ?? 0,
                     RetailPrice = serviceStaff?.RetailPrice ?? _product?.RetailPrice ?? 0,
                     ServiceTime = serviceStaff?.ServiceTime ?? _product?.ServiceTime ?? 0
-                }, _product == null || _product.Staff.Any(c => c.Id == user.Id)));
+                }, _product == null || (_product.Staff?.Any(c => c.Id == user.Id) ?? false)));
             }
 
             CheckDetailsFilled();
@@ -309,6 +309,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
 
         private async void Save()
         {
+            var newProduct = false;
             try
             {
                 // Blocking navigation first stops a second tap from starting a parallel save. The
@@ -324,10 +325,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
 
                 UserDialogs.Instance.ShowLoading();
 
-                var newProduct = false;
                 // A missing _product means this is a create. _product is assigned before the
-                // request is sent, so a failed save leaves this instance treated as an existing
-                // product on the next attempt.
+                // request is sent, so a failed save clears it again and the next attempt is
+                // still a create.
                 if (_product == null)
                 {
                     newProduct = true;
@@ -381,14 +381,21 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                 // so other screens see the change.
                 if (request != null)
                 {
+                    newProduct = false;
                     LocalSettings.Products = request.Products.ToList();
                     await UserDialogs.Instance.AlertAsync(AppMessages.SaveChangesSuccess, AppResources.StringInfo, AppResources.StringOK);
                     await NavigationService.GoBackAsync();
+                }
+                else if (newProduct)
+                {
+                    _product = null;
                 }
             }
             catch (Exception x)
             {
                 UserDialogs.Instance.HideLoading();
+                if (newProduct)
+                    _product = null;
                 // Errors are reported to crash tracking only when the device has internet access.
                 // Offline failures show a fixed offline message instead of the exception text.
                 if (Connectivity.NetworkAccess == NetworkAccess.Internet)
@@ -477,9 +484,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                                 double.TryParse(RetailPrice, out var retailPrice) && retailPrice > 0)) &&
                               (_product != null && LocalSettings.Products != null &&
                                !LocalSettings.Products.Any(
-                                   c => c.Id != _product.Id && c.Code == Code) ||
+                                   c => c.Id != _product.Id && c.Code == Code.Trim().ToUpper()) ||
                                _product == null && LocalSettings.Products != null &&
-                               !LocalSettings.Products.Any(c => c.Code == Code));
+                               !LocalSettings.Products.Any(c => c.Code == Code.Trim().ToUpper()));
         }
 
         public bool IsDetailsFilled
