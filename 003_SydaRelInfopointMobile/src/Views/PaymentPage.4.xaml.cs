@@ -1,6 +1,0 @@
-namespace SydaRel.Infopoint.Mobile.Views
-{
-    public partial class PaymentPage : Rg.Plugins.Popup.Pages.PopupPage
-    {
-    }
-}
