@@ -9,7 +9,7 @@ namespace SydaRel.Infopoint.Mobile.Views {
     
     public partial class AutomobileCheckInPage : global::Xamarin.Forms.ContentPage {
         
-        private sealed partial class ap {
+        private sealed partial class VehiclePhotoTemplate {
             /// <summary>
             /// Builds one thumbnail cell per photo; the cell's BindingContext is the photo item
             /// itself, so "." binds the image source and both command parameters to that item.

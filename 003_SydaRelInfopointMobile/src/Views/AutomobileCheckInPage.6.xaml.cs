@@ -5,7 +5,7 @@ namespace SydaRel.Infopoint.Mobile.Views
 {
     public partial class AutomobileCheckInPage : ContentPage
     {
-        private sealed partial class ak
+        private sealed partial class PricedServiceItemTemplate
         {
             /// <summary>
             /// Builds the visual for one service line. Its BindingContext is expected to be a

@@ -13,10 +13,10 @@ namespace SydaRel.Infopoint.Mobile.Views
             BindableLayout.SetItemTemplate(InventoryList, LoadDataTemplate());
             BindableLayout.SetItemTemplate(Technicians, CreateTechnicianTemplate());
             ServiceItemsList.ItemTemplate = new DataTemplate(() => new JobCardItemCellTemplate().LoadDataTemplate());
-            VehicleImagesList.ItemTemplate = new DataTemplate(() => new ap().LoadDataTemplate());
+            VehicleImagesList.ItemTemplate = new DataTemplate(() => new VehiclePhotoTemplate().LoadDataTemplate());
         }
 
-        private sealed partial class ap
+        private sealed partial class VehiclePhotoTemplate
         {
             /// <summary>
             /// The elements whose resources are searched before the application's; none when the

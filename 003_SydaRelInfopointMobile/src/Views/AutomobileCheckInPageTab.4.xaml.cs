@@ -3,7 +3,7 @@ using Xamarin.Forms;
 
 namespace SydaRel.Infopoint.Mobile.Views {
     public partial class AutomobileCheckInPageTab : ContentPage {
-        private sealed partial class ar {
+        private sealed partial class ServiceItemTemplate {
             /// <summary>
             /// Builds one list row per service item; each ViewCell gets its own controls, so
             /// nothing here may be shared between rows.

@@ -12,11 +12,11 @@ namespace SydaRel.Infopoint.Mobile.Views
         {
             BindableLayout.SetItemTemplate(JobTypesList, CreateCheckSelectItemTemplate());
             BindableLayout.SetItemTemplate(InventoryList, (DataTemplate)InventoryTemplateDataItemToggle);
-            ServiceItemsList.ItemTemplate = new DataTemplate(() => new ar().LoadDataTemplate());
+            ServiceItemsList.ItemTemplate = new DataTemplate(() => new ServiceItemTemplate().LoadDataTemplate());
             VehicleImagesList.ItemTemplate = CreatePictureItemTemplate();
         }
 
-        private sealed partial class ar
+        private sealed partial class ServiceItemTemplate
         {
             /// <summary>
             /// The elements whose resources are searched before the application's; none when the

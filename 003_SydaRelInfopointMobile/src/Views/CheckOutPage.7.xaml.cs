@@ -7,7 +7,7 @@ namespace SydaRel.Infopoint.Mobile.Views
 {
     public partial class CheckOutPage : ContentPage
     {
-        private sealed partial class bd
+        private sealed partial class ClassTileTemplate
         {
             /// <summary>
             /// Builds one option tile per item; the item is the binding context, so "Description",

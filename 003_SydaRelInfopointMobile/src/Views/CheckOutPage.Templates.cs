@@ -5,7 +5,7 @@ namespace SydaRel.Infopoint.Mobile.Views
         /// <summary>
         /// The class tile's loader takes the page as the parent its resource lookups start from.
         /// </summary>
-        private sealed partial class bd
+        private sealed partial class ClassTileTemplate
         {
             internal object[] parentValues;
         }

@@ -11,7 +11,7 @@ namespace SydaRel.Infopoint.Mobile.Views
         public CheckOutPage()
         {
             InitializeComponent();
-            ClassListView.ItemTemplate = new DataTemplate(() => new bd { parentValues = new object[] { this } }.LoadDataTemplate());
+            ClassListView.ItemTemplate = new DataTemplate(() => new ClassTileTemplate { parentValues = new object[] { this } }.LoadDataTemplate());
             ProductsView.ItemTemplate = new DataTemplate(LoadServiceTemplate);
             ServiceItemsView.ItemTemplate = new DataTemplate(LoadServiceItemTemplate);
             CustomProductEntry.Content = BuildCustomProductEntry();

@@ -5,7 +5,7 @@ namespace SydaRel.Infopoint.Mobile.Views
 {
     public partial class CheckOutPageTablet : ContentPage
     {
-        private sealed partial class bg
+        private sealed partial class CartRowTemplate
         {
             /// <summary>
             /// Builds one list row: a five-column grid holding the delete icon, quantity,

@@ -7,7 +7,7 @@ namespace SydaRel.Infopoint.Mobile.Views
 {
     public partial class CheckOutPageTablet : ContentPage
     {
-        private sealed partial class bi
+        private sealed partial class ProductTileTemplate
         {
             internal object LoadDataTemplate()
             {

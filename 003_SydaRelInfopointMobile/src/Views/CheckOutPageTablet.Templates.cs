@@ -5,7 +5,7 @@ namespace SydaRel.Infopoint.Mobile.Views
         /// <summary>
         /// The cart row's loader takes the page as the parent its resource lookups start from.
         /// </summary>
-        private sealed partial class bg
+        private sealed partial class CartRowTemplate
         {
             internal object[] parentValues;
         }
@@ -13,7 +13,7 @@ namespace SydaRel.Infopoint.Mobile.Views
         /// <summary>
         /// The product tile's loader, likewise.
         /// </summary>
-        private sealed partial class bi
+        private sealed partial class ProductTileTemplate
         {
             internal object[] parentValues;
         }

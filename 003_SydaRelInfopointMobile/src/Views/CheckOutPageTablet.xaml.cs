@@ -12,8 +12,8 @@ namespace SydaRel.Infopoint.Mobile.Views
         public CheckOutPageTablet()
         {
             InitializeComponent();
-            ProductsView.ItemTemplate = new DataTemplate(() => new bi { parentValues = new object[] { this } }.LoadDataTemplate());
-            ServiceItemsView.ItemTemplate = new DataTemplate(() => new bg { parentValues = new object[] { this } }.LoadDataTemplate());
+            ProductsView.ItemTemplate = new DataTemplate(() => new ProductTileTemplate { parentValues = new object[] { this } }.LoadDataTemplate());
+            ServiceItemsView.ItemTemplate = new DataTemplate(() => new CartRowTemplate { parentValues = new object[] { this } }.LoadDataTemplate());
         }
 
         protected override void OnAppearing()

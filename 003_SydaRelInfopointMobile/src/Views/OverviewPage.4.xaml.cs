@@ -4,7 +4,7 @@ namespace SydaRel.Infopoint.Mobile.Views {
     
     
     public partial class OverviewPage {
-        private sealed partial class cz {
+        private sealed partial class TierCellTemplate {
             /// <summary>
             /// Row template for the tier list; each call returns a fresh cell, so rows never share
             /// views. Bindings resolve against each row's BindingContext.

@@ -8,6 +8,6 @@ namespace SydaRel.Infopoint.Mobile.Views
         /// The row template of the tier list, built by the nested loader (OverviewPage.4); the XAML
         /// takes it through x:Static.
         /// </summary>
-        public static DataTemplate TierRowTemplate => new DataTemplate(() => new cz().LoadDataTemplate());
+        public static DataTemplate TierRowTemplate => new DataTemplate(() => new TierCellTemplate().LoadDataTemplate());
     }
 }

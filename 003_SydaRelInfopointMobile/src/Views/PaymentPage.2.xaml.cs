@@ -44,7 +44,7 @@ namespace SydaRel.Infopoint.Mobile.Views
 			var offersView = new CollectionView();
 			offersView.SetBinding(VisualElement.IsVisibleProperty, "ShowOffers");
 			offersView.SetBinding(ItemsView.ItemsSourceProperty, "Offers");
-			offersView.ItemTemplate = new DataTemplate(new bk().LoadDataTemplate);
+			offersView.ItemTemplate = new DataTemplate(new OfferRowTemplate().LoadDataTemplate);
 
 			var serviceStaffHeader = new Label();
 			serviceStaffHeader.SetBinding(VisualElement.IsVisibleProperty, "ShowServiceStaffHeader");

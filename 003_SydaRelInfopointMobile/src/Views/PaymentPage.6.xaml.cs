@@ -6,7 +6,7 @@ namespace SydaRel.Infopoint.Mobile.Views
 {
 	public partial class PaymentPage : PopupPage
 	{
-		private sealed partial class bk
+		private sealed partial class OfferRowTemplate
 		{
 			/// <summary>
 			/// Builds one offer row per call; every binding path resolves against the row's own

@@ -5,7 +5,7 @@ namespace SydaRel.Infopoint.Mobile.Views
         /// <summary>
         /// The basket row's loader takes the page as the parent its resource lookups start from.
         /// </summary>
-        private sealed partial class bl
+        private sealed partial class BasketRowTemplate
         {
             internal object[] parentValues;
         }

@@ -10,7 +10,7 @@ namespace SydaRel.Infopoint.Mobile.Views
 {
     public partial class PaymentPage : PopupPage
     {
-        private sealed partial class bl
+        private sealed partial class BasketRowTemplate
         {
             /// <summary>
             /// Builds one basket row: staff icon, quantity, description block, unit price and total

@@ -4,7 +4,7 @@ namespace SydaRel.Infopoint.Mobile.Views {
     
     
     public partial class SidecarPage : global::Xamarin.Forms.ContentPage {
-        private sealed partial class ci {
+        private sealed partial class CartRowTemplate {
             /// <summary>
             /// Builds one row with four columns: quantity at 30 units, description taking the
             /// remaining width, price sized to its text, and total at 80 units.

@@ -5,7 +5,7 @@ namespace SydaRel.Infopoint.Mobile.Views
         /// <summary>
         /// The cart row's loader takes the page as the parent its resource lookups start from.
         /// </summary>
-        private sealed partial class ci
+        private sealed partial class CartRowTemplate
         {
             internal object[] parentValues;
         }

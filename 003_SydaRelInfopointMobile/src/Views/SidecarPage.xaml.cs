@@ -7,7 +7,7 @@ namespace SydaRel.Infopoint.Mobile.Views
         public SidecarPage()
         {
             InitializeComponent();
-            ServiceItemsView.ItemTemplate = new DataTemplate(() => new ci { parentValues = new object[] { this } }.LoadDataTemplate());
+            ServiceItemsView.ItemTemplate = new DataTemplate(() => new CartRowTemplate { parentValues = new object[] { this } }.LoadDataTemplate());
             // Hides the bar only when this page is hosted in a NavigationPage.
             NavigationPage.SetHasNavigationBar(this, false);
         }

@@ -14,7 +14,7 @@ namespace SydaRel.Infopoint.Mobile.Views.AMC {
     /// </summary>
     public partial class AMCPlanSetupPage : ContentPage {
 
-        private sealed partial class hq {
+        private sealed partial class BenefitRowTemplate {
 
             /// <summary>
             /// Builds one benefit row: phones use a 3-column layout (value under the counts, delete

@@ -31,7 +31,7 @@ namespace SydaRel.Infopoint.Mobile.Views.AMC
             {
                 if (child is CollectionView list)
                 {
-                    list.ItemTemplate = lists++ == 0 ? CreateBranchSelectionTemplate() : new DataTemplate(new hq().LoadDataTemplate);
+                    list.ItemTemplate = lists++ == 0 ? CreateBranchSelectionTemplate() : new DataTemplate(new BenefitRowTemplate().LoadDataTemplate);
                 }
             }
 

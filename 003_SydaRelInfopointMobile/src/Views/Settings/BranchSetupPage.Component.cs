@@ -19,11 +19,11 @@ namespace SydaRel.Infopoint.Mobile.Views.Settings
 
             BindableLayout.SetItemTemplate(JobTypes, new DataTemplate(() => new JobTypeItemTemplate().LoadDataTemplate()));
             JobTypes.SetBinding(BindableLayout.ItemsSourceProperty, nameof(BranchSetupPageViewModel.JobTypes));
-            BindableLayout.SetItemTemplate(InventoryItems, new DataTemplate(() => new dt().LoadDataTemplate()));
+            BindableLayout.SetItemTemplate(InventoryItems, new DataTemplate(() => new InventoryItemTemplate().LoadDataTemplate()));
             InventoryItems.SetBinding(BindableLayout.ItemsSourceProperty, nameof(BranchSetupPageViewModel.InventoryItems));
 
             var invoiceLabels = new StackLayout();
-            BindableLayout.SetItemTemplate(invoiceLabels, new DataTemplate(() => new du().LoadDataTemplate()));
+            BindableLayout.SetItemTemplate(invoiceLabels, new DataTemplate(() => new InvoiceLabelItemTemplate().LoadDataTemplate()));
             invoiceLabels.SetBinding(BindableLayout.ItemsSourceProperty, nameof(BranchSetupPageViewModel.InvoiceLabels));
 
             var serviceStart = new TimePicker();
@@ -67,7 +67,7 @@ namespace SydaRel.Infopoint.Mobile.Views.Settings
             Content = scroll;
         }
 
-        private sealed partial class du
+        private sealed partial class InvoiceLabelItemTemplate
         {
             /// <summary>
             /// Resource dictionaries of the template's parents searched before the application's;

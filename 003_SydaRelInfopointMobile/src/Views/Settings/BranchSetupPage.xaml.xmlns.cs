@@ -5,7 +5,7 @@ namespace SydaRel.Infopoint.Mobile.Views.Settings
 {
     public partial class BranchSetupPage
     {
-        private sealed partial class du
+        private sealed partial class InvoiceLabelItemTemplate
         {
             internal object LoadDataTemplate()
             {

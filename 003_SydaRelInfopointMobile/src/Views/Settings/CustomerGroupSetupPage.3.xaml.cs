@@ -6,7 +6,7 @@ namespace SydaRel.Infopoint.Mobile.Views.Settings
 {
 	public partial class CustomerGroupSetupPage : ContentPage
 	{
-		private sealed partial class dy
+		private sealed partial class CustomerCardTemplate
 		{
 			internal object LoadDataTemplate()
 			{

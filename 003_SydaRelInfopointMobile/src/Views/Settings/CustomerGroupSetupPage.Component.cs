@@ -17,7 +17,7 @@ namespace SydaRel.Infopoint.Mobile.Views.Settings
             InitializeComponent();
         }
 
-        private sealed partial class dy
+        private sealed partial class CustomerCardTemplate
         {
             /// <summary>
             /// The elements whose resources the customer row looks in first, nearest first.

@@ -334,7 +334,7 @@ namespace SydaRel.Infopoint.Mobile.Views.Settings
             mainFrame.SetAppThemeColor(VisualElement.BackgroundColorProperty, Color.FromHex("#FFFFFF"), Color.FromHex("#161b28"));
 
             var customerTemplate = new DataTemplate();
-            var customerTemplateLoader = new dy
+            var customerTemplateLoader = new CustomerCardTemplate
             {
                 parentValues = new object[]
                 {

@@ -6,7 +6,7 @@ namespace SydaRel.Infopoint.Mobile.Views.Settings {
     
     public partial class BranchSetupPage : global::Xamarin.Forms.ContentPage {
         
-        private sealed partial class dt {
+        private sealed partial class InventoryItemTemplate {
             /// <summary>
             /// Builds one row per inventory check item; each row's binding context is expected to
             /// be an InventoryCheckSelectitemViewModel, since the label and switch bind to its

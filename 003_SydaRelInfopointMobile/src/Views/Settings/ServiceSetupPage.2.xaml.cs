@@ -7,7 +7,7 @@ namespace SydaRel.Infopoint.Mobile.Views.Settings
 {
     public partial class ServiceSetupPage
     {
-        private sealed partial class ef
+        private sealed partial class GroupRowTemplate
         {
             internal object LoadDataTemplate()
             {

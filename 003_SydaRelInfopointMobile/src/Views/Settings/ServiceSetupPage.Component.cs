@@ -38,7 +38,7 @@ namespace SydaRel.Infopoint.Mobile.Views.Settings
             BindableLayout.SetItemTemplate(staff, CreateStaffTemplate());
             staff.SetBinding(BindableLayout.ItemsSourceProperty, nameof(ServiceSetupPageViewModel.Staff));
 
-            var groups = new ListView { HasUnevenRows = true, ItemTemplate = new DataTemplate(() => new ef().LoadDataTemplate()) };
+            var groups = new ListView { HasUnevenRows = true, ItemTemplate = new DataTemplate(() => new GroupRowTemplate().LoadDataTemplate()) };
             groups.SetBinding(ListView.ItemsSourceProperty, nameof(ServiceSetupPageViewModel.Groups));
             groups.SetBinding(IsVisibleProperty, nameof(ServiceSetupPageViewModel.ShowGroups));
 
@@ -90,7 +90,7 @@ namespace SydaRel.Infopoint.Mobile.Views.Settings
             return entry;
         }
 
-        private sealed partial class ef
+        private sealed partial class GroupRowTemplate
         {
             /// <summary>
             /// Resource dictionaries of the template's parents searched before the application's;

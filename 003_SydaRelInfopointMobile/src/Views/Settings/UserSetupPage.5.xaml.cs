@@ -5,7 +5,7 @@ using SydaRel.Infopoint.Mobile.ViewModels.Settings;
 namespace SydaRel.Infopoint.Mobile.Views.Settings
 {
     public partial class UserSetupPage : Xamarin.Forms.ContentPage {
-        private sealed partial class el
+        private sealed partial class BranchCheckMarkTemplate
         {
             /// <summary>
             /// Builds one list row with the branch name and address on the left and a check-mark

@@ -19,7 +19,7 @@ namespace SydaRel.Infopoint.Mobile.Views.Subscription
 
             // The rows are the templates built in code: a plan card that subscribes when tapped,
             // and a payment row.
-            plansList.ItemTemplate = new DataTemplate(new dp().LoadDataTemplate);
+            plansList.ItemTemplate = new DataTemplate(new PlanCardTemplate().LoadDataTemplate);
             paymentsList.ItemTemplate = new DataTemplate(LoadDataTemplate);
         }
     }

@@ -6,7 +6,7 @@ namespace SydaRel.Infopoint.Mobile.Views.Subscription
 {
     public partial class SubscriptionsPage : ContentPage
     {
-        private sealed partial class dp
+        private sealed partial class PlanCardTemplate
         {
             /// <summary>
             /// Builds one card per plan: a themed rounded frame holding three centred rows for
