@@ -5,7 +5,7 @@ namespace SydaRel.Infopoint.Mobile.Views
     public partial class OverviewPageTablet : ContentPage
     {
         /// <summary>
-        /// The row template of the tier list (CreateBranchStatTierTemplate, OverviewPageTablet.7);
+        /// The row template of the tier list (CreateBranchStatTierTemplate, OverviewPageTablet.TierCell);
         /// the XAML takes it through x:Static.
         /// </summary>
         public static DataTemplate TierRowTemplate => CreateBranchStatTierTemplate();
