@@ -169,7 +169,7 @@ namespace SydaRel.Infopoint.Mobile
             containerRegistry.RegisterForNavigation<Views.AMC.CustomerAMCPlansPage, ViewModels.AMC.CustomerAMCPlansPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.AMC.CustomerBenefitsPage, ViewModels.AMC.CustomerBenefitsPageViewModel>();
             containerRegistry.RegisterForNavigation<Views.AMC.AMCPlanCheckoutPage, ViewModels.AMC.AMCPlanCheckoutPageViewModel>();
-            // Jobcard details (issue 13).
+            // Jobcard details.
             containerRegistry.RegisterForNavigation<Views.Customers.JobcardDetailsPage, ViewModels.Customers.JobcardDetailsPageViewModel>();
             // The counter, the rest: the customer display and the checkout stand under their phone names on a tablet; receipt and invoice pages (nothing opens them).
             containerRegistry.RegisterForNavigation<SidecarPage, SidecarPageViewModel>();
