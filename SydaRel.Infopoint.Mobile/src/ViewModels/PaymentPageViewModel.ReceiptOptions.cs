@@ -503,17 +503,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 var printerPort = Port.GetPort(LocalSettings.CashDrawer.PortName, string.Empty, 10000);
                 if (printerPort != null)
                 {
-                    var statusLive = printerPort.BeginCheckedBlock();
-                    if (!statusLive.Offline)
-                    {
-                        Port.ReleasePort(printerPort);
-                        CashDrawerConnected = 0;
-                    }
-                    else
-                    {
-                        Port.ReleasePort(printerPort);
-                        CashDrawerConnected = 0;
-                    }
+                    printerPort.BeginCheckedBlock();
+                    Port.ReleasePort(printerPort);
+                    CashDrawerConnected = 0;
                 }
             }
             else
