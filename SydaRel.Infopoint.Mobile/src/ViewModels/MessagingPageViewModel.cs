@@ -262,6 +262,11 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             set => SetProperty(ref _selectedMediaList, value);
         }
 
+        /// <summary>
+        /// One more than the highest id in SelectedMediaList, so an id stays unique after removals.
+        /// </summary>
+        private int NextMediaId => SelectedMediaList.Select(c => c.MediaId).DefaultIfEmpty().Max() + 1;
+
         public ObservableCollection<SelectUserViewModel> ToUserList
         {
             get => _toUserList;
@@ -628,7 +633,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 IsMedia = false;
                 // The next media id is one more than the highest id in the list, so it stays
                 // unique after removals. RemoveMedia deletes by id.
-                var count = SelectedMediaList.Select(c => c.MediaId).DefaultIfEmpty().Max() + 1;
+                var count = NextMediaId;
                 using var file = await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions
                 {
                     Directory = "Messaging",
@@ -709,7 +714,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                         _selectedMedia.Clear();
                     }
                     IsMedia = true;
-                    var count = SelectedMediaList.Select(c => c.MediaId).DefaultIfEmpty().Max() + 1;
+                    var count = NextMediaId;
                     foreach (var image in images)
                     {
                         var media = Utils.ConvertToBase64(image.GetStream());
@@ -779,7 +784,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                         {
                             Height = info.Height,
                             MediaType = MediaTypes.Video,
-                            MediaId = SelectedMediaList.Select(c => c.MediaId).DefaultIfEmpty().Max() + 1,
+                            MediaId = NextMediaId,
                             MediaUrl = video,
                             Width = info.Width
                         });
@@ -788,7 +793,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                             IsVideo = true,
                             MediaBytes = Utils.ToByteArray(file.GetStream()),
                             MediaHeight = info.Height,
-                            MediaId = SelectedMediaList.Select(c => c.MediaId).DefaultIfEmpty().Max() + 1,
+                            MediaId = NextMediaId,
                             MediaPathLocal = file.Path,
                             MediaWidth = info.Width,
                             MediaWidthScaled = 100d / info.Height * info.Width,
@@ -840,7 +845,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                         {
                             Height = info.Height,
                             MediaType = MediaTypes.Video,
-                            MediaId = SelectedMediaList.Select(c => c.MediaId).DefaultIfEmpty().Max() + 1,
+                            MediaId = NextMediaId,
                             MediaUrl = video,
                             Width = info.Width
                         });
@@ -849,7 +854,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                             IsVideo = true,
                             MediaBytes = Utils.ToByteArray(file.GetStream()),
                             MediaHeight = info.Height,
-                            MediaId = SelectedMediaList.Select(c => c.MediaId).DefaultIfEmpty().Max() + 1,
+                            MediaId = NextMediaId,
                             MediaPathLocal = file.Path,
                             MediaWidth = info.Width,
                             MediaWidthScaled = 100d / info.Height * info.Width,
@@ -917,7 +922,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     _selectedMedia.Add(new MessageMedia
                     {
                         MediaType = MediaTypes.Document,
-                        MediaId = SelectedMediaList.Select(c => c.MediaId).DefaultIfEmpty().Max() + 1,
+                        MediaId = NextMediaId,
                         MediaInfo = file.FileName,
                         MediaUrl = Convert.ToBase64String(file.DataArray)
                     });
@@ -925,7 +930,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     {
                         IsDocument = true,
                         MediaBytes = file.DataArray,
-                        MediaId = SelectedMediaList.Select(c => c.MediaId).DefaultIfEmpty().Max() + 1,
+                        MediaId = NextMediaId,
                         MediaInfo = file.FileName
                     });
                     IsMedia = true;
