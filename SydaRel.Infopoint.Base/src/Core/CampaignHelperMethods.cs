@@ -292,21 +292,23 @@ namespace SydaRel.Infopoint.Base.Core
 
 
             var message = string.Empty;
+            // InBetweenDays counts hours when start and end share a date.
+            var period = campaign.Start.Date == campaign.End.Date ? "hours" : "days";
 
             if (countryCode == "+91" || countryCode == "+971")
             {
                 switch (campaign.Type)
                 {
                     case CampaignTypes.BuyXGetY:
-                        message = GetMessageForBuyXGetYIN(doX, getY, companyName);
+                        message = GetMessageForBuyXGetYIN(doX, getY, companyName, period);
                         break;
 
                     case CampaignTypes.SpendXGetY:
-                        message = GetMessageForSpendXGetYIN(doX, getY, companyName);
+                        message = GetMessageForSpendXGetYIN(doX, getY, companyName, period);
                         break;
 
                     case CampaignTypes.VisitXGetY:
-                        message = GetMessageForVisitXGetYIN(doX, getY, companyName);
+                        message = GetMessageForVisitXGetYIN(doX, getY, companyName, period);
                         break;
                 }
             }
@@ -318,22 +320,22 @@ namespace SydaRel.Infopoint.Base.Core
         /// Builds the SMS text on a fixed template. The boilerplate text i.e. 'Special offer from',
         /// 'in the next' and 'and Get', and the closing 'XUVI' heading, are not to be changed.
         /// </summary>
-        private static string GetMessageForBuyXGetYIN(CampaignDoX doX, CampaignGetY getY, string companyName)
+        private static string GetMessageForBuyXGetYIN(CampaignDoX doX, CampaignGetY getY, string companyName, string period)
         {
             // The template supplies "Buy" itself, and for +91 and +971 CampaignTypeString holds
             // only the product names.
-            return $"Special offer from {companyName} Buy {doX.XValue} {doX.CampaignTypeString} from us in the next {doX.InBetweenDays} days and Get {getY.YValue} {getY.OfferTypeString} - XUVI";
+            return $"Special offer from {companyName} Buy {doX.XValue} {doX.CampaignTypeString} from us in the next {doX.InBetweenDays} {period} and Get {getY.YValue} {getY.OfferTypeString} - XUVI";
         }
 
-        private static string GetMessageForSpendXGetYIN(CampaignDoX doX, CampaignGetY getY, string companyName)
+        private static string GetMessageForSpendXGetYIN(CampaignDoX doX, CampaignGetY getY, string companyName, string period)
         {
-            return $"Special offer from {companyName} Spend Rs{doX.CampaignTypeString} in the next {doX.InBetweenDays} days and Get {getY.YValue} {getY.OfferTypeString} - XUVI";
+            return $"Special offer from {companyName} Spend Rs{doX.CampaignTypeString} in the next {doX.InBetweenDays} {period} and Get {getY.YValue} {getY.OfferTypeString} - XUVI";
         }
 
-        private static string GetMessageForVisitXGetYIN(CampaignDoX doX, CampaignGetY getY, string companyName)
+        private static string GetMessageForVisitXGetYIN(CampaignDoX doX, CampaignGetY getY, string companyName, string period)
         {
             // "times" is fixed here, so a visit count of 1 still reads "1 times".
-            return $"Special offer from {companyName} Visit {doX.CampaignTypeString} times in the next {doX.InBetweenDays} days and Get {getY.YValue} {getY.OfferTypeString} - XUVI";
+            return $"Special offer from {companyName} Visit {doX.CampaignTypeString} times in the next {doX.InBetweenDays} {period} and Get {getY.YValue} {getY.OfferTypeString} - XUVI";
         }
     }
 }

@@ -547,7 +547,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             foreach (var item in SelectedServiceItems)
             {
                 // Each product appears once in ServiceItems. A product not yet listed becomes a
-                // new line. One already listed is updated in place from the editor fields, and no
+                // new line, taking the editor's price and quantity only when it is the product loaded
+                // there. One already listed is updated in place from the editor fields, and no
                 // second line is added.
                 if(!ServiceItems.Any(c => c.ProductId == item.ProductId))
                 {
@@ -556,13 +557,13 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                         Cost = item.Cost,
                         Description = item.Description,
                         ProductHSN = item.ProductHSN,
-                        Price = Price > 0 ? Price : item.Price,
+                        Price = Price > 0 && item.ProductId == ProductId ? Price : item.Price,
                         ProductClass = item.ProductClass,
                         ProductCode = item.ProductCode,
                         ProductDepartment = item.ProductDepartment,
                         ProductFineline = item.ProductFineline,
                         ProductId = item.ProductId,
-                        Quantity = item.IsAnonymous ? item.Quantity : Quantity > 0 ? Quantity : item.Quantity,
+                        Quantity = item.IsAnonymous ? item.Quantity : Quantity > 0 && item.ProductId == ProductId ? Quantity : item.Quantity,
                         RetailPrice = item.RetailPrice,
                         MeasuringUnit = item.MeasuringUnit,
                         Service = item.Service,

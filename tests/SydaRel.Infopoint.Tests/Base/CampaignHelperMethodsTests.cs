@@ -167,6 +167,15 @@ namespace SydaRel.Infopoint.Tests.Base
         }
 
         [Fact]
+        public void ASameDayCampaignsSmsCountsHours()
+        {
+            var start = DateTime.UtcNow.Date.AddDays(10).AddHours(9);
+            var campaign = new Campaign { Start = start, End = start.AddHours(12), Type = CampaignTypes.VisitXGetY, OfferType = OfferTypes.Points, XValue = 5, OfferValue = 100 };
+
+            Assert.Equal("Special offer from Acme Motors Visit 5 times in the next 12 hours and Get 100 Bonus Points - XUVI", InUsCulture(() => CampaignHelperMethods.GenerateMessage(campaign, "Acme Motors", "+91")));
+        }
+
+        [Fact]
         public void NoSmsWithoutCampaignOrCompanyName()
         {
             var campaign = new Campaign { Start = PastStart, End = PastStart.AddDays(3), Type = CampaignTypes.SpendXGetY, OfferType = OfferTypes.Cash, XValue = 500 };

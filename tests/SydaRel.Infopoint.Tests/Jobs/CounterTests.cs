@@ -82,6 +82,29 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         [Fact]
+        public async Task TwoScannedProductsAreAddedAtTheirOwnPrices()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedBusiness(harness, "biz-bloom", "Bloom Salon", "br-main");
+            SeedProduct(harness, "biz-bloom", "p-shampoo", "Shampoo", 12.50m, service: false);
+            SeedProduct(harness, "biz-bloom", "p-comb", "Comb", 4m, service: false);
+
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, CountryCode, owner);
+            phone.Tap(phone.WaitForText("Bloom Main Street").Find("Check Out", "button"));
+            phone.WaitForText("Comb");
+            foreach (var code in new[] { "P-SHAMPOO", "P-COMB" })
+            {
+                phone.Type("Barcode", code);
+                phone.Enter("Barcode");
+                phone.WaitUntil(s => s.FindField("Barcode", "entry").Text == "");
+            }
+
+            phone.Tap(phone.ReadScreen().Find("Add", "button"));
+            phone.WaitUntil(s => s.Shows("16.50"));
+        }
+
+        [Fact]
         public async Task ACardPaymentWithItsFixedFeeAndNoReaderAsksToPairOneAndThePairedReadersChargeIsDeclinedUntilApproved()
         {
             await using var harness = await JobHarness.StartServerAsync();

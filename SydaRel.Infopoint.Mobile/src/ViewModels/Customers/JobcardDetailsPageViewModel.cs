@@ -124,8 +124,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Customers
                     ServiceEndLocation = Visit.ServiceLocations.FirstOrDefault(x => x.ServiceLocationType == ServiceLocationTypes.ServiceEndLocation)?.Address;
                 }
 
-                JobcardOpenedDT = Visit.ServiceLocations.Find(x => x.ServiceLocationType == ServiceLocationTypes.ServiceStartLocation)?.CapturedDT.GetLocalDateString();
-                JobcardClosedDT = Visit.ServiceLocations.Find(x => x.ServiceLocationType == ServiceLocationTypes.ServiceEndLocation)?.CapturedDT.GetLocalDateString();
+                JobcardOpenedDT = Visit.ServiceLocations?.Find(x => x.ServiceLocationType == ServiceLocationTypes.ServiceStartLocation)?.CapturedDT.GetLocalDateString();
+                JobcardClosedDT = Visit.ServiceLocations?.Find(x => x.ServiceLocationType == ServiceLocationTypes.ServiceEndLocation)?.CapturedDT.GetLocalDateString();
 
                 // Only the first non-zero amount is named, checked in the order UPI, cash, card,
                 // net banking. A split payment shows just that first method, and with no payment
@@ -148,7 +148,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Customers
                 IsFourWheeler = Visit.VehicleDetails.VehicleType == VehicleTypes.FourWheeler || Visit.VehicleDetails.VehicleType == VehicleTypes.Commercial;
 
                 // This count includes every item, whatever list it falls into below.
-                ServiceItemsCount = Visit.ServiceItems.Count();
+                ServiceItemsCount = Visit.ServiceItems?.Count() ?? 0;
 
                 List<ServiceItem> tempList = Visit.ServiceItems?.ToList();
                 // Items are split by the Service and Material flags. Neither flag set means a
