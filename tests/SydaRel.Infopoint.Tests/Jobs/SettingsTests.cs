@@ -218,6 +218,27 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         [Fact]
+        public async Task AFailedDeletionRequestTakesTheLoadingIndicatorAway()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            SeedSalon(harness, maximumBranches: 1);
+            var phone = LogInToSettings(harness, "+91", OwnerMobile);
+
+            OpenMenuItem(phone, "Business Setup");
+            phone.Tap(phone.WaitForPage<BusinessSetupPage>().Find("Delete", "button"));
+            phone.WaitForPage<BusinessDeleteConfirmationPage>();
+            phone.Toggle(phone.ReadScreen().Elements.Single(element => element.Kind == "check"));
+            // The owner's user is removed meanwhile: the server no longer takes the session and the request throws.
+            harness.Server.Store.Remove(nameof(UserProfile), BusinessId, "user-ravi");
+            var mark = phone.OutputMark;
+            phone.Tap(phone.ReadScreen().FindAll("Confirm").Last());
+            phone.WaitUntil(_ => phone.ReadOutputSince(mark).Contains("[crash]"));
+            phone.Settle();
+            var loading = phone.ReadOutputSince(mark).Split('\n').Where(line => line.StartsWith("[loading]")).ToList();
+            Assert.Equal("[loading] done", loading.Last().Trim());
+        }
+
+        [Fact]
         public async Task APlatformAdminDeletesABusiness()
         {
             await using var harness = await JobHarness.StartServerAsync(AdminMobile);

@@ -68,13 +68,11 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
             }
             finally
             {
-                // The finally block re-enables both commands even if the post or the navigation
-                // throws.
+                // The finally block re-enables both commands and dismisses the loading indicator
+                // even if the post or the navigation throws.
                 this.CanNavigate = true;
+                UserDialogs.Instance.HideLoading();
             }
-
-            // dismis loading indicator... 
-            UserDialogs.Instance.HideLoading();
         }
 
         private async void Cancel()
