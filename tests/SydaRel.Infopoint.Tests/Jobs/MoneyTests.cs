@@ -89,6 +89,23 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         [Fact]
+        public async Task AnIndianBranchWithNoUpiDetailsYetIsOfferedTheUpiFields()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            Seed(harness, "biz-cafe", "+91", "IN", "9876500018");
+            var business = harness.Server.Store.Typed<BusinessEntity>("biz-cafe").Single();
+            business.BranchLocations.Single().UPI = null;
+            harness.Seed(business);
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, "+91", "9876500018");
+            phone.WaitUntil(_ => phone.Run(() => Xamarin.Forms.Application.Current.MainPage) is MainPage);
+
+            phone.Tab("Settings");
+            phone.Tap(phone.WaitForText("UPI Setup").Find("UPI Setup"));
+            Assert.NotNull(phone.WaitForPage<UPISetupPage>().Find("UPI Payee Name", "label"));
+        }
+
+        [Fact]
         public async Task PaidVisitsAreSettledLessTheirFees()
         {
             // Payouts are shown to a USA super dealer and settled by a platform admin.

@@ -82,13 +82,12 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
         {
             base.Initialize(parameters);
             ShowSkip = parameters.GetValue<bool>(AppNavigationParameters.NavToHome);
-            // Fields are prefilled only when the branch already has UPI details. IsIndiaLocation
-            // is also set only in that case and stays false otherwise.
+            IsIndiaLocation = App.Branch.Country == "IN";
+            // Fields are prefilled only when the branch already has UPI details.
             if (App.Branch.UPI is not null)
             {
                 UPIPayeeName = string.IsNullOrEmpty(App.Branch.UPI.UPIPayeeName) ? string.Empty : App.Branch.UPI.UPIPayeeName;
                 UPIId = string.IsNullOrEmpty(App.Branch.UPI.UPIId) ? string.Empty : App.Branch.UPI.UPIId;
-                IsIndiaLocation = App.Branch.Country == "IN";
             }
         }
         async void Save()
