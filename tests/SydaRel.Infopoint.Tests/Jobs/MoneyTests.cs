@@ -65,6 +65,39 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         [Fact]
+        public async Task APayoutAccountIsSetUpForTheBranchChosenInTheList()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            Seed(harness, "biz-shop", "+1", "US", "5550001717");
+            var business = harness.Server.Store.Typed<BusinessEntity>("biz-shop").Single();
+            business.BranchLocations.Add(new BranchLocation { BranchId = "br-harbor", BranchName = "Harbor Road", CountryCode = "+1", Country = "US", PayoutsEnabled = true });
+            harness.Seed(business);
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, "+1", "5550001717");
+            phone.WaitUntil(_ => phone.Run(() => Xamarin.Forms.Application.Current.MainPage) is MainPage);
+
+            // The owner works in Main Street and sets up the account of Harbor Road.
+            phone.Tab("Settings");
+            phone.Tap(phone.WaitForText("Payout Setup").Find("Payout Setup"));
+            phone.Tap(phone.WaitForPage<PayoutBranchesPage>().Find("Harbor Road", "tap"));
+            var form = phone.WaitForPage<PayoutSetupPage>();
+            phone.Pick(form.FindField("Payout Type", "picker"), "Product");
+            phone.Type(EntryTitled(form, "Account Name"), "Harbor Shop LLC");
+            phone.Type(EntryTitled(form, "Routing Number"), "021000021");
+            phone.Type(EntryTitled(form, "Account Number"), "987654321098");
+            phone.Type(EntryTitled(form, "Re-Enter Account Number"), "987654321098");
+            phone.Type(EntryTitled(phone.ReadScreen(), "Bank Name"), "First Bank");
+            phone.Tap("Save");
+            phone.Answer("Yes");
+            Assert.Contains("Changes saved.", phone.WaitForDialog().Text);
+            phone.Answer("Ok");
+
+            var branches = harness.Server.Store.Typed<BusinessEntity>("biz-shop").Single().BranchLocations;
+            Assert.Equal("Harbor Shop LLC", branches.Single(b => b.BranchId == "br-harbor").Payout.Single().PayoutAccountName);
+            Assert.Empty(branches.Single(b => b.BranchId == "br-biz-shop").Payout);
+        }
+
+        [Fact]
         public async Task AUpiIdIsSetUp()
         {
             await using var harness = await JobHarness.StartServerAsync();

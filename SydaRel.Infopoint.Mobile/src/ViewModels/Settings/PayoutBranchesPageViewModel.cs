@@ -62,7 +62,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
         private async void EditBranch(BranchLocation branchLocation)
         {
             CanNavigate = false;
-            await NavigationService.NavigateAsync("PayoutSetupPage");
+            await NavigationService.NavigateAsync("PayoutSetupPage", new NavigationParameters { { "Branch", branchLocation } });
             CanNavigate = true;
         }
 

@@ -31,6 +31,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
         private IServiceClient _serviceClient { get; set; }
         private bool _navToHome;
         private bool _isSameasAbove;
+        private BranchLocation _branch;
         private ObservableCollection<PayoutSettingsViewModel> _payoutSettings = new ObservableCollection<PayoutSettingsViewModel>();
         #endregion
 
@@ -66,9 +67,11 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
             base.Initialize(parameters);
 
             ShowSkip = parameters.GetValue<bool>("NavToHome");
-            if (App.Branch.Payout != null && App.Branch.Payout.Any() && !PayoutSettings.Any())
+            // The branch chosen in the list; without one, the app's current branch.
+            _branch = parameters.GetValue<BranchLocation>("Branch") ?? App.Branch;
+            if (_branch.Payout != null && _branch.Payout.Any() && !PayoutSettings.Any())
             {
-                foreach (var p in App.Branch.Payout)
+                foreach (var p in _branch.Payout)
                 {
                     PayoutSettings.Add(new PayoutSettingsViewModel(_serviceClient)
                     {
@@ -83,7 +86,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                         IsSameasAbove = p.IsSameasAbove
                     });
                 }
-                IsSameasAbove = App.Branch.Payout.FirstOrDefault().IsSameasAbove;
+                IsSameasAbove = _branch.Payout.FirstOrDefault().IsSameasAbove;
             }
             else
             {
@@ -142,7 +145,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                     {
                         Payouts = payouts,
                         BusinessId = App.BusinessEntityConfiguration.Id,
-                        BranchId = App.Branch.BranchId
+                        BranchId = _branch.BranchId
                     },
                     LocalSettings.DeviceInfo.Token);
                 UserDialogs.Instance.HideLoading();
@@ -150,6 +153,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                 {
                     App.BusinessEntityConfiguration = response.Business;
                     App.Branch = App.BusinessEntityConfiguration.GetBranch(App.Branch.BranchId);
+                    _branch = App.BusinessEntityConfiguration.GetBranch(_branch.BranchId);
                     await UserDialogs.Instance.AlertAsync(AppMessages.SaveChangesSuccess, AppResources.StringInfo, AppResources.StringOK);
                 }
 
@@ -176,7 +180,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
 
         private string ResolveAccountNumber(PayoutSettingsViewModel setting)
         {
-            var stored = App.Branch.Payout?.FirstOrDefault(p => p.PayoutType.ToString() == setting.PayoutType?.ToString());
+            var stored = _branch.Payout?.FirstOrDefault(p => p.PayoutType.ToString() == setting.PayoutType?.ToString());
             if (stored == null || string.IsNullOrWhiteSpace(stored.PayoutAccountNumber)) return setting.PayoutAccountNumber;
             var n = stored.PayoutAccountNumber;
             var masked = $"******{(n.Length >= 4 ? n.Substring(n.Length - 4, 4) : string.Empty)}";
