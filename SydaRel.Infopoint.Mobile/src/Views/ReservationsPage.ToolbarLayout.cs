@@ -46,7 +46,8 @@ namespace SydaRel.Infopoint.Mobile.Views
 			var overlay = new BoxView { Opacity = 0.5, BackgroundColor = Color.Black };
 			overlay.SetBinding(VisualElement.IsVisibleProperty, nameof(ReservationsPageViewModel.ShowTimeBlock));
 
-			var typePicker = new Picker();
+			// The two levels a time is blocked for, the values SelectedTimeBlockType takes.
+			var typePicker = new Picker { ItemsSource = new[] { "User", "Branch" } };
 			typePicker.SetBinding(VisualElement.IsVisibleProperty, nameof(ReservationsPageViewModel.ShowTimeBlockLevels));
 			typePicker.SetBinding(Picker.SelectedItemProperty, nameof(ReservationsPageViewModel.SelectedTimeBlockType), BindingMode.TwoWay);
 
