@@ -14,9 +14,9 @@ namespace SydaRel.Infopoint.Mobile.Views {
             global::Xamarin.Forms.Entry StartTimeString = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Entry>(this, "StartTimeString");
             // No source is given, so the path resolves against the entry's inherited
             // BindingContext.
-            StartTimeString?.SetBinding(global::Xamarin.Forms.InputView.TextProperty, new global::Xamarin.Forms.Binding(nameof(TimeframeViewModel.TimeframeString), global::Xamarin.Forms.BindingMode.TwoWay));
+            StartTimeString?.SetBinding(global::Xamarin.Forms.InputView.TextProperty, new global::Xamarin.Forms.Binding(nameof(TimeframeViewModel.Start), global::Xamarin.Forms.BindingMode.TwoWay));
             global::Xamarin.Forms.Entry EndTimeString = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Entry>(this, "EndTimeString");
-            EndTimeString?.SetBinding(global::Xamarin.Forms.InputView.TextProperty, new global::Xamarin.Forms.Binding(nameof(TimeframeViewModel.TimeframeString), global::Xamarin.Forms.BindingMode.TwoWay));
+            EndTimeString?.SetBinding(global::Xamarin.Forms.InputView.TextProperty, new global::Xamarin.Forms.Binding(nameof(TimeframeViewModel.End), global::Xamarin.Forms.BindingMode.TwoWay));
             global::Xamarin.Forms.Entry Description = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Entry>(this, "Description");
             Description?.SetBinding(global::Xamarin.Forms.InputView.TextProperty, new global::Xamarin.Forms.Binding(nameof(TimeframeViewModel.Description), global::Xamarin.Forms.BindingMode.TwoWay));
         }
