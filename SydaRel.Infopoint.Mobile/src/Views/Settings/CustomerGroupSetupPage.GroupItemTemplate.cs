@@ -1,4 +1,5 @@
 using SydaRel.Infopoint.Mobile.ViewModels.Base;
+using SydaRel.Infopoint.Mobile.ViewModels.Settings;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -28,6 +29,9 @@ public partial class CustomerGroupSetupPage : ContentPage
             mobileNumberLabel.SetBinding(Label.TextProperty, nameof(CustomerGroupItemViewModel.MobileNumber));
 
             var tapGesture = new TapGestureRecognizer();
+            // The command is the page view model's, found on the nearest ancestor whose binding
+            // context is a CustomerGroupSetupPageViewModel.
+            tapGesture.SetBinding(TapGestureRecognizer.CommandProperty, new Binding(nameof(CustomerGroupSetupPageViewModel.CommandSelectItem), source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(CustomerGroupSetupPageViewModel))));
             // Binding the path "." hands the whole bound group item, not one of its properties, to
             // the tap command as its parameter.
             tapGesture.SetBinding(TapGestureRecognizer.CommandParameterProperty, ".");
