@@ -30,12 +30,12 @@ namespace SydaRel.Infopoint.Mobile.Views
             // pushed page) keep the current button state.
             if (_isLoaded) return;
             _isLoaded = true;
-            // A null CurrentPageInAction is treated as step 0; the value is read but not used
-            // here.
+            // A null CurrentPageInAction is treated as step 0.
             var currentLocation = ((VisitsPageModel)BindingContext).VisitSwipper.CurrentPageInAction ?? Task.FromResult(0);
-            // Both buttons start greyed out on first appearance, with styles set to match.
-            SetBackButtonEnabled(btn2, false);
-            SetForwardButtonEnabled(btn, false);
+            // As after a step change: back is greyed out on step 0, forward on step 6, with
+            // styles set to match.
+            SetBackButtonEnabled(btn2, currentLocation.Result != 0);
+            SetForwardButtonEnabled(btn, currentLocation.Result != 6);
             svLoading.IsVisible = false;
             svPage.IsVisible = true;
         }
