@@ -31,9 +31,9 @@ namespace SydaRel.Infopoint.Mobile.Views.Base
             InitializeComponent();
 
             #region List View Preload
+            int numItemsAdded = 0;
             CampaignsView.ChildAdded += delegate
             {
-                int numItemsAdded = 0;
                 for (int i = 0; i < CampaignsView.Behaviors.Count; i++)
                 {
                     // Only the first incremental-loading behavior is used; the handler returns
@@ -64,9 +64,8 @@ namespace SydaRel.Infopoint.Mobile.Views.Base
                                 totalValue += (group as IList).Count + 2; // +2 for Header & Footer
                             }
                         }
-                        // numItemsAdded starts at 0 on every ChildAdded, so the load triggers only
-                        // when totalValue is at most itemTreshold, e.g. 2 groups of 3 give 10 rows
-                        // and need a threshold of 10 or more.
+                        // numItemsAdded carries over from one ChildAdded to the next, so the load
+                        // triggers once the rows counted come within itemTreshold of totalValue.
                         if (numItemsAdded >= totalValue - itemTreshold)
                         {
                             behaviorIncremental.LoadMoreDataIfItIsAvailable();
