@@ -267,7 +267,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 													Quantity = quantity
 												}
 											},
-											DiscountTotal = decimal.Zero,
+											DiscountTotal = chargedAmount,
 											ProductHSN = freeItem.HSN,
 											Price = freeItem.Price,
 											ProductClass = freeItem.Class,

@@ -148,6 +148,49 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         [Fact]
+        public async Task AFreeCampaignsRewardAddedAtPaymentEarnsNoPoints()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            SeedSalon(harness);
+            // Gold earns a point per ₹10; double points on every bill, and a hair oil free with it.
+            var salon = harness.Server.Store.Typed<BusinessEntity>("biz-salon").Single();
+            salon.Tiers.Single(t => t.Level == "2").PointsEarnRatio = 10;
+            salon.Tiers.Single(t => t.Level == "2").PointsRedemptionRatio = 10;
+            harness.Seed(salon);
+            harness.Seed(new Campaign
+            {
+                Id = "camp-double", BusinessId = "biz-salon", BranchId = "br-main", Name = "Double Points", Status = CampaignStatus.Active,
+                Start = DateTime.UtcNow.AddDays(-1), End = DateTime.UtcNow.AddDays(9), Type = CampaignTypes.Operational, OfferType = OfferTypes.Multiplier, OfferValue = 2,
+                ProductsX = new List<CampaignProduct>(), ProductsY = new List<CampaignProduct>(), Segments = new List<CampaignSegment>()
+            });
+            harness.Seed(new Campaign
+            {
+                Id = "camp-oil", BusinessId = "biz-salon", BranchId = "br-main", Name = "Free Oil", Status = CampaignStatus.Active,
+                Start = DateTime.UtcNow.AddDays(-1), End = DateTime.UtcNow.AddDays(9), Type = CampaignTypes.Operational, OfferType = OfferTypes.Free, YQuantity = 1,
+                ProductsX = new List<CampaignProduct>(), Segments = new List<CampaignSegment>(),
+                ProductsY = new List<CampaignProduct> { new CampaignProduct { Category = CampaignProductCategories.Product, Value = "prd-oil", Description = "Hair Oil" } }
+            });
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, "+91", OwnerMobile);
+
+            phone.Tab("Customers");
+            var search = phone.WaitForPage<CustomersPage>().Find("Name or Phone Number", "entry");
+            phone.Type(search, "Meena");
+            phone.Tap(search.Number + 1);
+            phone.Tap(phone.WaitForText("Meena Iyer").Find("Meena Iyer"));
+            phone.Tap(phone.WaitForText("Herbal Shampoo").Find("Herbal Shampoo"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
+            Assert.Contains("Add the free items", phone.WaitForDialog().Message);
+            phone.Answer("Yes");
+            var screen = phone.WaitUntil(s => s.Shows("-180.00") && s.Shows("Amount due 250.00"));
+
+            // The double points the visit is booked with count only the ₹250.00 paid for: 25 points, doubled.
+            var payment = (SydaRel.Infopoint.Mobile.ViewModels.PaymentPageViewModel)screen.Page.BindingContext;
+            Assert.Equal(50m, phone.Run(() => payment.Offers.Single(o => o.Name == "Double Points").OfferTotal));
+        }
+
+        [Fact]
         public async Task ALiveCampaignEndsADraftIsDeletedAndTheListFiltersByStatusAndName()
         {
             await using var harness = await JobHarness.StartServerAsync();
