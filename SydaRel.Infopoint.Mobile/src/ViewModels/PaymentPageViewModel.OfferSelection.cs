@@ -697,6 +697,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 										// issue detail, leaving other offers' discounts in place.
 										serviceItem.Discounts.RemoveAll(d =>
 											d.BenefitId == offerViewModel.BenefitId);
+										serviceItem.DiscountTotal = serviceItem.Discounts.Sum(d => d.DiscountTotal);
 									}
 								}
 							}
