@@ -247,15 +247,6 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
                 else if (offer.OffersClassificationType == OffersClassificationType.Campaign)
                 {
-                    // An Amount offer is turned into a percentage of the order's remaining total
-                    // so it can be spread across items: 10.00 off a 200.00 balance (price minus
-                    // existing discounts) gives 5, and each item then gets 5% of its own balance.
-                    // The sum is taken once, before any item gets this discount, so the 5% shares
-                    // add back up to the 10.00.
-                    var discount = offer.OfferType == OfferTypes.Cash
-                        ? (offer.OfferValue / _serviceItemList.Sum(c => (c.TotalPrice - c.DiscountTotal))) * 100
-                        : offer.OfferValue;
-
                     Campaign campaign = null;
 
                     if (offer.CampaignType == CampaignTypes.Locationless)
@@ -265,12 +256,26 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
                     // Items already holding a campaign's Free discount or an Amc Cash0Out benefit are
                     // skipped, so this order-level discount never stacks on them.
-                    foreach (var serviceItem in _serviceItemList.Where(s =>
+                    var eligibleItems = _serviceItemList.Where(s =>
                         !s.Discounts.Any(d =>
                             d.OffersClassificationType == OffersClassificationType.Campaign
                             && d.DiscountType == OfferTypes.Free
                             || d.OffersClassificationType == OffersClassificationType.AMC
-                            && d.BenefitType == AMCBenefitType.Cash0Out)))
+                            && d.BenefitType == AMCBenefitType.Cash0Out)).ToList();
+
+                    // An Amount offer is turned into a percentage of the remaining total of the
+                    // items that take it, so it can be spread across them: 10.00 off a 200.00
+                    // balance (price minus existing discounts) gives 5, and each item then gets 5%
+                    // of its own balance. The sum is taken once, before any item gets this
+                    // discount, so the 5% shares add back up to the 10.00. A zero balance leaves
+                    // nothing to share, so the percentage is then zero.
+                    var balance = eligibleItems.Where(s => campaign == null || IsCampaignApplicable(s, campaign))
+                        .Sum(c => c.TotalPrice - c.DiscountTotal);
+                    var discount = offer.OfferType == OfferTypes.Cash
+                        ? balance == decimal.Zero ? decimal.Zero : (offer.OfferValue / balance) * 100
+                        : offer.OfferValue;
+
+                    foreach (var serviceItem in eligibleItems)
                     {
                         // A Locationless campaign limits the discount to items that pass
                         // IsCampaignApplicable; if no matching campaign is found locally, every

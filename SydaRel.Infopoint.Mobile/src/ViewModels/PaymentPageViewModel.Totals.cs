@@ -96,10 +96,11 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 {
                     // An amount offer is turned into a percent of the remaining order so it can be
                     // spread across items, e.g. 10.00 off a 200.00 order gives 5, so each item
-                    // loses 5% of its remaining price. A zero remaining order would divide by zero
-                    // here.
+                    // loses 5% of its remaining price. A zero remaining order leaves nothing to
+                    // share, so the percent is then zero.
+                    decimal remaining = _serviceItemList.Sum(c => (c.TotalPrice - c.DiscountTotal));
                     decimal offerValue = offer.OfferType == OfferTypes.Cash ?
-                        (offer.OfferValue / _serviceItemList.Sum(c => (c.TotalPrice - c.DiscountTotal))) * 100 :
+                        (remaining == decimal.Zero ? decimal.Zero : offer.OfferValue / remaining * 100) :
                         offer.OfferValue;
 
                     // Items already carrying a cash discount, whether a normal offer or a benefit,
@@ -158,9 +159,10 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             foreach (Discount discount in _orderComps)
             {
                 // Amount complimentaries are converted to a percent of what is left after offers,
-                // so they must run after the offer spreading above; the same zero-total division
-                // risk applies.
-                decimal discountValue = discount.DiscountType == OfferTypes.Cash ? discount.DiscountValue / _serviceItemList.Sum(c => (c.TotalPrice - c.DiscountTotal)) * 100 : discount.DiscountValue;
+                // so they must run after the offer spreading above; as there, nothing left gives
+                // a zero percent.
+                decimal remaining = _serviceItemList.Sum(c => (c.TotalPrice - c.DiscountTotal));
+                decimal discountValue = discount.DiscountType == OfferTypes.Cash ? (remaining == decimal.Zero ? decimal.Zero : discount.DiscountValue / remaining * 100) : discount.DiscountValue;
 
                 foreach (ServiceItem serviceItem in _serviceItemList)
                 {

@@ -149,6 +149,40 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         [Fact]
+        public async Task AFreeBenefitWithAFlatOfferLeavesNothingDue()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            SeedGarage(harness, BusinessCategories.Automobile, recentPlanId: "cap-kavya");
+            harness.Seed(CustomerPlan(DateTime.UtcNow.Date.AddDays(355)));
+            // $50 off any bill, for every customer.
+            harness.Seed(new Campaign
+            {
+                Id = "camp-flat", BusinessId = "biz-garage", BranchId = "br-main", Name = "Flat Fifty", Status = CampaignStatus.Active, Anonymous = true,
+                Start = DateTime.UtcNow.AddDays(-1), End = DateTime.UtcNow.AddDays(9), Type = CampaignTypes.Operational, OfferType = OfferTypes.Cash, OfferValue = 50,
+                ProductsX = new List<CampaignProduct>(), ProductsY = new List<CampaignProduct>(), Segments = new List<CampaignSegment>()
+            });
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, CountryCode, OwnerMobile);
+
+            phone.Tab("Customers");
+            var search = phone.WaitForPage<CustomersPage>().Find("Vehicle Number or Name or Phone Number", "entry");
+            phone.Type(search, "Kavya");
+            phone.Tap(search.Number + 1);
+            phone.Tap(phone.WaitForText("Kavya Raman").Find("Kavya Raman"));
+            phone.Tap(phone.WaitForText("Check Out").Find("Check Out"));
+            phone.WaitForDialog();
+            phone.Answer("Yes");
+            phone.Tap(phone.WaitForText("Car Wash").Find("Car Wash"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
+            phone.Tap(phone.WaitUntil(s => s.Shows("300.00")).Find("Payment", "button"));
+
+            // The wash is free, so the flat offer has nothing left to take off.
+            Assert.Contains("Add the free items", phone.WaitForDialog().Message);
+            phone.Answer("Yes");
+            phone.WaitUntil(s => s.Shows("-300.00") && s.Shows("Amount due 0.00"));
+        }
+
+        [Fact]
         public async Task APlanThatStartsLaterReadsAsQueuedOnTheCustomersPlans()
         {
             await using var harness = await JobHarness.StartServerAsync();
