@@ -283,6 +283,9 @@ namespace SydaRel.Infopoint.Tests.Jobs
             var phone = OpenReservation(harness, owner, day, "10:00-11:00 Ana Lopez", tablet: true);
 
             phone.Tap(phone.ReadScreen().Find(day.Day.ToString(), "button"));
+            // The tablet lists the day's times once they are loaded for the tapped day.
+            phone.WaitUntil(s => s.Shows("10:00 AM"));
+            phone.Settle();
             phone.Toggle(phone.WaitUntil(s => s.Shows("Haircut")).Elements.First(e => e.Kind == "check"));
             phone.Tap(phone.ReadScreen().Find("Change", "button"));
             var card = phone.WaitUntil(s => s.Elements.Any(e => e.Kind == "web" && e.Text.StartsWith("stripecardpay.html")));
