@@ -267,12 +267,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                     // items that take it, so it can be spread across them: 10.00 off a 200.00
                     // balance (price minus existing discounts) gives 5, and each item then gets 5%
                     // of its own balance. The sum is taken once, before any item gets this
-                    // discount, so the 5% shares add back up to the 10.00. A zero balance leaves
-                    // nothing to share, so the percentage is then zero.
-                    var balance = eligibleItems.Where(s => campaign == null || IsCampaignApplicable(s, campaign))
-                        .Sum(c => c.TotalPrice - c.DiscountTotal);
+                    // discount, so the 5% shares add back up to the 10.00.
                     var discount = offer.OfferType == OfferTypes.Cash
-                        ? balance == decimal.Zero ? decimal.Zero : (offer.OfferValue / balance) * 100
+                        ? PercentOfBalance(offer.OfferValue, eligibleItems.Where(s => campaign == null || IsCampaignApplicable(s, campaign)).Sum(c => c.TotalPrice - c.DiscountTotal))
                         : offer.OfferValue;
 
                     foreach (var serviceItem in eligibleItems)

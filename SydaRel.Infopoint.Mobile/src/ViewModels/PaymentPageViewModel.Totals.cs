@@ -96,11 +96,9 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 {
                     // An amount offer is turned into a percent of the remaining order so it can be
                     // spread across items, e.g. 10.00 off a 200.00 order gives 5, so each item
-                    // loses 5% of its remaining price. A zero remaining order leaves nothing to
-                    // share, so the percent is then zero.
-                    decimal remaining = _serviceItemList.Sum(c => (c.TotalPrice - c.DiscountTotal));
+                    // loses 5% of its remaining price.
                     decimal offerValue = offer.OfferType == OfferTypes.Cash ?
-                        (remaining == decimal.Zero ? decimal.Zero : offer.OfferValue / remaining * 100) :
+                        PercentOfBalance(offer.OfferValue, _serviceItemList.Sum(c => (c.TotalPrice - c.DiscountTotal))) :
                         offer.OfferValue;
 
                     // Items already carrying a cash discount, whether a normal offer or a benefit,
@@ -159,10 +157,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             foreach (Discount discount in _orderComps)
             {
                 // Amount complimentaries are converted to a percent of what is left after offers,
-                // so they must run after the offer spreading above; as there, nothing left gives
-                // a zero percent.
-                decimal remaining = _serviceItemList.Sum(c => (c.TotalPrice - c.DiscountTotal));
-                decimal discountValue = discount.DiscountType == OfferTypes.Cash ? (remaining == decimal.Zero ? decimal.Zero : discount.DiscountValue / remaining * 100) : discount.DiscountValue;
+                // so they must run after the offer spreading above.
+                decimal discountValue = discount.DiscountType == OfferTypes.Cash ? PercentOfBalance(discount.DiscountValue, _serviceItemList.Sum(c => (c.TotalPrice - c.DiscountTotal))) : discount.DiscountValue;
 
                 foreach (ServiceItem serviceItem in _serviceItemList)
                 {
@@ -254,6 +250,15 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             PaymentAmount = SubTotal + (TaxIncluded ? Tax : decimal.Zero) + Tip - Paid + (FeesIncluded ? Fees : decimal.Zero);
 
             UserDialogs.Instance.HideLoading();
+        }
+
+        /// <summary>
+        /// The percent an amount is of a balance: 10.00 of 200.00 gives 5. A zero balance leaves
+        /// nothing to share, so the percent is then zero.
+        /// </summary>
+        private static decimal PercentOfBalance(decimal amount, decimal balance)
+        {
+            return balance == decimal.Zero ? decimal.Zero : amount / balance * 100;
         }
 
         private bool IsCampaignApplicable(ServiceItem serviceItem, Campaign campaign)
