@@ -105,14 +105,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             SavedLogin.LogIn(harness, CountryCode, OwnerMobile);
 
             // The customer's row checks out; the one car of the branch's type is taken.
-            phone.Tab("Customers");
-            var search = phone.WaitForPage<CustomersPage>().Find("Vehicle Number or Name or Phone Number", "entry");
-            phone.Type(search, "Kavya");
-            phone.Tap(search.Number + 1);
-            phone.Tap(phone.WaitForText("Kavya Raman").Find("Kavya Raman"));
-            phone.Tap(phone.WaitForText("Check Out").Find("Check Out"));
-            phone.WaitForDialog();
-            phone.Answer("Yes");
+            CheckOutKavya(phone);
             foreach (var item in new[] { "Engine Oil", "Car Wash" })
             {
                 phone.Tap(phone.WaitForText(item).Find(item));
@@ -164,14 +157,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             var phone = harness.Launch(fingerprint: true);
             SavedLogin.LogIn(harness, CountryCode, OwnerMobile);
 
-            phone.Tab("Customers");
-            var search = phone.WaitForPage<CustomersPage>().Find("Vehicle Number or Name or Phone Number", "entry");
-            phone.Type(search, "Kavya");
-            phone.Tap(search.Number + 1);
-            phone.Tap(phone.WaitForText("Kavya Raman").Find("Kavya Raman"));
-            phone.Tap(phone.WaitForText("Check Out").Find("Check Out"));
-            phone.WaitForDialog();
-            phone.Answer("Yes");
+            CheckOutKavya(phone);
             phone.Tap(phone.WaitForText("Car Wash").Find("Car Wash"));
             phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
             phone.Tap(phone.WaitUntil(s => s.Shows("300.00")).Find("Payment", "button"));
@@ -316,6 +302,21 @@ namespace SydaRel.Infopoint.Tests.Jobs
         /// <summary>
         /// The Customers tab, Kavya's row, then its last action: her AMC plans.
         /// </summary>
+        /// <summary>
+        /// The Customers tab, Kavya's row, Check Out, and yes to the one car of the branch's type.
+        /// </summary>
+        private static void CheckOutKavya(StandInPhone phone)
+        {
+            phone.Tab("Customers");
+            var search = phone.WaitForPage<CustomersPage>().Find("Vehicle Number or Name or Phone Number", "entry");
+            phone.Type(search, "Kavya");
+            phone.Tap(search.Number + 1);
+            phone.Tap(phone.WaitForText("Kavya Raman").Find("Kavya Raman"));
+            phone.Tap(phone.WaitForText("Check Out").Find("Check Out"));
+            phone.WaitForDialog();
+            phone.Answer("Yes");
+        }
+
         private static Screen OpenPlans(StandInPhone phone)
         {
             phone.Tab("Customers");

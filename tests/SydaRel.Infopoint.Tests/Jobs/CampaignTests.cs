@@ -130,14 +130,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
 
             // Meena of Adyar buys a shampoo on a new start of the app.
             phone = harness.Launch(fingerprint: true);
-            phone.Tab("Customers");
-            var search = phone.WaitForPage<CustomersPage>().Find("Name or Phone Number", "entry");
-            phone.Type(search, "Meena");
-            phone.Tap(search.Number + 1);
-            phone.Tap(phone.WaitForText("Meena Iyer").Find("Meena Iyer"));
-            phone.Tap(phone.WaitForText("Herbal Shampoo").Find("Herbal Shampoo"));
-            phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
-            phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
+            SellMeenaAShampoo(phone);
             // The campaign's offer takes 5% off the ₹250.00 shampoo on the payment page; a tap on its
             // row declines it, and a second tap takes it again.
             Assert.False(phone.WaitUntil(screen => screen.Page is PaymentPage && screen.Shows("Adyar Week · Discount 5% · ₹12.50") && screen.Shows("Amount due 237.50")).Shows("Adyar Draft"));
@@ -173,14 +166,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             var phone = harness.Launch(fingerprint: true);
             SavedLogin.LogIn(harness, "+91", OwnerMobile);
 
-            phone.Tab("Customers");
-            var search = phone.WaitForPage<CustomersPage>().Find("Name or Phone Number", "entry");
-            phone.Type(search, "Meena");
-            phone.Tap(search.Number + 1);
-            phone.Tap(phone.WaitForText("Meena Iyer").Find("Meena Iyer"));
-            phone.Tap(phone.WaitForText("Herbal Shampoo").Find("Herbal Shampoo"));
-            phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
-            phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
+            SellMeenaAShampoo(phone);
             Assert.Contains("Add the free items", phone.WaitForDialog().Message);
             phone.Answer("Yes");
             var screen = phone.WaitUntil(s => s.Shows("-180.00") && s.Shows("Amount due 250.00"));
@@ -245,6 +231,21 @@ namespace SydaRel.Infopoint.Tests.Jobs
         /// <summary>
         /// The check box drawn just before its label.
         /// </summary>
+        /// <summary>
+        /// The Customers tab, Meena's row, a herbal shampoo added to her cart, then Payment.
+        /// </summary>
+        private static void SellMeenaAShampoo(StandInPhone phone)
+        {
+            phone.Tab("Customers");
+            var search = phone.WaitForPage<CustomersPage>().Find("Name or Phone Number", "entry");
+            phone.Type(search, "Meena");
+            phone.Tap(search.Number + 1);
+            phone.Tap(phone.WaitForText("Meena Iyer").Find("Meena Iyer"));
+            phone.Tap(phone.WaitForText("Herbal Shampoo").Find("Herbal Shampoo"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Add", "button")?.IsEnabled == true).Find("Add", "button"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Payment", "button")?.IsEnabled == true).Find("Payment", "button"));
+        }
+
         private static ScreenElement CheckBefore(Screen screen, string label)
         {
             return screen[screen.Find(label, "label").Number - 1];

@@ -30,11 +30,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.Tap(phone.WaitForText("Payout Setup").Find("Payout Setup"));
             phone.Tap(phone.WaitForPage<PayoutBranchesPage>().Find("Main Street", "tap"));
             var form = phone.WaitForPage<PayoutSetupPage>();
-            phone.Pick(form.FindField("Payout Type", "picker"), "Product");
-            phone.Type(EntryTitled(form, "Account Name"), "Corner Shop LLC");
-            phone.Type(EntryTitled(form, "Routing Number"), "021000021");
-            phone.Type(EntryTitled(form, "Account Number"), "123456789012");
-            phone.Type(EntryTitled(form, "Re-Enter Account Number"), "123456789012");
+            FillUsPayoutForm(phone, form, "Corner Shop LLC", "123456789012");
 
             // The bank name is left empty: the page says every field is needed.
             phone.Tap("Save");
@@ -81,11 +77,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
             phone.Tap(phone.WaitForText("Payout Setup").Find("Payout Setup"));
             phone.Tap(phone.WaitForPage<PayoutBranchesPage>().Find("Harbor Road", "tap"));
             var form = phone.WaitForPage<PayoutSetupPage>();
-            phone.Pick(form.FindField("Payout Type", "picker"), "Product");
-            phone.Type(EntryTitled(form, "Account Name"), "Harbor Shop LLC");
-            phone.Type(EntryTitled(form, "Routing Number"), "021000021");
-            phone.Type(EntryTitled(form, "Account Number"), "987654321098");
-            phone.Type(EntryTitled(form, "Re-Enter Account Number"), "987654321098");
+            FillUsPayoutForm(phone, form, "Harbor Shop LLC", "987654321098");
             phone.Type(EntryTitled(phone.ReadScreen(), "Bank Name"), "First Bank");
             phone.Tap("Save");
             phone.Answer("Yes");
@@ -191,6 +183,18 @@ namespace SydaRel.Infopoint.Tests.Jobs
         /// <summary>
         /// The entry of the app's titled entry control: its title label comes after the entry.
         /// </summary>
+        /// <summary>
+        /// A USA product payout's type, account name, routing number and account number twice; the bank name is left.
+        /// </summary>
+        private static void FillUsPayoutForm(StandInPhone phone, Screen form, string accountName, string accountNumber)
+        {
+            phone.Pick(form.FindField("Payout Type", "picker"), "Product");
+            phone.Type(EntryTitled(form, "Account Name"), accountName);
+            phone.Type(EntryTitled(form, "Routing Number"), "021000021");
+            phone.Type(EntryTitled(form, "Account Number"), accountNumber);
+            phone.Type(EntryTitled(form, "Re-Enter Account Number"), accountNumber);
+        }
+
         internal static ScreenElement EntryTitled(Screen screen, string title)
         {
             var label = screen.Elements.First(e => e.Kind == "label" && e.Text == title);
