@@ -55,7 +55,8 @@ namespace SydaRel.Infopoint.Tests.Jobs
             Assert.Empty(harness.Server.Store.All(nameof(BusinessEntity)));
 
             phone.Type("Mobile Number", OwnerMobile);
-            phone.Tap("Next");
+            // Next takes taps again once the refused attempt has finished.
+            phone.Tap(phone.WaitUntil(s => s.Find("Next", "button")?.IsEnabled == true).Find("Next", "button"));
             phone.WaitForText($"Hello {CompanyName}!");
 
             var business = harness.Server.Store.All(nameof(BusinessEntity)).Single().ToObject<BusinessEntity>();
