@@ -370,6 +370,10 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                                 ServiceItems.Add(item);
                             }
 
+                            TotalPrice = ServiceItems.Sum(c => App.Branch.IsBusinessCountryUSA() ? c.TotalPrice : c.TotalPriceIncludingTax);
+                            Tax = CalculateTax();
+                            Total = TotalPrice + (IsUsBusiness ? Tax : 0);
+
                             CheckPaymentEnabled(false);
                         }
                     }
@@ -577,7 +581,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
                     // Rounded to two places. For example, 3 × 33.333 = 99.999 becomes 100.00.
                     si.TotalPrice = decimal.Round(si.Price * si.Quantity, 2);
-                    si.TaxAmount = si.Price * si.Quantity * (App.Branch.IsBusinessCountryUSA() ? App.Branch.TaxPercent : (si.TaxPercent / 100));
+                    si.TaxAmount = si.Price * si.Quantity * (App.Branch.IsBusinessCountryUSA() ? (App.Branch.TaxPercent / 100) : (si.TaxPercent / 100));
 
                     ServiceItems.Add(si);
                 }
@@ -594,7 +598,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                         serviceItem.RetailPrice = RetailPrice;
                         serviceItem.Price = Price;
 
-                        serviceItem.TaxAmount = serviceItem.Price * serviceItem.Quantity * (App.Branch.IsBusinessCountryUSA() ? App.Branch.TaxPercent : (serviceItem.TaxPercent / 100));
+                        serviceItem.TaxAmount = serviceItem.Price * serviceItem.Quantity * (App.Branch.IsBusinessCountryUSA() ? (App.Branch.TaxPercent / 100) : (serviceItem.TaxPercent / 100));
                         serviceItem.TotalPrice = decimal.Round(serviceItem.Price * serviceItem.Quantity, 2);
 
                         // Removing and re-adding raises a collection change, so the bound list
@@ -614,19 +618,20 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
             Total = TotalPrice + (IsUsBusiness ? Tax : 0);
 
             CheckPaymentEnabled(false);
-            // Reset clears only the editor fields. ServiceItems and SelectedServiceItems are left
-            // as they are.
+            // The pending selection has been added, so it is emptied before the next pick. Reset
+            // clears the editor fields.
+            SelectedServiceItems.Clear();
             Reset();
 
             CanNavigate = true;
         }
 
-        private decimal CalculateTax()
+        private decimal CalculateTax(IEnumerable<ServiceItem> serviceItems = null)
         {
-            // Each line's TotalPrice is multiplied by its own percentage or the branch percentage,
-            // depending on the branch setting, and the sum is rounded once. For example, lines of
-            // 100 and 50 at 18 give 18 + 9 = 27.00.
-            return decimal.Round(ServiceItems.Select(c => c.TotalPrice * (App.Branch.CalculateTaxAtProductLevel() ? (c.TaxPercent / 100) : (App.Branch.TaxPercent / 100))).Sum(d => d), 2);
+            // Each line's TotalPrice (of the listed lines, or of the items given) is multiplied by
+            // its own percentage or the branch percentage, depending on the branch setting, and
+            // the sum is rounded once. For example, lines of 100 and 50 at 18 give 18 + 9 = 27.00.
+            return decimal.Round((serviceItems ?? ServiceItems).Select(c => c.TotalPrice * (App.Branch.CalculateTaxAtProductLevel() ? (c.TaxPercent / 100) : (App.Branch.TaxPercent / 100))).Sum(d => d), 2);
         }
 
         private void SelectServiceItem(ServiceItem serviceItem)
@@ -680,7 +685,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
 
             Description = $"{product.ShortDesc}{additional}";
 
-            TotalAmount = SelectedServiceItems.Sum(c => c.TotalPrice) + CalculateTax();
+            TotalAmount = SelectedServiceItems.Sum(c => c.TotalPrice) + CalculateTax(SelectedServiceItems);
 
             // Enabled only while something is pending and no pending item has an empty ProductId.
             IsAddItemEnabled = SelectedServiceItems.Count > 0 && ! SelectedServiceItems.Any(x => x.ProductId == string.Empty);
@@ -730,7 +735,7 @@ namespace SydaRel.Infopoint.Mobile.ViewModels
                 Description = product.ShortDesc,
                 ProductHSN = product.HSN,
                 Price = product.Price,
-                ProductClass = ProductClass,
+                ProductClass = product.Class,
                 ProductCode = product.Code,
                 ProductDepartment = product.Department,
                 ProductFineline = product.Fineline,

@@ -85,7 +85,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
         public async Task TwoScannedProductsAreAddedAtTheirOwnPrices()
         {
             await using var harness = await JobHarness.StartServerAsync();
-            var owner = SeedBusiness(harness, "biz-bloom", "Bloom Salon", "br-main");
+            var owner = SeedBusiness(harness, "biz-bloom", "Bloom Salon", "br-main", branchTaxPercent: 10);
             SeedProduct(harness, "biz-bloom", "p-shampoo", "Shampoo", 12.50m, service: false);
             SeedProduct(harness, "biz-bloom", "p-comb", "Comb", 4m, service: false);
 
@@ -102,6 +102,36 @@ namespace SydaRel.Infopoint.Tests.Jobs
 
             phone.Tap(phone.ReadScreen().Find("Add", "button"));
             phone.WaitUntil(s => s.Shows("16.50"));
+
+            // The next scan starts a new selection, priced with its own tax (4.00 at the branch's 10%).
+            phone.Type("Barcode", "P-COMB");
+            phone.Enter("Barcode");
+            var screen = phone.WaitUntil(s => s.Shows("= 4.40") || s.Shows("Comb +"));
+            Assert.Equal((false, true), (screen.Shows("Comb +"), screen.Shows("= 4.40")));
+        }
+
+        [Fact]
+        public async Task AProductPickedInTheLookupKeepsItsOwnClass()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            var owner = SeedBusiness(harness, "biz-bloom", "Bloom Salon", "br-main");
+            SeedProduct(harness, "biz-bloom", "p-shampoo", "Shampoo", 12.50m, service: false);
+            SeedProduct(harness, "biz-bloom", "p-haircut", "Haircut", 30m, service: true);
+
+            var phone = harness.Launch(fingerprint: true);
+            SavedLogin.LogIn(harness, CountryCode, owner);
+            phone.Tap(phone.WaitForText("Bloom Main Street").Find("Check Out", "button"));
+            // The Haircut tile loads the editor with its class before the lookup.
+            phone.Tap(phone.WaitForText("Haircut").Find("Haircut"));
+            phone.Tap(phone.ReadScreen().Find("Lookup", "button"));
+            phone.WaitForText("Search here...");
+            phone.Type("Search here...", "Shampoo");
+            phone.Enter("Search here...");
+            phone.Tap(phone.WaitUntil(s => s.Find("P-SHAMPOO", "label") != null).Find("P-SHAMPOO", "label"));
+            phone.Tap(phone.WaitUntil(s => s.Find("Ok", "button").IsEnabled).Find("Ok", "button"));
+
+            var checkOut = (SydaRel.Infopoint.Mobile.ViewModels.CheckOutPageViewModel)phone.WaitUntil(s => s.Page is SydaRel.Infopoint.Mobile.Views.CheckOutPage && s.Shows("12.50")).Page.BindingContext;
+            Assert.Equal("RETAIL", phone.Run(() => checkOut.ServiceItems.Single().ProductClass));
         }
 
         [Fact]
@@ -474,7 +504,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
         /// label the payment page totals under), and its owner
         /// (a super dealer) whose mobile number is returned.
         /// </summary>
-        private static string SeedBusiness(JobHarness harness, string businessId, string companyName, string branchId, string countryCode = CountryCode, string country = "US", bool payLater = false, FeeMethod cardFee = null, bool taxIncluded = true)
+        private static string SeedBusiness(JobHarness harness, string businessId, string companyName, string branchId, string countryCode = CountryCode, string country = "US", bool payLater = false, FeeMethod cardFee = null, bool taxIncluded = true, decimal branchTaxPercent = 0)
         {
             harness.Seed(new BusinessEntity
             {
@@ -489,7 +519,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 Tiers = new System.Collections.Generic.List<Tier> { new Tier { Name = "Member", Level = "1", PointsEarnRatio = 1, Default = true } },
                 BranchLocations = new System.Collections.Generic.List<BranchLocation>
                 {
-                    new BranchLocation { BranchId = branchId, BranchName = "Bloom Main Street", CountryCode = countryCode, Country = country, City = "Springfield",
+                    new BranchLocation { BranchId = branchId, BranchName = "Bloom Main Street", CountryCode = countryCode, Country = country, City = "Springfield", TaxPercent = branchTaxPercent,
                         UPI = new UPI { UPIId = "bloom@okbank", UPIPayeeName = "Bloom Salon" },
                         QRCodeUrl = "http://127.0.0.1/qrcodes/br-main.png",
                         InvoiceLabels = new System.Collections.Generic.List<InvoiceLabel> { new InvoiceLabel { Description = "Invoice", Active = true, TaxIncluded = taxIncluded } } }

@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -91,6 +91,11 @@ namespace SydaRel.Infopoint.Tests.Jobs
             TapRowUntil(phone, "Engine Oil", "Engine Oil", s => s.Page is VisitDetailsPage);
             var screen = phone.WaitUntil(s => s.Page is VisitDetailsPage && s.Shows("Total: 708.00"));
             Assert.True(screen.Shows("Subtotal: 600.00") && screen.Shows("Tax: 108.00") && screen.Shows("Cash"));
+
+            // Edit opens the check-out page with the visit's lines and their totals.
+            phone.Tap(screen.Find("Edit", "button"));
+            screen = phone.WaitUntil(s => s.Page is CheckOutPage && s.Shows("Engine Oil"));
+            Assert.Equal(("708.00", true), (screen[screen.Find("Total", "label").Number + 1].Text, screen.Find("Payment", "button").IsEnabled));
         }
 
         [Fact]
