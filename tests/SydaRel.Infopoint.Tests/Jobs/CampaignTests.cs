@@ -192,7 +192,8 @@ namespace SydaRel.Infopoint.Tests.Jobs
             var phone = harness.Launch(fingerprint: true);
             SavedLogin.LogIn(harness, "+91", OwnerMobile);
             phone.Tab("Campaigns");
-            phone.WaitForText("Spring Draft");
+            // The draft, for no more than one product, shows its first creative line once.
+            Assert.Single(phone.WaitForText("Spring Draft").FindAll("Spend 500"));
 
             phone.Tap("End");
             Assert.Contains("End this campaign?", phone.WaitForDialog().Text);

@@ -122,6 +122,26 @@ namespace SydaRel.Infopoint.Tests.Jobs
         }
 
         [Fact]
+        public async Task InTheUsaABranchWithItsTaxIdIsSavedWhenEdited()
+        {
+            await using var harness = await JobHarness.StartServerAsync();
+            SeedSalon(harness, maximumBranches: 1, countryCode: "+1");
+            var business = StoredBusiness(harness);
+            business.BranchLocations[0].RegistrationId = "123456789";
+            business.BranchLocations[0].TaxPercent = 8.875M;
+            harness.Seed(business);
+            var phone = LogInToSettings(harness, "+1", OwnerMobile);
+
+            OpenMenuItem(phone, "Branch Setup");
+            phone.Tap(phone.WaitForText("Branch Locations").Find("Main Road"));
+            phone.WaitUntil(screen => screen.Page is BranchSetupPage && screen.FindField("Branch name", "entry")?.Text == "Main Road");
+            phone.Type("Contact name", "Dana Whitfield");
+            SaveAndConfirm(phone, "Save");
+            phone.WaitForPage<BranchesPage>();
+            Assert.Equal(("Dana Whitfield", "123456789"), (StoredBusiness(harness).BranchLocations.Single().ContactName, StoredBusiness(harness).BranchLocations.Single().RegistrationId));
+        }
+
+        [Fact]
         public async Task APlatformAdminDeletesABranch()
         {
             await using var harness = await JobHarness.StartServerAsync(AdminMobile);

@@ -982,7 +982,8 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
         }
 
         /// <summary>
-        /// Applies GST rules when there is no branch yet or the branch is in India. In every case
+        /// Applies GST rules when there is no branch yet or the branch is in India; elsewhere an id
+        /// passes on its length alone (9 characters for a US tax id, 15 otherwise). In every case
         /// it clears RegistrationId and _validated. Initialize reloads the branch's id afterwards,
         /// and that setter triggers RegistrationChanged.
         /// </summary>
@@ -995,6 +996,10 @@ namespace SydaRel.Infopoint.Mobile.ViewModels.Settings
                 ValidateRegId = true;
                 ValidationRegex = _gstRegex;
                 ValidationError = AppResources.StringInvalidGSTIN;
+            }
+            else
+            {
+                RegIdLength = _branch.IsBusinessCountryUSA() ? 9 : 15;
             }
 
             RegistrationId = string.Empty;

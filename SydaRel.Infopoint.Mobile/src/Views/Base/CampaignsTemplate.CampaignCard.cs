@@ -4,6 +4,7 @@ using SydaRel.Infopoint.Mobile.ViewModels.Base;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using Acr.UserDialogs;
+using Xamarin.CommunityToolkit.Converters;
 
 namespace SydaRel.Infopoint.Mobile.Views.Base
 {
@@ -84,7 +85,7 @@ namespace SydaRel.Infopoint.Mobile.Views.Base
             singleLine.SetBinding(Label.TextProperty, new Binding(nameof(CampaignViewModel.CreativeLine1)));
             singleLine.SetBinding(Label.TextColorProperty, new Binding(nameof(CampaignViewModel.CreativeLine1Color)));
             var singleLineLayout = new StackLayout { Children = { singleLine } };
-            singleLineLayout.SetBinding(IsVisibleProperty, new Binding(nameof(CampaignViewModel.IsMultiProductX)));
+            singleLineLayout.SetBinding(IsVisibleProperty, new Binding(nameof(CampaignViewModel.IsMultiProductX), converter: new InvertedBoolConverter()));
 
             var multiLine1 = new Label();
             multiLine1.SetBinding(Label.TextProperty, new Binding(nameof(CampaignViewModel.CreativeLine1)));

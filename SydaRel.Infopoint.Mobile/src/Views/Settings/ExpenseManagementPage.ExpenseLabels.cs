@@ -1,6 +1,7 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SydaRel.Infopoint.Mobile.ViewModels;
+using SydaRel.Infopoint.Mobile.ViewModels.Settings;
 using SydaRel.Infopoint.Base.Struct;
 
 namespace SydaRel.Infopoint.Mobile.Views.Settings;
@@ -29,6 +30,8 @@ public partial class ExpenseManagementPage : ContentPage
             amountLabel.SetBinding(Label.TextProperty, new Binding(nameof(Expense.Amount)));
 
             var tap = new TapGestureRecognizer();
+            tap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("CommandEditExpense",
+                source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(ExpenseManagementPageViewModel))));
             // "." binds the parameter to the row's whole Expense, so a tap hands on the entry
             // itself.
             tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
