@@ -107,9 +107,7 @@ namespace SydaRel.Infopoint.Tests.Jobs
                 harness.Seed(business);
                 var phone = LogInToSettings(harness, "+91", OwnerMobile);
 
-                OpenMenuItem(phone, "Branch Setup");
-                phone.Tap(phone.WaitForText("Branch Locations").Find("Main Road"));
-                phone.WaitUntil(screen => screen.Page is BranchSetupPage && screen.FindField("Branch name", "entry")?.Text == "Main Road");
+                OpenMainRoadBranch(phone);
                 SaveAndConfirm(phone, "Save");
                 phone.WaitForPage<BranchesPage>();
                 Assert.Equal(new TimeSpan(21, 30, 0), StoredBusiness(harness).BranchLocations.Single().ServiceReminderTriggerTime);
@@ -132,13 +130,12 @@ namespace SydaRel.Infopoint.Tests.Jobs
             harness.Seed(business);
             var phone = LogInToSettings(harness, "+1", OwnerMobile);
 
-            OpenMenuItem(phone, "Branch Setup");
-            phone.Tap(phone.WaitForText("Branch Locations").Find("Main Road"));
-            phone.WaitUntil(screen => screen.Page is BranchSetupPage && screen.FindField("Branch name", "entry")?.Text == "Main Road");
+            OpenMainRoadBranch(phone);
             phone.Type("Contact name", "Dana Whitfield");
             SaveAndConfirm(phone, "Save");
             phone.WaitForPage<BranchesPage>();
-            Assert.Equal(("Dana Whitfield", "123456789"), (StoredBusiness(harness).BranchLocations.Single().ContactName, StoredBusiness(harness).BranchLocations.Single().RegistrationId));
+            var branch = StoredBusiness(harness).BranchLocations.Single();
+            Assert.Equal(("Dana Whitfield", "123456789"), (branch.ContactName, branch.RegistrationId));
         }
 
         [Fact]
@@ -563,6 +560,16 @@ namespace SydaRel.Infopoint.Tests.Jobs
         private static void OpenMenuItem(StandInPhone phone, string item)
         {
             phone.Tap(phone.WaitForText(item).Find(item));
+        }
+
+        /// <summary>
+        /// Opens Branch Setup from the menu, then the Main Road branch's page once its fields are filled.
+        /// </summary>
+        private static void OpenMainRoadBranch(StandInPhone phone)
+        {
+            OpenMenuItem(phone, "Branch Setup");
+            phone.Tap(phone.WaitForText("Branch Locations").Find("Main Road"));
+            phone.WaitUntil(screen => screen.Page is BranchSetupPage && screen.FindField("Branch name", "entry")?.Text == "Main Road");
         }
 
         /// <summary>
